@@ -1,0 +1,8 @@
+/// <summary>
+/// Popup screen with no fields or behaviour of its own.
+/// </summary>
+public class FactionItemPopupController : UIScreen
+{
+	[UnityEngine.Header("Faction Item Popup")]
+	public const string prefabName = "";
+}

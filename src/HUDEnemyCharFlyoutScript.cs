@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class HUDEnemyCharFlyoutScript : MonoBehaviour
+{
+	public HUDEnemyCharFlyoutScript()
+	{
+	}
+}

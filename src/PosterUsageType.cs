@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum PosterUsageType {
+    New,
+    Dupe,
+    /// <summary>
+    /// None is last at 2; an unset usage reads as New.
+    /// </summary>
+    None
+}
