@@ -1,0 +1,154 @@
+// The start: builds the StartUp scene, steps the engine stand-in's frames and takes typed input.
+// Commands, one a line: tap NAME | drag FROM TO | run N | key KEY | show | list | quit
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+	const int FramesAfterInput = 5;
+
+	public static int Main(string[] args)
+	{
+		Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_SAVE_DIR") ?? Path.Combine(Path.GetTempPath(), "game-save");
+		Directory.CreateDirectory(Application.persistentDataPath);
+		// Ship the game's own code to the stand-in's type lookups.
+		Assembly.Load("Game");
+		FillSceneTable();
+		SceneManager.LoadFirstScene("StartUp");
+		EngineLoop.Run(FramesAfterInput);
+		string line;
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				continue;
+			}
+			try
+			{
+				if (!Command(words))
+				{
+					break;
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("! " + e.Message);
+			}
+		}
+		return 0;
+	}
+
+	// Each scene is made of the prefabs named Scenes/<scene>/... in data/prefabs.txt.
+	static void FillSceneTable()
+	{
+		string table = Path.Combine(Application.dataPath, "prefabs.txt");
+		string[] lines = File.Exists(table) ? File.ReadAllLines(table) : new string[0];
+		foreach (string scene in new[] { "StartUp", "FrontEnd", "Battle" })
+		{
+			string prefix = "Scenes/" + scene + "/";
+			List<string> prefabs = lines.Select(l => l.Split('=')[0].Trim()).Where(p => p.StartsWith(prefix)).ToList();
+			SceneManager.scenes.Add(new KeyValuePair<string, Action>(scene, () =>
+			{
+				foreach (string path in prefabs)
+				{
+					GameObject made = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
+					made.name = path.Substring(prefix.Length);
+				}
+			}));
+		}
+	}
+
+	static bool Command(string[] words)
+	{
+		switch (words[0].ToLowerInvariant())
+		{
+		case "quit":
+			Application.Quit();
+			return false;
+		case "run":
+			EngineLoop.Run(words.Length > 1 ? int.Parse(words[1]) : 1);
+			break;
+		case "tap":
+			EventSystem.Tap(Named(words[1]));
+			EngineLoop.Run(FramesAfterInput);
+			break;
+		case "drag":
+			Drag(Named(words[1]), Named(words[2]));
+			break;
+		case "key":
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+			Input.SetKey(key, true);
+			EngineLoop.Step();
+			Input.SetKey(key, false);
+			Input.EndFrame();
+			EngineLoop.Run(FramesAfterInput);
+			break;
+		case "show":
+			Show();
+			break;
+		case "list":
+			foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy))
+			{
+				Console.WriteLine("  " + go.name);
+			}
+			break;
+		default:
+			Console.WriteLine("? tap NAME | drag FROM TO | run N | key KEY | show | list | quit");
+			break;
+		}
+		return true;
+	}
+
+	static GameObject Named(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			throw new ArgumentException("no active object named " + name);
+		}
+		return go;
+	}
+
+	// The mouse goes down on one object, moves to the other over a few frames and comes up there.
+	static void Drag(GameObject from, GameObject to)
+	{
+		Vector3 a = from.transform.position, b = to.transform.position;
+		Input.mousePosition = a;
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.EndFrame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Input.mousePosition = Vector3.Lerp(a, b, i / 4f);
+			EngineLoop.Step();
+		}
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+		Input.EndFrame();
+		EngineLoop.Run(FramesAfterInput);
+	}
+
+	// The texts that the open screens show: every active component with a text.
+	static void Show()
+	{
+		foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy))
+		{
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				PropertyInfo text = c.GetType().GetProperty("text", typeof(string));
+				string value = text != null ? text.GetValue(c) as string : null;
+				if (!string.IsNullOrEmpty(value))
+				{
+					Console.WriteLine("  " + go.name + ": " + value);
+				}
+			}
+		}
+	}
+}

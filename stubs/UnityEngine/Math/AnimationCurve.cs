@@ -1,0 +1,57 @@
+// Stand-in for the engine's AnimationCurve: keys joined by hermite segments, held flat past the ends.
+namespace UnityEngine
+{
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+
+		public AnimationCurve()
+		{
+			keys = new Keyframe[0];
+		}
+
+		// Keys must come in time order.
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys ?? new Keyframe[0];
+		}
+
+		// A curve with no keys gives 0.
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0)
+			{
+				return 0f;
+			}
+			if (time <= keys[0].time)
+			{
+				return keys[0].value;
+			}
+			Keyframe last = keys[keys.Length - 1];
+			if (time >= last.time)
+			{
+				return last.value;
+			}
+			int i = 1;
+			while (keys[i].time < time)
+			{
+				i++;
+			}
+			Keyframe k0 = keys[i - 1];
+			Keyframe k1 = keys[i];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f)
+			{
+				return k1.value;
+			}
+			float t = (time - k0.time) / dt;
+			float t2 = t * t;
+			float t3 = t2 * t;
+			float h00 = 2f * t3 - 3f * t2 + 1f;
+			float h10 = t3 - 2f * t2 + t;
+			float h01 = -2f * t3 + 3f * t2;
+			float h11 = t3 - t2;
+			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+		}
+	}
+}
