@@ -551,7 +551,7 @@ public class FactionFeudModalsScript : PopupContentScreen
     /// </summary>
     public void OnClickBuyAndHeal()
     {
-        if (FactionFeudManager.Instance.curState == FactionFeudManager.FactionFeudState.none)
+        if (FactionFeudManager.Instance.curState == FactionFeudManager.State.None)
         {
             CloseScreen();
             return;

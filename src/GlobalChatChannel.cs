@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MisaFen;
 
 /// <summary>
 /// Worldwide chat channel. Its name is made from the current language's data ID and a sub-channel

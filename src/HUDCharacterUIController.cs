@@ -149,7 +149,7 @@ public class HUDCharacterUIController : MonoBehaviour
 		
 		// While an ability attack is playing, the portrait shows the Attacking state instead of
 		// the player's own state.
-		CharacterState newState = attackState == AttackState.abilityAttack ? CharacterState.Attacking : mPlayer.GetCharacterState();
+		CharacterState newState = attackState == AttackState.abilityAttack ? CharacterState.Attack : mPlayer.GetCharacterState();
 		
 		// Special case: dont update state in non low end devices, unless is dead change.
 		if(!KFFLODManager.IsLowEndDevice() && newState != CharacterState.Dead)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Multiplayer;
 using MisaFen;
+using TMPro;
 
 public class PVPBattleLogTileScript : MonoBehaviour {
     [Header("Battle Log")]

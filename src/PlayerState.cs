@@ -1388,7 +1388,7 @@ public enum CharacterState
     Attack,
     Charged,
     Critical,
-    Dead
-    
+    Dead,
+    Unknown
 
 }

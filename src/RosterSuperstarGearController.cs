@@ -2,6 +2,7 @@ using MisaFen;
 using Multiplayer;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 
 /// <summary>
 /// Gear tab for one wrestler: fills gear slots, then shows either the upgrade button or a matching

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using System.Linq;
 using MisaFen;
 using DG.Tweening;
+using TMPro;
 
 /// <summary>
 /// Generic offer popup.

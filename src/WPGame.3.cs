@@ -13,7 +13,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
     /// and the game sits in the owner's select-cells state; afterwards input goes back to block
     /// swapping.
     /// </summary>
-    IEnumerator PlayerAI_SelectGridCell(AbilityState ability, int selectionCount, System.Action<PZGameGridCell> callback, System.Action updateCallback, PZGameBlock.GemType matchGemType)
+    IEnumerator PlayerAI_SelectGridCell(AbilityState ability, int selectionCount, System.Action<PZGameGridCell> callback, System.Action updateCallback, GemType matchGemType)
     {
         PlayerState player = ability.OwnerPlayer;
         int playerIndex = ability.Owner.IntValue;
@@ -106,7 +106,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                         break;
                     case "ChooseColumnAndModify":
                         // Choose a column to try to modify gems from.
-                        yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, true, false, false, 0, 0, false, PZGameBlock.GemType.None));
+                        yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, true, false, false, 0, 0, false, GemType.None));
                         // The inner coroutine reports its pick through this field. Yielding on
                         // StartCoroutine waits for that run to finish, so the field reflects it by
                         // the time it is read here.
@@ -120,7 +120,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                             bool requireOwnerModified = ability.Item.Form.TriggerScript == "ChooseModifiedGemAndDestroy";
                             // Color filtering applies only when a color is passed in; GemType.None
                             // turns it off.
-                            bool matchColor = ability.Item.Form.TriggerScript == "ChooseGemsByColorAndDestroy" && matchGemType != PZGameBlock.GemType.None;
+                            bool matchColor = ability.Item.Form.TriggerScript == "ChooseGemsByColorAndDestroy" && matchGemType != GemType.None;
                             // Get an already selected block, since all column selecting abilities currently only require the initial block and ignore the rest.
                             List<PZGameBlock> ignoredBlocks = new List<PZGameBlock>();
                             foreach (PZGameGridCell selected in AbilityHelp.Instance.SelectedGridCells)
@@ -142,7 +142,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                                     {
                                         // Only gems with a modifier held for the other player's
                                         // index qualify for the modified-gem variant.
-                                        if (requireOwnerModified && gridcell.block.GetGemModifierForOwner(otherPlayerIndex) == Gem.GemModifier.None)
+                                        if (requireOwnerModified && gridcell.block.GetGemModifierForOwner(otherPlayerIndex) == GemModifier.None)
                                             continue;
                                         if (matchColor && !PZGameBlock.DoBlockColorsMatch(gridcell.block.gemType, matchGemType, PZGameBlock.BlockColorMatchType.MatchAll))
                                             continue;
@@ -182,7 +182,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                     case "ChooseGemsByColorAndModify":
                         {
                             // Choose a single gem to try to modify.
-                            bool shouldMatchColor = ability.Item.Form.TriggerScript == "ChooseGemsByColorAndModify" && matchGemType != PZGameBlock.GemType.None;
+                            bool shouldMatchColor = ability.Item.Form.TriggerScript == "ChooseGemsByColorAndModify" && matchGemType != GemType.None;
                             yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, false, false, false, 0, 0, shouldMatchColor, matchGemType));
                             selectedGridcell = PlayerAI_SelectGridCellForChooseAndModify_selectedGridcell;
                         }
@@ -191,12 +191,12 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                     case "ChooseGemsByColorAndSwapColor":
                         {
                             // Choose a single gem to swap its color, resulting in a match if this selects one or more gems.
-                            bool matchColor = ability.Item.Form.TriggerScript == "ChooseGemsByColorAndSwapColor" && matchGemType != PZGameBlock.GemType.None;
+                            bool matchColor = ability.Item.Form.TriggerScript == "ChooseGemsByColorAndSwapColor" && matchGemType != GemType.None;
                             // The swap color is the MinVal of TriggerVal2, cast straight to a gem
                             // type.
-                            PZGameBlock.GemType swapGemType = (PZGameBlock.GemType)ability.Item.Form.triggerScriptData.TriggerVal2.MinVal;
+                            GemType swapGemType = (GemType)ability.Item.Form.triggerScriptData.TriggerVal2.MinVal;
                             List<PZGameBlock> ignoredBlocks = new List<PZGameBlock>();
-                            List<PZGameBlock.GemType> ignoredBlockGemTypes = new List<PZGameBlock.GemType>();
+                            List<GemType> ignoredBlockGemTypes = new List<GemType>();
                             foreach (PZGameGridCell selected in AbilityHelp.Instance.SelectedGridCells)
                             {
                                 if (selected != null && selected.block != null)
@@ -225,7 +225,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                                     {
                                         if (matchColor && !PZGameBlock.DoBlockColorsMatch(gridcell.block.gemType, matchGemType, PZGameBlock.BlockColorMatchType.MatchAll))
                                             continue;
-                                        PZGameBlock.GemType previousGemType = gridcell.block.gemType;
+                                        GemType previousGemType = gridcell.block.gemType;
                                         // Trial swap: the gem is recoloured, the board is scanned,
                                         // and its color is put back at the end of this iteration.
                                         // No yield falls between the change and the restore, so no
@@ -337,7 +337,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                         break;
                     case "ChooseRowAndModify":
                         // Choose a row to try to modify gems from.
-                        yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, false, true, false, 0, 0, false, PZGameBlock.GemType.None));
+                        yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, false, true, false, 0, 0, false, GemType.None));
                         selectedGridcell = PlayerAI_SelectGridCellForChooseAndModify_selectedGridcell;
                         break;
                     case "StealGems":
@@ -353,7 +353,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                                     // A candidate must be owned by the other player, carry a
                                     // modifier, and not already be on its way out. Unowned gems
                                     // and the AI's own gems are never picked.
-                                    if (gridcell != null && gridcell.block != null && !AbilityHelp.Instance.IsGridCellSelected(gridcell) && gridcell.block.HasOwnership() && gridcell.block.ownerPlayerIndex != playerIndex && gridcell.block.gemModifier != Gem.GemModifier.None && !gridcell.block.isBeingDestroyed)
+                                    if (gridcell != null && gridcell.block != null && !AbilityHelp.Instance.IsGridCellSelected(gridcell) && gridcell.block.HasOwnership() && gridcell.block.ownerPlayerIndex != playerIndex && gridcell.block.gemModifier != GemModifier.None && !gridcell.block.isBeingDestroyed)
                                     {
                                         GemMatch gemMatch = new GemMatch(false);
                                         gemMatch.Add(gridcell);
@@ -391,7 +391,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                             int areaXSize = ability.Item.Form.triggerScriptData.TriggerVal1.MinVal.GetType() == typeof(int) && ability.Item.Form.triggerScriptData.TriggerVal1.MaxVal.GetType() == typeof(int) ? (int)ability.Item.Form.triggerScriptData.TriggerVal1.GetInterpolatedParamsValue(ability.Item.LevelGrowth) : 1;
                             int areaYSize = ability.Item.Form.triggerScriptData.TriggerVal2.MinVal.GetType() == typeof(int) && ability.Item.Form.triggerScriptData.TriggerVal2.MaxVal.GetType() == typeof(int) ? (int)ability.Item.Form.triggerScriptData.TriggerVal2.GetInterpolatedParamsValue(ability.Item.LevelGrowth) : 1;
 
-                            yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, false, false, true, areaXSize, areaYSize, false, PZGameBlock.GemType.None));
+                            yield return StartCoroutine(PlayerAI_SelectGridCellForChooseAndModify(ability, false, false, true, areaXSize, areaYSize, false, GemType.None));
                             selectedGridcell = PlayerAI_SelectGridCellForChooseAndModify_selectedGridcell;
                         }
                         break;
@@ -472,10 +472,10 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                             int areaYSize = ability.Item.Form.triggerScriptData.TriggerVal2.MinVal.GetType() == typeof(int) && ability.Item.Form.triggerScriptData.TriggerVal2.MaxVal.GetType() == typeof(int) ? (int)ability.Item.Form.triggerScriptData.TriggerVal2.GetInterpolatedParamsValue(ability.Item.LevelGrowth) : 1;
                             // In the area swap the color comes from TriggerVal3, because
                             // TriggerVal1 and TriggerVal2 hold the area size.
-                            PZGameBlock.GemType swapGemType = (PZGameBlock.GemType)ability.Item.Form.triggerScriptData.TriggerVal3.MinVal;
+                            GemType swapGemType = (GemType)ability.Item.Form.triggerScriptData.TriggerVal3.MinVal;
                             // Get an already selected block, since all area selecting abilities currently only require the initial block and ignore the rest.
                             List<PZGameBlock> ignoredBlocks = new List<PZGameBlock>();
-                            List<PZGameBlock.GemType> ignoredBlockGemTypes = new List<PZGameBlock.GemType>();
+                            List<GemType> ignoredBlockGemTypes = new List<GemType>();
                             foreach (PZGameGridCell selected in AbilityHelp.Instance.SelectedGridCells)
                             {
                                 if (selected != null && selected.block != null)
@@ -498,7 +498,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                                     // recoloured are added, so the restore below touches exactly
                                     // those.
                                     List<PZGameGridCell> gridcells = new List<PZGameGridCell>();
-                                    List<PZGameBlock.GemType> gemTypesBeforeSwapColor = new List<PZGameBlock.GemType>();
+                                    List<GemType> gemTypesBeforeSwapColor = new List<GemType>();
                                     for (int offsetY = 0; offsetY < areaYSize; offsetY++)
                                     {
                                         for (int offsetX = 0; offsetX < areaXSize; offsetX++)
@@ -571,7 +571,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                             // Choose an area to shuffle, favoring the one whose best gem type deals the most damage.
                             int areaXSize = ability.Item.Form.triggerScriptData.TriggerVal1.MinVal.GetType() == typeof(int) && ability.Item.Form.triggerScriptData.TriggerVal1.MaxVal.GetType() == typeof(int) ? (int)ability.Item.Form.triggerScriptData.TriggerVal1.GetInterpolatedParamsValue(ability.Item.LevelGrowth) : 1;
                             int areaYSize = ability.Item.Form.triggerScriptData.TriggerVal2.MinVal.GetType() == typeof(int) && ability.Item.Form.triggerScriptData.TriggerVal2.MaxVal.GetType() == typeof(int) ? (int)ability.Item.Form.triggerScriptData.TriggerVal2.GetInterpolatedParamsValue(ability.Item.LevelGrowth) : 1;
-                            PZGameBlock.GemType swapGemType = (PZGameBlock.GemType)ability.Item.Form.triggerScriptData.TriggerVal3.MinVal;
+                            GemType swapGemType = (GemType)ability.Item.Form.triggerScriptData.TriggerVal3.MinVal;
 
                             List<SortItem> gridcellPriorityList = new List<SortItem>();
 
@@ -581,7 +581,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                                 {
                                     // Damage is summed separately for each gem type within the
                                     // window.
-                                    Dictionary<PZGameBlock.GemType, float> gemTypeDamageValueDict = new Dictionary<PZGameBlock.GemType, float>();
+                                    Dictionary<GemType, float> gemTypeDamageValueDict = new Dictionary<GemType, float>();
                                     for (int offsetY = 0; offsetY < areaYSize; offsetY++)
                                     {
                                         for (int offsetX = 0; offsetX < areaXSize; offsetX++)
@@ -610,7 +610,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
                                     // red 5 and blue 4, so the window scores 5. The running best
                                     // starts at 0, so a window whose totals are all zero or
                                     // negative scores 0.
-                                    foreach(PZGameBlock.GemType gemtype in gemTypeDamageValueDict.Keys)
+                                    foreach(GemType gemtype in gemTypeDamageValueDict.Keys)
                                     {
                                         float valueForGemType = gemTypeDamageValueDict[gemtype];
                                         if(valueForGemType > shuffleValue)

@@ -182,6 +182,22 @@ namespace UnityEngine.EventSystems
 			get { return selected; }
 		}
 
+		// The enabled input module on the event system's object.
+		public BaseInputModule currentInputModule
+		{
+			get
+			{
+				foreach (BaseInputModule module in GetComponents<BaseInputModule>())
+				{
+					if (module.isActiveAndEnabled)
+					{
+						return module;
+					}
+				}
+				return null;
+			}
+		}
+
 		public void SetSelectedGameObject(GameObject selected)
 		{
 			this.selected = selected;

@@ -1,0 +1,8 @@
+namespace MisaFen
+{
+	public enum ResponseFlag
+	{
+		Success,
+		Failure
+	}
+}

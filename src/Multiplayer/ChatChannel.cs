@@ -1,0 +1,9 @@
+namespace Multiplayer
+{
+	public enum ChatChannel
+	{
+		Global,
+		Alliance,
+		FFeud
+	}
+}

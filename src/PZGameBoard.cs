@@ -1,0 +1,791 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using MisaFen;
+
+/* Class Overview:
+ *		The grid of the match-three board. Row 0 is the top row and blocks fall towards the last
+ *	row. It finds lines of three or more gems of one colour, the swaps that would make one,
+ *	drops the blocks into the holes, fills the board with new gems and shuffles it so that a move
+ *	exists.
+ */
+public class PZGameBoard : Singleton<PZGameBoard>
+{
+	public class SavedBlockInfo
+	{
+		public PZGameBlock block;
+		public GemType gemType;
+		public GemModifier gemModifier;
+		public int ownerPlayerIndex;
+		public object param1;
+		public object param2;
+		public AbilityState abilityState;
+		public int counter;
+		public float interpolatedParamsValue;
+	}
+
+	public int gridWidth = 7;
+	public int gridHeight = 7;
+	public int topRow = 0;
+	public float GridCellWidth = 100f;
+	public float GridCellHeight = 100f;
+	public float dropSpeed = 0.25f;
+
+	public PZGameGridCell forcedPlayGridCell1;
+	public PZGameGridCell forcedPlayGridCell2;
+	public GemMatch forcedPotentialMatch;
+	public GemType forcePotentialMatchGemType = GemType.None;
+	public bool onlyAllowTappingOnFirstGridCell;
+
+	public int VisibleGridHeight
+	{
+		get { return gridHeight - topRow; }
+	}
+
+	PZGameGridCell[,] cells;
+	List<List<GemMatch>> possibleMatchList = new List<List<GemMatch>>();
+	List<PZGameBlock> blocks = new List<PZGameBlock>();
+	List<GemType> spawnQueue = new List<GemType>();
+	bool flippingGems;
+
+	#region Setup
+
+	public void Reset()
+	{
+		possibleMatchList.Clear();
+		spawnQueue.Clear();
+		CancelForcedMove();
+	}
+
+	/* Function Overview:
+	 *		Builds the cells of the grid once, as children of the board.
+	 */
+	public void Setup()
+	{
+		if (cells != null && cells.GetLength(0) == gridWidth && cells.GetLength(1) == gridHeight)
+		{
+			return;
+		}
+		cells = new PZGameGridCell[gridWidth, gridHeight];
+		for (int col = 0; col < gridWidth; ++col)
+		{
+			for (int row = 0; row < gridHeight; ++row)
+			{
+				GameObject go = new GameObject("GridCell_" + col + "_" + row);
+				go.transform.SetParent(transform, false);
+				PZGameGridCell cell = go.AddComponent<PZGameGridCell>();
+				cell.gridColumn = col;
+				cell.gridRow = row;
+				go.transform.position = CellPosition(col, row);
+				cells[col, row] = cell;
+			}
+		}
+	}
+
+	public float GetBlockX(int col)
+	{
+		return (col - (gridWidth - 1) * 0.5f) * GridCellWidth;
+	}
+
+	public float GetBlockY(int row)
+	{
+		return ((gridHeight - 1) * 0.5f - row) * GridCellHeight;
+	}
+
+	Vector3 CellPosition(int col, int row)
+	{
+		return transform.position + new Vector3(GetBlockX(col), GetBlockY(row), 0f);
+	}
+
+	public PZGameGridCell GetGridCell(int col, int row)
+	{
+		if (cells == null || col < 0 || row < 0 || col >= gridWidth || row >= gridHeight)
+		{
+			return null;
+		}
+		return cells[col, row];
+	}
+
+	public List<PZGameGridCell> GetGridCells()
+	{
+		List<PZGameGridCell> list = new List<PZGameGridCell>();
+		if (cells != null)
+		{
+			foreach (PZGameGridCell cell in cells)
+			{
+				list.Add(cell);
+			}
+		}
+		return list;
+	}
+
+	#endregion
+
+	#region Spawning and dropping
+
+	/* Function Overview:
+	 *		Picks a gem colour by the weights of db_Gem.json (with this turn's drop-rate boosts),
+	 *	leaving out the colours given. Loot and rainbow gems come only when asked for.
+	 */
+	public static GemData ChooseRandomGemData(bool allowLoot, bool allowRainbow, bool unused, GemType[] gemTypesToExclude)
+	{
+		GemDataManager manager = GemDataManager.Instance;
+		int total = 0;
+		List<GemData> choices = new List<GemData>();
+		for (int i = 0; i < manager.GetDataCount(); ++i)
+		{
+			GemData gemData = manager.GetData(i);
+			if (gemData.Weight <= 0 ||
+				(gemData.BlockColor == GemType.Loot && !allowLoot) ||
+				(gemData.BlockColor == GemType.Rainbow && !allowRainbow) ||
+				(gemTypesToExclude != null && Array.IndexOf(gemTypesToExclude, gemData.BlockColor) >= 0))
+			{
+				continue;
+			}
+			choices.Add(gemData);
+			total += gemData.Weight;
+		}
+		int roll = UnityEngine.Random.Range(0, total);
+		foreach (GemData gemData in choices)
+		{
+			roll -= gemData.Weight;
+			if (roll < 0)
+			{
+				return gemData;
+			}
+		}
+		return null;
+	}
+
+	/* Function Overview:
+	 *		Puts a new block of the given colour (or of a random colour, or of the gem ID) in the cell,
+	 *	starting at the given position and falling into place.
+	 */
+	public PZGameBlock SpawnBlock(int col, int row, float x, float y, string gemID, GemType? blockColors)
+	{
+		PZGameGridCell cell = GetGridCell(col, row);
+		if (cell == null)
+		{
+			return null;
+		}
+		GemType gemType = GemType.None;
+		if (blockColors.HasValue && blockColors.Value != GemType.None)
+		{
+			gemType = blockColors.Value;
+		}
+		else if (!string.IsNullOrEmpty(gemID) && GemDataManager.Instance.GetData(gemID, true) != null)
+		{
+			gemType = GemDataManager.Instance.GetData(gemID, true).BlockColor;
+		}
+		else if (spawnQueue.Count > 0)
+		{
+			gemType = spawnQueue[0];
+			spawnQueue.RemoveAt(0);
+		}
+		else
+		{
+			GemData gemData = ChooseRandomGemData(true, false, false, null);
+			gemType = gemData != null ? gemData.BlockColor : GemType.Red;
+		}
+		GameObject go = new GameObject();
+		go.transform.SetParent(transform, false);
+		go.transform.position = new Vector3(x, y, 0f);
+		PZGameBlock block = go.AddComponent<PZGameBlock>();
+		block.ChangeGemType(gemType);
+		block.OriginPos = go.transform.position;
+		PlaceBlock(block, cell, dropSpeed);
+		blocks.Add(block);
+		return block;
+	}
+
+	public void QueueBlockRespawn(string gemID, int delay, GemType? blockColors, int col, int row)
+	{
+		PZGameGridCell cell = GetGridCell(col, row);
+		if (cell != null && cell.block != null)
+		{
+			cell.block.respawnGemType = blockColors.HasValue ? blockColors.Value : GemType.None;
+		}
+	}
+
+	public void QueueSpawnedGemType(GemType gemType)
+	{
+		spawnQueue.Add(gemType);
+	}
+
+	public void ClearGemSpawnQueue()
+	{
+		spawnQueue.Clear();
+	}
+
+	void PlaceBlock(PZGameBlock block, PZGameGridCell cell, float duration)
+	{
+		cell.block = block;
+		block.gridCell = cell;
+		block.MoveTo(CellPosition(cell.gridColumn, cell.gridRow), duration);
+	}
+
+	public void MoveBlockTo(PZGameBlock block, PZGameGridCell cell, float duration)
+	{
+		if (block != null && cell != null)
+		{
+			PlaceBlock(block, cell, duration);
+		}
+	}
+
+	public bool NeedsToBeFilled()
+	{
+		foreach (PZGameGridCell cell in GetGridCells())
+		{
+			if (cell.block == null)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/* Function Overview:
+	 *		Fills every empty cell with a new gem that falls in from above the board. With
+	 *	dontCreateMatches no new gem completes a line of three.
+	 */
+	public void FillBoard(bool firstFill = false, bool dontCreateMatches = false, Action doneCallback = null)
+	{
+		for (int col = 0; col < gridWidth; ++col)
+		{
+			int missing = 0;
+			for (int row = 0; row < gridHeight; ++row)
+			{
+				if (cells[col, row].block == null)
+				{
+					++missing;
+				}
+			}
+			for (int row = gridHeight - 1; row >= 0; --row)
+			{
+				if (cells[col, row].block != null)
+				{
+					continue;
+				}
+				float x = transform.position.x + GetBlockX(col);
+				float y = transform.position.y + GetBlockY(row - missing);
+				GemType? colour = null;
+				if (dontCreateMatches)
+				{
+					colour = ChooseColourWithoutMatch(col, row);
+				}
+				SpawnBlock(col, row, x, y, null, colour);
+			}
+		}
+		if (doneCallback != null)
+		{
+			StartCoroutine(WaitForDropCoroutine(doneCallback));
+		}
+	}
+
+	GemType? ChooseColourWithoutMatch(int col, int row)
+	{
+		List<GemType> exclude = new List<GemType>();
+		for (int tries = 0; tries < 8; ++tries)
+		{
+			GemData gemData = ChooseRandomGemData(false, false, false, exclude.ToArray());
+			if (gemData == null)
+			{
+				break;
+			}
+			if (!WouldMatchAt(col, row, gemData.BlockColor))
+			{
+				return gemData.BlockColor;
+			}
+			exclude.Add(gemData.BlockColor);
+		}
+		return null;
+	}
+
+	bool WouldMatchAt(int col, int row, GemType gemType)
+	{
+		return CountSame(col, row, -1, 0, gemType) + CountSame(col, row, 1, 0, gemType) >= 2 ||
+			CountSame(col, row, 0, -1, gemType) + CountSame(col, row, 0, 1, gemType) >= 2;
+	}
+
+	int CountSame(int col, int row, int dx, int dy, GemType gemType)
+	{
+		int count = 0;
+		for (PZGameGridCell cell = GetGridCell(col + dx, row + dy); cell != null && cell.block != null &&
+			PZGameBlock.DoBlockColorsMatch(cell.block.gemType, gemType, PZGameBlock.BlockColorMatchType.MatchAny);
+			cell = GetGridCell(cell.gridColumn + dx, cell.gridRow + dy))
+		{
+			++count;
+		}
+		return count;
+	}
+
+	IEnumerator WaitForDropCoroutine(Action doneCallback)
+	{
+		while (!IsDoneDroppingBlocks())
+		{
+			yield return null;
+		}
+		doneCallback();
+	}
+
+	/* Function Overview:
+	 *		Lets the blocks above each hole fall down into it, column by column.
+	 */
+	public void DropBlocks(bool silent = false, bool runAsCoroutine = false, bool spawnAboveBoard = false, bool fill = false)
+	{
+		if (cells == null)
+		{
+			return;
+		}
+		for (int col = 0; col < gridWidth; ++col)
+		{
+			int target = gridHeight - 1;
+			for (int row = gridHeight - 1; row >= 0; --row)
+			{
+				PZGameBlock block = cells[col, row].block;
+				if (block == null || block.isBeingDestroyed)
+				{
+					continue;
+				}
+				if (row != target)
+				{
+					cells[col, row].block = null;
+					PlaceBlock(block, cells[col, target], silent ? 0f : dropSpeed);
+				}
+				--target;
+			}
+		}
+		if (fill)
+		{
+			FillBoard(false, false, null);
+		}
+	}
+
+	public bool IsDoneMovingBlocks()
+	{
+		blocks.RemoveAll(b => b == null);
+		foreach (PZGameBlock block in blocks)
+		{
+			if (block.IsMoving())
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public bool IsDoneDroppingBlocks()
+	{
+		return IsDoneMovingBlocks();
+	}
+
+	public void OnBlockDestroyed(PZGameBlock block, PZGameBlock.DestroyType destroyType, bool silent)
+	{
+		blocks.Remove(block);
+	}
+
+	public int GetBlockCount(GemType gemType = GemType.None, PZGameBlock.BlockColorMatchType matchType = PZGameBlock.BlockColorMatchType.MatchAll, bool ignoreDestroyed = true, int ownerPlayerIndex = -1)
+	{
+		int count = 0;
+		foreach (PZGameGridCell cell in GetGridCells())
+		{
+			PZGameBlock block = cell.block;
+			if (block != null && (!ignoreDestroyed || !block.isBeingDestroyed) &&
+				(gemType == GemType.None || PZGameBlock.DoBlockColorsMatch(block.gemType, gemType, matchType)) &&
+				(ownerPlayerIndex < 0 || block.ownerPlayerIndex == ownerPlayerIndex))
+			{
+				++count;
+			}
+		}
+		return count;
+	}
+
+	public List<PZGameBlock> GetModifiedGems(GemModifier modifier, int ownerPlayerIndex = -1)
+	{
+		List<PZGameBlock> list = new List<PZGameBlock>();
+		foreach (PZGameGridCell cell in GetGridCells())
+		{
+			PZGameBlock block = cell.block;
+			if (block != null && !block.isBeingDestroyed &&
+				(modifier == GemModifier.None ? block.gemModifier != GemModifier.None : block.gemModifier == modifier) &&
+				(ownerPlayerIndex < 0 || block.ownerPlayerIndex < 0 || block.ownerPlayerIndex == ownerPlayerIndex))
+			{
+				list.Add(block);
+			}
+		}
+		return list;
+	}
+
+	public int GetModifiedGemCount(GemModifier modifier, int ownerPlayerIndex = -1)
+	{
+		return GetModifiedGems(modifier, ownerPlayerIndex).Count;
+	}
+
+	public bool SetGemModifier(int owner, PZGameGridCell cell, GemModifier modifier, object param1, object param2, AbilityState abilityState)
+	{
+		if (cell == null || cell.block == null || !cell.block.CanReceiveGemModifier(modifier))
+		{
+			return false;
+		}
+		cell.block.SetGemModifier(modifier, param1, param2, abilityState, owner);
+		return true;
+	}
+
+	#endregion
+
+	#region Matches
+
+	/* Function Overview:
+	 *		Every line of three or more gems of one colour on the board, rows first, then columns.
+	 *	A multi-colour gem joins the line of any colour.
+	 */
+	public List<GemMatch> FindMatches()
+	{
+		List<GemMatch> found = new List<GemMatch>();
+		FindLines(found, true);
+		FindLines(found, false);
+		return found;
+	}
+
+	void FindLines(List<GemMatch> found, bool horizontal)
+	{
+		if (cells == null)
+		{
+			return;
+		}
+		int lines = horizontal ? gridHeight : gridWidth;
+		int length = horizontal ? gridWidth : gridHeight;
+		for (int line = 0; line < lines; ++line)
+		{
+			int start = 0;
+			while (start < length)
+			{
+				PZGameBlock first = LineBlock(horizontal, line, start);
+				if (first == null || first.isBeingDestroyed || first.gemType == GemType.None)
+				{
+					++start;
+					continue;
+				}
+				int colours = (int)first.gemType;
+				int end = start + 1;
+				while (end < length)
+				{
+					PZGameBlock next = LineBlock(horizontal, line, end);
+					if (next == null || next.isBeingDestroyed || (colours & (int)next.gemType) == 0)
+					{
+						break;
+					}
+					colours &= (int)next.gemType;
+					++end;
+				}
+				if (end - start >= PZGame.STANDARD_MATCH_COUNT)
+				{
+					GemMatch match = new GemMatch();
+					for (int i = start; i < end; ++i)
+					{
+						match.Add(horizontal ? cells[i, line] : cells[line, i]);
+					}
+					found.Add(match);
+					start = end;
+				}
+				else
+				{
+					++start;
+				}
+			}
+		}
+	}
+
+	PZGameBlock LineBlock(bool horizontal, int line, int index)
+	{
+		return horizontal ? cells[index, line].block : cells[line, index].block;
+	}
+
+	public bool AreThereAnyMatches()
+	{
+		return FindMatches().Count > 0;
+	}
+
+	/* Function Overview:
+	 *		Swaps the blocks of two cells in the data only, without moving them.
+	 */
+	public void SwapBlocks(int col1, int row1, int col2, int row2)
+	{
+		SwapBlocks(GetGridCell(col1, row1), GetGridCell(col2, row2), false);
+	}
+
+	public void SwapBlocks(PZGameGridCell cell1, PZGameGridCell cell2, bool move)
+	{
+		if (cell1 == null || cell2 == null)
+		{
+			return;
+		}
+		PZGameBlock block1 = cell1.block;
+		PZGameBlock block2 = cell2.block;
+		cell1.block = block2;
+		cell2.block = block1;
+		if (move)
+		{
+			MoveBlockTo(block2, cell1, PZGame.Instance.SWAP_GEM_SPEED);
+			MoveBlockTo(block1, cell2, PZGame.Instance.SWAP_GEM_SPEED);
+		}
+	}
+
+	public void OnSwapBlocks(PZGameGridCell cell1, PZGameGridCell cell2)
+	{
+		possibleMatchList.Clear();
+	}
+
+	/* Function Overview:
+	 *		Tries every swap of neighbours and keeps those that make a line, each as the list of
+	 *	lines it makes, best first.
+	 */
+	List<List<GemMatch>> FindPotentialMatches(int minCount, int lookaheadLevel, bool pinned, bool inSubmission, PlayerState player, List<PZGameBlock> ignoredBlocks)
+	{
+		List<List<GemMatch>> list = new List<List<GemMatch>>();
+		if (cells == null)
+		{
+			return list;
+		}
+		for (int col = 0; col < gridWidth; ++col)
+		{
+			for (int row = 0; row < gridHeight; ++row)
+			{
+				TrySwap(list, cells[col, row], GetGridCell(col + 1, row), minCount, lookaheadLevel, pinned, inSubmission, player, ignoredBlocks);
+				TrySwap(list, cells[col, row], GetGridCell(col, row + 1), minCount, lookaheadLevel, pinned, inSubmission, player, ignoredBlocks);
+			}
+		}
+		list.Sort((a, b) => b[0].CachedAIPriority.CompareTo(a[0].CachedAIPriority));
+		return list;
+	}
+
+	void TrySwap(List<List<GemMatch>> list, PZGameGridCell cell1, PZGameGridCell cell2, int minCount, int lookaheadLevel, bool pinned, bool inSubmission, PlayerState player, List<PZGameBlock> ignoredBlocks)
+	{
+		if (cell1 == null || cell2 == null || !cell1.CanBeSwapped() || !cell2.CanBeSwapped())
+		{
+			return;
+		}
+		SwapBlocks(cell1, cell2, false);
+		List<GemMatch> made = FindMatches().FindAll(m => m.matches.Count >= minCount && (m.Contains(cell1) || m.Contains(cell2)));
+		SwapBlocks(cell1, cell2, false);
+		if (made.Count == 0)
+		{
+			return;
+		}
+		foreach (GemMatch match in made)
+		{
+			match.isPotentialMatch = true;
+			match.SwappedGridCells[0] = cell1;
+			match.SwappedGridCells[1] = cell2;
+			match.SwappedGems.Add(cell1.block);
+			match.SwappedGems.Add(cell2.block);
+			match.destroyedGems.AddRange(match.gems);
+			match.CacheAIPriority(false, lookaheadLevel, pinned, inSubmission, ignoredBlocks, null, player);
+		}
+		made.Sort((a, b) => b.CachedAIPriority.CompareTo(a.CachedAIPriority));
+		list.Add(made);
+	}
+
+	public List<List<GemMatch>> GetPossibleMatchList()
+	{
+		return possibleMatchList;
+	}
+
+	public void SetPossibleMatchList(List<List<GemMatch>> list)
+	{
+		possibleMatchList = list ?? new List<List<GemMatch>>();
+	}
+
+	public void FillListWithMatches(List<GemMatch> gemMatches, int minCount, bool forOpponent, int lookaheadLevel)
+	{
+		foreach (List<GemMatch> made in FindPotentialMatches(minCount, lookaheadLevel, false, false, null, null))
+		{
+			gemMatches.AddRange(made);
+		}
+		gemMatches.Sort((a, b) => b.CachedAIPriority.CompareTo(a.CachedAIPriority));
+	}
+
+	public bool AreThereAnyPotentialMatches(bool dontCreateMatches = false)
+	{
+		possibleMatchList = FindPotentialMatches(PZGame.STANDARD_MATCH_COUNT, 0, false, false, null, null);
+		return possibleMatchList.Count > 0;
+	}
+
+	/* Function Overview:
+	 *		Finds the possible moves; with ensurePotentialMatch a board without one is shuffled
+	 *	until it has one. The callback is called at the end.
+	 */
+	public IEnumerator AreThereAnyPotentialMatchesCoroutine(bool dontCreateMatches, bool ensurePotentialMatch, bool showStamp, Action callback, int lookaheadLevel = 0, bool pinned = false, bool inSubmission = false, int minCount = PZGame.STANDARD_MATCH_COUNT, PlayerState player = null, List<PZGameBlock> ignoredBlocks = null)
+	{
+		possibleMatchList = FindPotentialMatches(minCount, lookaheadLevel, pinned, inSubmission, player, ignoredBlocks);
+		if (possibleMatchList.Count == 0 && ensurePotentialMatch)
+		{
+			RandomizeBlocks();
+			possibleMatchList = FindPotentialMatches(minCount, lookaheadLevel, pinned, inSubmission, player, ignoredBlocks);
+		}
+		yield return null;
+		if (callback != null)
+		{
+			callback();
+		}
+	}
+
+	#endregion
+
+	#region Shuffling
+
+	/* Function Overview:
+	 *		Deals the colours of the blocks of the area out again until the area has no ready line
+	 *	(with dontCreateMatches) and the board has a move (with ensurePotentialMatch). The whole
+	 *	board is the area when no area is given.
+	 */
+	public void RandomizeBlocks(int areaStartColumn = -1, int areaStartRow = -1, int areaWidth = -1, int areaHeight = -1, bool dontCreateMatches = true, bool ensurePotentialMatch = true)
+	{
+		if (cells == null)
+		{
+			return;
+		}
+		List<PZGameBlock> area = new List<PZGameBlock>();
+		int c0 = areaStartColumn < 0 ? 0 : areaStartColumn;
+		int r0 = areaStartRow < 0 ? 0 : areaStartRow;
+		int c1 = areaWidth < 0 ? gridWidth : Mathf.Min(gridWidth, c0 + areaWidth);
+		int r1 = areaHeight < 0 ? gridHeight : Mathf.Min(gridHeight, r0 + areaHeight);
+		for (int col = c0; col < c1; ++col)
+		{
+			for (int row = r0; row < r1; ++row)
+			{
+				if (cells[col, row].block != null)
+				{
+					area.Add(cells[col, row].block);
+				}
+			}
+		}
+		List<GemType> colours = area.ConvertAll(b => b.gemType);
+		for (int attempt = 0; attempt < 100; ++attempt)
+		{
+			for (int i = colours.Count - 1; i > 0; --i)
+			{
+				int j = UnityEngine.Random.Range(0, i + 1);
+				GemType t = colours[i];
+				colours[i] = colours[j];
+				colours[j] = t;
+			}
+			for (int i = 0; i < area.Count; ++i)
+			{
+				area[i].gemType = colours[i];
+			}
+			bool good = (!dontCreateMatches || !AreThereAnyMatches()) && (!ensurePotentialMatch || AreThereAnyPotentialMatches());
+			if (good)
+			{
+				break;
+			}
+			// a board that keeps failing gets new colours
+			if (attempt % 10 == 9)
+			{
+				for (int i = 0; i < colours.Count; ++i)
+				{
+					GemData gemData = ChooseRandomGemData(false, false, false, null);
+					colours[i] = gemData != null ? gemData.BlockColor : colours[i];
+				}
+			}
+		}
+		foreach (PZGameBlock block in area)
+		{
+			block.ChangeGemType(block.gemType);
+		}
+	}
+
+	public void Shuffle(Action doneCallback, int areaStartColumn = -1, int areaStartRow = -1, int areaWidth = -1, int areaHeight = -1, bool dontCreateMatches = true, bool ensurePotentialMatch = true, AbilityState showStampAbility = null)
+	{
+		StartCoroutine(ShuffleCoroutine(doneCallback, areaStartColumn, areaStartRow, areaWidth, areaHeight, dontCreateMatches, ensurePotentialMatch, showStampAbility));
+	}
+
+	public IEnumerator ShuffleCoroutine(Action doneCallback, int areaStartColumn = -1, int areaStartRow = -1, int areaWidth = -1, int areaHeight = -1, bool dontCreateMatches = true, bool ensurePotentialMatch = true, AbilityState showStampAbility = null)
+	{
+		flippingGems = true;
+		RandomizeBlocks(areaStartColumn, areaStartRow, areaWidth, areaHeight, dontCreateMatches, ensurePotentialMatch);
+		yield return new WaitForSeconds(0.3f);
+		flippingGems = false;
+		if (doneCallback != null)
+		{
+			doneCallback();
+		}
+	}
+
+	public void Reshuffle(bool ensurePotentialMatch, Action doneCallback)
+	{
+		Shuffle(doneCallback, -1, -1, -1, -1, true, ensurePotentialMatch, null);
+	}
+
+	public bool IsFlippingGems()
+	{
+		return flippingGems;
+	}
+
+	public SavedBlockInfo[] SaveBlocks()
+	{
+		List<SavedBlockInfo> saved = new List<SavedBlockInfo>();
+		foreach (PZGameGridCell cell in GetGridCells())
+		{
+			saved.Add(cell.block != null ? cell.block.SaveBlock() : null);
+		}
+		return saved.ToArray();
+	}
+
+	public void RestoreBlocks(SavedBlockInfo[] saved)
+	{
+		List<PZGameGridCell> all = GetGridCells();
+		for (int i = 0; saved != null && i < saved.Length && i < all.Count; ++i)
+		{
+			if (saved[i] != null && saved[i].block != null)
+			{
+				all[i].block = saved[i].block;
+				saved[i].block.gridCell = all[i];
+				saved[i].block.RestoreBlock(saved[i]);
+			}
+		}
+	}
+
+	#endregion
+
+	#region Turns and forced moves
+
+	public void OnBeginTurn()
+	{
+		possibleMatchList.Clear();
+	}
+
+	public void OnEndTurn()
+	{
+		foreach (PZGameGridCell cell in GetGridCells())
+		{
+			if (cell.block != null)
+			{
+				cell.block.directionalGemTriggered = false;
+			}
+		}
+	}
+
+	public void EndDrag()
+	{
+		foreach (PZGameGridCell cell in GetGridCells())
+		{
+			cell.SetHeld(false);
+		}
+	}
+
+	public bool IsForcingMove()
+	{
+		return forcedPlayGridCell1 != null;
+	}
+
+	public void CancelForcedMove()
+	{
+		forcedPlayGridCell1 = null;
+		forcedPlayGridCell2 = null;
+		forcedPotentialMatch = null;
+	}
+
+	#endregion
+}

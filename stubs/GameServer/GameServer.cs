@@ -1,0 +1,214 @@
+// Stand-in for the game server: answers the client's messages in the same process. Players are kept
+// in a JSON file under Application.persistentDataPath; a new player gets the wrestlers marked
+// "Starter" in Blueprints/db_Wrestlers.json and the "StartAmount" of each row of Blueprints/db_Currency.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace GameServer
+{
+	public static class GameServer
+	{
+		const int OK = 0;
+		const int UNKNOWN_MESSAGE = -1;
+		const int NOT_LOGGED_IN = -2;
+		const int NAME_TAKEN = -60;
+
+		static Dictionary<string, object> players;
+
+		static string FilePath
+		{
+			get { return Path.Combine(Application.persistentDataPath, "GameServer.json"); }
+		}
+
+		static Dictionary<string, object> Players
+		{
+			get
+			{
+				if (players == null)
+				{
+					players = File.Exists(FilePath)
+						? (Dictionary<string, object>)MiniJSON.Json.Deserialize(File.ReadAllText(FilePath))
+						: new Dictionary<string, object>();
+				}
+				return players;
+			}
+		}
+
+		/// <summary>
+		/// Forgets the loaded players, so the next message reads the file again.
+		/// </summary>
+		public static void Reload()
+		{
+			players = null;
+		}
+
+		/// <summary>
+		/// Takes {"op", "player", "args"} and answers {"messages": [{"id", "error", "data"}]}.
+		/// </summary>
+		public static string Handle(string requestJson)
+		{
+			Dictionary<string, object> request = (Dictionary<string, object>)MiniJSON.Json.Deserialize(requestJson);
+			int op = Convert.ToInt32(request["op"]);
+			Dictionary<string, object> args = request["args"] as Dictionary<string, object> ?? new Dictionary<string, object>();
+			List<object> messages = new List<object>();
+			if (op == 1)
+			{
+				string id = Convert.ToString(args["player_id"]);
+				bool isNew = string.IsNullOrEmpty(id) || !Players.ContainsKey(id);
+				if (isNew)
+				{
+					id = string.IsNullOrEmpty(id) ? Guid.NewGuid().ToString("N") : id;
+					Players[id] = NewPlayer(id);
+					Save();
+				}
+				Dictionary<string, object> record = new Dictionary<string, object>(PlayerData(Players[id]));
+				record["is_new"] = isNew;
+				messages.Add(Message(op, OK, record));
+				return Answer(messages);
+			}
+			object player;
+			if (request["player"] == null || !Players.TryGetValue(Convert.ToString(request["player"]), out player))
+			{
+				messages.Add(Message(op, NOT_LOGGED_IN));
+				return Answer(messages);
+			}
+			Dictionary<string, object> p = (Dictionary<string, object>)player;
+			switch (op)
+			{
+				case 17:
+					string name = Convert.ToString(args["name"]);
+					if (NameTaken(name, Convert.ToString(p["ID"])))
+					{
+						messages.Add(Message(op, NAME_TAKEN, FreeName(name, Convert.ToString(p["ID"]))));
+						break;
+					}
+					PlayerData(p)["MultiplayerPlayerName"] = name;
+					PlayerData(p)["Name"] = name;
+					Save();
+					messages.Add(Message(op, OK, name));
+					break;
+				case 20:
+					foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)args["player_data"])
+					{
+						PlayerData(p)[pair.Key] = pair.Value;
+					}
+					Save();
+					messages.Add(Message(op, OK));
+					break;
+				case 3082:
+					Dictionary<string, object> fresh = NewPlayer(Convert.ToString(p["ID"]));
+					p["wrestlers"] = fresh["wrestlers"];
+					p["inventory"] = fresh["inventory"];
+					Save();
+					messages.Add(Message(op, OK));
+					break;
+				case 7004:
+					Dictionary<string, object> wrestlers = new Dictionary<string, object>();
+					wrestlers["wrestler_data"] = MiniJSON.Json.Serialize(p["wrestlers"]);
+					messages.Add(Message(op, OK, wrestlers));
+					break;
+				case 9001:
+					messages.Add(Message(op, OK, p["inventory"]));
+					break;
+				default:
+					messages.Add(Message(op, UNKNOWN_MESSAGE));
+					break;
+			}
+			return Answer(messages);
+		}
+
+		static Dictionary<string, object> PlayerData(object player)
+		{
+			return (Dictionary<string, object>)((Dictionary<string, object>)player)["player_data"];
+		}
+
+		static bool NameTaken(string name, string askingId)
+		{
+			foreach (KeyValuePair<string, object> pair in Players)
+			{
+				object taken;
+				if (pair.Key != askingId && PlayerData(pair.Value).TryGetValue("MultiplayerPlayerName", out taken) && Convert.ToString(taken) == name)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		static string FreeName(string name, string askingId)
+		{
+			int n = 1;
+			while (NameTaken(name + n, askingId))
+			{
+				n++;
+			}
+			return name + n;
+		}
+
+		static Dictionary<string, object> NewPlayer(string id)
+		{
+			Dictionary<string, object> playerData = new Dictionary<string, object>();
+			playerData["ID"] = id;
+			playerData["Name"] = string.Empty;
+			playerData["MultiplayerPlayerName"] = string.Empty;
+			playerData["RankXP"] = 0;
+
+			List<object> wrestlers = new List<object>();
+			foreach (Dictionary<string, object> row in Blueprint("db_Wrestlers.json"))
+			{
+				object starter;
+				if (row.TryGetValue("Starter", out starter) && Convert.ToBoolean(starter))
+				{
+					Dictionary<string, object> wrestler = new Dictionary<string, object>();
+					wrestler["ID"] = row["ID"];
+					wrestler["Level"] = 1;
+					wrestler["XP"] = 0;
+					wrestlers.Add(wrestler);
+				}
+			}
+			Dictionary<string, object> inventory = new Dictionary<string, object>();
+			foreach (Dictionary<string, object> row in Blueprint("db_Currency.json"))
+			{
+				object amount;
+				inventory[Convert.ToString(row["ID"])] = row.TryGetValue("StartAmount", out amount) ? Convert.ToInt32(amount) : 0;
+			}
+
+			Dictionary<string, object> player = new Dictionary<string, object>();
+			player["ID"] = id;
+			player["player_data"] = playerData;
+			player["wrestlers"] = wrestlers;
+			player["inventory"] = inventory;
+			return player;
+		}
+
+		static List<object> Blueprint(string fileName)
+		{
+			string path = Path.Combine(Application.dataPath, "Blueprints", fileName);
+			return File.Exists(path) ? (List<object>)MiniJSON.Json.Deserialize(File.ReadAllText(path)) : new List<object>();
+		}
+
+		static void Save()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+			File.WriteAllText(FilePath, MiniJSON.Json.Serialize(Players));
+		}
+
+		static Dictionary<string, object> Message(int id, int error, params object[] data)
+		{
+			Dictionary<string, object> message = new Dictionary<string, object>();
+			message["id"] = id;
+			message["error"] = error;
+			message["data"] = new List<object>(data);
+			return message;
+		}
+
+		static string Answer(List<object> messages)
+		{
+			Dictionary<string, object> answer = new Dictionary<string, object>();
+			answer["messages"] = messages;
+			return MiniJSON.Json.Serialize(answer);
+		}
+	}
+}
