@@ -1,4 +1,4 @@
-// The start: builds the StartUp scene, steps the engine stand-in's frames and takes typed input.
+// The start: builds the first scene of data/prefabs.txt (StartUp), steps the engine stand-in's frames and takes typed input.
 // Commands, one a line: tap NAME | drag FROM TO | run N | key KEY | show | list | quit
 using System;
 using System.Collections.Generic;
@@ -19,8 +19,7 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath);
 		// Ship the game's own code to the stand-in's type lookups.
 		Assembly.Load("Game");
-		FillSceneTable();
-		SceneManager.LoadFirstScene("StartUp");
+		SceneManager.LoadFirstScene(FillSceneTable());
 		EngineLoop.Run(FramesAfterInput);
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
@@ -45,15 +44,17 @@ public static class Program
 		return 0;
 	}
 
-	// Each scene is made of the prefabs named Scenes/<scene>/... in data/prefabs.txt.
-	static void FillSceneTable()
+	// Each scene is made of the prefabs named Scenes/<scene>/<object> in data/prefabs.txt, in the
+	// order of the table; the first is the one that the program starts with.
+	static string FillSceneTable()
 	{
 		string table = Path.Combine(Application.dataPath, "prefabs.txt");
-		string[] lines = File.Exists(table) ? File.ReadAllLines(table) : new string[0];
-		foreach (string scene in new[] { "StartUp", "FrontEnd", "Battle" })
+		List<string> paths = (File.Exists(table) ? File.ReadAllLines(table) : new string[0])
+			.Where(l => l.StartsWith("Scenes/") && l.Contains("=")).Select(l => l.Split('=')[0].Trim()).ToList();
+		foreach (string scene in paths.Select(p => p.Split('/')[1]).Distinct())
 		{
 			string prefix = "Scenes/" + scene + "/";
-			List<string> prefabs = lines.Select(l => l.Split('=')[0].Trim()).Where(p => p.StartsWith(prefix)).ToList();
+			List<string> prefabs = paths.Where(p => p.StartsWith(prefix) && p.IndexOf('/', prefix.Length) < 0).ToList();
 			SceneManager.scenes.Add(new KeyValuePair<string, Action>(scene, () =>
 			{
 				foreach (string path in prefabs)
@@ -63,6 +64,7 @@ public static class Program
 				}
 			}));
 		}
+		return SceneManager.scenes[0].Key;
 	}
 
 	static bool Command(string[] words)

@@ -75,7 +75,19 @@ public class ChatEntryInfo
 		dict["alliance_id"] = AllianceId;
 		dict["target"] = TargetAlliance;
 		dict["time"] = TimestampSubmissionMS;
+		Write(dict);
 		return MiniJSON.Json.Serialize(dict);
+	}
+
+	/// <summary>
+	/// Kinds with more to them add their own columns here and read them in Read.
+	/// </summary>
+	protected virtual void Write(Dictionary<string, object> dict)
+	{
+	}
+
+	protected virtual void Read(Dictionary<string, object> dict)
+	{
 	}
 
 	/// <summary>
@@ -86,17 +98,28 @@ public class ChatEntryInfo
 		Dictionary<string, object> dict = MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
 		if (dict == null)
 			return null;
-		ChatEntryInfo entry = new ChatEntryInfo();
+		EType type;
+		Enum.TryParse(TFUtils.LoadString(dict, "type", "Chat"), out type);
+		ChatEntryInfo entry;
+		if (type == EType.MileStone_PVE || type == EType.MileStone_FC || type == EType.MileStone_RosterSize)
+			entry = new MileStoneChatEntry();
+		else if (type == EType.TrainerBuilds_v)
+			entry = new TrainerBuildsChatEntry();
+		else if (type == EType.AllianceHelp)
+			entry = new AllianceHelpChat();
+		else
+			entry = new ChatEntryInfo();
 		entry.UDID = TFUtils.LoadString(dict, "udid", string.Empty);
 		entry.UserName = TFUtils.LoadString(dict, "name", string.Empty);
 		entry.Message = TFUtils.LoadString(dict, "msg", string.Empty);
-		Enum.TryParse(TFUtils.LoadString(dict, "type", "Chat"), out entry.Type);
+		entry.Type = type;
 		Enum.TryParse(TFUtils.LoadString(dict, "polarity", "Neutral"), out entry.Polarity);
 		entry.TeamID = TFUtils.LoadString(dict, "team", string.Empty);
 		entry.AllianceId = TFUtils.LoadString(dict, "alliance_id", string.Empty);
 		entry.TargetAlliance = TFUtils.LoadString(dict, "target", string.Empty);
 		long ms = dict.ContainsKey("time") ? TFUtils.LoadLong(dict, "time") : 0;
 		entry.TimeOfSubmission = DateTimeOffset.FromUnixTimeMilliseconds(ms).UtcDateTime;
+		entry.Read(dict);
 		return entry;
 	}
 

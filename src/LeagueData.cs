@@ -49,6 +49,11 @@ public class LeagueData : LoadableData
 	public bool IsBook { get { return !string.IsNullOrEmpty(BookID); } }
 
 	/// <summary>
+	/// A league that a fight card plays.
+	/// </summary>
+	public bool IsFightCard { get { return QuestLine == QuestLineEnum.FightCard; } }
+
+	/// <summary>
 	/// The quests of the first difficulty, in table order.
 	/// </summary>
 	public List<QuestData> Quests { get { return QuestsWithDifficulty[0]; } }

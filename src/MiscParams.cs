@@ -57,6 +57,8 @@ public class MiscParams : DataManager<MiscParams, LoadableData>
 	}
 
 	public static int ToSVersion { get { return Int("ToSVersion", 1); } }
+	// The feature gates that are on (UIManager.IsGateActive).
+	public static string[] ActiveGates { get { return Array.ConvertAll(List("ActiveGates", string.Empty), s => s.Trim()); } }
 	public static string FtueCharacter1 { get { return Text("FtueCharacter1", string.Empty); } }
 	public static string FtueCharacter2 { get { return Text("FtueCharacter2", string.Empty); } }
 	public static string FtueCharacter3 { get { return Text("FtueCharacter3", string.Empty); } }

@@ -87,7 +87,7 @@ public class PVESidebarController : UIScreen
 				if (sidebarLinkButton != null)
 				{
 					sidebarLinkButton.Populate(list[i], SidebarLinkLocation.Map);
-					if (list[i].Type == SidebarLinkType.Store && !string.IsNullOrEmpty(list[i].OfferId))
+					if (list[i].Type == SidebarLinkType.Offer && !string.IsNullOrEmpty(list[i].OfferId))
 					{
 						// Store links with an offer id open the offer modal; every other link
 						// opens its URI.

@@ -26,6 +26,8 @@ public class WPAssetBundleDownloader : LORNETIASingleton<WPAssetBundleDownloader
 		MessageButton = buttonText;
 		mMessageCallback = callback;
 		Debug.LogError(title + ": " + body);
+		// The player sees it in the popup, whose button runs OnClickMessageButton.
+		Singleton<SimplePopupController>.Instance.ShowMessage(title, body, OnClickMessageButton, buttonText, SimplePopupController.PopupPriority.ServerError, false);
 	}
 
 	/// <summary>

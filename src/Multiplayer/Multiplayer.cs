@@ -50,6 +50,13 @@ namespace Multiplayer
 			return Op(9001, callback);
 		}
 
+		public const int CONVERT_CURRENCY = 9010;
+
+		public static TFServerOp ConvertCurrency(Session session, string storeId, int amount, MessageCallback callback)
+		{
+			return Op(CONVERT_CURRENCY, callback, "store_id", storeId, "amount", amount);
+		}
+
 		public static TFServerOp ResetUserFromTutorial(Session session, MessageCallback callback)
 		{
 			return Op(3082, callback);

@@ -14,6 +14,8 @@ namespace GameServer
 		const int UNKNOWN_MESSAGE = -1;
 		const int NOT_LOGGED_IN = -2;
 		const int NAME_TAKEN = -60;
+		const int NOT_ENOUGH = -30;
+		const int UNKNOWN_ITEM = -31;
 
 		static Dictionary<string, object> players;
 
@@ -112,11 +114,46 @@ namespace GameServer
 				case 9001:
 					messages.Add(Message(op, OK, p["inventory"]));
 					break;
+				case 9010:
+					int error = ConvertCurrency(p, Convert.ToString(args["store_id"]), Convert.ToInt32(args["amount"]));
+					messages.Add(Message(op, error));
+					if (error == OK)
+					{
+						Save();
+						messages.Add(Message(9001, OK, p["inventory"]));
+					}
+					break;
 				default:
 					messages.Add(Message(op, UNKNOWN_MESSAGE));
 					break;
 			}
 			return Answer(messages);
+		}
+
+		/// <summary>
+		/// Buys amount of the store row's "to" currency in whole packs of CurrencyCountTo, each pack
+		/// paid with CurrencyCountFrom of its "from" currency.
+		/// </summary>
+		static int ConvertCurrency(Dictionary<string, object> player, string storeId, int amount)
+		{
+			Dictionary<string, object> row = Blueprint("db_Store.json").Find(r => Convert.ToString(((Dictionary<string, object>)r)["ID"]) == storeId) as Dictionary<string, object>;
+			object from, to;
+			if (row == null || !row.TryGetValue("CurrencyConvertFrom", out from) || !row.TryGetValue("CurrencyConvertTo", out to))
+			{
+				return UNKNOWN_ITEM;
+			}
+			int countFrom = Convert.ToInt32(row["CurrencyCountFrom"]);
+			int countTo = Math.Max(1, Convert.ToInt32(row["CurrencyCountTo"]));
+			int packs = Math.Max(1, (amount + countTo - 1) / countTo);
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			int have = inventory.ContainsKey((string)from) ? Convert.ToInt32(inventory[(string)from]) : 0;
+			if (have < packs * countFrom)
+			{
+				return NOT_ENOUGH;
+			}
+			inventory[(string)from] = have - packs * countFrom;
+			inventory[(string)to] = (inventory.ContainsKey((string)to) ? Convert.ToInt32(inventory[(string)to]) : 0) + packs * countTo;
+			return OK;
 		}
 
 		static Dictionary<string, object> PlayerData(object player)

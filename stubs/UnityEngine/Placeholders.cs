@@ -1,7 +1,8 @@
 // Part of the engine stand-in: with no scene or prefab files, a component made from a prefab gets a
 // blank placeholder in each serialized field that nothing set, so that screens open: an empty
 // string, array or list, a new serializable object, a child object for a GameObject or an engine
-// component, a blank asset for a sprite, clip or material. The game's own components are left null.
+// component (or the game's own kind of one), a blank asset for a sprite, clip or material. The game's
+// own scripts are left null: the prefab table in data/prefabs.txt gives those.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -50,7 +51,7 @@ namespace UnityEngine
 			{
 				if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 				{
-					if (owner.placeholderDepth >= MaxDepth || type.IsAbstract || (type != typeof(GameObject) && type.Assembly != typeof(Object).Assembly))
+					if (owner.placeholderDepth >= MaxDepth || type.IsAbstract || (type != typeof(GameObject) && !IsEnginePart(type)))
 					{
 						return null;
 					}
@@ -71,6 +72,17 @@ namespace UnityEngine
 				return Activator.CreateInstance(type);
 			}
 			return null;
+		}
+
+		// An engine component, or the game's own kind of one (a text or a button of its own), but no game script.
+		static bool IsEnginePart(Type type)
+		{
+			Type t = type;
+			while (t.Assembly != typeof(Object).Assembly)
+			{
+				t = t.BaseType;
+			}
+			return t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component);
 		}
 
 		// A blank asset of the asked type (a sprite, clip, material and so on), or null for a type that can't be made.

@@ -18,7 +18,7 @@ namespace LORNETIA.Ability
 
             protected void ChangeDamageTypeByColor(Dictionary<string, object> values, DamageBoostInfo.DamageType damageType)
             {
-                LORNETIA.Ability.AbilityState abilityState = values["AbilityState"] as LORNETIA.Ability.AbilityState;
+                AbilityState abilityState = values["AbilityState"] as AbilityState;
                 int activateChance = (int)values["val1"];
                 int effectSelf = (int)values["val2"];
                 int turnCount = (int)values["val3"];

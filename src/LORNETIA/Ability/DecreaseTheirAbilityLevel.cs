@@ -18,7 +18,7 @@ namespace LORNETIA.Ability
 
             public override void Trigger(Dictionary<string, object> values)
 			{
-                LORNETIA.Ability.AbilityState abilityState = values["AbilityState"] as LORNETIA.Ability.AbilityState;
+                AbilityState abilityState = values["AbilityState"] as AbilityState;
 
 				GemType gemType = (GemType)values["TriggerMinVal1"];
 				int amt = (int) values["val2"];

@@ -1,0 +1,4 @@
+public class AbilityItem
+{
+	public AbilityItem(AbilityData d, bool passive, bool x) { }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using MisaFen;
+using UnityEngine;
+
+public class PVPOffensiveSSController : UIScreen
+{
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using MisaFen;
+
+/// <summary>
+/// The front end's top bar: the icon of the menu now open, the home button, and the targets that
+/// reward animations fly to.
+/// </summary>
+public class TopMenuController : Singleton<TopMenuController>
+{
+	public Image TopIcon;
+	// One icon per MenuType, by its number; a menu without one keeps the icon shown.
+	public Sprite[] MenuIcons;
+	public GameObject missionRoot;
+	public GameObject HardCurrencyTarget;
+	public GameObject MapExperience_RootNode;
+
+	// Set while the screens above the main menu are popped after a tap on home.
+	public bool isHeadingHome { get; private set; }
+
+	public MenuType CurrentMenu { get; private set; }
+
+	public void UpdateTopIconSprite(MenuType menu)
+	{
+		CurrentMenu = menu;
+		int index = (int)menu;
+		if (TopIcon != null && MenuIcons != null && index < MenuIcons.Length && MenuIcons[index] != null)
+		{
+			TopIcon.sprite = MenuIcons[index];
+		}
+	}
+
+	/// <summary>
+	/// Back to the main menu: every screen above it is popped.
+	/// </summary>
+	public void OnClickHome()
+	{
+		if (isHeadingHome)
+		{
+			return;
+		}
+		StartCoroutine(HeadHome());
+	}
+
+	IEnumerator HeadHome()
+	{
+		isHeadingHome = true;
+		Singleton<UIManager>.Instance.QueuePopToScreen<MainMenuStackRoot>();
+		while (Singleton<UIManager>.Instance.QueueCount > 0 || Singleton<UIManager>.Instance.isScreenBusy)
+		{
+			yield return null;
+		}
+		UpdateTopIconSprite(MenuType.Main);
+		isHeadingHome = false;
+	}
+}
