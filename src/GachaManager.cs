@@ -142,7 +142,7 @@ public class GachaManager : Singleton<GachaManager>
             {
                 OpeningGachaInfo.isNew = false;
 
-                ScreenInfo scrInfo = new ScreenInfo();
+                UIScreen.ScreenInfo scrInfo = new UIScreen.ScreenInfo();
                 scrInfo.Add("eventStatus", ges);
                 scrInfo.Add("eventInfo", OpeningGachaInfo);
                 Singleton<UIManager>.Instance.QueuePush(UIPrefabs.GetPrefab<UIScreen>("frontEnd_gacha_details"), scrInfo);

@@ -311,7 +311,7 @@ public class HealthInfoGroup : MonoBehaviour
         }
 
         bool isInMatchPrepOrPVP = false;
-        MisaFen.UIScreen topScreen = MisaFen.Singleton<MisaFen.UIManager>.Instance.TopScreen();
+        UIScreen topScreen = MisaFen.Singleton<UIManager>.Instance.TopScreen();
         // Only these screens show boosted match health. Every other screen shows health with
         // trainer buffs.
         if (topScreen != null && topScreen.m_PrefabShortName != null)

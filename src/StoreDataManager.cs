@@ -11,6 +11,11 @@ public class StoreDataManager : DataManager<StoreDataManager, StoreData>
 		return Path.Combine("Blueprints", "db_Store.json");
 	}
 
+	public bool ContainsKey(string _id)
+	{
+		return GetData(_id, true) != null;
+	}
+
 	// The package sold as this app store product, or null.
 	public StoreData GetDataByProductID(string _productID)
 	{

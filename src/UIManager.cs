@@ -46,6 +46,7 @@ public class UIManager : Singleton<UIManager>
 	public bool InterstitialAds_Active { get { return IsGateActive("InterstitialAds"); } }
 	public bool GateHealthOn { get { return IsGateActive("Health"); } }
 	public bool FindEngagementCurrencies { get { return IsGateActive("FindEngagementCurrencies"); } }
+	public bool R1_FirstPlayable { get { return IsGateActive("R1_FirstPlayable"); } }
 
 	public bool UseAuthForExternalIP()
 	{

@@ -204,7 +204,7 @@ public static class UnityExtensions
 		return dict.ContainsKey(key) ? TFUtils.LoadList<T>(dict, key) : null;
 	}
 
-	public static T Find<T>(IEnumerable<T> items, Predicate<T> match)
+	public static T Find<T>(this IEnumerable<T> items, Predicate<T> match)
 	{
 		foreach (T item in items)
 		{
@@ -229,7 +229,7 @@ public static class UnityExtensions
 		return found;
 	}
 
-	public static int IndexOf<T>(IEnumerable<T> items, T value)
+	public static int IndexOf<T>(this IEnumerable<T> items, T value)
 	{
 		int index = 0;
 		foreach (T item in items)

@@ -39,6 +39,8 @@ public class WrestlerData : LoadableData
 	// The moves the superstar has, and its passive abilities.
 	public string[] AbilityIDs;
 	public string[] PassiveAbilityIDs;
+	// The highest level its moves can be raised to.
+	public int MaxMoveLevel;
 	// The weapon the superstar carries when the player equips none.
 	public string StockWeaponID;
 
@@ -81,6 +83,7 @@ public class WrestlerData : LoadableData
 		EvoMaxRarity = TFUtils.LoadInt(dict, "EvoMaxRarity", Rarity);
 		AbilityIDs = SplitList(TFUtils.LoadString(dict, "Abilities", string.Empty));
 		PassiveAbilityIDs = SplitList(TFUtils.LoadString(dict, "Passives", string.Empty));
+		MaxMoveLevel = TFUtils.LoadInt(dict, "MaxMoveLevel", AbilityItem.MAX_ABILITY_LEVEL);
 		StockWeaponID = TFUtils.LoadString(dict, "StockWeapon", string.Empty);
 	}
 

@@ -156,6 +156,17 @@ namespace MisaFen
 		}
 
 		/// <summary>
+		/// The end of a store purchase, sent as "finish_purchase" with its result as "resultCode".
+		/// </summary>
+		public void TrackFinishPurchase(FinishPurchaseResult result, string transactionId, Dictionary<string, object> parameters)
+		{
+			Dictionary<string, object> all = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
+			all["resultCode"] = result;
+			all[ParamPaymentPaymentId] = transactionId ?? string.Empty;
+			TrackEvent("finish_purchase", all);
+		}
+
+		/// <summary>
 		/// A store purchase, sent as the "sys.iap" event with the payment fields and the extras.
 		/// </summary>
 		public void TrackPayment(bool success, string error, int amountLocal, int amountUS, string localCurrencyType, string special, string specialId, string storeSku, string gameSku, string paymentId, string receipt, Dictionary<string, object> extras)

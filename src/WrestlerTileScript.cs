@@ -1,9 +1,0 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using MisaFen;
-using UnityEngine;
-
-public class WrestlerTileScript : MonoBehaviour
-{
-}
