@@ -21,7 +21,7 @@ public class ChatEntryInfo
 		MileStone_PVE,
 		MileStone_FC,
 		MileStone_RosterSize,
-		TrainerBuilds_v,
+		TrainerBuilds_v2,
 		FactionFeud_Chat,
 		FactionFeud_Starting,
 		FactionFeud_Started,
@@ -103,7 +103,7 @@ public class ChatEntryInfo
 		ChatEntryInfo entry;
 		if (type == EType.MileStone_PVE || type == EType.MileStone_FC || type == EType.MileStone_RosterSize)
 			entry = new MileStoneChatEntry();
-		else if (type == EType.TrainerBuilds_v)
+		else if (type == EType.TrainerBuilds_v2)
 			entry = new TrainerBuildsChatEntry();
 		else if (type == EType.AllianceHelp)
 			entry = new AllianceHelpChat();

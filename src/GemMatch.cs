@@ -125,6 +125,19 @@ public class GemMatch
 		return gemModifiers.Contains(modifier);
 	}
 
+	// The modifier as it acts on the player, so an owned modifier counts only for its players.
+	public bool ContainsGemModifier(GemModifier modifier, int playerIndex)
+	{
+		for (int i = 0; i < gemModifiers.Count; ++i)
+		{
+			if (GetGemModifier(i, playerIndex) == modifier)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	public List<GemType> GetUniqueGemTypes()
 	{
 		List<GemType> unique = new List<GemType>();
@@ -256,7 +269,7 @@ public class GemMatch
 	/// Scores the match for the AI: the damage, the ability charge and the modifiers it takes,
 	/// with a bonus per gem over three when the lookahead allows.
 	/// </summary>
-	public void CacheAIPriority(bool forOpponent, int lookaheadLevel, bool pinned, bool inSubmission, List<PZGameBlock> ignoredBlocks, GemMatch otherMatch = null, PlayerState player = null)
+	public void CacheAIPriority(bool forOpponent, int lookaheadLevel, bool pinned, bool inSubmission, List<PZGameBlock> ignoredBlocks = null, List<PZGameBlock> destroyedBlocks = null, PlayerState player = null)
 	{
 		WPGame game = WPGame.Instance;
 		if (player == null && game != null)
@@ -274,7 +287,11 @@ public class GemMatch
 			}
 			for (int i = 0; i < gems.Count; ++i)
 			{
-				priority += CalcGemModifierPriority(player, gems[i], ignoredBlocks, otherMatch, pinned, inSubmission);
+				// gems that another move destroys first are not there to take
+				if (destroyedBlocks == null || !destroyedBlocks.Contains(gems[i]))
+				{
+					priority += CalcGemModifierPriority(player, gems[i], ignoredBlocks, null, pinned, inSubmission);
+				}
 			}
 		}
 		if (lookaheadLevel > 0 && matches.Count > PZGame.STANDARD_MATCH_COUNT)

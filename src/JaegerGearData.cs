@@ -105,6 +105,6 @@ public class JaegerGearData
         {
             return true;
         }
-        return Slots[ _slot_index ].Unlock.IsUnlocked( _ji, null );
+        return Slots[ _slot_index ].Unlock.IsUnlocked( _ji, (WeaponItem)null );
     }
 }

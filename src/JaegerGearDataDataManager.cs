@@ -173,7 +173,7 @@ public class JaegerGearDataDataManager : DataManager<JaegerGearDataDataManager, 
             ret = GearSlotState.GEAR_FIND;
         }
 
-        if ( !s.Unlock.IsUnlocked( _w, null ) )
+        if ( !s.Unlock.IsUnlocked( _w, (WeaponItem)null ) )
         {
             switch ( ret )
             {

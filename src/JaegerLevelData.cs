@@ -35,6 +35,6 @@ public class JaegerLevelData : LoadableData
     /// </summary>
     public bool IsLevelUnlocked( WrestlerItem _ji )
     {
-        return Unlock.IsUnlocked( _ji, null );
+        return Unlock.IsUnlocked( _ji, (WeaponItem)null );
     }
 }

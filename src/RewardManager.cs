@@ -55,34 +55,35 @@ public static class RewardManager
 	}
 
 	/// <summary>
-	/// Adds the entry, or its amount to an entry of the same item already listed.
+	/// Lists what a table can give: an item already listed widens its amount range instead.
 	/// </summary>
-	public static void AddRewardToList(List<RewardEntry> list, RewardEntry entry)
+	public static void AddRewardToList(List<RewardRangeEntry> list, RewardEntry entry)
 	{
 		if (entry == null)
 		{
 			return;
 		}
-		RewardEntry same = list.Find(r => r.GetItemID() == entry.GetItemID());
+		RewardRangeEntry same = list.Find(r => r.Entry.GetItemID() == entry.GetItemID());
 		if (same == null)
 		{
-			list.Add(new RewardEntry(entry.ItemRewarded, entry.Amount));
+			list.Add(new RewardRangeEntry(entry, entry.Amount));
 		}
 		else
 		{
-			same.Amount += entry.Amount;
+			same.min = Mathf.Min(same.min, entry.Amount);
+			same.max = Mathf.Max(same.max, entry.Amount);
 		}
 	}
 
 	/// <summary>
 	/// Orders by item type (posters, currencies, ... weapons), then by id.
 	/// </summary>
-	public static void SortRewardList(List<RewardEntry> list)
+	public static void SortRewardList(List<RewardRangeEntry> list)
 	{
 		list.Sort((a, b) =>
 		{
-			int byType = a.ItemRewarded.ItemType.CompareTo(b.ItemRewarded.ItemType);
-			return byType != 0 ? byType : string.CompareOrdinal(a.GetItemID(), b.GetItemID());
+			int byType = a.Entry.ItemRewarded.ItemType.CompareTo(b.Entry.ItemRewarded.ItemType);
+			return byType != 0 ? byType : string.CompareOrdinal(a.Entry.GetItemID(), b.Entry.GetItemID());
 		});
 	}
 
@@ -126,7 +127,11 @@ public static class RewardManager
 			{
 				foreach (GachaWeightTable table in quest.BaseRewardWeightsTables)
 				{
-					AddRewardToList(rewards.ItemLooted, Roll(table));
+					RewardEntry reward = Roll(table);
+					if (reward != null)
+					{
+						rewards.ItemLooted.Add(new RewardEntry(reward.ItemRewarded, reward.Amount));
+					}
 				}
 			}
 			rewards.BaseRewardsCount = rewards.ItemLooted.Count;

@@ -408,7 +408,7 @@ public partial class WPGame : Singleton<WPGame>
 
 	public bool CanTakeActiveTurn(int teamIndex)
 	{
-		List<PlayerState> activePlayers = GetActivePlayers(teamIndex);
+		List<PlayerState> activePlayers = GetActivePlayers(teamIndex).ToList();
 		foreach (PlayerState player in activePlayers)
 		{
 			if (player.CanTakeActiveTurn())
@@ -421,7 +421,7 @@ public partial class WPGame : Singleton<WPGame>
 
 	public bool HasAvailablePassive(int teamIndex)
 	{
-		List<PlayerState> activePlayers = GetActivePlayers(teamIndex);
+		List<PlayerState> activePlayers = GetActivePlayers(teamIndex).ToList();
 		foreach (PlayerState player in activePlayers)
 		{
 			if (player.PassiveAbilitySet.Exists(a => { return (a.CurrentCooldown <= 0.0f && a.Item.isPassiveDuringTurn()); }))
@@ -434,7 +434,7 @@ public partial class WPGame : Singleton<WPGame>
 	{
 		// An empty active list skips the turn. Any pinned or in-submission player, or one that
 		// should not skip, keeps the turn.
-		List<PlayerState> activePlayers = GetActivePlayers(playerIndex);
+		List<PlayerState> activePlayers = GetActivePlayers(playerIndex).ToList();
 		foreach (PlayerState player in activePlayers)
 		{
 			if (player.pinned || player.inSubmission || !player.ShouldSkipTurn())

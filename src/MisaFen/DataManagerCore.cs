@@ -133,11 +133,24 @@ namespace MisaFen
 			return DatabaseArray;
 		}
 
+		public int GetDataCount()
+		{
+			return DatabaseArray.Count;
+		}
+
+		/// <summary>
+		/// The row at a position in file order; null outside the table.
+		/// </summary>
+		public T GetData(int index)
+		{
+			return index >= 0 && index < DatabaseArray.Count ? DatabaseArray[index] : null;
+		}
+
 		/// <summary>
 		/// Files a row under its ID (a repeated ID replaces the earlier row in the lookup) and hands
 		/// it with its columns to OnDataAdded.
 		/// </summary>
-		protected void AddToDatabase(T data, Dictionary<string, object> dict, string key)
+		protected void AddToDatabase(T data, Dictionary<string, object> dict = null, string key = null)
 		{
 			string id = key ?? data.ID ?? string.Empty;
 			Database[id] = data;

@@ -114,6 +114,12 @@ namespace GameServer
 				case 9001:
 					messages.Add(Message(op, OK, p["inventory"]));
 					break;
+				case 2040:
+					// The player's PvP defense, as others will see it.
+					p["pvp"] = args;
+					Save();
+					messages.Add(Message(op, OK));
+					break;
 				case 9010:
 					int error = ConvertCurrency(p, Convert.ToString(args["store_id"]), Convert.ToInt32(args["amount"]));
 					messages.Add(Message(op, error));

@@ -6,6 +6,12 @@ namespace UnityEngine
 	{
 		public Camera worldCamera;
 
+		// The canvas covers the whole screen.
+		public Rect pixelRect
+		{
+			get { return new Rect(0f, 0f, Screen.width, Screen.height); }
+		}
+
 		// Layout is done when it is asked for (LayoutRebuilder), so there is nothing left to update.
 		public static void ForceUpdateCanvases()
 		{

@@ -1,0 +1,7 @@
+/// <summary>
+/// Player stats read for analytics. RosterSuperstarHubController imports its members statically;
+/// it reads none of them yet.
+/// </summary>
+public static class PlayerStats
+{
+}

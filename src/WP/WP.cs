@@ -1,0 +1,3 @@
+// The WP namespace that PostMatchPanelLoader names. None of its types is used yet, so it is
+// declared empty for its using directive to resolve.
+namespace WP.LORNETIA.UI { }
