@@ -1173,7 +1173,7 @@ public class BoostController : Singleton<BoostController>
                     else
                         _AbsolAmount += (int)buff_data.Value.Value;
                 }
-                else if (buff_data.Value.ParamType == BuffData.BuffParamType.Percentile)
+                else if (buff_data.Value.ParamType == BuffData.BuffParamType.Percent)
                 {
                     if (percenatageResults != null)
                         percenatageResults.Add(buff_data.Value.BuffID, buff_data.Value.Value);
@@ -1207,7 +1207,7 @@ public class BoostController : Singleton<BoostController>
                         else
                             _AbsolDebuffAmount += (int)buff_data.Value.Value;
                     }
-                    else if (buff_data.Value.ParamType == BuffData.BuffParamType.Percentile)
+                    else if (buff_data.Value.ParamType == BuffData.BuffParamType.Percent)
                     {
                         if (percenatageResults != null)
                             percenatageResults.Add(buff_data.Value.BuffID, -buff_data.Value.Value);
@@ -1297,7 +1297,7 @@ public class BoostController : Singleton<BoostController>
                     {
                         if (buff.ParamType == BuffData.BuffParamType.Absolute)
                             _AbsolAmount += (int)buff.Value;
-                        else if (buff.ParamType == BuffData.BuffParamType.Percentile)
+                        else if (buff.ParamType == BuffData.BuffParamType.Percent)
                             _percentAmount += buff.Value;
                     }
                     else if (buff.Type == BuffData.BuffType.Debuff)
@@ -1308,7 +1308,7 @@ public class BoostController : Singleton<BoostController>
                         {
                             if (buff.ParamType == BuffData.BuffParamType.Absolute)
                                 _AbsolDebuffAmount += (int)buff.Value;
-                            else if (buff.ParamType == BuffData.BuffParamType.Percentile)
+                            else if (buff.ParamType == BuffData.BuffParamType.Percent)
                                 _defense += buff.Value;
                         }
                     }
@@ -1369,7 +1369,7 @@ public class BoostController : Singleton<BoostController>
                     {
                         if (buff.ParamType == BuffData.BuffParamType.Absolute)
                             _AbsolAmount += (int)buff.Value;
-                        else if (buff.ParamType == BuffData.BuffParamType.Percentile)
+                        else if (buff.ParamType == BuffData.BuffParamType.Percent)
                             _percentAmount += buff.Value;
                     }
                     else if (buff.Type == BuffData.BuffType.Debuff)
@@ -1378,7 +1378,7 @@ public class BoostController : Singleton<BoostController>
                         {
                             if (buff.ParamType == BuffData.BuffParamType.Absolute)
                                 _AbsolDebuffAmount += (int)buff.Value;
-                            else if (buff.ParamType == BuffData.BuffParamType.Percentile)
+                            else if (buff.ParamType == BuffData.BuffParamType.Percent)
                                 _percentDebuffAmount += buff.Value;
                         }
                     }

@@ -7,5 +7,6 @@ public enum Boost_Duration_Type {
     OneTime,
     Persistent,
     TimeLimited,
-    ConditionLimited
+    ConditionLimited,
+    UserLimited
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Limits how often a camera renders: Normal freezes the picture between captures, Skip renders by
+/// Limits how often a camera renders: Blit freezes the picture between captures, Skip renders by
 /// hand on a timer.
 /// </summary>
 public class CameraBlits : MonoBehaviour
@@ -23,7 +23,7 @@ public class CameraBlits : MonoBehaviour
 
   private void OnRenderImage(RenderTexture source, RenderTexture destination)
   {
-    if (this.Mode != CameraBlitMode.Normal)
+    if (this.Mode != CameraBlitMode.Blit)
       return;
     if (this.mSavedTexture == null)
       this.mSavedTexture = Instantiate<RenderTexture>(source);

@@ -492,17 +492,17 @@ public class ConnectScreenController : MonoBehaviour
 		// vodata and plData lv should be changed.
 		if( TutorialController.Instance.IsBlockComplete("Fight1_v2") )
 		{
-			QuestData ftueQuest = DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FirstFTUEQuest, (int)GameState.DIFFICULTY.NORMAL );
+			QuestData ftueQuest = DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FirstFTUEQuest, (int)QuestData.DIFFICULTY.NORMAL );
 			resData.AddCurrencyToInventoryLocal(ftueQuest.GuaranteedDrop.GetItemID(),ftueQuest.GuaranteedDrop.Amount, analyticTransaction);
 			
 			resData.SetCurrencyToInventoryLocal("SoftCurrency", 5000, analyticTransaction);
 
 			plData.SetPlayerRankXP(MiscParams.EndingAmountXP, analyticTransaction);
 			voData.LastActiveQuest = MiscParams.FirstFTUEQuest;
-			voData.AddQuestToCompList((int)GameState.DIFFICULTY.NORMAL, voData.LastActiveQuest, 3);
+			voData.AddQuestToCompList((int)QuestData.DIFFICULTY.NORMAL, voData.LastActiveQuest, 3);
 			
-			ftueQuest = DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FirstPostFTUEQuest, (int)GameState.DIFFICULTY.NORMAL );
-			voData.AddQuestToCompList((int)GameState.DIFFICULTY.NORMAL, ftueQuest, -1, -1);
+			ftueQuest = DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FirstPostFTUEQuest, (int)QuestData.DIFFICULTY.NORMAL );
+			voData.AddQuestToCompList((int)QuestData.DIFFICULTY.NORMAL, ftueQuest, -1, -1);
 
 			ConsumableSelectionManager.CleanSelectedConsumables();
 		}
@@ -663,18 +663,18 @@ public class ConnectScreenController : MonoBehaviour
 			
 			// set up the pve progression
 			string firstQid = MiscParams.FirstFTUEQuest;
-			voData.AddQuestToCompList((int)GameState.DIFFICULTY.NORMAL, firstQid, -1);
+			voData.AddQuestToCompList((int)QuestData.DIFFICULTY.NORMAL, firstQid, -1);
 			
 			// set the opponent info
 			SetOpponentWrestlerForTut(firstQid);
 
 			// set up the set wrestler for the battle (the setProfile in the questData)
-			QuestData firstQuest			= DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(firstQid, (int)GameState.DIFFICULTY.NORMAL);
+			QuestData firstQuest			= DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(firstQid, (int)QuestData.DIFFICULTY.NORMAL);
 			GameStateData gamestate 		= PlayerInfoScript.Instance.StateData;
 			gamestate.SetActiveQuest(firstQuest, firstQuest.League);
 			
 			// C-5388, disable second quest until tutorial finish
-			QuestData postFirstQuest			= DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FirstPostFTUEQuest, (int)GameState.DIFFICULTY.NORMAL);
+			QuestData postFirstQuest			= DataManager<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FirstPostFTUEQuest, (int)QuestData.DIFFICULTY.NORMAL);
 			gamestate.NextQuests = new List<QuestData>(); 
 			gamestate.NextQuests.Add(postFirstQuest);
 			

@@ -169,7 +169,7 @@ public class GachaManager : Singleton<GachaManager>
             }
 
             WrestlerData wd = reward.ItemRewarded.Poster.WrestlerToRecruit;
-            if (wd == null || reward.ItemRewarded.PosterUsage != PosterUsageType.NewWrestler)
+            if (wd == null || reward.ItemRewarded.PosterUsage != PosterUsageType.New)
                 continue;
 
             int index = -1;

@@ -788,4 +788,85 @@ public class PZGameBoard : Singleton<PZGameBoard>
 	}
 
 	#endregion
+
+	#region Turn-start gems
+
+	// True while a countdown or random-colour gem acts, until WPGame has taken its damage.
+	public bool isProcessingGems;
+
+	/* Function Overview:
+	 *		Adds the amount to the counters of the countdown gems of the players affected, as seen
+	 *	from the side whose turn it is.
+	 */
+	public void AddToCountdownGems(GemModifierData.AffectedPlayer affectedPlayer, int amount, bool animate = true)
+	{
+		int current = WPGame.Instance.CurrentTeam.IntValue;
+		foreach (PZGameBlock block in GetModifiedGems(GemModifier.Countdown))
+		{
+			bool owner = block.ownerPlayerIndex == current;
+			if (affectedPlayer == GemModifierData.AffectedPlayer.Both || affectedPlayer == GemModifierData.AffectedPlayer.Custom ||
+				(affectedPlayer == GemModifierData.AffectedPlayer.Owner) == owner)
+			{
+				block.Counter = Mathf.Max(0, block.Counter + amount);
+			}
+		}
+	}
+
+	/* Function Overview:
+	 *		The next countdown gem that has run out hits its owner's target with its strength and
+	 *	breaks; false when none is left.
+	 */
+	public bool ProcessNextCountdownGem()
+	{
+		PZGameBlock block = GetModifiedGems(GemModifier.Countdown).Find(b => b.Counter <= 0);
+		if (block == null)
+		{
+			return false;
+		}
+		WPGame game = WPGame.Instance;
+		PlayerState owner = game.Players[block.ownerPlayerIndex < 0 ? game.CurrentTeam.IntValue : block.ownerPlayerIndex];
+		game.ApplyDamage(owner, game.GetCurrentTarget(owner), Mathf.Max(1, (int)block.GetInterpolatedParamsValue()), true, true);
+		block.DestroyBlock(null, -1, null, PZGameBlock.DestroyType.Ability, false);
+		DropBlocks(false, false, false, true);
+		isProcessingGems = true;
+		return true;
+	}
+
+	/* Function Overview:
+	 *		Each random-colour gem takes a new colour; false when the board has none.
+	 */
+	public bool ProcessRandomColorGems()
+	{
+		List<PZGameBlock> gems = GetModifiedGems(GemModifier.RandomColor);
+		foreach (PZGameBlock block in gems)
+		{
+			GemData gemData = ChooseRandomGemData(false, false, false, new GemType[] { block.gemType });
+			if (gemData != null)
+			{
+				block.ChangeGemType(gemData.BlockColor);
+			}
+		}
+		isProcessingGems = gems.Count > 0;
+		return isProcessingGems;
+	}
+
+	/* Function Overview:
+	 *		Puts the cells of the match as they are after the swap of the two cells given: each
+	 *	place of one cell now names the other.
+	 */
+	public static void SwapGridCells(GemMatch match, int col1, int row1, int col2, int row2)
+	{
+		PZGameGridCell cell1 = Instance.GetGridCell(col1, row1);
+		PZGameGridCell cell2 = Instance.GetGridCell(col2, row2);
+		for (int i = 0; i < match.matches.Count; ++i)
+		{
+			match.matches[i] = match.matches[i] == cell1 ? cell2 : (match.matches[i] == cell2 ? cell1 : match.matches[i]);
+		}
+		for (int i = 0; i < match.SwappedGridCells.Length; ++i)
+		{
+			match.SwappedGridCells[i] = match.SwappedGridCells[i] == cell1 ? cell2 : (match.SwappedGridCells[i] == cell2 ? cell1 : match.SwappedGridCells[i]);
+		}
+	}
+
+	#endregion
 }

@@ -4,7 +4,8 @@ public enum PosterUsageType {
     New,
     Dupe,
     /// <summary>
-    /// None is last at 2; an unset usage reads as New.
+    /// None is 2; an unset usage reads as New.
     /// </summary>
-    None
+    None,
+    Activate
 }

@@ -9,6 +9,13 @@ using UnityEngine;
 /// </summary>
 public class QuestData : LoadableData
 {
+	// A quest's difficulty, as the Difficulty column numbers it.
+	public enum DIFFICULTY
+	{
+		NORMAL = 0,
+		HARD = 1,
+	}
+
 	// Battle background bundles loaded so far, by background name, shared by all quests.
 	private static Dictionary<string, AssetBundle> bgBundles = new Dictionary<string, AssetBundle>();
 

@@ -639,7 +639,7 @@ public partial class WPGame : Singleton<WPGame>
 			return;
 		}
 		matchOverPauseLock = true;
-		Singleton<UIManager>.Instance.QueuePush(ResurrectionPopup.prefabName, new ScreenInfo());
+		Singleton<UIManager>.Instance.QueuePush(ResurrectionPopup.prefabName, new UIScreen.ScreenInfo());
 	}
 
 	public bool OKToPause()
@@ -781,6 +781,24 @@ public partial class WPGame : Singleton<WPGame>
 				{
 					bool user = mGameState == GameState.P1Ability;
 					ProcessAttack(user ? 0 : 1, usingAbilityState, usingAbilityState.Item.Form.EndTurn, user ? new EventDelegate.Callback(AnimationDone_P1Ability) : AnimationDone_P2Ability);
+				}
+				break;
+			case GameState.P1CountdownGems:
+			case GameState.P2CountdownGems:
+			case GameState.P1RandomColorGems:
+			case GameState.P2RandomColorGems:
+				// a gem that acted is done once the board has settled
+				PZGameBoard board = PZGameBoard.Instance;
+				if (board.isProcessingGems && board.IsDoneMovingBlocks() && !board.NeedsToBeFilled())
+				{
+					board.isProcessingGems = false;
+					switch (mGameState)
+					{
+						case GameState.P1CountdownGems: AnimationDone_P1CountdownGems(); break;
+						case GameState.P2CountdownGems: AnimationDone_P2CountdownGems(); break;
+						case GameState.P1RandomColorGems: AnimationDone_P1RandomColorGems(); break;
+						default: AnimationDone_P2RandomColorGems(); break;
+					}
 				}
 				break;
 			case GameState.P2Defeated:

@@ -35,7 +35,7 @@ namespace MisaFen
                 }
 
                 FightCardManager.Instance.RefreshWrestlerListInFightCards();
-                WPAnalyticsManager.Instance.TrackLeanPlumTotalTalent(track: false);
+                WPAnalyticsManager.Instance.TrackLeanPlumTotalTalent(false);
                 WPAnalyticsManager.Instance.TrackLeanPlumCharacterCount(true);
                 
             }
@@ -243,7 +243,7 @@ namespace MisaFen
                 {
                     List<object> wrestlerUpdatesList = (List<object>)dataEnumerator.Current;
                     ProcessUpdateWrestlersAndPVP(wrestlerUpdatesList);
-                    WPAnalyticsManager.Instance.TrackLeanPlumTotalTalent(track: true);
+                    WPAnalyticsManager.Instance.TrackLeanPlumTotalTalent(true);
                 }
             }
             else

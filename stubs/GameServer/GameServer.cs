@@ -17,7 +17,13 @@ namespace GameServer
 		const int NOT_ENOUGH = -30;
 		const int UNKNOWN_ITEM = -31;
 
+		// The helps that a heal request needs.
+		const int HEAL_HELPS = 3;
+
 		static Dictionary<string, object> players;
+		// Announcements for every player; kept while the process runs.
+		static List<object> broadcasts = new List<object>();
+		static ulong lastTs;
 
 		static string FilePath
 		{
@@ -129,6 +135,37 @@ namespace GameServer
 						messages.Add(Message(9001, OK, p["inventory"]));
 					}
 					break;
+				case 2060:
+					Dictionary<string, object> notifies = new Dictionary<string, object>();
+					notifies["user_notifies"] = Newer(Notifies(p), Convert.ToUInt64(args["notify_ts"]));
+					notifies["broadcasts"] = Newer(broadcasts, Convert.ToUInt64(args["broadcast_ts"]));
+					notifies["ts"] = Math.Max(LastTs((List<object>)notifies["user_notifies"]), LastTs((List<object>)notifies["broadcasts"]));
+					messages.Add(Message(op, OK, notifies));
+					break;
+				case 2061:
+					List<object> acked = (List<object>)args["notify_ids"];
+					Notifies(p).RemoveAll(n => acked.Contains(((Dictionary<string, object>)n)["id"]));
+					Save();
+					messages.Add(Message(op, OK));
+					break;
+				case 4003:
+					// A help request goes to the player's faction chat as the player's own entry.
+					string wrestlerId = Convert.ToString(args["wrestler_id"]);
+					if (!((List<object>)p["wrestlers"]).Exists(w => Convert.ToString(((Dictionary<string, object>)w)["ID"]) == wrestlerId))
+					{
+						messages.Add(Message(op, UNKNOWN_ITEM));
+						break;
+					}
+					Dictionary<string, object> help = new Dictionary<string, object>();
+					help["UserId"] = p["ID"];
+					help["userName"] = PlayerData(p)["MultiplayerPlayerName"];
+					help["wrestlerId"] = wrestlerId;
+					help["progressCurrent"] = 0;
+					help["progressMax"] = HEAL_HELPS;
+					help["timeSubmission"] = Convert.ToInt64(args["submit_time"]);
+					messages.Add(Message(op, OK));
+					messages.Add(Message(4000, OK, help));
+					break;
 				default:
 					messages.Add(Message(op, UNKNOWN_MESSAGE));
 					break;
@@ -160,6 +197,66 @@ namespace GameServer
 			inventory[(string)from] = have - packs * countFrom;
 			inventory[(string)to] = (inventory.ContainsKey((string)to) ? Convert.ToInt32(inventory[(string)to]) : 0) + packs * countTo;
 			return OK;
+		}
+
+		/// <summary>
+		/// Leaves a notification for the player, shown until acknowledged. notify holds "notify_id"
+		/// (a WPNotification.NotifyType name) and the fields of its type; its "id" and "ts" are set
+		/// here. An unknown player gets nothing.
+		/// </summary>
+		public static void Notify(string playerId, Dictionary<string, object> notify)
+		{
+			object player;
+			if (Players.TryGetValue(playerId, out player))
+			{
+				Notifies(player).Add(Stamp(notify));
+				Save();
+			}
+		}
+
+		/// <summary>
+		/// An announcement for every player, like Notify.
+		/// </summary>
+		public static void Broadcast(Dictionary<string, object> notify)
+		{
+			broadcasts.Add(Stamp(notify));
+		}
+
+		/// <summary>
+		/// A timestamp in seconds, later than every one given before, so no fetch misses it.
+		/// </summary>
+		static Dictionary<string, object> Stamp(Dictionary<string, object> notify)
+		{
+			lastTs = Math.Max(lastTs + 1, (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			Dictionary<string, object> stamped = new Dictionary<string, object>(notify);
+			stamped["id"] = Guid.NewGuid().ToString("N");
+			stamped["ts"] = lastTs;
+			return stamped;
+		}
+
+		static List<object> Notifies(object player)
+		{
+			Dictionary<string, object> p = (Dictionary<string, object>)player;
+			if (!p.ContainsKey("notifies"))
+			{
+				p["notifies"] = new List<object>();
+			}
+			return (List<object>)p["notifies"];
+		}
+
+		static List<object> Newer(List<object> notifies, ulong ts)
+		{
+			return notifies.FindAll(n => Convert.ToUInt64(((Dictionary<string, object>)n)["ts"]) > ts);
+		}
+
+		static ulong LastTs(List<object> notifies)
+		{
+			ulong last = 0;
+			foreach (Dictionary<string, object> n in notifies)
+			{
+				last = Math.Max(last, Convert.ToUInt64(n["ts"]));
+			}
+			return last;
 		}
 
 		static Dictionary<string, object> PlayerData(object player)

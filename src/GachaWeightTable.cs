@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+using MisaFen;
+
+public class GachaWeightTable : LoadableData
+{
+}

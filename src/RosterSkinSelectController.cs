@@ -1,0 +1,63 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using MisaFen;
+
+/// <summary>
+/// The superstar's skin choice, opened from the superstar hub: one tile per look of its group.
+/// Tapping a tile marks the skin seen and, when the superstar holds it (the default look always),
+/// wears it and saves the player.
+/// </summary>
+public class RosterSkinSelectController : UIScreen
+{
+	const string infoWrestler = "wrestler";
+
+	public UITweenController ShowInfoTween;
+	public UITweenController HideInfoTween;
+	public Transform SkinTileGroup;
+	public GameObject SkinTilePrefab;
+
+	public WrestlerItem Wrestler { get; private set; }
+
+	public override void Setup()
+	{
+		SkinTilePrefab = LORNETIAPrefabManager.Instance.FixPrefab(SkinTilePrefab) as GameObject;
+	}
+
+	public override IEnumerator PushRoutine(ScreenInfo info)
+	{
+		Wrestler = info.TryGet<WrestlerItem>(infoWrestler);
+		SkinTileGroup.DestroyAllChildren();
+		foreach (SkinVisualData visual in DataManagerCore<SkinVisualDataManager, SkinVisualData>.Instance.GetDatabase())
+		{
+			if (visual.SSGroupID != Wrestler.Form.GroupID)
+			{
+				continue;
+			}
+			PosterSkinTileScript tile = SkinTileGroup.InstantiateAsChild(SkinTilePrefab).GetComponent<PosterSkinTileScript>();
+			tile.Populate(Wrestler, visual);
+		}
+		return base.PushRoutine(info);
+	}
+
+	/// <summary>
+	/// False when the superstar does not hold the skin; the look stays as it was.
+	/// </summary>
+	public bool SelectSkin(SkinVisualData visual)
+	{
+		bool isDefault = visual.ID == Wrestler.Form.SSGroup.DefaultSkinVisualID;
+		Singleton<NewSkinsStackManager>.Instance.MarkSeen(visual.GetSkinDataID());
+		if (!isDefault && System.Array.IndexOf(Wrestler.acquiredSkinIDs, visual.GetSkinDataID()) < 0)
+		{
+			return false;
+		}
+		Wrestler.EquipedSkinVisualID = visual.ID;
+		Singleton<PlayerInfoScript>.Instance.SaveWP();
+		return true;
+	}
+
+	public void OnClickSkinTile(PosterSkinTileScript tile)
+	{
+		SelectSkin(tile.skinVisual);
+	}
+}
