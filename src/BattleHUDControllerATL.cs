@@ -1437,7 +1437,7 @@ public class BattleHUDControllerATL : Singleton<BattleHUDControllerATL>
     {
         // Waits until the game state is past Intro3 and this wrestler model exists before moving
         // the camera.
-        while (WPGame.Instance.GetCurrentGameState() <= GameState.Intro3)
+        while (WPGame.Instance.GetCurrentGameState() <= GameState.Intro)
         {
             yield return null;
         }

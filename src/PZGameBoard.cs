@@ -183,6 +183,10 @@ public class PZGameBoard : Singleton<PZGameBoard>
 			gemType = spawnQueue[0];
 			spawnQueue.RemoveAt(0);
 		}
+		else if (GetForcedSpawnGemType() != GemType.None)
+		{
+			gemType = GetForcedSpawnGemType();
+		}
 		else
 		{
 			GemData gemData = ChooseRandomGemData(true, false, false, null);
@@ -866,6 +870,479 @@ public class PZGameBoard : Singleton<PZGameBoard>
 		{
 			match.SwappedGridCells[i] = match.SwappedGridCells[i] == cell1 ? cell2 : (match.SwappedGridCells[i] == cell2 ? cell1 : match.SwappedGridCells[i]);
 		}
+	}
+
+	#endregion
+
+	#region Abilities on the board
+
+	/* Function Overview:
+	 *		The cells whose blocks pass the test, drawn at random (count < 0: all of them). Blocks
+	 *	that are being destroyed or are about to change are left out. Cells queued by the tutorial
+	 *	are drawn first when they pass the test.
+	 */
+	List<PZGameGridCell> PickRandomGridCells(int count, Predicate<PZGameBlock> test)
+	{
+		List<PZGameGridCell> candidates = GetGridCells().FindAll(gc => gc.block != null && !gc.block.isBeingDestroyed &&
+			!gc.block.willChangeOrBeDestroyed && test(gc.block));
+		List<PZGameGridCell> picked = new List<PZGameGridCell>();
+		while (candidates.Count > 0 && (count < 0 || picked.Count < count))
+		{
+			PZGameGridCell gc = null;
+			while (gc == null && forcePickedGridCells.Count > 0)
+			{
+				gc = candidates.Contains(forcePickedGridCells[0]) ? forcePickedGridCells[0] : null;
+				forcePickedGridCells.RemoveAt(0);
+			}
+			if (gc == null)
+			{
+				gc = candidates[LORNETIARandom.GetRandomIndex(candidates.Count)];
+			}
+			candidates.Remove(gc);
+			picked.Add(gc);
+		}
+		return picked;
+	}
+
+	// The cells of the area that hold a block, row by row; parts outside the board are left out.
+	List<PZGameGridCell> GetAreaGridCells(int startColumn, int startRow, int width, int height)
+	{
+		List<PZGameGridCell> list = new List<PZGameGridCell>();
+		for (int row = startRow; row < startRow + height; ++row)
+		{
+			for (int col = startColumn; col < startColumn + width; ++col)
+			{
+				PZGameGridCell gc = GetGridCell(col, row);
+				if (gc != null && gc.block != null && !gc.block.isBeingDestroyed)
+				{
+					list.Add(gc);
+				}
+			}
+		}
+		return list;
+	}
+
+	/* Function Overview:
+	 *		Stamps the cells (unless instant), then hands each cell that still holds a block to the
+	 *	action, taking its stamp off first. With dropBlocks the board then drops and refills as
+	 *	after a match, which ends the ability's move; the callback is called at the end.
+	 */
+	void ActOnGridCells(AbilityState abilityState, List<PZGameGridCell> gridCells, bool showStamp, bool instant, bool dropBlocks, Action<PZGameGridCell> action, Action doneCallback = null)
+	{
+		if (instant)
+		{
+			ApplyToGridCells(gridCells, action);
+			FinishAbility(dropBlocks, doneCallback);
+		}
+		else
+		{
+			StartCoroutine(ActOnGridCellsCoroutine(abilityState, gridCells, showStamp, dropBlocks, action, doneCallback));
+		}
+	}
+
+	IEnumerator ActOnGridCellsCoroutine(AbilityState abilityState, List<PZGameGridCell> gridCells, bool showStamp, bool dropBlocks, Action<PZGameGridCell> action, Action doneCallback)
+	{
+		BattleHudAbilityEffectsController effects = BattleHudAbilityEffectsController.Instance;
+		if (showStamp && gridCells.Count > 0)
+		{
+			yield return effects.StartCoroutine(effects.StampEffectSequenceCo(abilityState, gridCells, false));
+		}
+		ApplyToGridCells(gridCells, action);
+		FinishAbility(dropBlocks, doneCallback);
+	}
+
+	void ApplyToGridCells(List<PZGameGridCell> gridCells, Action<PZGameGridCell> action)
+	{
+		foreach (PZGameGridCell gc in gridCells)
+		{
+			if (gc != null && gc.block != null && !gc.block.isBeingDestroyed)
+			{
+				BattleHudAbilityEffectsController.Instance.DestroyStampsOnBoard(gc.block);
+				action(gc);
+			}
+		}
+	}
+
+	void FinishAbility(bool dropBlocks, Action doneCallback)
+	{
+		if (dropBlocks)
+		{
+			PZGame.Instance.WaitAndDropBlocks();
+		}
+		if (doneCallback != null)
+		{
+			doneCallback();
+		}
+	}
+
+	bool ShouldChangeGameState(ScriptTriggerType triggerType)
+	{
+		return LORNETIA.Ability.TriggerScript.AbilityTriggerScript.ShouldChangeGameState(triggerType);
+	}
+
+	#endregion
+
+	#region Modifying gems
+
+	// A block can take the owner's modifier when it accepts it and does not carry it for the owner yet.
+	static bool CanModify(PZGameBlock block, GemModifier modifier, int owner)
+	{
+		return block.CanReceiveGemModifier(modifier) && !block.willChangeOrBeDestroyed &&
+			(block.gemModifier != modifier || block.GetGemModifier(owner) == GemModifier.None);
+	}
+
+	/* Function Overview:
+	 *		Puts the owner's modifier on the blocks of the cells; a cell that refuses it shows the
+	 *	ability effect instead. A modifier that the owner's side may not see gets no stamp or effect.
+	 */
+	void ModifyGridCells(int owner, List<PZGameGridCell> gridCells, GemModifier modifier, object param1, object param2, AbilityState abilityState, bool instant = false, bool dropBlocks = true, Action doneCallback = null)
+	{
+		bool visible = GemModifierDataManager.IsGemModifierVisible(modifier, owner);
+		ActOnGridCells(abilityState, gridCells, visible, instant, dropBlocks, gc =>
+		{
+			if (!SetGemModifier(owner, gc, modifier, param1, param2, abilityState) && visible)
+			{
+				BattleHudVFXController.Instance.InstantiateGemMatchFX(gc, PZGameBlock.DestroyType.Ability);
+			}
+		}, doneCallback);
+	}
+
+	/* Function Overview:
+	 *		Puts the modifier on count random blocks (count < 0: every block that can take it), only
+	 *	of gemType when it is not None and never of excludedGemType. With instant (a passive acting
+	 *	in the middle of a match) it acts at once without stamps, and with keepPuzzleState the board
+	 *	is not set to drop afterwards.
+	 */
+	public void ModifyRandomGems(int owner, int count, GemModifier modifier, object param1, object param2, AbilityState abilityState, bool instant, GemType gemType, GemType excludedGemType, bool keepPuzzleState = false, Action doneCallback = null)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => CanModify(b, modifier, owner) &&
+			(gemType == GemType.None || b.gemType == gemType) && (excludedGemType == GemType.None || b.gemType != excludedGemType));
+		ModifyGridCells(owner, gridCells, modifier, param1, param2, abilityState, instant, !keepPuzzleState, doneCallback);
+	}
+
+	/* Function Overview:
+	 *		Turns count random blocks that carry fromGemModifier (any block when it is None) into
+	 *	blocks with the new modifier.
+	 */
+	public void ModifyRandomGems(int owner, int count, GemModifier modifier, object param1, object param2, AbilityState abilityState, GemModifier fromGemModifier)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => CanModify(b, modifier, owner) &&
+			(fromGemModifier == GemModifier.None || b.gemModifier == fromGemModifier));
+		ModifyGridCells(owner, gridCells, modifier, param1, param2, abilityState);
+	}
+
+	public void ModifyAllGemsOfColor(int owner, GemType gemType, GemModifier modifier, object param1, object param2, AbilityState abilityState)
+	{
+		ModifyGridCells(owner, GetGridCells().FindAll(gc => gc.block != null && !gc.block.isBeingDestroyed &&
+			gc.block.gemType == gemType && CanModify(gc.block, modifier, owner)), modifier, param1, param2, abilityState);
+	}
+
+	public void ModifyAllGemsByModifier(int owner, GemModifier fromGemModifier, GemModifier toGemModifier, object param1, object param2, AbilityState abilityState)
+	{
+		ModifyGridCells(owner, GetGridCells().FindAll(gc => gc.block != null && !gc.block.isBeingDestroyed &&
+			gc.block.gemModifier == fromGemModifier && CanModify(gc.block, toGemModifier, owner)), toGemModifier, param1, param2, abilityState);
+	}
+
+	public void ModifyGemsInRow(int owner, int row, GemModifier modifier, object param1, object param2, AbilityState abilityState)
+	{
+		ModifyGemsInArea(owner, 0, row, gridWidth, 1, modifier, param1, param2, abilityState);
+	}
+
+	public void ModifyGemsInColumn(int owner, int column, GemModifier modifier, object param1, object param2, AbilityState abilityState)
+	{
+		ModifyGemsInArea(owner, column, 0, 1, gridHeight, modifier, param1, param2, abilityState);
+	}
+
+	/* Function Overview:
+	 *		The rowCount rows from startRow down; rows above the board are left out.
+	 */
+	public void ModifyGemsInRows(int owner, int startRow, int rowCount, GemModifier modifier, object param1, object param2, AbilityState abilityState)
+	{
+		ModifyGemsInArea(owner, 0, startRow, gridWidth, rowCount, modifier, param1, param2, abilityState);
+	}
+
+	void ModifyGemsInArea(int owner, int startColumn, int startRow, int width, int height, GemModifier modifier, object param1, object param2, AbilityState abilityState)
+	{
+		List<PZGameGridCell> gridCells = GetAreaGridCells(startColumn, startRow, width, height).FindAll(gc => CanModify(gc.block, modifier, owner));
+		ModifyGridCells(owner, gridCells, modifier, param1, param2, abilityState);
+	}
+
+	/* Function Overview:
+	 *		Changes the strength of the gems with the modifier that belong to the player (every
+	 *	player's when the index is negative) by the amount; it does not go below zero.
+	 */
+	public void AddToGemCounter(int playerIndex, GemModifier modifier, int amount, bool animate)
+	{
+		foreach (PZGameBlock block in GetModifiedGems(modifier))
+		{
+			if (playerIndex < 0 || block.ownerPlayerIndex == playerIndex)
+			{
+				SavedBlockInfo info = block.SaveBlock();
+				info.interpolatedParamsValue = Mathf.Max(0f, info.interpolatedParamsValue + amount);
+				block.RestoreBlock(info);
+				if (animate)
+				{
+					BattleHudVFXController.Instance.InstantiateGemMatchFX(block.gridCell, PZGameBlock.DestroyType.Ability);
+				}
+			}
+		}
+	}
+
+	#endregion
+
+	#region Destroying, recolouring and stealing gems
+
+	/* Function Overview:
+	 *		Destroys the blocks of the cells for the ability, each as a match of its own whose
+	 *	damage and healing go into one group for the ability's owner.
+	 */
+	void DestroyGridCells(AbilityState abilityState, List<PZGameGridCell> gridCells, string name, bool changeGameState)
+	{
+		CalculatedDamageAndHealingGroups damageGroup = new CalculatedDamageAndHealingGroups(CalculatedNumberType.AbilityGems + "_" + name);
+		ActOnGridCells(abilityState, gridCells, true, false, changeGameState, gc =>
+		{
+			WPGame.Instance.MatchList.Clear();
+			GemMatch gemMatch = new GemMatch();
+			gemMatch.Add(gc);
+			WPGame.Instance.MatchList.Add(gemMatch);
+			BattleHudVFXController.Instance.TriggerMatchEffect(gemMatch, false, PZGameBlock.DestroyType.Ability);
+			PZGame.Instance.DestroyBlock(gc.block, gemMatch, damageGroup, null, PZGameBlock.DestroyType.Ability, 0f, PZGame.Instance.DESTROY_BLOCK_DELAY, false);
+		}, changeGameState ? null : (Action)(() => StartCoroutine(RefillAfterDestroyCoroutine())));
+	}
+
+	// Without a change of game state (traps, countdowns) the holes are filled here.
+	IEnumerator RefillAfterDestroyCoroutine()
+	{
+		while (!PZGame.Instance.IsDoneDestroyingBlocks())
+		{
+			yield return null;
+		}
+		DropBlocks(false, false, false, true);
+	}
+
+	public void DestroyGemsInRows(AbilityState abilityState, int[] rows)
+	{
+		List<PZGameGridCell> gridCells = new List<PZGameGridCell>();
+		foreach (int row in rows)
+		{
+			gridCells.AddRange(GetAreaGridCells(0, row, gridWidth, 1));
+		}
+		DestroyGridCells(abilityState, gridCells, "DestroyGemsInRows", true);
+	}
+
+	public void DestroyGemsInColumns(AbilityState abilityState, int[] columns)
+	{
+		List<PZGameGridCell> gridCells = new List<PZGameGridCell>();
+		foreach (int column in columns)
+		{
+			gridCells.AddRange(GetAreaGridCells(column, 0, 1, gridHeight));
+		}
+		DestroyGridCells(abilityState, gridCells, "DestroyGemsInColumns", true);
+	}
+
+	public void DestroyRandomGems(AbilityState abilityState, int count, ScriptTriggerType triggerType, GemType gemType = GemType.None)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => gemType == GemType.None || b.gemType == gemType);
+		DestroyGridCells(abilityState, gridCells, "DestroyRandomGems", ShouldChangeGameState(triggerType));
+	}
+
+	/* Function Overview:
+	 *		Destroys count random blocks that carry the modifier (any modifier when it is None).
+	 */
+	public void DestroyModifiedGems(AbilityState abilityState, int count, GemModifier modifier, ScriptTriggerType triggerType)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => b.gemModifier != GemModifier.None &&
+			(modifier == GemModifier.None || b.gemModifier == modifier));
+		DestroyGridCells(abilityState, gridCells, "DestroyModifiedGems", ShouldChangeGameState(triggerType));
+	}
+
+	/* Function Overview:
+	 *		Destroys a width by height block of gems at a random place where it fits on the board.
+	 */
+	public void DestroyRandomArea(AbilityState abilityState, int width, int height, ScriptTriggerType triggerType)
+	{
+		int col = LORNETIARandom.GetRandomIndex(gridWidth - width + 1);
+		int row = LORNETIARandom.GetRandomIndex(gridHeight - height + 1);
+		List<PZGameGridCell> gridCells = GetAreaGridCells(col, row, width, height).FindAll(gc => !gc.block.willChangeOrBeDestroyed);
+		DestroyGridCells(abilityState, gridCells, "DestroyRandomArea", ShouldChangeGameState(triggerType));
+	}
+
+	void RecolourGridCells(AbilityState abilityState, List<PZGameGridCell> gridCells, GemType toGemType, bool changeGameState)
+	{
+		ActOnGridCells(abilityState, gridCells, true, false, changeGameState, gc =>
+		{
+			gc.block.ChangeGemType(toGemType);
+			BattleHudVFXController.Instance.InstantiateGemMatchFX(gc, PZGameBlock.DestroyType.Ability);
+		});
+	}
+
+	public void SwapGemColor(AbilityState abilityState, GemType fromGemType, GemType toGemType, ScriptTriggerType triggerType)
+	{
+		List<PZGameGridCell> gridCells = GetGridCells().FindAll(gc => gc.block != null && !gc.block.isBeingDestroyed &&
+			gc.block.gemType == fromGemType && gc.block.gemType != toGemType);
+		RecolourGridCells(abilityState, gridCells, toGemType, ShouldChangeGameState(triggerType));
+	}
+
+	/* Function Overview:
+	 *		Gives count blocks that carry the modifier (every one when count < 0) the new colour.
+	 */
+	public void SwapModifiedGemColor(AbilityState abilityState, GemModifier modifier, GemType toGemType, int count)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => b.gemModifier == modifier && b.gemType != toGemType);
+		RecolourGridCells(abilityState, gridCells, toGemType, true);
+	}
+
+	/* Function Overview:
+	 *		Gives count random blocks (only of fromGemType when it is not None) the new colour.
+	 */
+	public void SwapRandomGems(AbilityState abilityState, int count, GemType toGemType, ScriptTriggerType triggerType, GemType fromGemType)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => b.gemType != toGemType &&
+			(fromGemType == GemType.None || b.gemType == fromGemType));
+		RecolourGridCells(abilityState, gridCells, toGemType, ShouldChangeGameState(triggerType));
+	}
+
+	/* Function Overview:
+	 *		The owner takes count random modified gems that belong to another player (every one when
+	 *	count < 0), of the colour or modifier given (None: any).
+	 */
+	public void StealRandomGems(int owner, int count, GemType gemType, ScriptTriggerType triggerType)
+	{
+		StealRandomGems(owner, count, gemType, GemModifier.None, triggerType);
+	}
+
+	public void StealRandomGems(int owner, int count, GemModifier modifier, ScriptTriggerType triggerType)
+	{
+		StealRandomGems(owner, count, GemType.None, modifier, triggerType);
+	}
+
+	void StealRandomGems(int owner, int count, GemType gemType, GemModifier modifier, ScriptTriggerType triggerType)
+	{
+		List<PZGameGridCell> gridCells = PickRandomGridCells(count, b => b.HasOwnership() && b.ownerPlayerIndex != owner &&
+			b.gemModifier != GemModifier.None && (gemType == GemType.None || b.gemType == gemType) &&
+			(modifier == GemModifier.None || b.gemModifier == modifier));
+		AbilityState abilityState = WPGame.Instance.currentAbilityState;
+		ActOnGridCells(abilityState, gridCells, true, false, ShouldChangeGameState(triggerType), gc =>
+		{
+			gc.block.SetGemOwner(owner);
+			BattleHudVFXController.Instance.InstantiateGemMatchFX(gc, PZGameBlock.DestroyType.Ability);
+		});
+	}
+
+	#endregion
+
+	#region Tutorial
+
+	// A colour that the new gems take after the moves of a player until a condition holds.
+	class ForcedGemsAfterMove
+	{
+		public GemType gemType;
+		public Func<object, bool> untilCondition;
+		public object conditionParam;
+		public int playerIndex;
+	}
+
+	List<ForcedGemsAfterMove> forcedGemsAfterMoveList = new List<ForcedGemsAfterMove>();
+	List<PZGameGridCell> forcePickedGridCells = new List<PZGameGridCell>();
+
+	public List<PZGameGridCell> TutorialHighlightedGridCells { get; private set; } = new List<PZGameGridCell>();
+	public bool IsUserActiveTurnColor { get; private set; }
+
+	/* Function Overview:
+	 *		From now on the gems that fall in after a move of the player (any player when the index
+	 *	is negative) are of the colour, until the condition called with its parameter holds (for
+	 *	ever when there is none). GemType.None ends all forcing.
+	 */
+	public void ForceSpawnGemType(GemType gemType, Func<object, bool> untilCondition, object conditionParam, int playerIndex)
+	{
+		if (gemType == GemType.None)
+		{
+			ClearForcedGemsAfterMoveList();
+			return;
+		}
+		ForcedGemsAfterMove forced = new ForcedGemsAfterMove();
+		forced.gemType = gemType;
+		forced.untilCondition = untilCondition;
+		forced.conditionParam = conditionParam;
+		forced.playerIndex = playerIndex;
+		forcedGemsAfterMoveList.Add(forced);
+	}
+
+	// The colour forced on a new gem now, or None; forcing whose condition holds is dropped.
+	GemType GetForcedSpawnGemType()
+	{
+		forcedGemsAfterMoveList.RemoveAll(f => f.untilCondition != null && f.untilCondition(f.conditionParam));
+		int current = WPGame.HasInstance ? WPGame.Instance.CurrentTeam.IntValue : 0;
+		ForcedGemsAfterMove forced = forcedGemsAfterMoveList.Find(f => f.playerIndex < 0 || f.playerIndex == current);
+		return forced != null ? forced.gemType : GemType.None;
+	}
+
+	public void ClearForcedGemsAfterMoveList()
+	{
+		forcedGemsAfterMoveList.Clear();
+	}
+
+	/* Function Overview:
+	 *		The next random pick of an ability takes this cell (in the order queued).
+	 */
+	public void QueueForcePickGridCell(int col, int row)
+	{
+		PZGameGridCell gc = GetGridCell(col, row);
+		if (gc != null)
+		{
+			forcePickedGridCells.Add(gc);
+		}
+	}
+
+	public void ClearForcePickedGridCells()
+	{
+		forcePickedGridCells.Clear();
+	}
+
+	public void HighlightTutorialGridCells(bool highlight, List<PZGameGridCell> gridCells)
+	{
+		TutorialHighlightedGridCells = highlight && gridCells != null ? new List<PZGameGridCell>(gridCells) : new List<PZGameGridCell>();
+	}
+
+	/* Function Overview:
+	 *		Only the swap of the two cells is allowed until it is played (from the second cell when
+	 *	inverted); the tutorial hand shows it.
+	 */
+	public void ForcePlayMove(int x1, int y1, int x2, int y2, bool invert)
+	{
+		PZGameGridCell cell1 = GetGridCell(x1, y1);
+		PZGameGridCell cell2 = GetGridCell(x2, y2);
+		if (cell1 == null || cell2 == null)
+		{
+			return;
+		}
+		forcedPlayGridCell1 = invert ? cell2 : cell1;
+		forcedPlayGridCell2 = invert ? cell1 : cell2;
+		SwapBlocks(cell1, cell2, false);
+		forcedPotentialMatch = FindMatches().Find(m => m.Contains(cell1) || m.Contains(cell2)) ?? new GemMatch(true);
+		SwapBlocks(cell1, cell2, false);
+		forcedPotentialMatch.SwappedGridCells[0] = forcedPlayGridCell1;
+		forcedPotentialMatch.SwappedGridCells[1] = forcedPlayGridCell2;
+		TutorialController.Instance.ShowChevron(new List<PZGameGridCell> { forcedPlayGridCell1, forcedPlayGridCell2 }, onlyAllowTappingOnFirstGridCell);
+	}
+
+	/* Function Overview:
+	 *		The pinned wrestler kicks out: the pin meter goes back to the middle.
+	 */
+	public void ForceBreakPin()
+	{
+		if (PinMeter.Instance != null)
+		{
+			PinMeter.Instance.Center(true);
+		}
+	}
+
+	/* Function Overview:
+	 *		The board shows whether it is the user's turn (lit) or the opponent's (frozen).
+	 */
+	public void UpdateUserActiveTurnColor(bool active)
+	{
+		IsUserActiveTurnColor = active;
 	}
 
 	#endregion

@@ -12,9 +12,24 @@ public class PopupContentScreen : UIScreen
 {
 	public LORNETIATextMeshProUGUI TitleText;
 	public GameObject CloseButtonRoot;
+	// The frame around the content (title and close button), made from frameRoot when the popup
+	// is pushed; its close button closes the popup unless the screen sets its own handler.
+	public PopupFrameController popupFrame;
+	public GameObject frameRoot;
+	public GameObject contentRoot;
 
 	public override void Setup()
 	{
+	}
+
+	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
+	{
+		if (popupFrame == null && frameRoot != null)
+		{
+			popupFrame = PopupFrameController.CreatePopupFrame(frameRoot, contentRoot, TitleText != null ? TitleText.text : string.Empty);
+			popupFrame.onClickClose = CloseScreen;
+		}
+		return base.PushRoutine(info);
 	}
 
 	/// <summary>
@@ -43,6 +58,10 @@ public class PopupContentScreen : UIScreen
 		if (CloseButtonRoot != null)
 		{
 			CloseButtonRoot.SetActive(showCloseButton);
+		}
+		if (popupFrame != null)
+		{
+			popupFrame.ChangeTitleText(text);
 		}
 	}
 

@@ -32,8 +32,8 @@ public class RecipeDataManager : DataManager<RecipeDataManager, RecipeData>
 	}
 
 	/// <summary>
-	/// Takes the ingredients and adds one of the currency; false, and nothing taken, when it
-	/// cannot be crafted now.
+	/// Takes the ingredients, adds one of the currency and saves the player; false, and nothing
+	/// taken, when it cannot be crafted now.
 	/// </summary>
 	public bool Craft(string currencyId)
 	{
@@ -47,6 +47,7 @@ public class RecipeDataManager : DataManager<RecipeDataManager, RecipeData>
 			resources.ConsumeCurrencyFromInventoryLocal(ingredient.CurrencyID, ingredient.CurrencyAmount, null);
 		}
 		resources.AddCurrencyToInventoryLocal(currencyId, 1, null);
+		Singleton<PlayerInfoScript>.Instance.SaveWP();
 		return true;
 	}
 }

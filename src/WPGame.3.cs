@@ -19,7 +19,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
         int playerIndex = ability.Owner.IntValue;
         // Cleared only on the last line, after the final callback.
         runningAI = true;
-        mGameState = playerIndex == 0 ? GameState.Player1SelectGridCells : GameState.Player2SelectGridCells;
+        mGameState = playerIndex == 0 ? GameState.P1AbilityUserInput : GameState.P2AbilityUserInput;
         int otherPlayerIndex = playerIndex == 0 ? 1 : 0;
 
         PZGameBoard board = PZGameBoard.Instance;
@@ -675,7 +675,7 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
         }
 
         // Turn state and swap input mode are restored only after all passes have run.
-        mGameState = playerIndex == 0 ? GameState.Player1BeginTurn : GameState.Player2BeginTurn;
+        mGameState = playerIndex == 0 ? GameState.P1Ability : GameState.P2Ability;
         PZGame.Instance.inputMode = PZGame.InputMode.SwapBlocks;
         if (callback != null)
         {  // Final call to let the callback know the AI is done selecting now.

@@ -19,6 +19,7 @@ public class WPResourceData
 	public List<WrestlerItem> Wrestlers = new List<WrestlerItem>();
 	// By unique id.
 	public Dictionary<string, WeaponItem> Weapons = new Dictionary<string, WeaponItem>();
+	public List<SkinItem> Skins = new List<SkinItem>();
 	public int WeaponInventorySpace;
 
 	// When each regenerating currency last went up by itself (unix seconds), by currency ID.
@@ -33,7 +34,7 @@ public class WPResourceData
 
 	/// <summary>
 	/// The saved form: {"Inventory": {id: count}, "Wrestlers": [...], "Weapons": [...],
-	/// "WeaponInventorySpace": n}.
+	/// "Skins": [...], "WeaponInventorySpace": n}.
 	/// </summary>
 	public void LoadFromDict(Dictionary<string, object> dict)
 	{
@@ -60,6 +61,11 @@ public class WPResourceData
 				WeaponItem weapon = new WeaponItem(weaponDict);
 				Weapons[weapon.UniqueID] = weapon;
 			}
+		}
+		List<Dictionary<string, object>> skins = TFUtils.LoadList<Dictionary<string, object>>(dict, "Skins");
+		if (skins != null)
+		{
+			Skins = skins.ConvertAll(s => new SkinItem(s));
 		}
 		WeaponInventorySpace = TFUtils.LoadInt(dict, "WeaponInventorySpace", WeaponInventorySpace);
 	}

@@ -560,7 +560,7 @@ namespace LORNETIA.Ability.TriggerScript
       }
       else
       {
-        WPGame.Instance.SetGameState((num == 1) ? GameState.WaitingForPlayerToChooseGrid : GameState.WaitingForCPUToChooseGrid);
+        WPGame.Instance.SetGameState((num == 1) ? GameState.P2AbilityUserInput : GameState.P1AbilityUserInput);
         PZGame.Instance.SelectGridCell(callback, updateCallback);
       }
     }
