@@ -6,8 +6,8 @@ using MisaFen;
 /// whose name contains the preset's name.
 /// </summary>
 public enum AbilityCameraPresets {
-    Default,
-    Close,
-    Wide,
-    Low,
+	Default,
+	Close,
+	Wide,
+	Low,
 }

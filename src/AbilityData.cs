@@ -30,6 +30,8 @@ public class AbilityData : LoadableData
 	public bool AutomaticPin;
 	public bool FreezePinMeter;
 	public bool Defensive;
+	// The name of the trigger script class that does the ability's work, e.g. "DealDamage".
+	public string TriggerScript;
 	public TriggerScriptData triggerScriptData;
 
 	public override void Populate(Dictionary<string, object> dict)
@@ -52,6 +54,7 @@ public class AbilityData : LoadableData
 		AutomaticPin = TFUtils.LoadBool(dict, "AutomaticPin", false);
 		FreezePinMeter = TFUtils.LoadBool(dict, "FreezePinMeter", false);
 		Defensive = TFUtils.LoadBool(dict, "Defensive", false);
+		TriggerScript = TFUtils.LoadString(dict, "TriggerScript", string.Empty);
 		triggerScriptData = new TriggerScriptData();
 		triggerScriptData.Populate(dict);
 	}

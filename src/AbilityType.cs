@@ -6,9 +6,9 @@ using System;
 /// </summary>
 [Flags]
 public enum AbilityType {
-    None = 0,
-    Strike = 1,
-    Submission = 1 << 1,
-    Finisher = 1 << 2,
-    Passive = 1 << 3
+	None = 0,
+	Strike = 1,
+	Submission = 1 << 1,
+	Finisher = 1 << 2,
+	Passive = 1 << 3
 }

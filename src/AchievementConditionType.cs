@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public enum AchievementConditionType
 {
-    Win_PVE,
-    Win_PVP,
-    Daily_Win_PVE
+	Win_PVE,
+	Win_PVP,
+	Daily_Win_PVE
 }

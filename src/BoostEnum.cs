@@ -4,11 +4,11 @@ using UnityEngine;
 /// Where a boost comes from; the boost files key their boost matrix by it.
 /// </summary>
 public enum BoostEnum {
-    Boost,
-    Gear,
-    Skin,
-    Link,
-    Trainer,
-    Weapon,
-    Faction,
+	Boost,
+	Gear,
+	Skin,
+	Link,
+	Trainer,
+	Weapon,
+	Faction,
 }

@@ -7,6 +7,6 @@ using MisaFen;
 /// </summary>
 public class FactionItem
 {
-    public string FactionID;
-    public string BoostID;
+	public string FactionID;
+	public string BoostID;
 }

@@ -7,7 +7,7 @@ using MisaFen;
 /// The game's tuning values, one Key/Value row each in the MiscParams blueprint; a key the
 /// blueprint lacks keeps the default given here. Lists are comma separated.
 /// </summary>
-public class MiscParams : DataManager<MiscParams, LoadableData>
+public class MiscParams : DataManager<MiscParams, DummyData>
 {
 	static Dictionary<string, object> sValues = new Dictionary<string, object>();
 

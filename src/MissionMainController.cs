@@ -58,7 +58,7 @@ public class MissionMainController : UIScreen
 			MissionTileController tile = tileRoot.InstantiateAsChild(tilePrefab).GetComponent<MissionTileController>();
 			if (tile != null)
 			{
-				tile.Populate(cell);
+				tile.SetCondition(cell.PointMethod != null ? cell.PointMethod.CompletionCondition : string.Empty, cell.Claimable);
 			}
 		}
 	}

@@ -6,6 +6,6 @@ using MisaFen;
 /// minutes up to RegenerationMax. Read from the currency blueprint's Regeneration column.
 /// </summary>
 public enum RegenerationTimerType {
-    None,
-    Timed,
+	None,
+	Timed,
 }

@@ -1,10 +1,8 @@
 /// <summary>
-/// What a superstar's gear slot shows: locked by its unlock condition, empty with no gear to put
-/// in it, READY when the player holds the gear and can equip it, or equipped.
+/// A superstar's gear slot states under the names the tutorial uses: READY is a slot whose gear
+/// the player holds and can equip.
 /// </summary>
-public enum SSGearSlotState {
-    LOCKED,
-    EMPTY,
-    READY,
-    EQUIPPED
+public static class SSGearSlotState
+{
+	public const GearSlotState READY = GearSlotState.GEAR_EQUIP;
 }

@@ -8,6 +8,7 @@ using MisaFen;
 /// </summary>
 public class SSGroupData : LoadableData
 {
+	public string Name;
 	public CharacterType CharacterType;
 	public string SuperstarStyle;
 	public string DefaultSkinVisualID;
@@ -17,6 +18,7 @@ public class SSGroupData : LoadableData
 	public override void Populate(Dictionary<string, object> dict)
 	{
 		ID = TFUtils.LoadString(dict, "ID");
+		Name = TFUtils.LoadString(dict, "Name", ID);
 		CharacterType = (CharacterType)Enum.Parse(typeof(CharacterType), TFUtils.LoadString(dict, "CharacterType", "Human"));
 		SuperstarStyle = TFUtils.LoadString(dict, "SuperstarStyle", string.Empty);
 		DefaultSkinVisualID = TFUtils.LoadString(dict, "DefaultSkinVisual", ID);

@@ -7,7 +7,7 @@ using MisaFen;
 /// </summary>
 public class TrainerBuffs
 {
-    public TrainerData trainer;
-    public BuffData buff;
-    public bool active;
+	public TrainerData trainer;
+	public BuffData buff;
+	public bool active;
 }

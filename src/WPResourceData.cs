@@ -19,7 +19,6 @@ public class WPResourceData
 	public List<WrestlerItem> Wrestlers = new List<WrestlerItem>();
 	// By unique id.
 	public Dictionary<string, WeaponItem> Weapons = new Dictionary<string, WeaponItem>();
-	public List<SkinItem> Skins = new List<SkinItem>();
 	public int WeaponInventorySpace;
 
 	// When each regenerating currency last went up by itself (unix seconds), by currency ID.
@@ -34,7 +33,7 @@ public class WPResourceData
 
 	/// <summary>
 	/// The saved form: {"Inventory": {id: count}, "Wrestlers": [...], "Weapons": [...],
-	/// "Skins": [...], "WeaponInventorySpace": n}.
+	/// "WeaponInventorySpace": n}.
 	/// </summary>
 	public void LoadFromDict(Dictionary<string, object> dict)
 	{
@@ -61,11 +60,6 @@ public class WPResourceData
 				WeaponItem weapon = new WeaponItem(weaponDict);
 				Weapons[weapon.UniqueID] = weapon;
 			}
-		}
-		List<Dictionary<string, object>> skins = TFUtils.LoadList<Dictionary<string, object>>(dict, "Skins");
-		if (skins != null)
-		{
-			Skins = skins.ConvertAll(s => new SkinItem(s));
 		}
 		WeaponInventorySpace = TFUtils.LoadInt(dict, "WeaponInventorySpace", WeaponInventorySpace);
 	}
@@ -243,6 +237,14 @@ public class WPResourceData
 			count += GetPosterCount(poster);
 		}
 		return count;
+	}
+
+	/// <summary>
+	/// The costumes held as items (by their skin ID in the inventory).
+	/// </summary>
+	public List<SkinData> Skins
+	{
+		get { return DataManagerCore<SkinDataManager, SkinData>.Instance.GetDatabase().FindAll(s => GetCurrencyAmount(s.ID) > 0); }
 	}
 
 	#endregion

@@ -54,6 +54,12 @@ namespace MisaFen
 
 		protected virtual void OnDestroy()
 		{
+			Destroy();
+		}
+
+		// Gives up the instance slot, so that a later Instance finds or makes a new one.
+		protected void Destroy()
+		{
 			if (the_instance == this)
 			{
 				the_instance = null;

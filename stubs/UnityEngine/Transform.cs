@@ -297,6 +297,11 @@ namespace UnityEngine
 			}
 		}
 
+		public void Rotate(float xAngle, float yAngle, float zAngle)
+		{
+			Rotate(new Vector3(xAngle, yAngle, zAngle));
+		}
+
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion turn = Quaternion.AngleAxis(angle, axis);
