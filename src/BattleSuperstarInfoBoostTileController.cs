@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using MisaFen;
+using TMPro;
 
 /// <summary>
 /// One row of a superstar's boost list: the boost's icon, its benefit text and, for a trainer's

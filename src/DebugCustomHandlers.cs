@@ -59,7 +59,7 @@ public class WrestlerAnimDebug
     public int                  DebugComboTier      = -1;
     public int                  DebugComboVar       = -1;
     public bool                 UseDebugAbilityPlayer           = false;
-    public PlayerTypeEnum       WhoPlaysAbility                 = PlayerTypeEnum.One;
+    public PlayerTypeEnum       WhoPlaysAbility                 = PlayerTypeEnum.User;
     public bool                 ForceAIAbilityUsage             = false;
     public bool                 ForceAITagUsage     = false;
     public bool                 SuspendAI           = false;

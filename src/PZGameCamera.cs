@@ -19,7 +19,11 @@ public class PZGameCamera : Singleton<PZGameCamera>
 	{
 		if (theCamera == null)
 		{
-			theCamera = GetComponent<Camera>() ?? gameObject.AddComponent<Camera>();
+			theCamera = GetComponent<Camera>();
+		}
+		if (theCamera == null)
+		{
+			theCamera = gameObject.AddComponent<Camera>();
 		}
 		Vector3 boardPos = PZGameBoard.Instance.transform.position;
 		theCamera.transform.position = new Vector3(boardPos.x, boardPos.y, boardPos.z - distanceToBoard);

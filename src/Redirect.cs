@@ -865,7 +865,7 @@ public class RedirectToGrabBag : Redirect
 					// The callback runs even when the refresh fails, and then searches whatever
 					// bags are already cached.
 					Invoke(callback, FindGrabBagAndGo(grabBagId));
-				}, voidCachedOffers: false
+				}
 			);
 		}
 		else

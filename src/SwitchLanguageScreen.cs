@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using MisaFen;
-using LORNETIAUtils;
 using FullInspector.Internal;
 
 public class SwitchLanguageScreen : PopupContentScreen

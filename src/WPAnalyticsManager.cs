@@ -2360,7 +2360,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 		// detect change - start event
 		foreach (RBEPointMethodEntry pm in all)
 		{
-			int pp = _rbe.GetProgressPoints(pm);
+			int pp = _rbe.GetProgressPoints(pm, false);
 			int cc = _rbe.GetCompletionCount(pm);
 
 			// Entries with no progress are never reported.
@@ -2383,7 +2383,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 				RBEPointMethodEntry rpm = reported.Find(m => (m.PointMethodID == pm.PointMethodID));
 				if (rpm != null)
 				{
-					int rpp = reported_rbe.GetProgressPoints(rpm);
+					int rpp = reported_rbe.GetProgressPoints(rpm, false);
 					int rcc = reported_rbe.GetCompletionCount(rpm);
 
 					// detect changes

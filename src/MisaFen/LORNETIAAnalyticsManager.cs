@@ -156,6 +156,17 @@ namespace MisaFen
 		}
 
 		/// <summary>
+		/// The start of a store purchase, sent as "start_purchase" with the product and the count.
+		/// </summary>
+		public void TrackStartPurchase(string productId, int count, Dictionary<string, object> parameters)
+		{
+			Dictionary<string, object> all = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
+			all[ParamProductId] = productId ?? string.Empty;
+			all["count"] = count;
+			TrackEvent("start_purchase", all);
+		}
+
+		/// <summary>
 		/// The end of a store purchase, sent as "finish_purchase" with its result as "resultCode".
 		/// </summary>
 		public void TrackFinishPurchase(FinishPurchaseResult result, string transactionId, Dictionary<string, object> parameters)
