@@ -1,5 +1,4 @@
 using MisaFen;
-using LORNETIAUtils;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using LORNETIAActivityState;
-using LORNETIAUtils;
 using LORNETIASocialCommon;
 using MisaFen;
 using DG.Tweening;

@@ -1,5 +1,4 @@
 using MisaFen;
-using LORNETIAUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
