@@ -83,12 +83,13 @@ public class AbilityItem
 	}
 
 	/// <summary>
-	/// Trigger value index (1 to 6) of the ability's variant, between its min and max by growth.
+	/// Trigger value index (1 to 6) of the ability's variant, between its min and max by growth,
+	/// cut to a whole number: the trigger scripts read their values as int.
 	/// </summary>
-	public float GetTriggerVal(int index, TriggerScriptData tsd, float growth)
+	public int GetTriggerVal(int index, TriggerScriptData tsd, float growth)
 	{
 		TriggerScriptDataVariant variant = (tsd ?? Form.triggerScriptData).GetVariant(VariantNo);
-		return variant.TriggerVals[index - 1].GetInterpolatedParamsValue(growth);
+		return (int)variant.TriggerVals[index - 1].GetInterpolatedParamsValue(growth);
 	}
 
 	/// <summary>

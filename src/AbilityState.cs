@@ -396,6 +396,6 @@ public class AbilityState
 	public ScriptTriggerType GetScriptTriggerType()
 	{
 		// The consumable flag wins over passive.
-		return (!Item.isConsumable) ? (Item.isPassive ? ScriptTriggerType.Passive : ScriptTriggerType.Ability) : ScriptTriggerType.Consumable;
+		return (!Item.isConsumable) ? (Item.isPassive ? ScriptTriggerType.PassiveAbility : ScriptTriggerType.ActiveAbility) : ScriptTriggerType.Consumable;
 	}
 }

@@ -721,7 +721,7 @@ public class BattleHUDControllerATL : Singleton<BattleHUDControllerATL>
             { 
                 // Eliminated players are not fly targets; a tile without abilityBarTarget uses
                 // itself.
-                targets.Add(heroTile.abilityBarTarget ?? heroTile);
+                targets.Add((Component)heroTile.abilityBarTarget ?? heroTile);
             }
         }
 

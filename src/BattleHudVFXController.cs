@@ -67,7 +67,7 @@ public class BattleHudVFXController : Singleton<BattleHudVFXController> {
 		}
 	}
 
-	public void TriggerMatchEffect( GemMatch gemMatch, bool effectsOnly, PZGameBlock.DestroyType destroyType, GemMatch gemMatchOverride = null , bool noFlyFX = false)
+	public void TriggerMatchEffect( GemMatch gemMatch, bool effectsOnly = false, PZGameBlock.DestroyType destroyType = PZGameBlock.DestroyType.ColorMatch, GemMatch gemMatchOverride = null , bool noFlyFX = false)
 	{
 		TriggerMatchEffectFlow( gemMatch, effectsOnly, destroyType, gemMatchOverride, noFlyFX);
 	}

@@ -824,7 +824,7 @@ public class BoostController : Singleton<BoostController>
     /************************************
      * BATTLE BOOST STUFF
      ************************************/
-    public int ApplyMoveDamage(AbilityItem ability, PlayerState player, float damage, GemType gem_type, AbilityType move_type, bool _secondly)
+    public int ApplyMoveDamage(AbilityItem ability, PlayerState player, float damage, GemType gem_type = GemType.None, AbilityType move_type = AbilityType.None, bool _secondly = false)
     {
         // Consumable abilities skip all move boosts.
         if (ability.isConsumable)
@@ -906,7 +906,7 @@ public class BoostController : Singleton<BoostController>
         return GetWrestlerDamageBoostR15(player, BuffData.BuffEffectType.GemDestroy, count, _secondly, gem_type, gem_mod, GemType.None, AbilityType.None);
     }
 
-    public int ApplyModGemCount(PlayerState player, int count, bool _secondly, GemType gem_type, GemModifier gem_mod)
+    public int ApplyModGemCount(PlayerState player, int count, bool _secondly, GemType gem_type, GemModifier gem_mod = GemModifier.None)
     {
         return GetWrestlerDamageBoostR15(player, BuffData.BuffEffectType.Generate, count, _secondly, gem_type, gem_mod, GemType.None, AbilityType.None);
     }
@@ -1228,7 +1228,7 @@ public class BoostController : Singleton<BoostController>
             if (Math.Abs(rpsValue) > Mathf.Epsilon || calculatedDamage != null)
             {
                 BuffData classAdvantage = new BuffData();
-                classAdvantage.SetRPSBuffData(rpsValue);
+                classAdvantage.SetRPSBuffData(rpsValue, character.GetClassGemSpriteName());
                 if (IsBuffActive(classAdvantage, buff_type) && classAdvantage.IsActive(gem_type, gem_mod, move_color, move_type, _secondly))
                 {
                     if (percenatageResults != null)

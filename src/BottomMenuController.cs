@@ -217,14 +217,14 @@ public class BottomMenuController : Singleton<BottomMenuController>
         // object.
         chatScrollerController.OnLoadStatusChanged += SetLoadingSpinnerActive;
 
-        StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_Alliance, OnAllianceStackCountChanged);
+        StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_AllianceChat, OnAllianceStackCountChanged);
         StackCountManager.Instance.SubscribeToChanged(StackCountType.stack_GlobalChat, OnGlobalChatStackCountChanged);
         StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_Roster, OnRosterStackCountChanged);
         StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_Loot, OnLootStackCountChanged);
         StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_PVP, OnPVPStackCountChanged);
         StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_StoreOffer, OnStoreOfferStackCountChanged);
         StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_Battle, OnBattleStackCountChanged);
-        StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_Events, OnEventsStackCountChanged);            
+        StackCountManager.Instance.SubscribeToChanged(StackCountType.Stack_Missions, OnEventsStackCountChanged);            
         
         //Subscribe to OnScreenPostUpdateProcess
         if (UIManager.HasInstance)
@@ -269,14 +269,14 @@ public class BottomMenuController : Singleton<BottomMenuController>
         chatScrollerController.OnLoadStatusChanged -= SetLoadingSpinnerActive;
         if (StackCountManager.HasInstance)
         {
-            StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_Alliance, OnAllianceStackCountChanged);
+            StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_AllianceChat, OnAllianceStackCountChanged);
             StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.stack_GlobalChat, OnGlobalChatStackCountChanged);
             StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_Roster, OnRosterStackCountChanged);
             StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_Loot, OnLootStackCountChanged);
             StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_PVP, OnPVPStackCountChanged);
             StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_StoreOffer, OnStoreOfferStackCountChanged);
             StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_Battle, OnBattleStackCountChanged);
-            StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_Events, OnEventsStackCountChanged);
+            StackCountManager.Instance.UnsubscribeFromChanged(StackCountType.Stack_Missions, OnEventsStackCountChanged);
 			// The skin subscription is removed inside the StackCountManager check, so it stays
 			// attached when that manager is already gone at teardown.
 			NewSkinsStackManager.Instance.UnsubscribeFromNewSkinCountChanged(OnRosterStackCountChanged);

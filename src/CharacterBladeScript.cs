@@ -13,6 +13,8 @@ public class CharacterBladeScript : MonoBehaviour
 	public LORNETIATextMeshProUGUI NameText;
 	public LORNETIATextMeshProUGUI TalentText;
 	public LORNETIATextMeshProUGUI HealthText;
+	// Health bar and heal button of the superstar; the tutorial points at its heal button.
+	public HealthInfoGroup healthInfoGroup;
 
 	public WrestlerItem Wrestler { get; private set; }
 
@@ -36,6 +38,11 @@ public class CharacterBladeScript : MonoBehaviour
 		if (HealthText != null)
 		{
 			HealthText.text = wrestler == null ? string.Empty : wrestler.CalculateCurrentHP() + " / " + wrestler.HP;
+		}
+		if (healthInfoGroup != null)
+		{
+			healthInfoGroup.isOpponent = isOpponent;
+			healthInfoGroup.Populate(wrestler);
 		}
 	}
 }

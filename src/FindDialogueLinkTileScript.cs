@@ -298,7 +298,7 @@ public class FindDialogueLinkTileScript : MonoBehaviour
 						SimEventReadyGroup.SetActive(false);
 					}
 					LeagueData league = findDialogueFightCardLinkData.GetQuest().League;
-					PVEQuestData.QuestDifficulty difficulty = findDialogueFightCardLinkData.GetDifficulty();
+					int difficulty = findDialogueFightCardLinkData.GetDifficulty();
 					int questTotalCount;
 					int compQuestsCount;
 					// Fills both counts for this league and difficulty; the not-ready group shows

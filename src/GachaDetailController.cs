@@ -122,7 +122,8 @@ public class GachaDetailController : UIScreen
 		if (currency == null || GetHeld() < GetPrice(count))
 		{
 			string name = currency == null ? string.Empty : currency.CurrencyName;
-			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!NOT_ENOUGH_CURRENCY"), string.Format(LORNETIALocalization.Get("!!NEED_MORE_CURRENCY"), GetPrice(count) - GetHeld(), name));
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!GACHA_NOT_ENOUGH_CURRENCY").Replace("<currency>", name),
+				LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY").Replace("<currency>", name).Replace("<purpose>", LORNETIALocalization.Get("!!BUTTON_GACHA")));
 			return;
 		}
 		mOpening = true;
@@ -136,7 +137,7 @@ public class GachaDetailController : UIScreen
 		GachaManager manager = Singleton<GachaManager>.Instance;
 		if (!success || !manager.HasRewards())
 		{
-			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!ERROR"), LORNETIALocalization.Get("!!GACHA_OPEN_FAILED"));
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!SERVER_ERROR"), LORNETIALocalization.Get("!!WARNING_CONNECTIONERROR_DESC"));
 			return;
 		}
 		UIScreen.ScreenInfo info = new UIScreen.ScreenInfo();

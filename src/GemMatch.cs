@@ -208,7 +208,7 @@ public class GemMatch
 	/// <summary>
 	/// The damage that the match deals for the player; index -1 adds up every gem.
 	/// </summary>
-	public int CalculateDamage(PlayerState player, int index)
+	public int CalculateDamage(PlayerState player, int index = -1)
 	{
 		CalculatedNumberComposite damage = new CalculatedNumberComposite(CalculatedNumberType.GemMatch.ToString(), true);
 		if (index >= 0)

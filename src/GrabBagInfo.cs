@@ -88,7 +88,7 @@ public class GrabBagInfo
 							type = PoolItemType.Currency;
 							// Only the two named IDs in the plain Currency category get their own
 							// type; every other currency stays Currency and is grouped by item ID.
-							if (inventory.Currency.CurrencyCategory == CurrencyCategoryEnum.Currency)
+							if (inventory.Currency.CurrencyCategory == CurrencyCategoryEnum.NormalCurrency)
 							{
 								if (inventory.Currency.ID == "HardCurrency")
                                 {

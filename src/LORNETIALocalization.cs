@@ -11,6 +11,13 @@ public class LORNETIALocalization
 		return Language.Get(key);
 	}
 
+	// The text for key; defaultText when the language lacks it.
+	public static string Get(string key, string defaultText)
+	{
+		string text = Language.Get(key);
+		return text == key ? defaultText : text;
+	}
+
 	// 12345 gives "12,345"
 	public static string GetFormattedNumber(long number)
 	{

@@ -54,6 +54,11 @@ public class LeagueData : LoadableData
 	public bool IsFightCard { get { return QuestLine == QuestLineEnum.FightCard; } }
 
 	/// <summary>
+	/// A limited-time event league (the Event quest line of the events tab).
+	/// </summary>
+	public bool LimitedTimeLeague { get { return QuestLine == QuestLineEnum.Event; } }
+
+	/// <summary>
 	/// The quests of the first difficulty, in table order.
 	/// </summary>
 	public List<QuestData> Quests { get { return QuestsWithDifficulty[0]; } }

@@ -133,6 +133,20 @@ public class LeagueDataManager : DataManager<LeagueDataManager, LeagueData>
 		return quest == null ? 0 : quest.GetRecommendedTalentScore(rounded);
 	}
 
+	/// <summary>
+	/// The mean recommended talent of the league's quests at a difficulty; 0 without quests.
+	/// </summary>
+	public int GetAvarageLeaguePower(int difficulty, LeagueData league)
+	{
+		if (league == null || !league.HasDifficulty(difficulty))
+			return 0;
+		List<QuestData> quests = league.QuestsWithDifficulty[difficulty];
+		int total = 0;
+		foreach (QuestData quest in quests)
+			total += quest.GetRecommendedTalentScore(false);
+		return total / quests.Count;
+	}
+
 	public void LogLastSeenTime(LeagueData league)
 	{
 		league.LogLastSeenTime();

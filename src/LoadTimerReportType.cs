@@ -5,7 +5,8 @@ public enum LoadTestCharType
 
     Normal,
     Spine,
-    NewModel
+    NewModel,
+    OldModel
 }
 
 /// <summary>

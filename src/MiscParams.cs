@@ -73,7 +73,8 @@ public class MiscParams : DataManager<MiscParams, DummyData>
 	public static int TwoLootDropReq { get { return Int("TwoLootDropReq", 10); } }
 	public static int ThreeLootDropReq { get { return Int("ThreeLootDropReq", 15); } }
 	public static int[] LootBoxHealBonus { get { return IntList("LootBoxHealBonus", "1,2,3"); } }
-	public static int[] LootOpenCost { get { return IntList("LootOpenCost", "0,10,20"); } }
+	// The cost ("ID:Amount") of opening each post-match loot box, by slot.
+	public static ItemDataStrings[] LootOpenCost { get { return Array.ConvertAll(List("LootOpenCost", "HardCurrency:0,HardCurrency:10,HardCurrency:20"), s => new ItemDataStrings(new DummyData(), s)); } }
 	public static int QuestResultStarCount { get { return Int("QuestResultStarCount", 3); } }
 	public static int JaegerGearSlotCount { get { return Int("JaegerGearSlotCount", 4); } }
 	public static int JaegerLevelGraceProgressionCap { get { return Int("JaegerLevelGraceProgressionCap", 1); } }
@@ -126,5 +127,25 @@ public class MiscParams : DataManager<MiscParams, DummyData>
 		}
 		int index = Math.Max(0, Math.Min(comboCount, list.Length) - 1);
 		return TFUtils.GetFloatValue(list[index].Trim(), 1f);
+	}
+
+	/// <summary>
+	/// The store conversion that buys this currency with another (the upsell offered when the
+	/// player lacks it), or null when the store sells none.
+	/// </summary>
+	public StoreData GetUpsellForCurrency(string currencyId)
+	{
+		return DataManagerCore<StoreDataManager, StoreData>.Instance.GetDatabase().Find(d => d.CurrencyConvertTo == currencyId && !string.IsNullOrEmpty(d.CurrencyConvertFrom) && d.IsActive(TFUtils.ServerTimeUtc));
+	}
+
+	/// <summary>
+	/// Hard currency cost of reviving a team led by a fighter of this rarity that was already
+	/// revived resurrectCount times: the list ResurrectionCost{rarity} by revive count, its last
+	/// entry for later revives.
+	/// </summary>
+	public int GetResurrectionCost(int rarity, int resurrectCount)
+	{
+		int[] costs = IntList("ResurrectionCost" + rarity, "10,20,40");
+		return costs.Length == 0 ? 0 : costs[Math.Min(resurrectCount, costs.Length - 1)];
 	}
 }

@@ -619,7 +619,7 @@ public class PZGame : MonoBehaviour
 		WPGame.Instance.UpdateDropRate();
 	}
 	
-	public void DestroyBlock(PZGameBlock block, GemMatch match, CalculatedDamageAndHealingGroups damageGroup, PZGameBlock.BlockDestroyedCallback callback, PZGameBlock.DestroyType destroyType, float delay1, float delay2, bool silent, int matchIndex = -1, bool canMatchMultipleColors = false)
+	public void DestroyBlock(PZGameBlock block, GemMatch match, CalculatedDamageAndHealingGroups damageGroup, PZGameBlock.BlockDestroyedCallback callback = null, PZGameBlock.DestroyType destroyType = PZGameBlock.DestroyType.Ability, float delay1 = 0f, float delay2 = 0f, bool silent = false, int matchIndex = -1, bool canMatchMultipleColors = false)
 	{
 		StartCoroutine(DestroyBlockCoroutine(block, match, damageGroup, callback, destroyType, delay1, delay2, silent, matchIndex, canMatchMultipleColors));
 	}

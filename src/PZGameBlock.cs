@@ -280,6 +280,16 @@ public class PZGameBlock : MonoBehaviour
 		{
 			return;
 		}
+		CalculateDamage(player, t, multiplier, 0, modifier, result);
+	}
+
+	/* Function Overview:
+	 *		The damage of one gem of the colour for the player, with extraBoostPercent added to the
+	 *	player's own gem damage boosts (the AI weighs a boost before giving it); it is also added to
+	 *	result when one is given.
+	 */
+	public static float CalculateDamage(PlayerState player, GemType t, int multiplier, int extraBoostPercent, GemModifier modifier, CalculatedNumberComposite result)
+	{
 		CalculatedNumberComposite gem = new CalculatedNumberComposite(CalculatedNumberType.GemTotal.ToString(), true);
 		gem.Add(CalculatedNumberType.GemBaseAmount.ToString(), GetStat(player, t));
 		gem.Multiply(CalculatedNumberType.GemMultiplier.ToString(), multiplier);
@@ -287,9 +297,13 @@ public class PZGameBlock : MonoBehaviour
 		{
 			gem.Multiply(CalculatedNumberType.PowerGem.ToString(), 2f);
 		}
-		int boost = player.CalculateDamageBoostPercent(t, DamageBoostInfo.DamageType.Gem);
+		int boost = player.CalculateDamageBoostPercent(t, DamageBoostInfo.DamageType.Gem) + extraBoostPercent;
 		gem.Multiply(CalculatedNumberType.GemDamageBoostPercent.ToString(), 1f + boost / 100f);
-		result.Apply(gem);
+		if (result != null)
+		{
+			result.Apply(gem);
+		}
+		return gem.GetFinalValue();
 	}
 
 	/* Function Overview:
@@ -328,7 +342,7 @@ public class PZGameBlock : MonoBehaviour
 		return best;
 	}
 
-	public float CalculateDamage(PlayerState player, GemMatch match)
+	public int CalculateDamage(PlayerState player, GemMatch match)
 	{
 		CalculatedNumberComposite result = new CalculatedNumberComposite(CalculatedNumberType.GemGroup.ToString(), true);
 		if (match != null && match.GetMatchIndex(this) >= 0)

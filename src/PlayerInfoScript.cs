@@ -81,11 +81,12 @@ public class PlayerInfoScript : Singleton<PlayerInfoScript>
 	}
 
 	/// <summary>
-	/// Tutorial progress is kept in the player record, so this is the same save.
+	/// Tutorial progress is kept in the player record, so this is the same save; the callback
+	/// runs when the server has answered.
 	/// </summary>
-	public void SaveWPForTutorialBlockComplete(MessageCallback callback = null)
+	public void SaveWPForTutorialBlockComplete(System.Action callback = null)
 	{
-		SaveWP(callback);
+		SaveWP(callback == null ? null : new MessageCallback((bool success, Dictionary<string, object> dict) => callback()));
 	}
 
 	public int GetInventoryCount(string itemID)

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using MisaFen;
 using TMPro;
 
@@ -14,6 +15,7 @@ public class PopupFrameController : MonoBehaviour
 	public const string PREFAB_NAME = "frontEnd_popup_frame";
 
 	public LORNETIATextMeshProUGUI TitleText;
+	public Button buttonClose;
 	// Where the content goes; the frame itself when unset.
 	public GameObject contentAttach;
 	public UITweenController showPopupTween;
@@ -42,6 +44,10 @@ public class PopupFrameController : MonoBehaviour
 		if (frame.showPopupTween == null)
 		{
 			frame.showPopupTween = go.AddComponent<UITweenController>();
+		}
+		if (frame.buttonClose != null)
+		{
+			frame.buttonClose.onClick.AddListener(frame.OnClickClose);
 		}
 		frame.contentRoot = contentRoot;
 		if (contentRoot != null)

@@ -52,7 +52,7 @@ public class PostMatchRewardScrollerTile : MonoBehaviour
         Int32.TryParse(text, out int count);
         ItemTileScript tile = ItemTileScript.CreateItemTile(spawnPoint.transform);
         // XP shows its count at the right edge with a "+" prefix and its own colors.
-        var overrideLayout = isXP ? ItemNumberOrientation.RightEdge : ItemNumberOrientation.Below;
+        var overrideLayout = isXP ? ItemNumberOrientation.OnRight : ItemNumberOrientation.Below;
         if (isXP)
         {
             tile.OverrideImageColorAndMaterial(colorXP, materialXP);

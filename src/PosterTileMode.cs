@@ -9,5 +9,6 @@ public enum PosterTileMode {
 	PostMatch,
 	MoveUpgrade,
 	RecruitFromGachaList,
-    PosterReveal
+    PosterReveal,
+    CompleteTierInfo
 }

@@ -199,6 +199,39 @@ public class QuestData : LoadableData
 		return Waves.Exists(w => w.Loadouts.Exists(l => l.AILevel <= 0));
 	}
 
+	/// <summary>
+	/// The team the player would enter the quest with: the strongest superstars that are not hurt.
+	/// </summary>
+	public List<WrestlerItem> GetWrestlerListForEnterQuest()
+	{
+		return PreMatchController.BuildDefaultTeam(PlayerTeamSize);
+	}
+
+	/// <summary>
+	/// Whether the team can enter: it has a superstar, and each slot requirement is met by one of
+	/// them (every part: a number at most their rarity, else their gem class, ID, group or era).
+	/// </summary>
+	public bool CanFightThisMatch(WrestlerItem[] wrestlers)
+	{
+		if (wrestlers == null || wrestlers.Length == 0)
+			return false;
+		for (int slot = 0; slot < QuestRequirements.Length; slot++)
+		{
+			string[] parts = GetQuestRequirements(slot);
+			if (parts.Length > 0 && !Array.Exists(wrestlers, w => Array.TrueForAll(parts, p => MeetsRequirementPart(w, p))))
+				return false;
+		}
+		return true;
+	}
+
+	private static bool MeetsRequirementPart(WrestlerItem wrestler, string part)
+	{
+		int rarity;
+		if (int.TryParse(part, out rarity))
+			return wrestler.Form.Rarity >= rarity;
+		return part == wrestler.GetMainGemType().ToString() || part == wrestler.Form.ID || part == wrestler.Form.GroupID || part == wrestler.Form.EraID;
+	}
+
 	public int GetOpponentWrestlerCount(int wave)
 	{
 		return wave >= 0 && wave < Waves.Count ? Waves[wave].LoadoutCount : 1;

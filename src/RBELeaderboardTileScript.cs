@@ -52,7 +52,7 @@ public class RBELeaderboardTileScript : MonoBehaviour
 
 		primaryNameText.color = myself ? Color.white : highlightTextColor;
 
-		if( mEvent.EventType == RBEEventType.Global )
+		if( mEvent.EventType == RBEEventType.Individual )
 		{
 
 			// A user name equal to the user ID is shown as the default player name.

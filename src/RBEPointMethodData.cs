@@ -14,6 +14,8 @@ public class RBEPointMethodData : LoadableData
 	public int CompletionCount { get; private set; }
 	public int Score { get; private set; }
 	public string PointTypeDescription { get; private set; }
+	// What the mission tile asks for (the tutorial finds a tile by it); the action when not set.
+	public string CompletionCondition { get; private set; }
 
 	public override void Populate(Dictionary<string, object> dict)
 	{
@@ -23,5 +25,6 @@ public class RBEPointMethodData : LoadableData
 		CompletionCount = Math.Max(1, TFUtils.LoadInt(dict, "CompletionCount", 1));
 		Score = TFUtils.LoadInt(dict, "Score", 0);
 		PointTypeDescription = TFUtils.LoadString(dict, "PointTypeDescription", string.Empty);
+		CompletionCondition = TFUtils.LoadString(dict, "CompletionCondition", CompletionType1);
 	}
 }

@@ -56,7 +56,7 @@ public class RosterSuperstarGearCraftTileScript : MonoBehaviour
 
             // Only a short stock makes the tile tappable to explore the gear.
             if (_stock < Gear.CurrencyAmount) {
-                tile.Populate(gearAsReward, ItemNumberOrientation.None, -1, callback: ExploreGear);
+                tile.Populate(gearAsReward, ItemNumberOrientation.None, -1, onClick: ExploreGear);
             }
             else {
                 tile.Populate(gearAsReward, ItemNumberOrientation.None, -1);

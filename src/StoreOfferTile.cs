@@ -239,7 +239,7 @@ public class StoreOfferTile : StoreTile {
                     if (grabBagInfo.data != null && grabBagInfo.data.IsClaimable())
                     {
                         NewStack.SetActive(true);
-                        spawner.SetCount();
+                        spawner.SetCount(1);
                     }
                     else
                     {

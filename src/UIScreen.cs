@@ -715,6 +715,11 @@ public abstract class UIScreen : MonoBehaviour
 			}
 		}
 
+		public void Add<T>(string key, T obj)
+		{
+			Add(key, (object)obj);
+		}
+
 		public void Replace(string key, object obj)
 		{
 			if (dict.ContainsKey(key))
@@ -744,9 +749,9 @@ public abstract class UIScreen : MonoBehaviour
 			return dict.ContainsKey(key);
 		}
 	
-		public T TryGet<T>(string key)
+		public T TryGet<T>(string key, T defaultValue = default(T))
 		{
-			return Get<T>(key, false);
+			return dict.ContainsKey(key) ? Get<T>(key, false) : defaultValue;
 		}
 		
 		public T Get<T>(string key)

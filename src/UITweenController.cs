@@ -41,7 +41,8 @@ public class UITweenController : MonoBehaviour
 		return length;
 	}
 
-	public void Play()
+	// The stand-in tweeners make no sound, so playSounds has nothing to turn off.
+	public void Play(bool playSounds = true)
 	{
 		if (Tweens == null)
 		{
@@ -63,7 +64,7 @@ public class UITweenController : MonoBehaviour
 	}
 
 	// The callback is called once when the group has finished.
-	public void PlayWithCallback(EventDelegate.Callback callback, bool oneShot = true)
+	public void PlayWithCallback(EventDelegate.Callback callback, bool showVfx = true)
 	{
 		if (callback != null)
 		{

@@ -143,6 +143,11 @@ public static class UnityExtensions
 		t.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
 	}
 
+	public static void SetAlpha(this CanvasGroup group, float alpha)
+	{
+		group.alpha = Mathf.Clamp01(alpha);
+	}
+
 	/// <summary>
 	/// Seconds since 1970-01-01 UTC; a local time is taken to UTC first.
 	/// </summary>

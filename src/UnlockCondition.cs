@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using MisaFen;
 
 /// <summary>
 /// Holds a comma-separated list of "param:value" requirements, plus an optional bare group ID, and

@@ -1578,7 +1578,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 					key = "buff_value_absolute_" + nBuffCount.ToString();
 					Dict[key] = buff.Value;
 				}
-				else if (buff.ParamType == BuffData.BuffParamType.Relative)
+				else if (buff.ParamType == BuffData.BuffParamType.Percent)
 				{
 					//Buff value is a percentage of modified
 					key = "buff_value_percentage_" + nBuffCount.ToString();
@@ -2252,7 +2252,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 		}
 	}
 
-	public void TrackProposal_Cash(StoreData storeData, ProposalContext context, ProposalActionType action, int order, string taglineText, string bodyText, string featuredItem, string analyticsTransactionId=null)
+	public void TrackProposal_Cash(StoreData storeData, ProposalContext context, ProposalActionType action, int order, string taglineText=null, string bodyText=null, string featuredItem=null, string analyticsTransactionId=null)
 	{
 		if (storeData != null)
 		{
@@ -2283,7 +2283,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 		}
 	}
 
-	public void TrackProposal_Gold(StoreData storeData, ProposalContext context, ProposalActionType action, int order, string taglineText, string bodyText, string featuredItem, string analyticsTransactionId=null)
+	public void TrackProposal_Gold(StoreData storeData, ProposalContext context, ProposalActionType action, int order, string taglineText=null, string bodyText=null, string featuredItem=null, string analyticsTransactionId=null)
 	{
 		if (storeData != null)
 		{

@@ -180,7 +180,7 @@ public partial class WPGame : Singleton<WPGame>
 	/// boosting it to 120 adds a bonus of 20. Rainbow gems are never boosted. The method returns
 	/// true only when the summed bonus is positive.
 	/// </summary>
-	public bool UpdateDropRate(bool _initial)
+	public bool UpdateDropRate(bool _initial = false)
 	{
 		foreach (GemType gemType in Enum.GetValues(typeof(GemType)))
 		{

@@ -54,7 +54,7 @@ public partial class WPGame : Singleton<WPGame>
 	public bool isInHealthCountdown;
 	public bool matchOverPauseLock;
 	public bool disableUserInput;
-	public bool tutorialPause;
+	public static bool tutorialPause;
 	public int abilityUsedCount;
 	public int totalTurnCount;
 	public int humanOpponentTurnCount;

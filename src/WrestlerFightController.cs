@@ -264,7 +264,7 @@ public class WrestlerFightController : Singleton<WrestlerFightController> {
 		info.animator.SetTrigger(info.trigger_name);
 	}
 
-	public void PlayAnim(Animator anim, string triggerName, float var) {
+	public void PlayAnim(Animator anim, string triggerName, float var = 0f) {
 		if(anim == null) {
 			return;
 		}
@@ -669,7 +669,7 @@ public class WrestlerFightController : Singleton<WrestlerFightController> {
 	public void PlayHitReaction(PlayerState _damagedCharacter, int _hr_variation = 1) {
 		var model = Singleton<WrestlerFightController>.Instance.GetWrestlerModel(_damagedCharacter);
 		//dont play hit reaction if the character is defeat or resist
-		if(model == null || model.deathState != WrestlerModel.DeathResistance.NONE) {
+		if(model == null || model.deathState != WrestlerModel.DeathState.none) {
 			return;
 		}
 

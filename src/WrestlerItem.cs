@@ -152,6 +152,47 @@ public class WrestlerItem
 	}
 
 	/// <summary>
+	/// A bot of an AI against AI match. A setting without abilities or trainers of its own takes
+	/// the given ones (those of an earlier wrestler); ability IDs name active or passive abilities.
+	/// </summary>
+	public WrestlerItem(AIvsAISettings.WrestlerSetting setting, string[] abilities, string[] trainers)
+		: this(setting.wrestlerId, setting.level)
+	{
+		IsBot = true;
+		AILevel = setting.aiLevel;
+		string[] abilityIds = setting.abilities != null && setting.abilities.Length > 0 ? setting.abilities : abilities;
+		if (abilityIds != null && abilityIds.Length > 0)
+		{
+			List<AbilityItem> moves = new List<AbilityItem>();
+			List<AbilityItem> passives = new List<AbilityItem>();
+			foreach (string id in abilityIds)
+			{
+				AbilityData ability = DataManagerCore<AbilityDataManager, AbilityData>.Instance.GetData(id, true);
+				if (ability != null)
+				{
+					moves.Add(new AbilityItem(ability, false, false));
+					continue;
+				}
+				PassiveAbilityData passive = DataManagerCore<PassiveAbilityDataManager, PassiveAbilityData>.Instance.GetData(id, true);
+				if (passive != null)
+				{
+					passives.Add(new AbilityItem(passive, true, false));
+				}
+			}
+			AbilitySet = moves.ToArray();
+			PassiveAbilitySet = passives.ToArray();
+		}
+		string[] trainerIds = setting.trainers != null && setting.trainers.Length > 0 ? setting.trainers : trainers;
+		if (trainerIds != null)
+		{
+			foreach (string id in trainerIds)
+			{
+				Trainers.Add(new Trainer(id, 1, false, false));
+			}
+		}
+	}
+
+	/// <summary>
 	/// Takes what the server sends of the wrestler; missing keys keep their values.
 	/// </summary>
 	public void Load(Dictionary<string, object> dict)

@@ -133,6 +133,14 @@ namespace MisaFen
 			return DatabaseArray;
 		}
 
+		/// <summary>
+		/// The first row in file order that matches; null when none does.
+		/// </summary>
+		public T Find(Predicate<T> match)
+		{
+			return DatabaseArray.Find(match);
+		}
+
 		public int GetDataCount()
 		{
 			return DatabaseArray.Count;

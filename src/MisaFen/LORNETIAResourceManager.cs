@@ -156,9 +156,13 @@ namespace MisaFen
 			}
 		}
 
-		public void LoadOnDemandLooseTextureToImage(string path, Image image, Action<UnityEngine.Object> onLoaded = null, Action<float> onProgress = null, bool setNativeSize = false, bool hideWhileLoading = true, Action onDone = null, float scale = 0.25f, bool loadOnSmallerScale = false)
+		/// <summary>
+		/// The message gives the load's id, with which StopLoadResourceCoroutine stops it, and the
+		/// texture once it is there; null when there is no image or path.
+		/// </summary>
+		public LORNETIAResourceTextureMessage LoadOnDemandLooseTextureToImage(string path, Image image, Action<UnityEngine.Object> onLoaded = null, Action<float> onProgress = null, bool setNativeSize = false, bool hideWhileLoading = true, Action onDone = null, float scale = 0.25f, bool loadOnSmallerScale = false)
 		{
-			StartImageLoad(path, image, setNativeSize, hideWhileLoading, (texture) =>
+			return StartImageLoad(path, image, setNativeSize, hideWhileLoading, (texture) =>
 			{
 				if (onProgress != null)
 				{
@@ -198,24 +202,29 @@ namespace MisaFen
 			});
 		}
 
-		void StartImageLoad(string path, Image image, bool setNativeSize, bool hideWhileLoading, Action<Texture2D> done)
+		LORNETIAResourceTextureMessage StartImageLoad(string path, Image image, bool setNativeSize, bool hideWhileLoading, Action<Texture2D> done)
 		{
 			if (image == null || string.IsNullOrEmpty(path))
 			{
-				return;
+				return null;
 			}
 			mImageLoads[image] = path;
 			if (hideWhileLoading)
 			{
 				image.enabled = false;
 			}
-			StartCoroutine(ImageLoadRoutine(path, image, setNativeSize, done));
+			LORNETIAResourceTextureMessage message = new LORNETIAResourceTextureMessage(path, image, mNextLoadId++);
+			mLoads[message.LoadId] = StartCoroutine(ImageLoadRoutine(message, setNativeSize, done));
+			return message;
 		}
 
-		IEnumerator ImageLoadRoutine(string path, Image image, bool setNativeSize, Action<Texture2D> done)
+		IEnumerator ImageLoadRoutine(LORNETIAResourceTextureMessage message, bool setNativeSize, Action<Texture2D> done)
 		{
+			string path = message.Path;
+			Image image = message.Image;
 			ResourceRequest request = Resources.LoadAsync<Texture2D>(path);
 			yield return request;
+			mLoads.Remove(message.LoadId);
 			string pending;
 			// A later load into the same image, or RemoveOdlLoadingIcon, replaces this one.
 			if (image == null || !mImageLoads.TryGetValue(image, out pending) || pending != path)
@@ -224,6 +233,7 @@ namespace MisaFen
 			}
 			mImageLoads.Remove(image);
 			Texture2D texture = request.asset as Texture2D;
+			message.Texture = texture;
 			if (texture != null)
 			{
 				image.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));

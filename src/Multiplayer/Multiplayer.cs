@@ -67,6 +67,33 @@ namespace Multiplayer
 			return Op(7000, callback, "wrestler_id", wrestlerId, "xp", xpKeyToCount);
 		}
 
+		/// <summary>
+		/// Activates the wrestler (a row at its group's base rarity) with its group's shards.
+		/// </summary>
+		public static TFServerOp ActivateWrestler(Session session, string wrestlerId, MessageCallback callback)
+		{
+			return Op(7013, callback, "wrestler_id", wrestlerId);
+		}
+
+		/// <summary>
+		/// Recruits the wrestler of the poster, using up one poster.
+		/// </summary>
+		public static TFServerOp RecruitWrestler(Session session, string posterId, MessageCallback callback)
+		{
+			return Op(7007, callback, "poster_id", posterId);
+		}
+
+		public const int PROMOTE_WRESTLER = 7014;
+
+		/// <summary>
+		/// Promotes the owned wrestler to its group's next rarity with the group's shards; the
+		/// answer removes the wrestler and adds its promoted row.
+		/// </summary>
+		public static TFServerOp PromoteWrestler(Session session, string wrestlerId, MessageCallback callback)
+		{
+			return Op(PROMOTE_WRESTLER, callback, "wrestler_id", wrestlerId);
+		}
+
 		public static TFServerOp HealWrestler(Session session, string wrestlerId, MessageCallback callback)
 		{
 			return Op(7006, callback, "wrestler_id", wrestlerId, "max", false);
@@ -224,6 +251,14 @@ namespace Multiplayer
 		public static TFServerOp SetAllianceHeadline(Session session, string allianceId, string headline, MessageCallback callback)
 		{
 			return Op(TFServerOps.eMessages.SYNDICATE_OP_SET_HEADLINE_RESPONSE, callback, "alliance_id", allianceId, "headline", headline);
+		}
+
+		/// <summary>
+		/// The player's faction ("alliance") and its "members"; ICMultiplayer stores them.
+		/// </summary>
+		public static TFServerOp GetAllianceData(Session session, MessageCallback callback)
+		{
+			return Op(ICMultiplayer.ALLIANCE_DATA, callback);
 		}
 
 		public static TFServerOp SyndicatePurchaseLogo(Session session, string logoId, MessageCallback callback)

@@ -16,6 +16,7 @@ namespace GameServer
 		const int NAME_TAKEN = -60;
 		const int NOT_ENOUGH = -30;
 		const int UNKNOWN_ITEM = -31;
+		const int ALREADY_OWNED = -32;
 
 		// The helps that a heal request needs.
 		const int HEAL_HELPS = 3;
@@ -166,6 +167,27 @@ namespace GameServer
 					messages.Add(Message(op, OK));
 					messages.Add(Message(4000, OK, help));
 					break;
+				case 7007:
+				case 7013:
+					int added = AddWrestler(p, op, args, messages);
+					if (added != OK)
+					{
+						messages.Add(Message(op, added));
+						break;
+					}
+					Save();
+					break;
+				case 7014:
+					int promoted = PromoteWrestler(p, Convert.ToString(args["wrestler_id"]), messages);
+					messages.Insert(0, Message(op, promoted));
+					if (promoted == OK)
+					{
+						Save();
+					}
+					break;
+				case 200:
+					messages.Add(Message(op, OK, Alliance(p)));
+					break;
 				default:
 					messages.Add(Message(op, UNKNOWN_MESSAGE));
 					break;
@@ -197,6 +219,168 @@ namespace GameServer
 			inventory[(string)from] = have - packs * countFrom;
 			inventory[(string)to] = (inventory.ContainsKey((string)to) ? Convert.ToInt32(inventory[(string)to]) : 0) + packs * countTo;
 			return OK;
+		}
+
+		/// <summary>
+		/// Gives the player a wrestler of a group it has none of: 7013 activates the wrestler_id row
+		/// for its UnlockShardCost of the group's shards, 7007 recruits the wrestler of the poster_id
+		/// row of db_Poster.json for one of that poster. Answers the new counts (9000) and the
+		/// wrestler (op).
+		/// </summary>
+		static int AddWrestler(Dictionary<string, object> player, int op, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> row;
+			string payId;
+			int price;
+			if (op == 7007)
+			{
+				Dictionary<string, object> poster = Row("db_Poster.json", "PosterID", Convert.ToString(args["poster_id"]));
+				row = poster == null ? null : Row("db_Wrestlers.json", "ID", Convert.ToString(poster["WrestlerToUnlock"]));
+				payId = poster == null ? null : Convert.ToString(poster["PosterID"]);
+				price = 1;
+			}
+			else
+			{
+				row = Row("db_Wrestlers.json", "ID", Convert.ToString(args["wrestler_id"]));
+				payId = row == null ? null : Text(row, "Shard", "Shard_" + GroupOf(row));
+				price = row == null ? 0 : Number(row, "UnlockShardCost", 0);
+			}
+			if (row == null)
+			{
+				return UNKNOWN_ITEM;
+			}
+			List<object> wrestlers = (List<object>)player["wrestlers"];
+			if (wrestlers.Exists(w => GroupOf(Row("db_Wrestlers.json", "ID", Convert.ToString(((Dictionary<string, object>)w)["ID"]))) == GroupOf(row)))
+			{
+				return ALREADY_OWNED;
+			}
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			if (!Pay(inventory, payId, price))
+			{
+				return NOT_ENOUGH;
+			}
+			Dictionary<string, object> wrestler = new Dictionary<string, object>();
+			wrestler["ID"] = row["ID"];
+			wrestler["Level"] = 1;
+			wrestler["XP"] = 0;
+			wrestler["StartedRarity"] = Number(row, "Rarity", 1);
+			wrestlers.Add(wrestler);
+			messages.Add(Message(9000, OK, Counts(inventory, payId)));
+			messages.Add(Message(op, OK, wrestler));
+			return OK;
+		}
+
+		/// <summary>
+		/// Turns the owned wrestler into its group's row of the next rarity, for its
+		/// PromotionShardCost of the group's shards, keeping its progress. Answers the new counts
+		/// (9000), the removal of the old row (7003) and the promoted wrestler (7002).
+		/// </summary>
+		static int PromoteWrestler(Dictionary<string, object> player, string wrestlerId, List<object> messages)
+		{
+			Dictionary<string, object> wrestler = ((List<object>)player["wrestlers"]).Find(w => Convert.ToString(((Dictionary<string, object>)w)["ID"]) == wrestlerId) as Dictionary<string, object>;
+			Dictionary<string, object> row = Row("db_Wrestlers.json", "ID", wrestlerId);
+			if (wrestler == null || row == null)
+			{
+				return UNKNOWN_ITEM;
+			}
+			int rarity = Number(row, "Rarity", 1);
+			Dictionary<string, object> next = Blueprint("db_Wrestlers.json").Find(r => GroupOf((Dictionary<string, object>)r) == GroupOf(row) && Number((Dictionary<string, object>)r, "Rarity", 1) == rarity + 1) as Dictionary<string, object>;
+			if (next == null)
+			{
+				return UNKNOWN_ITEM;
+			}
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			string shardId = Text(row, "Shard", "Shard_" + GroupOf(row));
+			if (!Pay(inventory, shardId, Number(row, "PromotionShardCost", 0)))
+			{
+				return NOT_ENOUGH;
+			}
+			if (!wrestler.ContainsKey("StartedRarity"))
+			{
+				wrestler["StartedRarity"] = rarity;
+			}
+			wrestler["ID"] = next["ID"];
+			Dictionary<string, object> removed = new Dictionary<string, object>();
+			removed["ID"] = wrestlerId;
+			messages.Add(Message(9000, OK, Counts(inventory, shardId)));
+			messages.Add(Message(7003, OK, removed));
+			messages.Add(Message(7002, OK, new List<object> { wrestler }));
+			return OK;
+		}
+
+		/// <summary>
+		/// The player's faction ("alliance", kept in its record) and its "members": each player
+		/// whose record names the same alliance_id. Empty for a player without a faction.
+		/// </summary>
+		static Dictionary<string, object> Alliance(Dictionary<string, object> player)
+		{
+			Dictionary<string, object> answer = new Dictionary<string, object>();
+			object alliance;
+			if (!player.TryGetValue("alliance", out alliance) || alliance == null)
+			{
+				return answer;
+			}
+			object id = ((Dictionary<string, object>)alliance)["alliance_id"];
+			List<object> members = new List<object>();
+			foreach (KeyValuePair<string, object> pair in Players)
+			{
+				object other;
+				if (((Dictionary<string, object>)pair.Value).TryGetValue("alliance", out other) && other != null && Equals(((Dictionary<string, object>)other)["alliance_id"], id))
+				{
+					Dictionary<string, object> member = new Dictionary<string, object>();
+					member["user_id"] = pair.Key;
+					member["name"] = PlayerData(pair.Value)["MultiplayerPlayerName"];
+					members.Add(member);
+				}
+			}
+			answer["alliance"] = alliance;
+			answer["members"] = members;
+			return answer;
+		}
+
+		/// <summary>
+		/// Takes price of the item from the inventory; false, and nothing taken, when it holds less.
+		/// </summary>
+		static bool Pay(Dictionary<string, object> inventory, string itemId, int price)
+		{
+			int have = inventory.ContainsKey(itemId) ? Convert.ToInt32(inventory[itemId]) : 0;
+			if (have < price)
+			{
+				return false;
+			}
+			inventory[itemId] = have - price;
+			return true;
+		}
+
+		// {itemId: count}, as a partial inventory answer gives it.
+		static Dictionary<string, object> Counts(Dictionary<string, object> inventory, string itemId)
+		{
+			Dictionary<string, object> counts = new Dictionary<string, object>();
+			counts[itemId] = inventory[itemId];
+			return counts;
+		}
+
+		static Dictionary<string, object> Row(string fileName, string key, string id)
+		{
+			return Blueprint(fileName).Find(r => Convert.ToString(((Dictionary<string, object>)r)[key]) == id) as Dictionary<string, object>;
+		}
+
+		// The superstar group of a wrestler row: its GroupID, else its ID.
+		static string GroupOf(Dictionary<string, object> row)
+		{
+			return row == null ? null : Text(row, "GroupID", Convert.ToString(row["ID"]));
+		}
+
+		static string Text(Dictionary<string, object> row, string key, string fallback)
+		{
+			object value;
+			return row.TryGetValue(key, out value) && value != null ? Convert.ToString(value) : fallback;
+		}
+
+		static int Number(Dictionary<string, object> row, string key, int fallback)
+		{
+			object value;
+			return row.TryGetValue(key, out value) && value != null ? Convert.ToInt32(value) : fallback;
 		}
 
 		/// <summary>

@@ -238,7 +238,7 @@ namespace LORNETIA.Ability.TriggerScript
     /// one match and scoring that match once. A negative gemCount draws until the list is empty.
     /// Because the draws are random, repeated calls can return different scores.
     /// </summary>
-    protected static int CalcPriorityForDestroyGems(PlayerState player, int gemCount, GemType gemType)
+    protected static int CalcPriorityForDestroyGems(PlayerState player, int gemCount, GemType gemType = GemType.None)
     {
       PZGameBoard instance = PZGameBoard.Instance;
       List<PZGameGridCell> list = new List<PZGameGridCell>();
@@ -321,7 +321,7 @@ namespace LORNETIA.Ability.TriggerScript
     /// not about to change, and do not already carry it for the owner. At most 5 cells are sampled.
     /// Their average score is then added to the best possible match's score.
     /// </summary>
-    protected static int CalcPriorityForModifyGems(AbilityState abilityState, int gemCount, GemModifier gemModifier, object param1, object param2, GemType gemType, GemModifier gemmodifier)
+    protected static int CalcPriorityForModifyGems(AbilityState abilityState, int gemCount, GemModifier gemModifier, object param1, object param2, GemType gemType = GemType.None, GemModifier gemmodifier = GemModifier.None)
     {
       PlayerState ownerPlayer = abilityState.OwnerPlayer;
       PlayerState currentTarget = WPGame.Instance.GetCurrentTarget(abilityState);

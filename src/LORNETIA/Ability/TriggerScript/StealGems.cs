@@ -63,7 +63,7 @@ namespace LORNETIA.Ability.TriggerScript
 
 			// With Choose, the list is sorted so the loop below takes from the front. With Random,
 			// each pick is a random index. Any other rule also takes from the front but unsorted.
-			if (gemSelectionRule == GemSelectionType.Choose)
+			if (gemSelectionRule == GemSelectionType.Manual)
 				items.Sort(CompareSortItems);
 
 			// A negative count means "take every candidate". The loop also stops early when
@@ -101,7 +101,7 @@ namespace LORNETIA.Ability.TriggerScript
 			}
 			if (selectionType != GemSelectionType.Random)
 			{
-				if (selectionType == GemSelectionType.Choose)
+				if (selectionType == GemSelectionType.Manual)
 				{
 					string value = (string)values["AbilityName"];
 					string value2 = (string)values["Instructions"];

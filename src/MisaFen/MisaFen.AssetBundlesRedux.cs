@@ -1,0 +1,3 @@
+// The MisaFen.AssetBundlesRedux namespace that BattleSuperstarInfoPopupController names. None of
+// its types is used yet, so it is declared empty for its using directive to resolve.
+namespace MisaFen.AssetBundlesRedux { }
