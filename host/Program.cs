@@ -44,13 +44,11 @@ public static class Program
 		return 0;
 	}
 
-	// Each scene is made of the prefabs named Scenes/<scene>/<object> in data/prefabs.txt, in the
-	// order of the table; the first is the one that the program starts with.
+	// Each scene is made of the prefabs named Scenes/<scene>/<object> in the prefab table
+	// (data/prefabs.txt, then data/prefabs/*.txt); the first is the one that the program starts with.
 	static string FillSceneTable()
 	{
-		string table = Path.Combine(Application.dataPath, "prefabs.txt");
-		List<string> paths = (File.Exists(table) ? File.ReadAllLines(table) : new string[0])
-			.Where(l => l.StartsWith("Scenes/") && l.Contains("=")).Select(l => l.Split('=')[0].Trim()).ToList();
+		List<string> paths = Resources.PrefabPaths().Where(p => p.StartsWith("Scenes/")).ToList();
 		foreach (string scene in paths.Select(p => p.Split('/')[1]).Distinct())
 		{
 			string prefix = "Scenes/" + scene + "/";

@@ -389,6 +389,7 @@ public class QuestDataManager_1 : QuestDataManagerBase<QuestDataManager_1>
         : base() 
     {
         this.DifficultyType = 1;
+        this.AddDependency(DataManagerCore<QuestLoadoutDataManager_1, QuestLoadoutData>.Instance);
     }
 
     protected override string BuildFilePath()
@@ -403,6 +404,7 @@ public class QuestDataManager_2 : QuestDataManagerBase<QuestDataManager_2>
         : base() 
     {
         this.DifficultyType = 2;
+        this.AddDependency(DataManagerCore<QuestLoadoutDataManager_2, QuestLoadoutData>.Instance);
     }
 
     protected override string BuildFilePath()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using MisaFen;
 
@@ -36,9 +38,21 @@ public class UIManager : Singleton<UIManager>
 	protected override void Awake()
 	{
 		base.Awake();
-		UIPrefabs.Initialize(new string[] { PREFAB_LIST });
+		UIPrefabs.Initialize(PrefabLists());
 		UIPrefabs.UpdatePathsByGates();
 		InitDone = true;
+	}
+
+	// The screen lists: UIPrefabs.json, then those in the UIPrefabs folder beside it.
+	static string[] PrefabLists()
+	{
+		List<string> lists = new List<string> { PREFAB_LIST };
+		string folder = Path.Combine(Application.streamingAssetsPath, "UIPrefabs");
+		if (Directory.Exists(folder))
+		{
+			lists.AddRange(Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal).Select(f => "UIPrefabs/" + Path.GetFileName(f)));
+		}
+		return lists.ToArray();
 	}
 
 	public bool FactionWars_r14_Active { get { return IsGateActive("FactionWars_r14"); } }

@@ -88,11 +88,15 @@ namespace MisaFen
 			LoadScene(Scene.Battle);
 		}
 
+		// The loading scene comes first: its LoadingScreenController reads the current scene from
+		// here and loads it.
 		void LoadScene(Scene scene)
 		{
 			mPreviousScene = mCurrentScene;
 			mCurrentScene = scene;
-			LORNETIASingleton<LORNETIASceneManager>.Instance.LoadLevel(GetNameFromScene(scene));
+			LORNETIASingleton<LORNETIASceneManager>.Instance.LoadLevel(LoadingSceneName);
 		}
+
+		public const string LoadingSceneName = "Loading";
 	}
 }

@@ -8,8 +8,14 @@ using UnityEngine;
 
 namespace GameServer
 {
-	public static class GameServer
+	public static partial class GameServer
 	{
+		// The answers that the server's other files give, by message id: each takes the player, the
+		// message's arguments and the list of messages to answer with. Those files fill it from a
+		// module initializer.
+		static readonly Dictionary<int, Action<Dictionary<string, object>, Dictionary<string, object>, List<object>>> handlers =
+			new Dictionary<int, Action<Dictionary<string, object>, Dictionary<string, object>, List<object>>>();
+
 		const int OK = 0;
 		const int UNKNOWN_MESSAGE = -1;
 		const int NOT_LOGGED_IN = -2;
@@ -189,6 +195,12 @@ namespace GameServer
 					messages.Add(Message(op, OK, Alliance(p)));
 					break;
 				default:
+					Action<Dictionary<string, object>, Dictionary<string, object>, List<object>> handler;
+					if (handlers.TryGetValue(op, out handler))
+					{
+						handler(p, args, messages);
+						break;
+					}
 					messages.Add(Message(op, UNKNOWN_MESSAGE));
 					break;
 			}

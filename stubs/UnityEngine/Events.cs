@@ -1,4 +1,5 @@
-// Stand-in for the engine's UnityEvent and UnityAction: listeners added at run time and called in order.
+// Stand-in for the engine's UnityEvent and UnityAction: the calls set in a prefab (a target and a
+// method name, copied with the prefab), then the listeners added at run time, in order.
 using System;
 using System.Collections.Generic;
 
@@ -9,11 +10,41 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
+	// A call set in a prefab: a method of a component, by name.
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object target;
+		public string methodName;
+	}
+
 	public abstract class UnityEventBase
 	{
+		public List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
 		public int GetPersistentEventCount()
 		{
-			return 0;
+			return persistentCalls.Count;
+		}
+
+		protected void InvokePersistent(object[] args)
+		{
+			foreach (PersistentCall call in persistentCalls.ToArray())
+			{
+				if (call.target == null)
+				{
+					continue;
+				}
+				System.Reflection.MethodInfo method = call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes);
+				if (method == null && args.Length > 0 && args[0] != null)
+				{
+					method = call.target.GetType().GetMethod(call.methodName, Array.ConvertAll(args, a => a.GetType()));
+				}
+				if (method != null)
+				{
+					method.Invoke(call.target, method.GetParameters().Length == 0 ? null : args);
+				}
+			}
 		}
 	}
 
@@ -39,6 +70,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent(new object[0]);
 			foreach (UnityAction call in listeners.ToArray())
 			{
 				call();
@@ -68,6 +100,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			InvokePersistent(new object[] { arg0 });
 			foreach (UnityAction<T0> call in listeners.ToArray())
 			{
 				call(arg0);
