@@ -1,8 +1,8 @@
 // Part of the engine stand-in: with no scene or prefab files, a component made from a prefab gets a
 // blank placeholder in each serialized field that nothing set, so that screens open: an empty
-// string, array or list, a new serializable object, a child object for a GameObject or an engine
-// component (or the game's own kind of one), a blank asset for a sprite, clip or material. The game's
-// own scripts are left null: the prefab table in data/prefabs.txt gives those.
+// string, array or list, a new serializable object, a child object for a GameObject or a component
+// (but a singleton, whose instance it would take), a blank asset for a sprite, clip or material,
+// three levels deep at most. The prefab table in data/prefabs.txt gives what a blank can't.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -51,7 +51,7 @@ namespace UnityEngine
 			{
 				if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 				{
-					if (owner.placeholderDepth >= MaxDepth || type.IsAbstract || (type != typeof(GameObject) && !IsEnginePart(type)))
+					if (owner.placeholderDepth >= MaxDepth || type.IsAbstract || (type != typeof(GameObject) && !IsPlaceable(type)))
 					{
 						return null;
 					}
@@ -74,15 +74,17 @@ namespace UnityEngine
 			return null;
 		}
 
-		// An engine component, or the game's own kind of one (a text or a button of its own), but no game script.
-		static bool IsEnginePart(Type type)
+		// Any component but a singleton, which would take the instance's place.
+		static bool IsPlaceable(Type type)
 		{
-			Type t = type;
-			while (t.Assembly != typeof(Object).Assembly)
+			for (Type t = type; t != null; t = t.BaseType)
 			{
-				t = t.BaseType;
+				if (t.Name.Contains("Singleton"))
+				{
+					return false;
+				}
 			}
-			return t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component);
+			return true;
 		}
 
 		// A blank asset of the asked type (a sprite, clip, material and so on), or null for a type that can't be made.
