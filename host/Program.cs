@@ -46,7 +46,7 @@ public static class Program
 
 	// Each scene is made of the prefabs named Scenes/<scene>/<object> in the prefab table
 	// (data/prefabs.txt, then data/prefabs/*.txt); the first is the one that the program starts with.
-	static string FillSceneTable()
+	public static string FillSceneTable()
 	{
 		List<string> paths = Resources.PrefabPaths().Where(p => p.StartsWith("Scenes/")).ToList();
 		foreach (string scene in paths.Select(p => p.Split('/')[1]).Distinct())

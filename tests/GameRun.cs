@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+// Starts the program as the host does, on a fresh save folder, and drives it as a player would.
+public static class GameRun
+{
+	static readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
+
+	public static void Start()
+	{
+		log.Clear();
+		Application.logMessageReceived -= Keep;
+		Application.logMessageReceived += Keep;
+		EngineLoop.Reset();
+		Application.quitRequested = false;
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Application.persistentDataPath);
+		GameServer.GameServer.Reload();
+		SceneManager.scenes.Clear();
+		SceneManager.LoadFirstScene(Program.FillSceneTable());
+	}
+
+	static void Keep(string condition, string stackTrace, LogType type)
+	{
+		if (type != LogType.Log && type != LogType.Warning)
+		{
+			log.AppendLine(type + ": " + condition + "\n" + stackTrace);
+		}
+	}
+
+	public static void Run(int frames)
+	{
+		EngineLoop.Run(frames);
+	}
+
+	// Taps the active object of that name and lets five frames pass, as the host's "tap" does.
+	public static void Tap(string name)
+	{
+		GameObject target = GameObject.Find(name);
+		if (target == null)
+		{
+			throw new InvalidOperationException("no active object named " + name);
+		}
+		EventSystem.Tap(target);
+		Run(5);
+	}
+
+	// Runs frames until the condition holds, or fails after the given number.
+	public static void RunUntil(Func<bool> condition, int frames = 3000)
+	{
+		for (int i = 0; i < frames && !condition(); i++)
+		{
+			EngineLoop.Step();
+		}
+		if (!condition())
+		{
+			throw new TimeoutException("condition not met after " + frames + " frames; the log:\n" + log + "\nscene " + SceneManager.GetActiveScene().name + ": " + string.Join(", ", System.Linq.Enumerable.Select(EngineLoop.Roots(), g => g.name)));
+		}
+	}
+
+	// A new player's launch up to the front end: log in, load, accept the terms.
+	public static void ToFrontEnd()
+	{
+		Start();
+		RunUntil(() => GameObject.Find("CheckmarkButton") != null);
+		Tap("CheckmarkButton");
+		Tap("AcceptButton");
+		RunUntil(() => InFrontEnd);
+	}
+
+	public static bool InFrontEnd
+	{
+		get { return MisaFen.LORNETIASingleton<MisaFen.SceneFlowManager>.Instance.InFrontEnd() && MisaFen.Singleton<MainMenuController>.HasInstance && MisaFen.Singleton<MainMenuController>.Instance.isPopulated; }
+	}
+}
