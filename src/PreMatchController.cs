@@ -51,6 +51,9 @@ public class PreMatchController : UIScreen
 	public GameObject PlayerBladePrefab;
 	public Transform PlayerBladeParent;
 	public List<CharacterBladeScript> playerBlades = new List<CharacterBladeScript>();
+	public GameObject OpponentBladePrefab;
+	public Transform OpponentBladeParent;
+	public List<CharacterBladeScript> opponentBlades = new List<CharacterBladeScript>();
 
 	public PVPMode Mode { get; protected set; }
 
@@ -81,8 +84,18 @@ public class PreMatchController : UIScreen
 		Singleton<UIManager>.Instance.QueuePush(prefabName, info);
 	}
 
+	/// <summary>
+	/// The blade templates that stand in the screen itself are hidden; their copies show the teams.
+	/// </summary>
 	public override void Setup()
 	{
+		foreach (GameObject template in new GameObject[] { PlayerBladePrefab, OpponentBladePrefab })
+		{
+			if (template != null && template.transform.IsChildOf(transform))
+			{
+				template.SetActive(false);
+			}
+		}
 	}
 
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
@@ -135,16 +148,22 @@ public class PreMatchController : UIScreen
 
 	protected void PopulateBlades()
 	{
-		while (playerBlades.Count < PlayerTeam.Count)
+		PopulateBlades(playerBlades, PlayerTeam, PlayerBladePrefab, PlayerBladeParent, false);
+		PopulateBlades(opponentBlades, OpponentTeam, OpponentBladePrefab, OpponentBladeParent, true);
+	}
+
+	static void PopulateBlades(List<CharacterBladeScript> blades, List<WrestlerItem> team, GameObject prefab, Transform parent, bool isOpponent)
+	{
+		while (blades.Count < team.Count)
 		{
-			GameObject go = PlayerBladePrefab != null && PlayerBladeParent != null
-				? PlayerBladeParent.InstantiateAsChild(PlayerBladePrefab) : new GameObject("PlayerBlade" + playerBlades.Count);
-			playerBlades.Add(go.GetComponent<CharacterBladeScript>() ?? go.AddComponent<CharacterBladeScript>());
+			GameObject go = prefab != null && parent != null
+				? parent.InstantiateAsChild(prefab) : new GameObject((isOpponent ? "OpponentBlade" : "PlayerBlade") + blades.Count);
+			blades.Add(go.GetComponent<CharacterBladeScript>() ?? go.AddComponent<CharacterBladeScript>());
 		}
-		for (int i = 0; i < playerBlades.Count; i++)
+		for (int i = 0; i < blades.Count; i++)
 		{
-			playerBlades[i].gameObject.SetActive(i < PlayerTeam.Count);
-			playerBlades[i].Populate(i < PlayerTeam.Count ? PlayerTeam[i] : null, false, i);
+			blades[i].gameObject.SetActive(i < team.Count);
+			blades[i].Populate(i < team.Count ? team[i] : null, isOpponent, i);
 		}
 	}
 
