@@ -1,6 +1,6 @@
 // Part of the engine stand-in: with no scene or prefab files, a component made from a prefab gets a
 // blank placeholder in each serialized field that nothing set, so that screens open: an empty
-// string, array or list, a new serializable object, a child object for a GameObject or a component
+// string, array or list, a new serializable object (its fields filled alike), a child object for a GameObject or a component
 // (but a singleton, whose instance it would take), a blank asset for a sprite, clip or material,
 // three levels deep at most. The prefab table in data/prefabs.txt gives what a blank can't.
 using System;
@@ -69,7 +69,16 @@ namespace UnityEngine
 			}
 			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
 			{
-				return Activator.CreateInstance(type);
+				// Its own serialized fields get blanks too (the owner's object holds their children).
+				object made = Activator.CreateInstance(type);
+				foreach (FieldInfo f in Cloner.SerializedFields(type))
+				{
+					if (f.FieldType != type && ReferenceEquals(f.GetValue(made), null))
+					{
+						f.SetValue(made, Make(f.FieldType, f.Name, owner));
+					}
+				}
+				return made;
 			}
 			return null;
 		}
