@@ -1226,6 +1226,8 @@ public class BottomMenuController : Singleton<BottomMenuController>
                     prefab_id = tp.prefabID;
                 }
             }
+            // An unlisted menu's screen is named as MenuType says: the menu's name and "_Screen".
+            prefab_id = prefab_id ?? (UIPrefabs.GetPrefab(temp_menu_type + "_Screen") != null ? temp_menu_type + "_Screen" : null);
 
             if (prefab_id != null)
             {

@@ -67,6 +67,7 @@ public class PlayerInfoScript : Singleton<PlayerInfoScript>
 		bool inventoryDone = false;
 		Multiplayer.Multiplayer.GetWrestlers(SessionManager.Instance.theSession, (success, dict) => { wrestlersDone = true; }).Execute();
 		CurrencyManager.Instance.RefreshCurrency((success, dict) => { inventoryDone = true; });
+		AllianceManager.Instance.ForceNextUpdate();
 		while (!wrestlersDone || !inventoryDone)
 		{
 			yield return null;

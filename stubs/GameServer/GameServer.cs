@@ -192,6 +192,7 @@ namespace GameServer
 					}
 					break;
 				case 200:
+					JoinFaction(p);
 					messages.Add(Message(op, OK, Alliance(p)));
 					break;
 				default:

@@ -1,0 +1,62 @@
+// Stand-in for the game server's factions: a player who asks for faction data without a faction
+// joins the first faction that has room, or founds a new one when every faction is full.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public static partial class GameServer
+	{
+		const int FACTION_MAX_MEMBERS = 30;
+
+		/// <summary>
+		/// Puts the player in a faction when it has none, and keeps its "member_ids" up to date.
+		/// </summary>
+		static void JoinFaction(Dictionary<string, object> player)
+		{
+			Dictionary<string, int> counts = new Dictionary<string, int>();
+			Dictionary<string, object> open = null;
+			foreach (object other in Players.Values)
+			{
+				Dictionary<string, object> faction = FactionOf(other);
+				if (faction != null)
+				{
+					string id = Convert.ToString(faction["alliance_id"]);
+					counts[id] = (counts.ContainsKey(id) ? counts[id] : 0) + 1;
+					if (open == null && counts[id] < FACTION_MAX_MEMBERS)
+					{
+						open = faction;
+					}
+				}
+			}
+			if (FactionOf(player) == null)
+			{
+				Dictionary<string, object> joined = new Dictionary<string, object>();
+				joined["alliance_id"] = open != null ? open["alliance_id"] : "faction_" + (counts.Count + 1);
+				joined["name"] = open != null ? open["name"] : "Faction " + (counts.Count + 1);
+				joined["logo"] = open != null ? open["logo"] : string.Empty;
+				joined["headline"] = open != null ? open["headline"] : string.Empty;
+				joined["level"] = 1;
+				joined["max_members"] = FACTION_MAX_MEMBERS;
+				player["alliance"] = joined;
+			}
+			List<object> memberIds = new List<object>();
+			object allianceId = FactionOf(player)["alliance_id"];
+			foreach (KeyValuePair<string, object> pair in Players)
+			{
+				if (FactionOf(pair.Value) != null && Equals(FactionOf(pair.Value)["alliance_id"], allianceId))
+				{
+					memberIds.Add(pair.Key);
+				}
+			}
+			FactionOf(player)["member_ids"] = memberIds;
+			Save();
+		}
+
+		static Dictionary<string, object> FactionOf(object player)
+		{
+			object faction;
+			return ((Dictionary<string, object>)player).TryGetValue("alliance", out faction) ? faction as Dictionary<string, object> : null;
+		}
+	}
+}
