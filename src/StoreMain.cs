@@ -192,7 +192,7 @@ public class StoreMain : UIScreen
 		}
 		foreach (OffersData offer in offers)
 		{
-			StoreOfferTile tile = AddTile(OfferTilePrefab, OffersGrid);
+			StoreOfferTile tile = AddTile(OfferTilePrefab, OffersGrid, offer.ID);
 			if (tile != null)
 			{
 				tile.Setup(OnClickOfferTile, offer, mTiles.Count - 1, offer.StartDate, offer.EndDate, GetPriceText(StoreDataManager.Instance.GetData(offer.HardCurrencyPackageID, true)));
@@ -201,7 +201,7 @@ public class StoreMain : UIScreen
 
 		foreach (StoreData pack in StoreDataManager.Instance.GetActiveDataForCurrencyStore(now))
 		{
-			StoreCashTile tile = AddTile(CashTilePrefab, CashGrid);
+			StoreCashTile tile = AddTile(CashTilePrefab, CashGrid, pack.ID);
 			if (tile != null)
 			{
 				KFFIAPProduct product = LORNETIASingleton<WPIAPManager>.Instance.getProduct(pack.ProductID);
@@ -216,7 +216,7 @@ public class StoreMain : UIScreen
 			{
 				continue;
 			}
-			StoreGoldTile tile = AddTile(GoldTilePrefab, GoldGrid);
+			StoreGoldTile tile = AddTile(GoldTilePrefab, GoldGrid, pack.ID);
 			if (tile != null)
 			{
 				tile.Setup(OnClickGoldTile, mTiles.Count - 1, pack);
@@ -225,7 +225,8 @@ public class StoreMain : UIScreen
 		UpdateNewOfferStack();
 	}
 
-	T AddTile<T>(T _prefab, Transform _parent) where T : StoreTile
+	// A tile is named after its template and its row, e.g. "GoldTile_sc_pack_small".
+	T AddTile<T>(T _prefab, Transform _parent, string _id) where T : StoreTile
 	{
 		if (_prefab == null)
 		{
@@ -233,6 +234,7 @@ public class StoreMain : UIScreen
 		}
 		T tile = Instantiate(_prefab.gameObject, _parent != null ? _parent : transform).GetComponent<T>();
 		tile.gameObject.SetActive(true);
+		tile.name = _prefab.name + "_" + _id;
 		mTiles.Add(tile);
 		return tile;
 	}
