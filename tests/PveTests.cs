@@ -9,9 +9,9 @@ public class PveTests
 	// The texts that the active objects show, "name: text" a line, as the host's "show" prints them.
 	public static string Shown()
 	{
-		return string.Join("\n", EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()
-			.Select(c => c.GetType().GetProperty("text", typeof(string)))
-			.Where(p => p != null), (g, p) => g.name + ": " + p.GetValue(g.GetComponents<Component>().First(c => c.GetType().GetProperty("text", typeof(string)) == p))));
+		return string.Join("\n", EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy)
+			.SelectMany(g => g.GetComponents<Component>(), (g, c) => g.name + ": " + (c.GetType().GetProperty("text", typeof(string))?.GetValue(c) as string))
+			.Where(line => !line.EndsWith(": ")));
 	}
 
 	[Fact]
