@@ -10,7 +10,7 @@ public class TutorialModuleController : Singleton <TutorialModuleController>
 	/// Each module is listed under every location token in its Location string. The same instance
 	/// can therefore sit in several lists.
 	/// </summary>
-	private Dictionary<string, List<TutorialModuleData>> Dict;
+	private Dictionary<string, List<TutorialModuleData>> Dict = new Dictionary<string, List<TutorialModuleData>>();
 	// key:location string
 
 

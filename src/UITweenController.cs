@@ -52,7 +52,8 @@ public class UITweenController : MonoBehaviour
 		{
 			if (tween != null)
 			{
-				tween.enabled = true;
+				tween.ResetToBeginning();
+				tween.PlayForward();
 			}
 		}
 		mPlaying = true;
