@@ -241,6 +241,32 @@ public class UIManager : Singleton<UIManager>
 		{
 			screen.OnScreenUpdateDone();
 		}
+		// The back key closes the top screen while one stands over the bottom screen.
+		if (mScreens.Count > 1)
+		{
+			Singleton<BackButtonManager>.Instance.AddBackCall(OnBackButton);
+		}
+		else if (Singleton<BackButtonManager>.HasInstance)
+		{
+			Singleton<BackButtonManager>.Instance.RemoveBackCall(OnBackButton);
+		}
+	}
+
+	void OnBackButton()
+	{
+		if (TopScreen() != null)
+		{
+			TopScreen().Back();
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		if (Singleton<BackButtonManager>.HasInstance)
+		{
+			Singleton<BackButtonManager>.Instance.RemoveBackCall(OnBackButton);
+		}
+		base.OnDestroy();
 	}
 
 	IEnumerator PushScreen(string prefabShortName, UIScreen.ScreenInfo info)

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using MisaFen;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 3, jobs 2 to 7: data errors, terms, bans, language, power options, back key.
+public class StartUpJobTests
+{
+	// Starts the program again on the same save folder, as a second launch of the host does.
+	static void Relaunch()
+	{
+		EngineLoop.Reset();
+		Application.quitRequested = false;
+		GameServer.GameServer.Reload();
+		SceneManager.scenes.Clear();
+		SceneManager.LoadFirstScene(Program.FillSceneTable());
+	}
+
+	static string Shown(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go == null ? null : go.GetComponent<TMPro.LORNETIATextMeshProUGUI>().text;
+	}
+
+	static void Push(string prefabShortName)
+	{
+		Singleton<UIManager>.Instance.QueuePush(prefabShortName, new UIScreen.ScreenInfo());
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.QueueCount == 0 && !Singleton<UIManager>.Instance.isScreenBusy);
+	}
+
+	[Fact]
+	public void BrokenBlueprintStopsLoadingWithTheRestartMessage()
+	{
+		string data = Application.dataPath;
+		string copy = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(copy, Path.GetRelativePath(data, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		File.WriteAllText(Path.Combine(copy, "Blueprints", "db_Tips.json"), "[{\"ID\": ");
+		Application.dataPath = copy;
+		try
+		{
+			GameRun.Start();
+			GameRun.RunUntil(() => Shown("SimplePopup_Title") == "DATA ERROR");
+			Assert.Equal("Failed to Parse\nBlueprints/db_Tips.json", Shown("SimplePopup_Body"));
+			Assert.Equal("Restart", Shown("SimplePopup_OK"));
+			GameRun.Run(100);
+			Assert.False(LoadingManager.IsDoneLoading());
+			Assert.False(SessionManager.Instance.IsReady());
+		}
+		finally
+		{
+			Application.dataPath = data;
+		}
+	}
+
+	[Fact]
+	public void OlderTermsVersionAsksAgainAndStoresTheAcceptance()
+	{
+		GameRun.ToFrontEnd();
+		PlayerInfoScript.Instance.SaveData.PlayerData.SetExperience("ToS_Version", MiscParams.ToSVersion - 1);
+		PlayerInfoScript.Instance.SaveWPForTutorialBlockComplete();
+		GameRun.Run(10);
+
+		Relaunch();
+		GameRun.RunUntil(() => GameObject.Find("CheckmarkButton") != null);
+		GameRun.Tap("CheckmarkButton");
+		GameRun.Tap("AcceptButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		GameRun.Run(10);
+
+		Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		int version;
+		Assert.True(PlayerInfoScript.Instance.SaveData.PlayerData.GetExperience("ToS_Version", out version));
+		Assert.Equal(MiscParams.ToSVersion, version);
+		Assert.Null(GameObject.Find("CheckmarkButton"));
+	}
+
+	[Fact]
+	public void BannedPlayerIsBlockedAsTheBanSays()
+	{
+		GameRun.ToFrontEnd();
+		string id = ICMultiplayer.LoggedInPlayerID;
+		Assert.True(GameServer.GameServer.Ban(id, (int)WPPlayerData.BanType.TournamentAndChat, (int)WPPlayerData.BanStatus.TempBan, DateTime.UtcNow.AddDays(1), "spam"));
+
+		Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		UserSuspensionManager bans = UserSuspensionManager.Instance;
+		Assert.True(bans.PlayerBannedFromChat && bans.PlayerBannedFromTournaments);
+		Assert.False(bans.BlockTournamentAccessIfRequested());
+		Assert.True(bans.BlockChatAccessIfRequested());
+		Assert.Equal(bans.BanTitle, Shown("SimplePopup_Title"));
+		Assert.Contains("spam", bans.BanBody);
+		Assert.Equal(bans.BanBody, Shown("SimplePopup_Body"));
+	}
+
+	[Fact]
+	public void PlayerBannedFromTheWholeGameStaysOutOfTheFrontEnd()
+	{
+		GameRun.ToFrontEnd();
+		GameServer.GameServer.Ban(ICMultiplayer.LoggedInPlayerID, (int)WPPlayerData.BanType.EntireApp, (int)WPPlayerData.BanStatus.PermaBan, DateTime.UtcNow.AddDays(1), "cheating");
+
+		Relaunch();
+		GameRun.RunUntil(() => Shown("SimplePopup_Title") == UserSuspensionManager.Instance.BanTitle);
+		GameRun.Run(100);
+		Assert.False(GameRun.InFrontEnd);
+		GameRun.Tap("SimplePopup_OK");
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
+	public void PowerOptionsTurnLowPowerOnAndOffAndKeepIt()
+	{
+		GameRun.ToFrontEnd();
+		Push("frontEnd_power_options");
+		Assert.False(GameObject.Find("LowPowerToggle").GetComponent<Toggle>().isOn);
+		GameRun.Tap("LowPowerToggle");
+		GameRun.Tap("PowerOKButton");
+		GameRun.Tap("SimplePopup_OK");
+		Assert.Equal(1, PlayerPrefs.GetInt("forceLowEndDevice"));
+		GameRun.RunUntil(() => !GameRun.InFrontEnd);
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.True(KFFLODManager.IsLowEndDevice());
+
+		Push("frontEnd_power_options");
+		Assert.True(GameObject.Find("LowPowerToggle").GetComponent<Toggle>().isOn);
+		GameRun.Tap("LowPowerToggle");
+		GameRun.Tap("PowerOKButton");
+		GameRun.Tap("SimplePopup_OK");
+		Assert.Equal(0, PlayerPrefs.GetInt("forceLowEndDevice"));
+		Assert.False(KFFLODManager.forceLowEndDevice);
+	}
+}
