@@ -16,6 +16,8 @@ namespace UnityEngine.Events
 	{
 		public Object target;
 		public string methodName;
+		// A set argument ("onClick=>Method:argument" in the table), given to a one-parameter method.
+		public string argument;
 	}
 
 	public abstract class UnityEventBase
@@ -33,6 +35,13 @@ namespace UnityEngine.Events
 			{
 				if (call.target == null)
 				{
+					continue;
+				}
+				if (call.argument != null)
+				{
+					System.Reflection.MethodInfo one = Array.Find(call.target.GetType().GetMethods(), m => m.Name == call.methodName && m.GetParameters().Length == 1 && (m.GetParameters()[0].ParameterType == typeof(string) || m.GetParameters()[0].ParameterType.IsPrimitive || m.GetParameters()[0].ParameterType.IsEnum));
+					Type p = one.GetParameters()[0].ParameterType;
+					one.Invoke(call.target, new[] { p.IsEnum ? Enum.Parse(p, call.argument) : Convert.ChangeType(call.argument, p, System.Globalization.CultureInfo.InvariantCulture) });
 					continue;
 				}
 				System.Reflection.MethodInfo method = call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes);

@@ -1,0 +1,37 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 9: the front end's bottom menu, tabs and play hub, driven from the start.
+public class FrontEndTests
+{
+	// Taps a button and runs until the named object stands.
+	internal static void TapUntil(string button, string shown)
+	{
+		GameRun.Tap(button);
+		GameRun.RunUntil(() => GameObject.Find(shown) != null, 300);
+	}
+
+	[Fact]
+	public void BottomMenuOpensTheRosterAndHomeGoesBack()
+	{
+		GameRun.ToFrontEnd();
+		TapUntil("RosterButton", "SuperstarsTab");
+		Assert.IsType<RosterHubController>(Singleton<UIManager>.Instance.TopScreen());
+		Assert.NotNull(GameObject.Find("InventoryTab(Clone)"));
+
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+	}
+
+	[Fact]
+	public void PlayHubsEventsTabListsTheOpenFightCard()
+	{
+		GameRun.ToFrontEnd();
+		TapUntil("PlayButton", "EventsTab");
+		Assert.NotNull(GameObject.Find("WorldTab(Clone)"));
+		TapUntil("EventsTab", "FightCardTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("WorldTab(Clone)") == null, 100);
+		Assert.Equal("!!LEAGUE_FIGHTCARD1", GameObject.Find("FightCardTile(Clone)").GetComponent<FightCardSelectTile>().nameText.text);
+	}
+}
