@@ -17,4 +17,31 @@ public class RosterTests
 			Assert.True(tiles.GetChild(i - 1).GetComponent<WrestlerTileScript>().Wrestler.Talent >= tiles.GetChild(i).GetComponent<WrestlerTileScript>().Wrestler.Talent);
 		}
 	}
+
+	// Opens a superstar of the roster and waits for its tab buttons.
+	internal static void OpenSuperstar(string wrestlerID)
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_" + wrestlerID);
+		FrontEndTests.TapUntil("Wrestler_" + wrestlerID, "DetailsTab");
+	}
+
+	static string Texts(string objectName)
+	{
+		return string.Join(" ", System.Linq.Enumerable.Select(Object.FindObjectsOfType<TMPro.LORNETIATextMeshProUGUI>(), t => t.name == objectName ? t.text : ""));
+	}
+
+	[Fact]
+	public void SuperstarDetailsShowItsStatsAndItsMovesTabItsMoves()
+	{
+		OpenSuperstar("wrestler_striker");
+		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
+		FrontEndTests.TapUntil("DetailsTab", "Stats");
+		Assert.Contains("!!MAX_HEALTH", Texts("Title"));
+		Assert.Contains(striker.HP.ToString(), Texts("Value"));
+		Assert.Contains(striker.Talent.ToString(), Texts("Value"));
+
+		FrontEndTests.TapUntil("MovesTab", "MoveTile(Clone)");
+		Assert.Contains("!!MOVE_STRIKE", Texts("val_Name"));
+	}
 }
