@@ -44,4 +44,29 @@ public class RosterTests
 		FrontEndTests.TapUntil("MovesTab", "MoveTile(Clone)");
 		Assert.Contains("!!MOVE_STRIKE", Texts("val_Name"));
 	}
+
+	[Fact]
+	public void LevelUpSpendsTheXPItemsAndCoinsThenRefusesWithoutMore()
+	{
+		OpenSuperstar("wrestler_striker");
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		WrestlerItem striker = resources.GetWrestler("wrestler_striker");
+		int coins = resources.SoftCurrency;
+		int hp = striker.HP;
+		FrontEndTests.TapUntil("DetailsTab", "LevelUpButton");
+		GameRun.Tap("LevelUpButton");
+		GameRun.RunUntil(() => striker.Level == 2, 300);
+		Assert.True(striker.HP > hp);
+		Assert.Equal(0, resources.GetCurrencyAmount("XP_Small"));
+		Assert.True(resources.SoftCurrency < coins);
+
+		// Nothing left to spend: the screen says so and the level stays.
+		GameRun.RunUntil(() => GameObject.Find("cantLevelMessage") != null, 300);
+		if (GameObject.Find("LevelUpButton") != null)
+		{
+			GameRun.Tap("LevelUpButton");
+		}
+		GameRun.Run(60);
+		Assert.Equal(2, striker.Level);
+	}
 }

@@ -24,6 +24,9 @@ namespace MisaFen
 		public override System.Collections.IEnumerator Load()
 		{
 			loadProgress = 0;
+			// A new session loads again from an empty table, not on top of the last one.
+			Database.Clear();
+			DatabaseArray.Clear();
 			//Load the local Json file
 			List<object> fileData = null;
 			// Only zipped blueprints are supported. Any other setting shows a restart prompt and
