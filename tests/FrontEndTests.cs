@@ -34,4 +34,16 @@ public class FrontEndTests
 		GameRun.RunUntil(() => GameObject.Find("WorldTab(Clone)") == null, 100);
 		Assert.Equal("!!LEAGUE_FIGHTCARD1", GameObject.Find("FightCardTile(Clone)").GetComponent<FightCardSelectTile>().nameText.text);
 	}
+
+	[Fact]
+	public void FindDialogueListsTheShardAndWhereToGetIt()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		TapUntil("ShardButton", "FindLinkTile(Clone)");
+		FindItemController find = Singleton<UIManager>.Instance.TryGetScreen<FindItemController>();
+		Assert.Equal("Shard_striker", find.Targets[0].GetItemID());
+		Assert.Contains("(!!OWN: 0)", find.ItemsText.text);
+		Assert.Contains(find.Links, l => l.LinkType == FindDialogueLinkType.DailyReward);
+		Assert.Equal(find.Links.Count, find.LinkGroup.childCount);
+	}
 }
