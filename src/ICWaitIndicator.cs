@@ -76,8 +76,12 @@ public class ICWaitIndicator : Singleton<ICWaitIndicator>
 		if(mShownCounter < 1)
 		{
 			SetBGColor();
-			hidableRoot.SetActive(true);
-			ShowTween.Play();
+			// With no indicator prefab (a singleton made at run time) there is nothing to show.
+			if (hidableRoot != null && ShowTween != null)
+			{
+				hidableRoot.SetActive(true);
+				ShowTween.Play();
+			}
 			mShownCounter = 1;
 		}
 		else 
@@ -107,7 +111,10 @@ public class ICWaitIndicator : Singleton<ICWaitIndicator>
 		{
 			// When hidden, ClearColorBG resets to false so the next Show uses the default
 			// background again.
-			HideTween.PlayWithCallback(SetColorCallback, true);
+			if (HideTween != null)
+			{
+				HideTween.PlayWithCallback(SetColorCallback, true);
+			}
 		}
 	}
 

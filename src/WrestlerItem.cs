@@ -434,7 +434,8 @@ public class WrestlerItem
 				InnateCards[i].AbilityLevel = GetMoveLevel(ability.ID);
 			}
 		}
-		AbilitySet = InnateCards;
+		// the battle and the move tray take the filled slots only
+		AbilitySet = System.Array.FindAll(InnateCards, card => card != null);
 		List<AbilityItem> passives = new List<AbilityItem>();
 		foreach (string id in Form.PassiveAbilityIDs)
 		{
