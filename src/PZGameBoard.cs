@@ -72,7 +72,9 @@ public class PZGameBoard : Singleton<PZGameBoard>
 		{
 			for (int row = 0; row < gridHeight; ++row)
 			{
-				GameObject go = new GameObject("GridCell_" + col + "_" + row);
+				// a cell takes the presses on its square of the screen
+				GameObject go = new GameObject("GridCell_" + col + "_" + row, typeof(RectTransform));
+				((RectTransform)go.transform).sizeDelta = new Vector2(GridCellWidth, GridCellHeight);
 				go.transform.SetParent(transform, false);
 				PZGameGridCell cell = go.AddComponent<PZGameGridCell>();
 				cell.gridColumn = col;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
  *		One cell of the puzzle board. It holds the block that sits in it and hands the player's
  *	presses and drags on it to PZGame.
  */
-public class PZGameGridCell : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+public class PZGameGridCell : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IDragHandler, IEndDragHandler
 {
 	public PZGameBlock block;
 
@@ -103,6 +103,31 @@ public class PZGameGridCell : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 	public void OnPointerClick(PointerEventData eventData)
 	{
 		PZGame.Instance.OnGridCellClick(this, eventData.pointerId);
+	}
+
+	/* Function Overview:
+	 *		The finger pressed on this cell moves: a drag of it, over the other cell under the finger
+	 *	when there is one.
+	 */
+	public void OnDrag(PointerEventData eventData)
+	{
+		PZGame.Instance.OnGridCellDrag(this, eventData.pointerId);
+		List<RaycastResult> hits = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(eventData, hits);
+		foreach (RaycastResult hit in hits)
+		{
+			PZGameGridCell cell = hit.gameObject.GetComponentInParent<PZGameGridCell>();
+			if (cell != null && cell != this)
+			{
+				PZGame.Instance.OnGridCellDragOver(this, cell, eventData.pointerId);
+				break;
+			}
+		}
+	}
+
+	public void OnEndDrag(PointerEventData eventData)
+	{
+		PZGame.Instance.OnGridCellDragEnd(this, eventData.pointerId);
 	}
 
 	/* Function Overview:

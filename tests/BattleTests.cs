@@ -29,14 +29,44 @@ public class BattleTests
 		LORNETIASingleton<SceneFlowManager>.Instance.LoadBattleScene(false, false);
 	}
 
+	// The host's drag: the mouse goes down on one object, moves to the other over four frames and comes up there.
+	public static void Drag(GameObject from, GameObject to)
+	{
+		Vector3 a = from.transform.position, b = to.transform.position;
+		Input.mousePosition = a;
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.EndFrame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Input.mousePosition = Vector3.Lerp(a, b, i / 4f);
+			EngineLoop.Step();
+		}
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+		Input.EndFrame();
+		GameRun.Run(5);
+	}
+
+	static string State()
+	{
+		WPGame g = WPGame.Instance;
+		return g.GetCurrentGameState() + " " + PZGame.Instance.GetPuzzleState() + " hp " + string.Join(",", g.AllPlayers.Select(p => p.HP));
+	}
+
 	[Fact]
 	public void Scratch()
 	{
 		StartQuestBattle("Chapter1_Q1");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn);
+		output.WriteLine(State());
+		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+		output.WriteLine(move.SwappedGridCells[0].name + " -> " + move.SwappedGridCells[1].name);
+		Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
 		for (int i = 0; i < 40; i++)
 		{
+			output.WriteLine(i + " " + State());
 			GameRun.Run(10);
-			output.WriteLine(i + " " + (WPGame.HasInstance ? WPGame.Instance.GetCurrentGameState().ToString() : "-") + " " + (PZGame.HasInstance ? PZGame.Instance.GetPuzzleState().ToString() : "-"));
 		}
 		output.WriteLine(GameRunLog.Text);
 	}

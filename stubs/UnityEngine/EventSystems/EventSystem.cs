@@ -20,6 +20,16 @@ namespace UnityEngine.EventSystems
 		void OnPointerDown(PointerEventData eventData);
 	}
 
+	public interface IDragHandler : IEventSystemHandler
+	{
+		void OnDrag(PointerEventData eventData);
+	}
+
+	public interface IEndDragHandler : IEventSystemHandler
+	{
+		void OnEndDrag(PointerEventData eventData);
+	}
+
 	public interface IPointerUpHandler : IEventSystemHandler
 	{
 		void OnPointerUp(PointerEventData eventData);
@@ -156,6 +166,8 @@ namespace UnityEngine.EventSystems
 		public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
 		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
 		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+		public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
 	}
 
 	public class EventSystem : MonoBehaviour
@@ -227,6 +239,55 @@ namespace UnityEngine.EventSystems
 				{
 					raycastResults.Add(new RaycastResult { gameObject = go, screenPosition = p, worldPosition = go.transform.position });
 				}
+			}
+		}
+
+		// The mouse (the host's drag): a press goes to the front object under it that takes presses,
+		// each move while held is a drag of that object, and the release ends the drag there, lets
+		// go and clicks when it is still over the same object.
+		PointerEventData mouse;
+
+		void Update()
+		{
+			Vector2 position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+			if (Input.GetMouseButtonDown(0))
+			{
+				mouse = new PointerEventData(this) { position = position, pressPosition = position };
+				List<RaycastResult> hits = new List<RaycastResult>();
+				RaycastAll(mouse, hits);
+				foreach (RaycastResult hit in hits)
+				{
+					mouse.pointerCurrentRaycast = hit;
+					mouse.pointerPress = ExecuteEvents.ExecuteHierarchy(hit.gameObject, mouse, ExecuteEvents.pointerDownHandler);
+					if (mouse.pointerPress != null)
+					{
+						break;
+					}
+				}
+				mouse.pointerDrag = mouse.pointerPress;
+			}
+			else if (mouse != null && mouse.pointerPress != null && Input.GetMouseButton(0) && position != mouse.position)
+			{
+				mouse.delta = position - mouse.position;
+				mouse.position = position;
+				mouse.dragging = true;
+				ExecuteEvents.ExecuteHierarchy(mouse.pointerDrag, mouse, ExecuteEvents.dragHandler);
+			}
+			else if (mouse != null && mouse.pointerPress != null && !Input.GetMouseButton(0))
+			{
+				mouse.position = position;
+				if (mouse.dragging)
+				{
+					ExecuteEvents.ExecuteHierarchy(mouse.pointerDrag, mouse, ExecuteEvents.endDragHandler);
+				}
+				ExecuteEvents.ExecuteHierarchy(mouse.pointerPress, mouse, ExecuteEvents.pointerUpHandler);
+				List<RaycastResult> hits = new List<RaycastResult>();
+				RaycastAll(mouse, hits);
+				if (hits.Exists(h => h.gameObject == mouse.pointerPress))
+				{
+					ExecuteEvents.ExecuteHierarchy(mouse.pointerPress, mouse, ExecuteEvents.pointerClickHandler);
+				}
+				mouse = null;
 			}
 		}
 
