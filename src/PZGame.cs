@@ -493,6 +493,11 @@ public class PZGame : MonoBehaviour
 		}
 		break;
 		
+		// the gems of a move that made no match go back
+		case PuzzleState.InvalidMove_Swapped:
+			UndoSwap();
+		break;
+		
 		case PuzzleState.InvalidMove_UndoSwap:
 		{
 			if (board == null || board.IsDoneMovingBlocks())

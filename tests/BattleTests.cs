@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
-// Issue 5: the battle, from the front end's fight button to the end.
+// Issue 5: the battle, from the pre-match screen's fight button on.
 public class BattleTests
 {
 	readonly ITestOutputHelper output;
@@ -48,27 +48,28 @@ public class BattleTests
 		GameRun.Run(5);
 	}
 
-	static string State()
+	public static void ToPlayerTurn()
 	{
-		WPGame g = WPGame.Instance;
-		return g.GetCurrentGameState() + " " + PZGame.Instance.GetPuzzleState() + " hp " + string.Join(",", g.AllPlayers.Select(p => p.HP));
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play);
 	}
 
+	// Issue 5, job 1 (as far as the HUD lets it run): the quest's battle loads both teams, the turn
+	// machine reaches the player's turn, and a matching swap damages the opponent and ends the turn.
 	[Fact]
-	public void Scratch()
+	public void QuestBattleReachesThePlayersTurnAndAMatchDamagesTheOpponent()
 	{
 		StartQuestBattle("Chapter1_Q1");
-		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn);
-		output.WriteLine(State());
+		ToPlayerTurn();
+		WPGame game = WPGame.Instance;
+		Assert.Single(game.UserPlayers);
+		Assert.Equal("wrestler_grappler", game.OpponentPlayers[0].Wrestler.Form.ID);
+		int hp = game.OpponentPlayers[0].HP;
+
 		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
-		output.WriteLine(move.SwappedGridCells[0].name + " -> " + move.SwappedGridCells[1].name);
 		Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
-		for (int i = 0; i < 40; i++)
-		{
-			output.WriteLine(i + " " + State());
-			GameRun.Run(10);
-		}
-		output.WriteLine(GameRunLog.Text);
+
+		GameRun.RunUntil(() => game.OpponentPlayers[0].HP < hp, 600);
+		Assert.NotEqual(GameState.P1Turn, game.GetCurrentGameState());
 	}
 }
 
