@@ -2,23 +2,14 @@ using System.Linq;
 using MisaFen;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // Issue 5: the battle, from the pre-match screen's fight button on.
 public class BattleTests
 {
-	readonly ITestOutputHelper output;
-
-	public BattleTests(ITestOutputHelper output)
-	{
-		this.output = output;
-	}
-
 	// What the pre-match screen's fight button does for the quest: the team and the quest's wave in the state data, then the battle scene.
 	public static void StartQuestBattle(string questId)
 	{
 		GameRun.ToFrontEnd();
-		GameRunLog.Listen();
 		QuestData quest = QuestDataManager.Instance.GetData(questId);
 		GameStateData state = PlayerInfoScript.Instance.StateData;
 		state.SetActiveQuest(quest, quest.League);
@@ -73,25 +64,3 @@ public class BattleTests
 	}
 }
 
-// The errors that the game logs while a test runs.
-public static class GameRunLog
-{
-	static readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
-
-	public static string Text
-	{
-		get { return log.ToString(); }
-	}
-
-	public static void Listen()
-	{
-		log.Clear();
-		Application.logMessageReceived -= Keep;
-		Application.logMessageReceived += Keep;
-	}
-
-	static void Keep(string condition, string stackTrace, LogType type)
-	{
-		log.AppendLine(type + ": " + condition + "\n" + stackTrace);
-	}
-}
