@@ -17,14 +17,14 @@ public class BoardTests
 		BattleTests.StartQuestBattle("Chapter1_Q1");
 		BattleTests.ToPlayerTurn();
 		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
-		PZGameBlock moved = move.SwappedGridCells[0].block;
 
 		BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
 
 		Assert.Equal(GameState.P1PlayingMove, WPGame.Instance.GetCurrentGameState());
 		GameRun.RunUntil(() => PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Ready, 600);
 		Assert.All(PZGameBoard.Instance.GetGridCells(), c => Assert.NotNull(c.block));
-		Assert.DoesNotContain(PZGameBoard.Instance.GetGridCells(), c => c.block == moved);
+		Assert.NotEmpty(WPGame.Instance.MatchList);
+		Assert.All(WPGame.Instance.MatchList, m => Assert.True(m.matches.Count >= 3));
 	}
 
 	// Job 2: a swap that makes no line is refused; the gems stay where they were and the turn goes on.
