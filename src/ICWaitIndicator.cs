@@ -76,12 +76,8 @@ public class ICWaitIndicator : Singleton<ICWaitIndicator>
 		if(mShownCounter < 1)
 		{
 			SetBGColor();
-			// With no indicator prefab (a singleton made at run time) there is nothing to show.
-			if (hidableRoot != null && ShowTween != null)
-			{
-				hidableRoot.SetActive(true);
-				ShowTween.Play();
-			}
+			hidableRoot.SetActive(true);
+			ShowTween.Play();
 			mShownCounter = 1;
 		}
 		else 
@@ -111,10 +107,7 @@ public class ICWaitIndicator : Singleton<ICWaitIndicator>
 		{
 			// When hidden, ClearColorBG resets to false so the next Show uses the default
 			// background again.
-			if (HideTween != null)
-			{
-				HideTween.PlayWithCallback(SetColorCallback, true);
-			}
+			HideTween.PlayWithCallback(SetColorCallback, true);
 		}
 	}
 
