@@ -33,6 +33,19 @@ public class LORNETIAFacebookManager : LORNETIASingleton<LORNETIAFacebookManager
 		}
 	}
 
+	/// <summary>
+	/// The sign-in lives as long as the app: the one the StartUp scene holds is kept across scene
+	/// loads.
+	/// </summary>
+	protected override void Awake()
+	{
+		base.Awake();
+		if (the_instance == this)
+		{
+			DontDestroyOnLoad(gameObject);
+		}
+	}
+
 	public bool IsLoggedIn()
 	{
 		return FB.IsLoggedIn;

@@ -90,6 +90,19 @@ namespace MisaFen
 			return the_instance;
 		}
 
+		/// <summary>
+		/// The manager that the StartUp scene holds is kept across scene loads, with its
+		/// subscribers.
+		/// </summary>
+		protected override void Awake()
+		{
+			base.Awake();
+			if (the_instance == this)
+			{
+				DontDestroyOnLoad(gameObject);
+			}
+		}
+
 		public void SubscribeEvent(string name, TrackEventDelegate handler)
 		{
 			TrackEventDelegate handlers;

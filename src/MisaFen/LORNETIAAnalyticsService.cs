@@ -41,6 +41,19 @@ namespace MisaFen
 			return the_instance;
 		}
 
+		/// <summary>
+		/// A service lives as long as the app: the one the StartUp scene holds is kept across
+		/// scene loads.
+		/// </summary>
+		protected override void Awake()
+		{
+			base.Awake();
+			if (the_instance == this)
+			{
+				DontDestroyOnLoad(gameObject);
+			}
+		}
+
 		protected virtual void Start()
 		{
 			Initialize();

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Linq;
+using Amazon;
+using Amazon.CognitoIdentity;
+using Amazon.MobileAnalytics.MobileAnalyticsManager;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 22: the analytics services that the StartUp scene holds get the game's events.
+public class ServicesTests
+{
+	// The events that the AWS service has recorded (its app id is set in data/prefabs/services.txt).
+	static List<CustomEvent> AwsEvents()
+	{
+		return MobileAnalyticsManager.GetOrCreateInstance("local-app", new CognitoAWSCredentials("pool", RegionEndpoint.USEast1), RegionEndpoint.USEast1, null).RecordedEvents;
+	}
+
+	[Fact]
+	public void AWonBattleIsSentWithItsQuestAndStars()
+	{
+		GameRun.ToFrontEnd();
+		AwsEvents().Clear();
+		PlayerInfoScript.Instance.StateData.SetActiveQuest(QuestDataManager.Instance.GetData("Chapter1_Q2", true), null);
+		WPGame.Instance.Teams[0].players = WPGame.Instance.UserPlayers;
+		// As the battle's start tracks it; then it ends as BattleServerController.OnMatchOver ends it.
+		WPAnalyticsManager.Instance.TrackBattleStart();
+		PostMatchUtils.ResetEndMatchResult();
+		PostMatchUtils.StartPostMatch(true);
+		TFServerOp op = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Default", "Chapter1", "Chapter1_Q2", true, 0, 0, 0,
+			new string[0], new int[0], 1, 0, 0, 0, 0, 0, new float[0], new string[0], string.Empty, new Dictionary<string, int>(), null);
+		ICMultiplayer.Instance.BlockTillMessage(8001, null, op);
+		op.Execute();
+		GameRun.RunUntil(() => PostMatchUtils.resultReceived);
+
+		CustomEvent ended = AwsEvents().Single(e => e.EventType == "play_ends");
+		Assert.Equal("Chapter1_Q2", ended.AllAttributes["map_name"]);
+		Assert.Equal(1, ended.AllMetrics["stars"]);
+	}
+}
