@@ -72,6 +72,8 @@ public class MapCylinderController : Singleton<MapCylinderController>
 		{
 			GameObject prefab = node.IsBoss && BossNodePrefab != null ? BossNodePrefab : NodePrefab;
 			GameObject go = prefab != null ? Cylinder.InstantiateAsChild(prefab) : new GameObject();
+			// The node prefab may be a template kept switched off.
+			go.SetActive(true);
 			go.transform.SetParent(Cylinder, false);
 			double angle = node.Index * NodeAngleStep * Math.PI / 180.0;
 			go.transform.localPosition = new Vector3((float)Math.Sin(angle) * CylinderRadius, node.Height, -(float)Math.Cos(angle) * CylinderRadius);

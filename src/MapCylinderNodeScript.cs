@@ -29,8 +29,8 @@ public class MapCylinderNodeScript : MonoBehaviour, IPointerClickHandler
 	{
 		MapNodeData = node;
 		mDifficulty = difficulty;
-		name = node.Quest != null ? node.Quest.ID : node.NodeID;
 		Refresh();
+		name = node.Quest != null ? node.Quest.ID : node.NodeID;
 	}
 
 	public void Refresh()

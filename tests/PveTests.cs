@@ -31,4 +31,56 @@ public class PveTests
 		Assert.True(second.lockedGroupObj.activeSelf);
 		Assert.False(second.unlockedGroupObj.activeSelf);
 	}
+
+	static void OpenChapter1Map()
+	{
+		GameRun.ToFrontEnd();
+		new RedirectToModeSelect(ModeSelectPVEController.Mode.PVE).Go();
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Tap("ChapterTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("Chapter1_Q1") != null, 300);
+	}
+
+	static bool Locked(string questId)
+	{
+		return GameObject.Find(questId).GetComponent<MapCylinderNodeScript>().LockedObj.activeSelf;
+	}
+
+	[Fact]
+	public void TheMapShowsTheQuestsProgressAndAQuestShowsItsInfoAndOpponents()
+	{
+		OpenChapter1Map();
+		Assert.False(Locked("Chapter1_Q1"));
+		Assert.True(Locked("Chapter1_Q2"));
+
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 300);
+		string shown = Shown();
+		Assert.Contains("MatchName: !!QUEST_CHAPTER1_Q1", shown);
+		Assert.Contains("val_Name: !!WRESTLER_GRAPPLER", shown);
+	}
+
+	[Fact]
+	public void StartingAQuestLoadsItsBattleAndAWinOnTheServerOpensTheNextQuest()
+	{
+		OpenChapter1Map();
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.Tap("GoButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEPrepScreenController, 300);
+		GameRun.Tap("FightButton");
+		Assert.True(LORNETIASingleton<SceneFlowManager>.Instance.InBattleScene());
+		Assert.Equal("Chapter1_Q1", PlayerInfoScript.Instance.StateData.CurrentActiveQuest.ID);
+
+		// The end of the match as BattleServerController.OnMatchOver reports it, then the progress.
+		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Book1", "Chapter1", "Chapter1_Q1", true, 0, 0, 0,
+			new string[0], new int[0], 3, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
+		bool refreshed = false;
+		PlayerInfoScript.Instance.SaveData.PVEProgressionData.RefreshPVEProgress((success, dict) => refreshed = success);
+		GameRun.RunUntil(() => refreshed, 30);
+		WPPVEProgressionData progress = PlayerInfoScript.Instance.SaveData.PVEProgressionData;
+		int stars;
+		Assert.True(progress.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q1", true), out stars) && stars == 3);
+		Assert.True(progress.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q2", true), out stars));
+		Assert.False(progress.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q3", true), out stars));
+	}
 }
