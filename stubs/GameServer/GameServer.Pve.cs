@@ -12,7 +12,6 @@ namespace GameServer
 		internal static void RegisterPve()
 		{
 			handlers[3150] = (p, args, messages) => messages.Add(Message(3150, OK, PveProgress(p)));
-			handlers[8001] = EndMatch;
 		}
 
 		static void RecordPveWin(Dictionary<string, object> player, string questId, int difficulty, int stars)
@@ -55,28 +54,17 @@ namespace GameServer
 		/// then opens the next quest, and the league its UnlockLeagueID names); a PVP match goes to
 		/// the player's battle log.
 		/// </summary>
-		static void EndMatch(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		static void RecordMatch(Dictionary<string, object> player, Dictionary<string, object> args)
 		{
-			string questId = Convert.ToString(args["quest_id"]);
 			bool win = Convert.ToBoolean(args["win"]);
 			if (Convert.ToString(args["event"]) == "pvp")
 			{
 				RecordPvpFight(player, args, win);
 			}
-			else if (Convert.ToString(args["event"]) == "pve")
+			else if (Convert.ToString(args["event"]) == "pve" && win && Row("db_Quest.json", "ID", Convert.ToString(args["quest_id"])) != null)
 			{
-				if (Row("db_Quest.json", "ID", questId) == null)
-				{
-					messages.Add(Message(8001, UNKNOWN_ITEM));
-					return;
-				}
-				if (win)
-				{
-					RecordPveWin(player, questId, Convert.ToInt32(args["difficulty"]), Convert.ToInt32(args["stars"]));
-				}
+				RecordPveWin(player, Convert.ToString(args["quest_id"]), Convert.ToInt32(args["difficulty"]), Convert.ToInt32(args["stars"]));
 			}
-			Save();
-			messages.Add(Message(8001, OK));
 		}
 	}
 }
