@@ -27,6 +27,9 @@ public class ChatScrollerController : ScrollerController
 
 	bool loading;
 
+	// A scroll reached the top in this frame.
+	bool topReached;
+
 	Coroutine scrollRoutine;
 
 	void Start()
@@ -67,17 +70,31 @@ public class ChatScrollerController : ScrollerController
 			myScroller.ScrollPosition = Mathf.Lerp(from, to, Mathf.Clamp01(time / scrollTime));
 			yield return null;
 		}
-		myScroller.ScrollPosition = to;
+		// The last step is a scroll of its own, so reaching the top this way loads older messages.
 		autoScrolling = false;
 		scrollRoutine = null;
+		myScroller.ScrollPosition = to;
 	}
 
 	void OnScrolled(EnhancedUI.EnhancedScroller.EnhancedScroller scroller, Vector2 val, float scrollPosition)
 	{
 		if (!autoScrolling && scrollPosition <= loadMoreThreshold && myScroller.ScrollSize > 0f)
 		{
+			topReached = true;
+		}
+	}
+
+	/// <summary>
+	/// Loads older messages when a scroll to the top is still there at the end of its frame, so a
+	/// list that is rebuilt (through the top) and jumps back to its end loads nothing.
+	/// </summary>
+	void Update()
+	{
+		if (topReached && !autoScrolling && myScroller.ScrollPosition <= loadMoreThreshold)
+		{
 			LoadOlder();
 		}
+		topReached = false;
 	}
 
 	/// <summary>

@@ -60,7 +60,7 @@ public class FactionChooseLogoController : PopupContentScreen
   public override IEnumerator PushRoutine(ScreenInfo info)
   {
     // The logo data is optional; a missing entry falls back to the default logo below.
-    AllianceLogoData logoData = info.Get<AllianceLogoData>(INFO_LOGO_DATA);
+    AllianceLogoData logoData = info.TryGet<AllianceLogoData>(INFO_LOGO_DATA);
     // The callback is optional; without it, confirming just closes the popup.
     OnSelectLogo = info.TryGet<System.Action<AllianceLogoData>>(INFO_LOGO_SELECT_CALLBACK);
 

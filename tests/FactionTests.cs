@@ -10,6 +10,11 @@ public class FactionTests
 	static FactionHomeController OpenFactionHome()
 	{
 		GameRun.ToFrontEnd();
+		return OpenFactionHomeFromFrontEnd();
+	}
+
+	static FactionHomeController OpenFactionHomeFromFrontEnd()
+	{
 		GameRun.Tap("AllianceButton");
 		GameObject.Find("SimplePopup_Input").GetComponent<InputField>().text = "Ana";
 		GameRun.Tap("SimplePopup_OK");
@@ -36,6 +41,7 @@ public class FactionTests
 	[Fact]
 	public void AMessageSentInFactionChatComesBackInTheList()
 	{
+		ClearRelay();
 		OpenFactionHome();
 
 		GameObject.Find("ChatInput").GetComponent<InputField>().text = "hello faction";
@@ -43,5 +49,83 @@ public class FactionTests
 
 		Assert.Equal("hello faction", Text("Message"));
 		Assert.StartsWith("Ana", Text("UserName"));
+	}
+
+	// A chat message from another member, as the relay hands it on.
+	static string Entry(string udid, string name, string text)
+	{
+		ChatEntryInfo entry = new ChatEntryInfo { UDID = udid, UserName = name, Message = text, TimeOfSubmission = System.DateTime.UtcNow };
+		return entry.Serialize();
+	}
+
+	// The chat relay lives as long as the process: each test starts from an empty one.
+	static void ClearRelay()
+	{
+		typeof(PubNubManager_v2).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+
+	static string[] ShownMessages()
+	{
+		return System.Array.ConvertAll(GameObject.Find("FactionChat").GetComponentsInChildren<FactionMessageTileController>(), t => t.transform.Find("Message").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+	}
+
+	[Fact]
+	public void JumpingToTheTopOfFactionChatLoadsOlderMessages()
+	{
+		ClearRelay();
+		for (int i = 1; i <= 25; i++)
+		{
+			PubNubManager_v2.Instance.Publish(Common.CHAT_PREFIX + "Faction 1_$Faction", Entry("other", "Bo", "old " + i));
+		}
+		OpenFactionHome();
+		Assert.Equal(20, ChatChannelManager.Instance.GetChannel(ChatChannelType.FACTION).chatEntries.Count);
+
+		GameRun.Tap("JumpUp");
+		GameRun.Run(30);
+
+		Assert.Equal(25, ChatChannelManager.Instance.GetChannel(ChatChannelType.FACTION).chatEntries.Count);
+		Assert.Equal("old 1", ChatChannelManager.Instance.GetChannel(ChatChannelType.FACTION).chatEntries.First.Value.Message);
+		Assert.Contains("old 1", ShownMessages());
+	}
+
+	[Fact]
+	public void BuyingALogoStoresItForTheFaction()
+	{
+		OpenFactionHome();
+		Singleton<UIManager>.Instance.QueuePush(FactionChooseLogoController.PREFAB_NAME, new UIScreen.ScreenInfo());
+		GameRun.RunUntil(() => GameObject.Find("BuyButton") != null || GameObject.Find("UseButton") != null);
+
+		// The tiles go by the logos' Index: the last is Logo2's.
+		GameObject[] tiles = GameObject.Find("Logos").GetComponent<ScrollerController>().GetActiveCells();
+		UnityEngine.EventSystems.EventSystem.Tap(tiles[tiles.Length - 1]);
+		GameRun.Run(5);
+		Assert.NotNull(GameObject.Find("BuyButton"));
+		GameRun.Tap("BuyButton");
+		GameRun.Run(30);
+
+		Assert.True(Singleton<AllianceManager>.Instance.PlayerAlliance.IsLogoAvailable("Logo_02"));
+		Assert.Equal(500, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
+		Assert.Null(GameObject.Find("ChosenLogo"));
+	}
+
+	[Fact]
+	public void ABlockedMembersMessagesAreHiddenUntilUnblockedInTheBlockedList()
+	{
+		ClearRelay();
+		PubNubManager_v2.Instance.Publish(Common.CHAT_PREFIX + "Faction 1_$Faction", Entry("other", "Bo", "hi from Bo"));
+		GameRun.ToFrontEnd();
+		PlayerInfoScript.Instance.SaveData.PlayerData.BlockUser("other", "Bo");
+		OpenFactionHomeFromFrontEnd();
+		Assert.DoesNotContain("hi from Bo", ShownMessages());
+
+		Singleton<UIManager>.Instance.QueuePush("frontEnd_blockedUsers", new UIScreen.ScreenInfo());
+		GameRun.RunUntil(() => GameObject.Find("BlockedUser(Clone)") != null);
+		Assert.Equal("Bo", GameObject.Find("BlockedUser(Clone)").GetComponent<WLUIBlockedUserItem>().Name.text);
+		GameRun.Tap("BlockedUser(Clone)");
+		GameRun.Tap("SimplePopup_OK");
+
+		Assert.Null(GameObject.Find("BlockedUser(Clone)"));
+		Assert.False(PlayerInfoScript.Instance.SaveData.PlayerData.IsUserBlocked("other"));
+		Assert.Contains("hi from Bo", ShownMessages());
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the game server's factions: a player who asks for faction data without a faction
-// joins the first faction that has room, or founds a new one when every faction is full.
+// joins the first faction that has room, or founds a new one when every faction is full; a logo of
+// Blueprints/db_AllianceLogos.json is bought for the faction with its cost.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +9,42 @@ namespace GameServer
 	public static partial class GameServer
 	{
 		const int FACTION_MAX_MEMBERS = 30;
+
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void RegisterFaction()
+		{
+			handlers[240] = BuyLogo;
+		}
+
+		/// <summary>
+		/// Takes the logo's CostAmount of its CostCurrency and adds its Filename to the faction's
+		/// "purchased_logos"; answers the new count (9000) and the purchase (240).
+		/// </summary>
+		static void BuyLogo(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> logo = Row("db_AllianceLogos.json", "LogoID", Convert.ToString(args["logo_id"]));
+			if (logo == null || FactionOf(player) == null)
+			{
+				messages.Add(Message(240, UNKNOWN_ITEM));
+				return;
+			}
+			string currency = Text(logo, "CostCurrency", "SoftCurrency");
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			if (!Pay(inventory, currency, Number(logo, "CostAmount", 0)))
+			{
+				messages.Add(Message(240, NOT_ENOUGH));
+				return;
+			}
+			object logos;
+			if (!FactionOf(player).TryGetValue("purchased_logos", out logos))
+			{
+				logos = FactionOf(player)["purchased_logos"] = new List<object>();
+			}
+			((List<object>)logos).Add(logo["Filename"]);
+			Save();
+			messages.Add(Message(9000, OK, Counts(inventory, currency)));
+			messages.Add(Message(240, OK));
+		}
 
 		/// <summary>
 		/// Puts the player in a faction when it has none, and keeps its "member_ids" up to date.
