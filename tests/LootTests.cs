@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 13: loot, from the front end's loot button.
+public class LootTests
+{
+	static WPResourceData Resources
+	{
+		get { return PlayerInfoScript.Instance.SaveData.ResourcesData; }
+	}
+
+	static GachaDetailController OpenGachaDetails()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.Tap("LootButton");
+		GameRun.RunUntil(() => GameObject.Find("GachaTile(Clone)") != null);
+		GameRun.Tap("GachaTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("OpenSingleButton") != null);
+		return Singleton<UIManager>.Instance.TryGetScreen<GachaDetailController>();
+	}
+
+	[Fact]
+	public void OpeningAGachaTakesItsPriceAndGivesTheDrawnRewardsShownOnTheResults()
+	{
+		OpenGachaDetails();
+		Dictionary<string, int> expected = new Dictionary<string, int>();
+		foreach (string id in new[] { "SoftCurrency", "HardCurrency", "weapon_chair" })
+		{
+			expected[id] = Resources.GetCurrencyAmount(id);
+		}
+		expected["HardCurrency"] -= 10;
+
+		GameRun.Tap("OpenSingleButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<GachaResultController>() != null);
+		List<RewardEntry> rewards = Singleton<GachaManager>.Instance.RewardEntries;
+		Assert.Single(rewards);
+		expected[rewards[0].GetItemID()] += rewards[0].Amount;
+		foreach (KeyValuePair<string, int> pair in expected)
+		{
+			Assert.Equal(pair.Value, Resources.GetCurrencyAmount(pair.Key));
+		}
+		ItemTileScript shown = Object.FindObjectOfType<GachaResultController>().GetComponentInChildren<ItemTileScript>();
+		Assert.Equal(rewards[0].GetItemID(), shown.rewardEntry.GetItemID());
+		Assert.Equal(rewards[0].Amount, shown.rewardEntry.Amount);
+	}
+}
