@@ -8,7 +8,8 @@ using TMPro;
 /// The screen of one gacha event ("frontEnd_gacha_details"), pushed with its "eventStatus" and the
 /// server's "eventInfo": its name, the price of one draw and of MultiDrawCount draws in its
 /// currency, what the player holds of that currency, and its loot table. A draw that the player
-/// can pay for goes to the server; its rewards then show on the results screen. SSPreviewController
+/// can pay for goes to the server; its rewards then show on the results screen; the drop rates
+/// button lists the chance of each reward of the loot table. SSPreviewController
 /// is the camera of the superstar preview beside the loot.
 /// </summary>
 public class GachaDetailController : UIScreen
@@ -144,6 +145,15 @@ public class GachaDetailController : UIScreen
 		info.Add("rewards", manager.ArrangeRewardOrder(new List<RewardEntry>(manager.RewardEntries)));
 		info.Add("gachaName", mEventStatus.Event.Name);
 		Singleton<UIManager>.Instance.QueuePush(RESULT_PREFAB, info);
+	}
+
+	// The chance of each reward of the event's loot table.
+	public void OnClickDropRates()
+	{
+		if (mEventStatus != null && mEventStatus.Event.WeightTable != null)
+		{
+			GachaProbabilityListController.ShowGachaProbabilityListPopup(mEventStatus.Event.WeightTable);
+		}
 	}
 
 	public void OnClickLootTable()

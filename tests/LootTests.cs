@@ -45,4 +45,15 @@ public class LootTests
 		Assert.Equal(rewards[0].GetItemID(), shown.rewardEntry.GetItemID());
 		Assert.Equal(rewards[0].Amount, shown.rewardEntry.Amount);
 	}
+
+	[Fact]
+	public void TheDropRatesListEachRewardOfTheLootTableWithItsShareOfTheWeights()
+	{
+		OpenGachaDetails();
+
+		GameRun.Tap("DropRatesButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<GachaProbabilityListController>() != null);
+		string[] rows = System.Array.ConvertAll(Object.FindObjectOfType<GachaProbabilityListController>().GetComponentsInChildren<GachaProbabilityListTileScript>(), t => t.DescriptionText.text + " " + t.DropRateText.text);
+		Assert.Equal(new[] { "!!SOFT_CURRENCY 70 %", "!!HARD_CURRENCY 25 %", "Steel chair 5 %" }, rows);
+	}
 }
