@@ -236,9 +236,9 @@ public class GrabBagManager : Singleton<GrabBagManager>
             ICMultiplayer.Instance.BlockTillMessage(6500, messType =>
             {
                 ICMessageResponse resp = ICMultiplayer.Instance.GetMessageResponse(messType);
-                // Open requests count a negative error code as success, unlike the purchasable
-                // request.
-                bool success = (resp != null && resp.errorCode < 0);
+                // Open requests succeed on an error code of OK or above, as ProcessGrabBagOpen reads
+                // the answer.
+                bool success = (resp != null && resp.errorCode >= 0);
                 if (onComplete != null)
                 {
                     onComplete(success);

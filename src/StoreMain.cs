@@ -118,6 +118,14 @@ public class StoreMain : UIScreen
 		yield return StartCoroutine(base.PushRoutine(info));
 		Populate();
 		ShowTab(tab);
+		// The grab bags on sale come from the server; the offers tab lists them once they are in.
+		Singleton<GrabBagManager>.Instance.RequestPurchasableBags(GrabBagManager.RequestBagsFilter.Currency, success =>
+		{
+			if (success && this != null)
+			{
+				Populate();
+			}
+		}, true);
 	}
 
 	public override void OnFocus()
@@ -167,7 +175,7 @@ public class StoreMain : UIScreen
 	}
 
 	/// <summary>
-	/// Makes the tiles again: the offers on sale (in the chosen order), the cash packs of the
+	/// Makes the tiles again: the offers on sale (in the chosen order) and the grab bags, the cash packs of the
 	/// currency store, and the conversion packs.
 	/// </summary>
 	public void Populate()
@@ -196,6 +204,15 @@ public class StoreMain : UIScreen
 			if (tile != null)
 			{
 				tile.Setup(OnClickOfferTile, offer, mTiles.Count - 1, offer.StartDate, offer.EndDate, GetPriceText(StoreDataManager.Instance.GetData(offer.HardCurrencyPackageID, true)));
+			}
+		}
+
+		foreach (GrabBag bag in new List<GrabBag>(Singleton<GrabBagManager>.Instance.purchaseableGrabBags.Values))
+		{
+			StoreOfferTile tile = AddTile(OfferTilePrefab, OffersGrid, bag.ID);
+			if (tile != null)
+			{
+				Singleton<GrabBagManager>.Instance.AddGrabBagSellPanel(OnClickGrabBagTile, tile.gameObject, null, bag.ID, tile);
 			}
 		}
 
@@ -276,6 +293,15 @@ public class StoreMain : UIScreen
 	{
 		StoreOfferTile tile = (StoreOfferTile)_tile;
 		StoreConfirmModals.Show(TabType.Offers, OnOfferConfirmed, tile.offersData, GetOfferProduct(tile.offersData));
+	}
+
+	// A grab bag opens its own screen, where it is bought and opened.
+	void OnClickGrabBagTile(StoreTile _tile)
+	{
+		UIScreen.ScreenInfo info = new UIScreen.ScreenInfo();
+		info.Add("grabbag", ((StoreOfferTile)_tile).grabBagInfo);
+		info.Add("grabbag_mode", GrabBagMode.Store);
+		Singleton<UIManager>.Instance.QueuePush(GrabBagController.prefabName, info);
 	}
 
 	void OnClickCashTile(StoreTile _tile)

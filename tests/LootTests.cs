@@ -56,4 +56,32 @@ public class LootTests
 		string[] rows = System.Array.ConvertAll(Object.FindObjectOfType<GachaProbabilityListController>().GetComponentsInChildren<GachaProbabilityListTileScript>(), t => t.DescriptionText.text + " " + t.DropRateText.text);
 		Assert.Equal(new[] { "!!SOFT_CURRENCY 70 %", "!!HARD_CURRENCY 25 %", "Steel chair 5 %" }, rows);
 	}
+
+	[Fact]
+	public void GrabbingABagFromTheStorePaysItsCostAndGivesItemsDrawnFromItsPools()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.Tap("StoreButton");
+		GameRun.RunUntil(() => GameObject.Find("OfferTile_bag_basic") != null);
+		GameRun.Tap("OfferTile_bag_basic");
+		GameRun.RunUntil(() => GameObject.Find("GrabButton") != null);
+		GrabBagController screen = Singleton<UIManager>.Instance.TryGetScreen<GrabBagController>();
+		string[] groups = System.Array.ConvertAll(screen.PoolGrid.GetComponentsInChildren<TMPro.LORNETIATextMeshProUGUI>(), t => t.text);
+		// Skins and posters show as the mystery bag of their kind.
+		Assert.Equal(new[] { "!!SOFT_CURRENCY", "!!HARD_CURRENCY", "!!XP_SMALL", "Steel chair", "Costume", "Superstar poster" }, groups);
+		int gems = Resources.HardCurrency;
+
+		GameRun.Tap("GrabButton");
+		GameRun.RunUntil(() => screen.OpenedItems != null);
+		Assert.Equal(3, screen.OpenedItems.Count);
+		string[] inPools = { "SoftCurrency", "HardCurrency", "XP_Small", "weapon_chair", "Skin_striker_gold", "Poster_champion" };
+		foreach (GrabBagOpenData item in screen.OpenedItems)
+		{
+			Assert.Contains(item.itemID, inPools);
+			Assert.Equal(item.balance, Resources.GetCurrencyAmount(item.itemID));
+			gems += item.itemID == "HardCurrency" ? item.amount : 0;
+		}
+		Assert.Equal(gems - 20, Resources.HardCurrency);
+		Assert.Equal(3, screen.ResultGrid.GetComponentsInChildren<ItemTileScript>().Length);
+	}
 }

@@ -139,7 +139,7 @@ namespace GameServer
 			Dictionary<string, object> boughtBags = (Dictionary<string, object>)bought;
 			string bagId = Convert.ToString(bag["BagID"]);
 			boughtBags[bagId] = (boughtBags.ContainsKey(bagId) ? Convert.ToInt32(boughtBags[bagId]) : 0) + count;
-			int stock = Number(bag, "BagStock", 0) <= 0 ? 0 : BagStock(player, bag);
+			int stock = BagStock(player, bag);
 
 			Dictionary<string, object> counts = Counts(inventory, cost[0]);
 			List<object> items = new List<object>();
@@ -154,9 +154,11 @@ namespace GameServer
 					string[] reward = Convert.ToString(row["ItemID"]).Split(':');
 					int amount = reward.Length > 1 ? Convert.ToInt32(reward[1]) : 1;
 					Give(inventory, counts, reward[0], amount);
-					items.Add(new Dictionary<string, object> { { "bag_id", bagId }, { "remaining_stock", stock }, { "item_id", reward[0] }, { "amount", amount }, { "balance", inventory[reward[0]] } });
+					items.Add(new Dictionary<string, object> { { "bag_id", bagId }, { "remaining_stock", stock }, { "item_id", reward[0] }, { "amount", amount } });
 				}
 			}
+			// Each item's balance is what the player holds of it after the whole opening.
+			items.ForEach(item => ((Dictionary<string, object>)item)["balance"] = inventory[Convert.ToString(((Dictionary<string, object>)item)["item_id"])]);
 			Save();
 			messages.Add(Message(9000, OK, counts));
 			messages.Add(Message(6500, OK, items));
