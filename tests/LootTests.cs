@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using MisaFen;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,21 @@ public class LootTests
 	}
 
 	[Fact]
+	public void ADrawThePlayerCannotPayForIsRefusedAndTakesNothing()
+	{
+		OpenGachaDetails();
+		int gems = Resources.HardCurrency;
+
+		// Ten draws cost 100 gems; a new player holds 50.
+		GameRun.Tap("OpenMultiButton");
+		GameRun.RunUntil(() => GameObject.Find("SimplePopup_Title") != null);
+		Assert.Equal("!!GACHA_NOT_ENOUGH_CURRENCY", GameObject.Find("SimplePopup_Title").GetComponent<TMPro.TMP_Text>().text);
+		GameRun.Run(30);
+		Assert.Equal(gems, Resources.HardCurrency);
+		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<GachaResultController>());
+	}
+
+	[Fact]
 	public void TheDropRatesListEachRewardOfTheLootTableWithItsShareOfTheWeights()
 	{
 		OpenGachaDetails();
@@ -83,5 +99,19 @@ public class LootTests
 		}
 		Assert.Equal(gems - 20, Resources.HardCurrency);
 		Assert.Equal(3, screen.ResultGrid.GetComponentsInChildren<ItemTileScript>().Length);
+	}
+
+	[Fact]
+	public void LootInfoShowsTheGuaranteedDropAndWhatTheQuestsLootTablesCanGive()
+	{
+		GameRun.ToFrontEnd();
+		LootInfoController.CreateLootInfoPopup(QuestDataManager.Instance.GetData("Chapter1_Q1", true), LootInfoMode.LOOT, 0);
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<LootInfoController>() != null);
+		LootInfoController screen = Singleton<UIManager>.Instance.TryGetScreen<LootInfoController>();
+
+		Assert.Equal("SoftCurrency", screen.oneTimeAttachNode.GetComponentInChildren<ItemTileScript>().rewardEntry.GetItemID());
+		string[] loot = System.Array.ConvertAll(screen.rewardGridLoot.GetComponentsInChildren<ItemTileScript>(), t => t.rewardEntry.GetItemID());
+		Assert.Equal(new[] { "HardCurrency", "SoftCurrency", "weapon_chair" }, loot.OrderBy(id => id));
+		Assert.Equal(3, screen.rewardGrid.GetComponentsInChildren<ItemTileScript>().Length);
 	}
 }
