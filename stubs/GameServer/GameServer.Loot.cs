@@ -48,7 +48,7 @@ namespace GameServer
 			Dictionary<string, object> gacha = Row("db_GachaEvents.json", "ID", Convert.ToString(args["event_id"]));
 			Dictionary<string, object> table = gacha == null ? null : Row("db_GachaWeights.json", "ID", Text(gacha, "WeightTableID", string.Empty));
 			int amount = Convert.ToInt32(args["amount"]);
-			if (table == null || amount <= 0)
+			if (table == null || amount <= 0 || Draw((List<object>)table["Rewards"], e => Number((Dictionary<string, object>)e, "Weight", 0)) == null)
 			{
 				messages.Add(Message(6000, UNKNOWN_ITEM));
 				return;
