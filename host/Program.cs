@@ -1,5 +1,5 @@
 // The start: builds the first scene of data/prefabs.txt (StartUp), steps the engine stand-in's frames and takes typed input.
-// Commands, one a line: tap NAME | drag FROM TO | run N | key KEY | show | list | quit
+// Commands, one a line: tap NAME | type NAME TEXT | drag FROM TO | run N | key KEY | show | list | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,6 +79,13 @@ public static class Program
 			EventSystem.Tap(Named(words[1]));
 			EngineLoop.Run(FramesAfterInput);
 			break;
+		case "type":
+			UnityEngine.UI.InputField field = Named(words[1]).GetComponentInChildren<UnityEngine.UI.InputField>();
+			field.text = "";
+			field.Append(string.Join(" ", words.Skip(2)));
+			field.DeactivateInputField();
+			EngineLoop.Run(FramesAfterInput);
+			break;
 		case "drag":
 			Drag(Named(words[1]), Named(words[2]));
 			break;
@@ -100,7 +107,7 @@ public static class Program
 			}
 			break;
 		default:
-			Console.WriteLine("? tap NAME | drag FROM TO | run N | key KEY | show | list | quit");
+			Console.WriteLine("? tap NAME | type NAME TEXT | drag FROM TO | run N | key KEY | show | list | quit");
 			break;
 		}
 		return true;
