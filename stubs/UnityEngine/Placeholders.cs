@@ -65,7 +65,8 @@ namespace UnityEngine
 					}
 					return typeof(Transform).IsAssignableFrom(type) ? (object)(type == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.transform) : child.AddComponent(type);
 				}
-				return Asset(type, name);
+				// A bundle manifest comes only from a loaded bundle; code waits for it while the field is null.
+				return type == typeof(AssetBundleManifest) ? null : Asset(type, name);
 			}
 			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
 			{
