@@ -3,6 +3,7 @@ using System.Linq;
 using Amazon;
 using Amazon.CognitoIdentity;
 using Amazon.MobileAnalytics.MobileAnalyticsManager;
+using LeanplumSDK;
 using MisaFen;
 using UnityEngine;
 using Xunit;
@@ -36,5 +37,56 @@ public class ServicesTests
 		CustomEvent ended = AwsEvents().Single(e => e.EventType == "play_ends");
 		Assert.Equal("Chapter1_Q2", ended.AllAttributes["map_name"]);
 		Assert.Equal(1, ended.AllMetrics["stars"]);
+	}
+
+	[Fact]
+	public void SegmentationVariablesAreDefinedWithLeanplumAndReadBackByTheAdsAndOffers()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.RunUntil(() => DetachedSingleton<GameSegmentationManager>.Instance.IsInitialized);
+		Leanplum.TrackedEvents.Clear();
+
+		Assert.Equal("false", ((Var<string>)Leanplum.Variables["ads.Interstitial"]).Value);
+		Assert.Equal(SessionManager.Instance.PlayerID, Leanplum.UserId);
+		Assert.False(DetachedSingleton<GameSegmentationManager>.Instance.IsAdvertPlacementActive(WPAdsPlacementType.Interstitial));
+		WPAnalyticsManager.Instance.SendLeanPlumSegmentDataTrack();
+		Leanplum.TrackedEvent sent = Leanplum.TrackedEvents.Single(e => e.Name == "offer_segments");
+		Assert.Equal(new[] { "device_token" }, sent.Parameters.Keys);
+	}
+
+	// A manager of the game's own would add its notifications; the base's rule is what is tested.
+	class PauseNotifications : LORNETIALocalNotificationManager<PauseNotifications>
+	{
+		public override void ScheduleLocalNotifications()
+		{
+			base.ScheduleLocalNotifications();
+			ScheduleLocalNotification(3600, "Come back");
+		}
+	}
+
+	[Fact]
+	public void NotificationsAreScheduledOnPauseAndCancelledOnResume()
+	{
+		GameRun.ToFrontEnd();
+		new GameObject("Notifications").AddComponent<PauseNotifications>();
+		GameRun.Run(1);
+
+		EngineLoop.Broadcast("OnApplicationPause", true);
+		EngineLoop.Broadcast("OnApplicationPause", true);
+		Assert.Equal(new[] { "Come back" }, Prime31.EtceteraAndroid.Scheduled.Select(n => n.Title));
+		EngineLoop.Broadcast("OnApplicationPause", false);
+		Assert.Empty(Prime31.EtceteraAndroid.Scheduled);
+	}
+
+	[Fact]
+	public void ARefusedFacebookLoginLeavesTheDeviceAccountAndTheGameGoesOn()
+	{
+		GameRun.ToFrontEnd();
+		WPFacebookManager.Instance.Link();
+		GameRun.Run(5);
+
+		Assert.False(WPFacebookManager.Instance.IsLoggedIn());
+		Assert.Equal("device", SessionManager.Instance.theSession.authMethod);
+		FrontEndTests.TapUntil("RosterButton", "SuperstarsTab");
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Facebook SDK: its entry point FB (named without a namespace by the game) and the
-// Facebook.Unity access token. A fresh device is signed out; only a LogIn call signs it in, with a
-// user id and token made on this machine. Nothing is sent.
+// Facebook.Unity access token. A fresh device is signed out and a LogIn is refused. Nothing is sent.
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
@@ -26,24 +25,14 @@ public static class FB
 	}
 
 	/// <summary>
-	/// Signs in with the asked permissions and calls back with success and no error. Before Init it
-	/// fails with an error text.
+	/// The sign-in refuses: there is no Facebook account on this machine, so the callback gets
+	/// failure and an error text, and the device stays signed out.
 	/// </summary>
 	public static void LogIn(LogInFlags flags, IEnumerable<string> permissions, Action<bool, string> callback)
 	{
-		if (!IsInitialized)
-		{
-			if (callback != null)
-			{
-				callback(false, "FB.Init has not been called");
-			}
-			return;
-		}
-		string userId = Math.Abs(Guid.NewGuid().GetHashCode()).ToString();
-		AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), userId, new List<string>(permissions ?? new string[0]));
 		if (callback != null)
 		{
-			callback(true, null);
+			callback(false, IsInitialized ? "no Facebook account on this device" : "FB.Init has not been called");
 		}
 	}
 
