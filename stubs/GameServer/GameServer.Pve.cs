@@ -52,11 +52,12 @@ namespace GameServer
 		/// <summary>
 		/// The end of a match: a PVE win keeps the quest's best stars at its difficulty (the client
 		/// then opens the next quest, and the league its UnlockLeagueID names); a PVP match goes to
-		/// the player's battle log.
+		/// the player's battle log; a win earns the points of the ranked events that count it.
 		/// </summary>
 		static void RecordMatch(Dictionary<string, object> player, Dictionary<string, object> args)
 		{
 			bool win = Convert.ToBoolean(args["win"]);
+			RecordRBEPoints(player, args, win);
 			if (Convert.ToString(args["event"]) == "pvp")
 			{
 				RecordPvpFight(player, args, win);
