@@ -1,0 +1,42 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 14: the battle log screen and the rock-paper-scissors popup. The hub has no screen class in
+// the files, so its battle log is opened as the hub's OnClickBattleLog does.
+public class PvpJobTests
+{
+	[Fact]
+	public void TheBattleLogListsAPastFightWithItsResult()
+	{
+		GameRun.ToFrontEnd();
+		PlayerInfoScript.Instance.SaveData.PlayerData.MultiplayerPlayerName = "Tester";
+		Singleton<PVPHubController>.Instance.OnClickRivalries();
+		GameRun.RunUntil(() => Singleton<PVPHubController>.Instance.BattleLog != null, 60);
+		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
+			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
+
+		Singleton<PVPHubController>.Instance.OnClickBattleLog();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPBattleLogController, 300);
+		// The defence tab opens first and has no fight; the attack tab has the won one.
+		Assert.True(GameObject.Find("Empty").activeSelf);
+		GameRun.Tap("OffTab");
+		GameRun.RunUntil(() => GameObject.Find("LogTile(Clone)") != null, 60);
+		PVPBattleLogTileScript tile = GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>();
+		Assert.True(tile.WinGroup.activeSelf);
+		Assert.False(tile.LoseGroup.activeSelf);
+		Assert.Equal("+10", tile.FamePointDelta.text);
+	}
+
+	[Fact]
+	public void TheSuperstarScreensRPSButtonShowsTheRPSPopup()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		GameRun.Tap("RPSButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is RPSPopupController, 300);
+		Assert.Equal(LORNETIALocalization.Get("!!RPS_TITLE"), ((RPSPopupController)Singleton<UIManager>.Instance.TopScreen()).TitleText.text);
+		GameRun.Tap("BackButton");
+		GameRun.Run(30);
+		Assert.False(Singleton<UIManager>.Instance.TopScreen() is RPSPopupController);
+	}
+}
