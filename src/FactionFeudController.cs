@@ -164,6 +164,22 @@ public class FactionFeudController : UIScreen
 		}
 	}
 
+	/// <summary>
+	/// Opens the feud's faction leaderboard.
+	/// </summary>
+	public void OnClickLeaderboard()
+	{
+		Singleton<UIManager>.Instance.QueuePush(FactionFeudLeaderboardController.PREFAB_NAME, new UIScreen.ScreenInfo());
+	}
+
+	/// <summary>
+	/// Opens the popup of what each rank of the feud wins.
+	/// </summary>
+	public void OnClickPrizes()
+	{
+		Singleton<UIManager>.Instance.QueuePush(FactionFeudPrizePopupController.prefabName, new UIScreen.ScreenInfo());
+	}
+
 	public void OnClickLeave()
 	{
 		CloseScreen();

@@ -24,6 +24,7 @@ public class FactionFeudLeaderboardController : PopupContentScreen
 			{
 				FactionFeudLeaderboardFactionTileCell cell = new FactionFeudLeaderboardFactionTileCell();
 				cell.FF_Entry = entry;
+				cell.DataPopulateCallback = PopulateTile;
 				cells.Add(cell);
 			}
 		}
@@ -31,5 +32,17 @@ public class FactionFeudLeaderboardController : PopupContentScreen
 		scroller.SetData(cells.ToArray());
 		scroller.Reset();
 		return base.PushRoutine(info);
+	}
+
+	/// <summary>
+	/// Shows one faction's row: its name, members of the feud's maximum, rank, level and war score.
+	/// </summary>
+	private void PopulateTile(EnhancedUI.EnhancedScroller.EnhancedScrollerCellView view, ScrollerDataBase data, GameObject go)
+	{
+		FactionFeudLeaderboardEntryData entry = ((FactionFeudLeaderboardFactionTileCell)data).FF_Entry;
+		FactionFeudData feud = Singleton<FactionFeudManager>.Instance.curFactionFeud ?? Singleton<FactionFeudManager>.Instance.prevFactionFeud;
+		FactionFeudLeaderboardTierInfo tierInfo = new FactionFeudLeaderboardTierInfo();
+		tierInfo.DebugPopulate(entry.name, entry.membercount, feud == null ? 0 : feud.maxMember, entry.rank, entry.level, entry.score);
+		go.GetComponent<FactionFeudLeaderboardFactionTileScript>().Populate(tierInfo);
 	}
 }

@@ -1,0 +1,182 @@
+// Stand-in for the game server's faction feud: the running feud of Blueprints/db_FactionWars.json,
+// the player's faction brawling a rival faction of two members, each member bringing one team of
+// superstars, the war scores kept in the faction's record, and the leaderboard of every faction.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace GameServer
+{
+	public static partial class GameServer
+	{
+		const int FEUD_UNIFIED_UPDATE = 11000;
+		const int FEUD_TEAM_SIZE = 3;
+		static readonly string[] RivalNames = { "Bo", "Cy" };
+
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void RegisterFeud()
+		{
+			handlers[FEUD_UNIFIED_UPDATE] = UnifiedUpdate;
+		}
+
+		/// <summary>
+		/// Answers the feud's state as FactionFeudManager.ProcessUnifiedUpdate reads it: "feud_id" (the
+		/// row running now), "prev_feud_id" (the last that ended), "state", the matchups "alliance"
+		/// and "opponent", the player's "roster" and the "leaderboard", best first. A player without a
+		/// faction, or with no feud running, gets only the feud ids.
+		/// </summary>
+		static void UnifiedUpdate(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> answer = new Dictionary<string, object>();
+			Dictionary<string, object> feud = null;
+			DateTime prevEnd = DateTime.MinValue;
+			foreach (Dictionary<string, object> row in Blueprint("db_FactionWars.json"))
+			{
+				DateTime start = FeudTime(row, "StartTime");
+				DateTime end = FeudTime(row, "EndTime");
+				if (start <= DateTime.UtcNow && DateTime.UtcNow < end)
+				{
+					feud = row;
+				}
+				else if (end <= DateTime.UtcNow && end > prevEnd)
+				{
+					prevEnd = end;
+					answer["prev_feud_id"] = row["FactionWarID"];
+				}
+			}
+			Dictionary<string, object> faction = FactionOf(player);
+			if (feud != null && faction != null)
+			{
+				answer["feud_id"] = feud["FactionWarID"];
+				answer["state"] = "Brawling";
+				Dictionary<string, object> alliance = AllianceMatchup(faction);
+				answer["alliance"] = alliance;
+				answer["opponent"] = RivalMatchup(faction);
+				answer["roster"] = ((List<object>)alliance["members"]).Find(m => Equals(((Dictionary<string, object>)m)["user_id"], player["ID"]));
+				answer["leaderboard"] = FeudLeaderboard();
+			}
+			messages.Add(Message(FEUD_UNIFIED_UPDATE, OK, answer));
+		}
+
+		static DateTime FeudTime(Dictionary<string, object> row, string key)
+		{
+			return DateTime.SpecifyKind(DateTime.ParseExact(Text(row, key, "2000-01-01 00:00:00"), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), DateTimeKind.Utc);
+		}
+
+		// The faction's war scores by member id, kept in its record.
+		static Dictionary<string, object> FeudScores(Dictionary<string, object> faction)
+		{
+			object scores;
+			if (!faction.TryGetValue("feud_scores", out scores))
+			{
+				scores = faction["feud_scores"] = new Dictionary<string, object>();
+			}
+			return (Dictionary<string, object>)scores;
+		}
+
+		static int FeudScore(Dictionary<string, object> faction, string memberId)
+		{
+			object score;
+			return FeudScores(faction).TryGetValue(memberId, out score) ? Convert.ToInt32(score) : 0;
+		}
+
+		static Dictionary<string, object> AllianceMatchup(Dictionary<string, object> faction)
+		{
+			List<object> members = new List<object>();
+			foreach (KeyValuePair<string, object> pair in Players)
+			{
+				if (FactionOf(pair.Value) != null && Equals(FactionOf(pair.Value)["alliance_id"], faction["alliance_id"]))
+				{
+					List<object> wrestlers = (List<object>)((Dictionary<string, object>)pair.Value)["wrestlers"];
+					members.Add(FeudMember(pair.Key, Convert.ToString(PlayerData(pair.Value)["MultiplayerPlayerName"]), wrestlers.GetRange(0, Math.Min(FEUD_TEAM_SIZE, wrestlers.Count)), FeudScore(faction, pair.Key)));
+				}
+			}
+			return Matchup(faction["alliance_id"], faction["name"], members);
+		}
+
+		// The rival: two members, each with the starter superstars.
+		static Dictionary<string, object> RivalMatchup(Dictionary<string, object> faction)
+		{
+			List<object> starters = new List<object>();
+			foreach (Dictionary<string, object> row in Blueprint("db_Wrestlers.json"))
+			{
+				if (row.ContainsKey("Starter") && Convert.ToBoolean(row["Starter"]) && starters.Count < FEUD_TEAM_SIZE)
+				{
+					Dictionary<string, object> wrestler = new Dictionary<string, object>();
+					wrestler["ID"] = row["ID"];
+					wrestler["Level"] = 1;
+					starters.Add(wrestler);
+				}
+			}
+			List<object> members = new List<object>();
+			foreach (string name in RivalNames)
+			{
+				members.Add(FeudMember("rival_" + name, name, starters, FeudScore(faction, "rival_" + name)));
+			}
+			return Matchup("rival_" + faction["alliance_id"], "Rival " + faction["name"], members);
+		}
+
+		static Dictionary<string, object> FeudMember(string id, string name, List<object> wrestlers, int warScore)
+		{
+			Dictionary<string, object> team = new Dictionary<string, object>();
+			team["team_id"] = id + "_1";
+			team["wrestlers"] = wrestlers;
+			Dictionary<string, object> member = new Dictionary<string, object>();
+			member["user_id"] = id;
+			member["name"] = name;
+			member["war_score"] = warScore;
+			member["teams"] = new List<object> { team };
+			return member;
+		}
+
+		static Dictionary<string, object> Matchup(object teamId, object name, List<object> members)
+		{
+			int total = 0;
+			members.ForEach(m => total += Convert.ToInt32(((Dictionary<string, object>)m)["war_score"]));
+			Dictionary<string, object> matchup = new Dictionary<string, object>();
+			matchup["team_id"] = teamId;
+			matchup["name"] = name;
+			matchup["level"] = 1;
+			matchup["war_score"] = total;
+			matchup["is_active"] = true;
+			matchup["start_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			matchup["members"] = members;
+			return matchup;
+		}
+
+		/// <summary>
+		/// Every faction and its rival, by the sum of their members' war scores, best first.
+		/// </summary>
+		static List<object> FeudLeaderboard()
+		{
+			Dictionary<string, Dictionary<string, object>> factions = new Dictionary<string, Dictionary<string, object>>();
+			foreach (object other in Players.Values)
+			{
+				Dictionary<string, object> faction = FactionOf(other);
+				if (faction != null)
+				{
+					factions[Convert.ToString(faction["alliance_id"])] = faction;
+				}
+			}
+			List<object> board = new List<object>();
+			foreach (Dictionary<string, object> faction in factions.Values)
+			{
+				board.Add(BoardEntry(AllianceMatchup(faction)));
+				board.Add(BoardEntry(RivalMatchup(faction)));
+			}
+			return board.OrderByDescending(e => Convert.ToInt32(((Dictionary<string, object>)e)["score"])).ToList();
+		}
+
+		static Dictionary<string, object> BoardEntry(Dictionary<string, object> matchup)
+		{
+			Dictionary<string, object> entry = new Dictionary<string, object>();
+			entry["alliance_id"] = matchup["team_id"];
+			entry["name"] = matchup["name"];
+			entry["level"] = matchup["level"];
+			entry["member_count"] = ((List<object>)matchup["members"]).Count;
+			entry["score"] = matchup["war_score"];
+			return entry;
+		}
+	}
+}
