@@ -12,7 +12,8 @@ namespace MisaFen
 		/// What the server gave for the match (it has added it to the inventory already, and the
 		/// new inventory follows): "rewards" (records of "item_id" and "amount", the first
 		/// "base_count" of them the base rewards), "xp" and, the first time a quest is won,
-		/// "guaranteed". The post-match screens wait for this to show them.
+		/// "guaranteed"; a feud fight's "war_score" and its "score_breakdown". The post-match screens
+		/// wait for this to show them.
 		/// </summary>
 		[CommMessageHandler(8001)]
 		protected void ProcessEndMatch(int message, List<object>.Enumerator dataEnumerator)
@@ -43,6 +44,10 @@ namespace MisaFen
 			// The faction feud's loot boxes are set by MatchResultReceived, which also saves and so
 			// ends the match state: read the mode first.
 			bool factionFeud = PlayerInfoScript.Instance.StateData.IsFactionFeud;
+			if (factionFeud)
+			{
+				PostMatchUtils.SetFFResult(TFUtils.LoadInt(result, "war_score", 0), TFUtils.LoadDict(result, "score_breakdown"));
+			}
 			PostMatchUtils.MatchResultReceived();
 			if (!factionFeud)
 			{

@@ -59,6 +59,51 @@ namespace GameServer
 			messages.Add(Message(FEUD_UNIFIED_UPDATE, OK, answer));
 		}
 
+		/// <summary>
+		/// A feud fight ("ff") scores as the running feud's rows of db_FactionWarsScoring.json say:
+		/// OutValue for each InValue of damage dealt, of opponents left without HP, and for each four
+		/// or five gem match; the sum times the db_FactionWarMultipliers row of the team's talent.
+		/// The score goes to the player's war score; result gets "war_score" and "score_breakdown".
+		/// </summary>
+		static void ScoreFeudMatch(Dictionary<string, object> player, Dictionary<string, object> args, Dictionary<string, object> result)
+		{
+			Dictionary<string, object> feud = Blueprint("db_FactionWars.json").Cast<Dictionary<string, object>>().FirstOrDefault(r => FeudTime(r, "StartTime") <= DateTime.UtcNow && DateTime.UtcNow < FeudTime(r, "EndTime"));
+			Dictionary<string, object> faction = FactionOf(player);
+			if (feud == null || faction == null)
+			{
+				return;
+			}
+			int damage = 0;
+			foreach (object dealt in ((Dictionary<string, object>)args["damage"]).Values)
+			{
+				damage += Convert.ToInt32(dealt);
+			}
+			int defeated = ((List<object>)args["opponent_hps"]).Count(hp => Convert.ToDouble(hp) <= 0);
+			Dictionary<string, object> breakdown = new Dictionary<string, object>();
+			int sum = 0;
+			foreach (Dictionary<string, object> row in Blueprint("db_FactionWarsScoring.json"))
+			{
+				if (Text(row, "FactionFeudScoringID", string.Empty) != Text(feud, "FactionFeudScoringID", string.Empty))
+				{
+					continue;
+				}
+				int per = Math.Max(1, Number(row, "InValue", 1));
+				string parameter = Text(row, "Parameter", string.Empty);
+				string key = parameter == "FW_Damage" ? "damage_score" : parameter == "FW_DefeatOpponent" ? "ss_defeat_score" : "match_" + per + "_score";
+				int count = parameter == "FW_Damage" ? damage / per : parameter == "FW_DefeatOpponent" ? defeated / per : Number(args, per == 4 ? "four_matches" : "five_matches", 0);
+				breakdown[key] = count * Number(row, "OutValue", 0);
+				sum += count * Number(row, "OutValue", 0);
+			}
+			int talent = Number(args, "talent_before", 0);
+			Dictionary<string, object> multiplier = Blueprint("db_FactionWarMultipliers.json").Cast<Dictionary<string, object>>().FirstOrDefault(r => Number(r, "MinTalent", 0) <= talent && talent <= Number(r, "MaxTalent", int.MaxValue));
+			double factor = multiplier == null ? 1 : Convert.ToDouble(multiplier["Multiplier"], CultureInfo.InvariantCulture);
+			breakdown["score_multiplier"] = factor;
+			int score = (int)Math.Round(sum * factor);
+			FeudScores(faction)[Convert.ToString(player["ID"])] = FeudScore(faction, Convert.ToString(player["ID"])) + score;
+			result["war_score"] = score;
+			result["score_breakdown"] = breakdown;
+		}
+
 		static DateTime FeudTime(Dictionary<string, object> row, string key)
 		{
 			return DateTime.SpecifyKind(DateTime.ParseExact(Text(row, key, "2000-01-01 00:00:00"), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), DateTimeKind.Utc);

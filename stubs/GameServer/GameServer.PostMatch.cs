@@ -66,6 +66,10 @@ namespace GameServer
 				string id = Convert.ToString(reward["item_id"]);
 				inventory[id] = (inventory.ContainsKey(id) ? Convert.ToInt32(inventory[id]) : 0) + Convert.ToInt32(reward["amount"]);
 			}
+			if (Text(args, "event", string.Empty) == "ff")
+			{
+				ScoreFeudMatch(player, args, result);
+			}
 			PlayerData(player)["RankXP"] = Number(PlayerData(player), "RankXP", 0) + xp;
 			Save();
 			if (result.ContainsKey("guaranteed"))

@@ -1,0 +1,88 @@
+using System.Linq;
+using MisaFen;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 17: the faction feud.
+public class FeudTests
+{
+	// From the front end: the faction home (a new player's name asked first), then its feud button.
+	static void OpenFeudHub()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.Tap("AllianceButton");
+		GameObject.Find("SimplePopup_Input").GetComponent<InputField>().text = "Ana";
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionHomeController);
+		GameRun.Tap("FeudHubButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
+		GameRun.Run(10);
+	}
+
+	static string[] Texts(string name)
+	{
+		return Object.FindObjectsOfType<LORNETIATextMeshProUGUI>().Where(t => t.gameObject.activeInHierarchy && t.name == name && t.text != "").Select(t => t.text).ToArray();
+	}
+
+	[Fact]
+	public void TheFeudHubShowsTheRunningFeudsMatchupAndLineups()
+	{
+		OpenFeudHub();
+
+		FactionFeudManager feud = Singleton<FactionFeudManager>.Instance;
+		Assert.Equal("FactionWar1", feud.curFactionFeud.ID);
+		Assert.Equal("Faction 1", feud.curAllianceMatchup.name);
+		Assert.Equal("Rival Faction 1", feud.curOpponentMatchup.name);
+		Assert.Equal(new[] { "Ana", "Bo", "Cy" }, Texts("MemberName").OrderBy(n => n).ToArray());
+		Assert.All(Texts("Stars"), s => Assert.Equal("3/3", s));
+	}
+
+	[Fact]
+	public void TheLeaderboardListsTheFactionsByRankWithTheirMembersOfTheFeudsMaximum()
+	{
+		OpenFeudHub();
+		GameRun.Tap("LeaderboardButton");
+		GameRun.RunUntil(() => Texts("FactionName").Length == 2);
+
+		Assert.Equal(new[] { "Faction 1", "Rival Faction 1" }, Texts("FactionName"));
+		Assert.Equal(new[] { "1", "2" }, Texts("FactionRank"));
+		Assert.Equal(new[] { "1/5", "2/5" }, Texts("FactionMembers"));
+	}
+
+	[Fact]
+	public void ThePrizePopupShowsEachRanksTrophyBoostsAndRewards()
+	{
+		OpenFeudHub();
+		GameRun.Tap("PrizesButton");
+		GameRun.RunUntil(() => Texts("Amount").Length == 2);
+
+		Assert.Equal(new[] { "!!FF_FIRST_PLACE", "!!FF_SECOND_PLACE" }, Texts("PrizeTitle"));
+		Assert.EndsWith("Tag team bonus!", Texts("PrizeInfo")[1]);
+		Assert.EndsWith("100", Texts("Amount")[0]);
+		// The player's faction leads the board: the first place carries its flag.
+		Assert.True(GameObject.Find("FirstPrize").transform.Find("MyFaction").gameObject.activeSelf);
+		Assert.False(GameObject.Find("SecondPrize").transform.Find("MyFaction").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AFeudFightScoresAsTheScoringDataSaysAndAddsToTheMembersWarScore()
+	{
+		OpenFeudHub();
+		PlayerInfoScript.Instance.StateData.IsFactionFeud = true;
+		PostMatchUtils.ResetEndMatchResult();
+		// 250 damage (2 x 10), one of three opponents down (50), no gem bonus, talent under 1000 (x1).
+		TFServerOp op = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "ff", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
+			new string[0], new int[0], 3, 0, 0, 196, 196, 0, new[] { 0f, 0.5f, 1f }, new[] { "a", "b", "c" }, string.Empty, new System.Collections.Generic.Dictionary<string, int> { { "wrestler_striker", 250 } }, null);
+		ICMultiplayer.Instance.BlockTillMessage(8001, null, op);
+		op.Execute();
+		GameRun.RunUntil(() => PostMatchUtils.matchWarScore != null);
+		Assert.Equal(70, PostMatchUtils.matchWarScore);
+		Assert.Equal(20, TFUtils.LoadInt(PostMatchUtils.scoreBreakdown, "damage_score", 0));
+
+		Singleton<FactionFeudManager>.Instance.UnifiedUpdate(FactionFeudManager.UnifiedUpdateCallbackFlag.None);
+		GameRun.RunUntil(() => Singleton<FactionFeudManager>.Instance.curPlayerRoster.warScore == 70);
+		Assert.Equal(70, Singleton<FactionFeudManager>.Instance.curFactionFeudLeaderBoard[0].score);
+	}
+}
