@@ -44,7 +44,11 @@ namespace MisaFen
 			// ends the match state: read the mode first.
 			bool factionFeud = PlayerInfoScript.Instance.StateData.IsFactionFeud;
 			PostMatchUtils.MatchResultReceived();
-			if (!factionFeud)
+			if (factionFeud)
+			{
+				PostMatchUtils.SetFFResult(TFUtils.LoadInt(result, "war_score", 0), TFUtils.LoadDict(result, "score_breakdown"));
+			}
+			else
 			{
 				RewardManager.mQuestRewards = rewards;
 			}

@@ -75,6 +75,7 @@ namespace GameServer
 			result["rewards"] = rewards;
 			result["base_count"] = baseCount;
 			result["xp"] = xp;
+			WarScore(args, result);
 			messages.Add(Message(END_MATCH, OK, result));
 			messages.Add(Message(9001, OK, inventory));
 		}
