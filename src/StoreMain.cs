@@ -40,6 +40,9 @@ public class StoreMain : UIScreen
 	public StoreOfferTile OfferTilePrefab;
 	public StoreCashTile CashTilePrefab;
 	public StoreGoldTile GoldTilePrefab;
+	// The ad tiles after the cash packs: a rewarded video and the offer wall.
+	public StoreVideoTile VideoTilePrefab;
+	public StoreCompleteOfferTile OfferWallTilePrefab;
 
 	// Set when a purchase may have changed the store, so it is filled again on its next focus.
 	static bool sRepopulateOnFocus;
@@ -225,6 +228,17 @@ public class StoreMain : UIScreen
 				string price = GetPriceText(pack);
 				tile.Setup(OnClickCashTile, mTiles.Count - 1, pack.ID, pack.PackageImage, pack.ProductID, pack.Name, price, price, pack.CurrencyCountTo, false, false, false, pack.CurrencyCountTo, pack.EndDate, product, pack.PriceInUSD, pack.PriceInUSD);
 			}
+		}
+
+		StoreAdTile video = AddTile(VideoTilePrefab, CashGrid, "video");
+		if (video != null)
+		{
+			video.Setup(null, mTiles.Count - 1);
+		}
+		StoreAdTile offerWall = AddTile(OfferWallTilePrefab, CashGrid, "offerwall");
+		if (offerWall != null)
+		{
+			offerWall.Setup(null, mTiles.Count - 1);
 		}
 
 		foreach (StoreData pack in StoreDataManager.Instance.GetDatabase())
