@@ -49,7 +49,11 @@ namespace MisaFen
 				PostMatchUtils.SetFFResult(TFUtils.LoadInt(result, "war_score", 0), TFUtils.LoadDict(result, "score_breakdown"));
 			}
 			PostMatchUtils.MatchResultReceived();
-			if (!factionFeud)
+			if (factionFeud)
+			{
+				PostMatchUtils.SetFFResult(TFUtils.LoadInt(result, "war_score", 0), TFUtils.LoadDict(result, "score_breakdown"));
+			}
+			else
 			{
 				RewardManager.mQuestRewards = rewards;
 			}
