@@ -722,6 +722,7 @@ public partial class WPGame : Singleton<WPGame>
 				WrestlerEntranceDoneCallback();
 				break;
 			case GameState.Intro:
+				BattleHUDControllerATL.Instance.Populate();
 				PZGame.Instance.StartGame();
 				SetGameState(GameState.WaitForIntro);
 				break;
