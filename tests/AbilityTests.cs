@@ -66,4 +66,28 @@ public class AbilityTests
 			Assert.NotEqual(board, Board());
 		}
 	}
+
+	// Job 2: a bleed lands on the opponent for one turn, takes its health on its turn, and runs out.
+	[Fact]
+	public void ABleedTicksOnTheOpponentsTurnsAndRunsOut()
+	{
+		StartBattleWithMove("Move_Lacerate");
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		UseChargedMove();
+		BattleTests.ToPlayerTurn();
+		HealthEffectInfo bleed = Assert.IsType<HealthEffectInfo>(Assert.Single(opponent.GetStatusEffects()));
+		Assert.Equal(-10, bleed.hp);
+
+		// Up to the opponent's turn (a line of four gives the player another move first).
+		for (int move = 0; move < 6 && opponent.GetStatusEffects().Count > 0; move++)
+		{
+			user.HP = 10000;
+			opponent.HP = 10000;
+			GemMatch match = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+			BattleTests.Drag(match.SwappedGridCells[0].gameObject, match.SwappedGridCells[1].gameObject);
+			BattleTests.ToPlayerTurn();
+		}
+		Assert.Equal(0, bleed.turnsLeft);
+		Assert.Empty(opponent.GetStatusEffects());
+	}
 }
