@@ -47,4 +47,23 @@ public class BoardTests
 		Assert.Same(b, to.block);
 		Assert.Equal(GameState.P1Turn, WPGame.Instance.GetCurrentGameState());
 	}
+
+	// Job 5: the prototype board names its 49 tiles by row and column on its first frame, gives three
+	// neighbours in a line (vertical on the edge columns) and a line of three around a tile of a colour.
+	[Fact]
+	public void ThePrototypeBoardFillsItsGridAndFindsNeighboursAndAMatch()
+	{
+		GameRun.ToFrontEnd();
+		PrototypePuzzleBoard board = Object.Instantiate(Resources.Load<GameObject>("Prototype/PuzzleBoard")).GetComponent<PrototypePuzzleBoard>();
+		GameRun.Run(2);
+
+		Assert.True(board.IsInitialized);
+		Assert.All(board.GemBoardObjects, row => Assert.Equal(7, row.Count));
+		Assert.Equal("Gem_R3C2", board.GemBoardObjects[3][2].name);
+		Assert.Equal(new[] { "Gem_R3C1", "Gem_R3C2", "Gem_R3C3" }, board.GetNeighborGems(3, 2).Select(g => g.name));
+		Assert.Equal(new[] { "Gem_R2C0", "Gem_R3C0", "Gem_R4C0" }, board.GetNeighborGems(3, 0).Select(g => g.name));
+		var match = board.GetFakeMatch(ProtoGemEnum.Heal);
+		Assert.Equal(3, match.Count);
+		Assert.Contains(match, g => g.GemType == ProtoGemEnum.Heal);
+	}
 }
