@@ -66,4 +66,31 @@ public class BoardTests
 		Assert.Equal(3, match.Count);
 		Assert.Contains(match, g => g.GemType == ProtoGemEnum.Heal);
 	}
+
+	// Job 3: a board dealt with no possible move (diagonal stripes of four colours) is reshuffled when
+	// the player's turn begins, into one with a move and no ready line.
+	[Fact]
+	public void ABoardWithNoMoveIsReshuffledIntoOneWithAMove()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		GameRun.RunUntil(() => PZGameBoard.HasInstance && PZGameBoard.Instance.GetGridCells().Count > 0 && PZGameBoard.Instance.GetGridCells().All(c => c.block != null));
+		PZGameBoard board = PZGameBoard.Instance;
+		GemType[] stripes = { GemType.Red, GemType.Blue, GemType.Green, GemType.Yellow };
+		foreach (PZGameGridCell cell in board.GetGridCells())
+		{
+			cell.block.ChangeGemType(stripes[(cell.gridColumn + 2 * cell.gridRow) % 4]);
+		}
+		Assert.False(board.AreThereAnyPotentialMatches());
+
+		bool reshuffled = false;
+		GameRun.RunUntil(() =>
+		{
+			reshuffled |= PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Reshuffling;
+			return WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play;
+		});
+
+		Assert.True(reshuffled);
+		Assert.True(board.AreThereAnyPotentialMatches());
+		Assert.False(board.AreThereAnyMatches());
+	}
 }
