@@ -93,4 +93,39 @@ public class BoardTests
 		Assert.True(board.AreThereAnyPotentialMatches());
 		Assert.False(board.AreThereAnyMatches());
 	}
+
+	// Job 4: heal gems (the blueprint's Heal modifier, which only green gems take) heal the player
+	// who matches them instead of dealing damage.
+	[Fact]
+	public void MatchingHealGemsHealsThePlayer()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		BattleTests.ToPlayerTurn();
+		PZGameBoard board = PZGameBoard.Instance;
+		PlayerState player = WPGame.Instance.UserPlayers[0];
+		player.HP = player.MaxHP / 2;
+		// a move whose line can turn green without making a ready line
+		GemMatch move = board.GetPossibleMatchList().SelectMany(l => l).First(m =>
+		{
+			GemType[] before = m.gems.Select(b => b.gemType).ToArray();
+			m.gems.ForEach(b => b.ChangeGemType(GemType.Green));
+			if (!board.AreThereAnyMatches())
+			{
+				return true;
+			}
+			for (int i = 0; i < before.Length; i++)
+			{
+				m.gems[i].ChangeGemType(before[i]);
+			}
+			return false;
+		});
+		Assert.False(board.SetGemModifier(0, board.GetGridCells().First(c => c.block.gemType != GemType.Green), GemModifier.Heal, null, null, null));
+		foreach (PZGameBlock gem in move.gems)
+		{
+			Assert.True(board.SetGemModifier(0, gem.gridCell, GemModifier.Heal, null, null, null));
+		}
+
+		BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+		GameRun.RunUntil(() => player.HP > player.MaxHP / 2, 600);
+	}
 }
