@@ -19,6 +19,12 @@ public static class GameRun
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		GameServer.GameServer.Reload();
+		// What one run leaves in the game's static state does not carry into the next.
+		MisaFen.ICMultiplayer.Reset();
+		InputLock.ForceUnlock();
+		InputLock.StopButtonLock();
+		PostMatchUtils.ResetEndMatchResult();
+		PostMatchUtils.matchWarScore = null;
 		SceneManager.scenes.Clear();
 		SceneManager.LoadFirstScene(Program.FillSceneTable());
 	}

@@ -22,11 +22,10 @@ public class PostMatchDefeatTests
 		PostMatchUtils.StartPostMatch(false);
 		RewardManager.TutorialPVERewards("Chapter1_Q1");
 		PostMatchUtils.resultReceived = true;
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchDefeatController>() != null && Texts(UIManager.Instance.TryGetScreen<PostMatchDefeatController>()).Contains("!!LOST_PVP_PRIZE_PROGRESS"));
 
 		PostMatchDefeatController screen = UIManager.Instance.TryGetScreen<PostMatchDefeatController>();
 		string[] texts = Texts(screen);
-		System.Console.WriteLine(string.Join(" | ", texts));
 		Assert.Contains("!!MATCH_DEFEAT_DESC", texts);
 		Assert.Contains("!!LOST_PVP_PRIZE_PROGRESS", texts);
 		Assert.NotEmpty(screen.GetComponentsInChildren<PostMatchDefeatStatLossTileScript>());

@@ -8,8 +8,11 @@ public class RBEProgressTests
 	// A won PVE fight, as BattleServerController.OnMatchOver reports it.
 	static void WinPveFight()
 	{
-		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Book1", "Chapter1", "Chapter1_Q1", true, 0, 0, 0,
-			new string[0], new int[0], 3, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
+		TFServerOp op = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Book1", "Chapter1", "Chapter1_Q1", true, 0, 0, 0,
+			new string[0], new int[0], 3, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null);
+		ICMultiplayer.Instance.BlockTillMessage(8001, null, op);
+		op.Execute();
+		GameRun.RunUntil(() => !ICMultiplayer.Instance.IsBlocked());
 		GameRun.Run(5);
 	}
 

@@ -9,7 +9,6 @@ namespace GameServer
 {
 	public static partial class GameServer
 	{
-		static readonly Random lootRandom = new Random();
 
 		[System.Runtime.CompilerServices.ModuleInitializer]
 		internal static void RegisterLoot()
@@ -180,7 +179,7 @@ namespace GameServer
 		{
 			int total = 0;
 			entries.ForEach(e => total += Math.Max(0, weightOf(e)));
-			int roll = total > 0 ? lootRandom.Next(total) : -1;
+			int roll = total > 0 ? random.Next(total) : -1;
 			foreach (object entry in entries)
 			{
 				roll -= Math.Max(0, weightOf(entry));

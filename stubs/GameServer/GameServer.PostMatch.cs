@@ -79,7 +79,6 @@ namespace GameServer
 			result["rewards"] = rewards;
 			result["base_count"] = baseCount;
 			result["xp"] = xp;
-			WarScore(args, result);
 			messages.Add(Message(END_MATCH, OK, result));
 			messages.Add(Message(9001, OK, inventory));
 		}
@@ -118,7 +117,6 @@ namespace GameServer
 			return rolled;
 		}
 
-		static readonly Random random = new Random();
 
 		static Dictionary<string, object> Reward(string itemId, int amount)
 		{

@@ -30,6 +30,8 @@ namespace GameServer
 		static Dictionary<string, object> players;
 		// Announcements for every player; kept while the process runs.
 		static List<object> broadcasts = new List<object>();
+		// The draws of loot and rewards; Reload starts it again, so that a run can be played again.
+		static System.Random random = new System.Random();
 		static ulong lastTs;
 
 		static string FilePath
@@ -52,11 +54,13 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Forgets the loaded players, so the next message reads the file again.
+		/// Forgets the loaded players, so the next message reads the file again, and starts the draws
+		/// again from the same seed.
 		/// </summary>
 		public static void Reload()
 		{
 			players = null;
+			random = new System.Random(0);
 		}
 
 		/// <summary>

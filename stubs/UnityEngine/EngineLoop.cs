@@ -65,6 +65,7 @@ namespace UnityEngine
 			EndOfFrame = null;
 			FrameCount = 0;
 			Time.Reset();
+			Random.Reseed(0);
 		}
 
 		internal static void AddRoot(GameObject go)

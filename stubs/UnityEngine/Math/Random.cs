@@ -3,7 +3,13 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random();
+		static System.Random rng = new System.Random();
+
+		// EngineLoop.Reset starts the draws again from a fixed seed, so that a run can be played again.
+		internal static void Reseed(int seed)
+		{
+			rng = new System.Random(seed);
+		}
 
 		// min included, max left out; when max is below min the range runs the other way.
 		public static int Range(int min, int max)
