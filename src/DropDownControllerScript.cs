@@ -30,7 +30,9 @@ public class DropDownControllerScript : MonoBehaviour
 	// Shows the selected item's name on the closed drop-down.
 	public LORNETIATextMeshProUGUI buttonText;
 
-	// The drawer holding the item buttons; InitDropDown makes it.
+	// The drawer holding the item buttons; InitDropDown makes it, so it is null until the owner's
+	// first set-up.
+	[System.NonSerialized]
 	public GameObject dropDownDisplay;
 
 	public List<DropDownItem> dropDownItemScripts = new List<DropDownItem>();

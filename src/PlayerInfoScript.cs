@@ -57,7 +57,7 @@ public class PlayerInfoScript : Singleton<PlayerInfoScript>
 	/// </summary>
 	private IEnumerator LoadPlayerAfterBlueprints()
 	{
-		while (!WrestlerDataManager.Instance.IsLoaded || !CurrencyDataManager.Instance.IsLoaded || !WeaponCacheLimitDataManager.Instance.IsLoaded)
+		while (!WrestlerDataManager.Instance.IsLoaded || !CurrencyDataManager.Instance.IsLoaded || !WeaponCacheLimitDataManager.Instance.IsLoaded || !WeaponLevelDataManager.Instance.IsLoaded)
 		{
 			yield return null;
 		}
@@ -65,10 +65,12 @@ public class PlayerInfoScript : Singleton<PlayerInfoScript>
 
 		bool wrestlersDone = false;
 		bool inventoryDone = false;
+		bool weaponsDone = false;
 		Multiplayer.Multiplayer.GetWrestlers(SessionManager.Instance.theSession, (success, dict) => { wrestlersDone = true; }).Execute();
+		Multiplayer.Multiplayer.GetWeapons((success, dict) => { weaponsDone = true; }).Execute();
 		CurrencyManager.Instance.RefreshCurrency((success, dict) => { inventoryDone = true; });
 		AllianceManager.Instance.ForceNextUpdate();
-		while (!wrestlersDone || !inventoryDone)
+		while (!wrestlersDone || !inventoryDone || !weaponsDone)
 		{
 			yield return null;
 		}

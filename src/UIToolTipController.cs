@@ -265,7 +265,7 @@ public class UIToolTipController : Singleton<UIToolTipController>
 
 		SetTargetAndConfig(targetPosition, config);
 		// A previously shown screen is not destroyed here, only in Cleanup.
-		screen = prefab.InstantiateAsChild(body);
+		screen = body.InstantiateAsChild(prefab);
 		UIToolTipScreen toolTipScreen = screen.GetComponent<UIToolTipScreen>();
 		if (toolTipScreen != null)
 		{

@@ -28,6 +28,7 @@ public class WeaponCharacterSelectTileScript : MonoBehaviour
 	public void Populate(WeaponCharacterSelectTileCell _cell, WeaponItem weaponToEquip)
 	{
 		Cell = _cell;
+		name = "Character_" + Character.Form.ID;
 		valName.text = LORNETIALocalization.Get(Character.Form.Name);
 		bool tooLow = weaponToEquip != null && weaponToEquip.Level > Character.Level;
 		valLevel.text = (tooLow ? "<#ff0000>" : string.Empty) + LORNETIALocalization.Get("!!LV") + Character.Level + (tooLow ? "</color>" : string.Empty);

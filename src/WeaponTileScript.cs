@@ -36,6 +36,11 @@ public class WeaponTileScript : MonoBehaviour
 	{
 		Cell = _cell;
 		WeaponItem weapon = Cell.weaponItem;
+		// A tile of a list is named after its weapon, so that it can be found by name.
+		if (Cell.OnTapCallback != null && weapon.Weapon != null)
+		{
+			name = "Weapon_" + weapon.Weapon.ID;
+		}
 		valName.text = weapon.Weapon == null ? string.Empty : LORNETIALocalization.Get(weapon.Weapon.Name);
 		valLevel.text = hideLevel ? string.Empty : LORNETIALocalization.Get("!!LV") + weapon.Level;
 		goSelected.SetActive(Cell.Selected);

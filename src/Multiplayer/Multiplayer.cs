@@ -296,6 +296,12 @@ namespace Multiplayer
 			return Op(12001, callback, "jaeger_id", jaegerId);
 		}
 
+		// The player's weapons, answered as 12100.
+		public static TFServerOp GetWeapons(MessageCallback callback)
+		{
+			return Op(12100, callback);
+		}
+
 		public static TFServerOp WeaponEquip(Session session, string wrestlerId, string weaponId, MessageCallback callback)
 		{
 			return Op(12101, callback, "wrestler_id", wrestlerId, "weapon_id", weaponId);
