@@ -53,7 +53,8 @@ public class WeaponUpgradeModalController : PopupContentScreen
 	}
 
 	/// <summary>
-	/// Refuses, with the shortfall popup, when the player no longer has the cost.
+	/// Refuses, with the shortfall popup, when the player no longer has the cost; else closes when
+	/// the server has answered.
 	/// </summary>
 	public void OnClickConfirm()
 	{
@@ -64,11 +65,18 @@ public class WeaponUpgradeModalController : PopupContentScreen
 		}
 		WeaponCacheTabController.UpgradeWeapon(weapon.UniqueID, consumedIds, delegate(bool success, Dictionary<string, object> dict)
 		{
+			// The cache under this popup stays in place, so it takes the focus back here and, flagged,
+			// reloads the weapons.
 			if (success)
 			{
 				WeaponCacheTabController.SetWeaponUpgradedFlag();
 			}
+			CloseScreen();
+			WeaponCacheTabController cache = UITabManager.GetActiveTab<WeaponCacheTabController, RosterHubController>();
+			if (cache != null)
+			{
+				cache.OnFocus();
+			}
 		});
-		CloseScreen();
 	}
 }

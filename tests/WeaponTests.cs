@@ -4,14 +4,34 @@ using UnityEngine;
 using Xunit;
 
 // Issue 11: the weapon cache, driven from the start.
-public class WeaponTests
+public class WeaponTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		GameRun.RunUntil(() => !InputLock.IsLocked(), 100);
+	}
+
 	// Opens the weapon cache tab of the roster hub and waits for its tiles.
 	static void OpenCache()
 	{
 		GameRun.ToFrontEnd();
-		FrontEndTests.TapUntil("RosterButton", "WeaponsTab");
-		FrontEndTests.TapUntil("WeaponsTab", "Weapon_weapon_chair");
+		TapUntil("RosterButton", "WeaponsTab");
+		TapUntil("WeaponsTab", "Weapon_weapon_chair");
+	}
+
+	// The cache's bars slide in and out with input locked: taps wait for them, and each test ends
+	// with input free, as the next test starts the program afresh.
+	static void Tap(string name)
+	{
+		GameRun.RunUntil(() => !InputLock.IsLocked(), 100);
+		GameRun.Tap(name);
+		GameRun.RunUntil(() => !InputLock.IsLocked(), 100);
+	}
+
+	static void TapUntil(string name, string shown)
+	{
+		Tap(name);
+		GameRun.RunUntil(() => GameObject.Find(shown) != null, 300);
 	}
 
 	static string[] ListedWeapons()
@@ -29,8 +49,8 @@ public class WeaponTests
 	{
 		OpenCache();
 		Assert.Equal(new[] { "weapon_kendo", "weapon_ladder", "weapon_chair" }, ListedWeapons());
-		GameRun.Tap("FilterDropDown");
-		GameRun.Tap("FilterDropDown_0");
+		Tap("FilterDropDown");
+		Tap("FilterDropDown_0");
 		GameRun.RunUntil(() => GameObject.Find("Weapon_weapon_ladder") == null, 100);
 		Assert.Equal(new[] { "weapon_kendo", "weapon_chair" }, ListedWeapons());
 	}
@@ -39,19 +59,44 @@ public class WeaponTests
 	public void CompareThenEquipOnACharacterOfTheWeaponsColour()
 	{
 		OpenCache();
-		GameRun.Tap("CompareButton");
-		GameRun.Tap("Weapon_weapon_chair");
+		Tap("CompareButton");
+		Tap("Weapon_weapon_chair");
 		Assert.Contains("Kendo stick", Texts("Name"));
 		Assert.Contains("Steel chair", Texts("Name"));
-		GameRun.Tap("CancelCompareButton");
+		Tap("CancelCompareButton");
 
-		GameRun.Tap("Weapon_weapon_chair");
-		FrontEndTests.TapUntil("EquipButton", "Character_wrestler_grappler");
+		Tap("Weapon_weapon_chair");
+		TapUntil("EquipButton", "Character_wrestler_grappler");
 		Assert.Null(GameObject.Find("Character_wrestler_flyer"));
-		GameRun.Tap("Character_wrestler_grappler");
-		GameRun.Tap("Character_wrestler_grappler");
+		Tap("Character_wrestler_grappler");
+		Tap("Character_wrestler_grappler");
 		WrestlerItem grappler = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_grappler");
 		GameRun.RunUntil(() => grappler.GetEquippedWeapon(false) != null, 100);
 		Assert.Equal("weapon_chair", grappler.GetEquippedWeapon(false).Weapon.ID);
+	}
+
+	[Fact]
+	public void ImprovingSpendsTheCoinsItsLevelDataAsksAndRefusesWithoutThem()
+	{
+		OpenCache();
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		string kendo = resources.Weapons.Values.First(w => w.Weapon.ID == "weapon_kendo").UniqueID;
+		TapUntil("ImproveButton", "ProceedButton");
+		Tap("Weapon_weapon_chair");
+		// The chair's 150 XP: 100 to level 2 and 50 more, at 2 coins an XP.
+		Assert.Contains("300/1,000", Texts("Price"));
+
+		// One coin short: no upgrade is offered.
+		resources.SetCurrencyToInventoryLocal("SoftCurrency", 299, null);
+		Tap("ProceedButton");
+		Assert.Null(GameObject.Find("ConfirmUpgradeButton"));
+		Assert.Equal(1, resources.Weapons[kendo].Level);
+
+		resources.SetCurrencyToInventoryLocal("SoftCurrency", 1000, null);
+		TapUntil("ProceedButton", "ConfirmUpgradeButton");
+		Tap("ConfirmUpgradeButton");
+		GameRun.RunUntil(() => resources.Weapons[kendo].Level == 2, 100);
+		Assert.Equal(700, resources.SoftCurrency);
+		Assert.Equal(2, resources.Weapons.Count);
 	}
 }
