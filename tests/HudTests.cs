@@ -8,11 +8,8 @@ public class HudTests
 	[Fact]
 	public void PreMatchShowsBothTeamsBeforeTheFight()
 	{
-		GameRun.ToFrontEnd();
-		// What the quest tile's Go does once its hide tween ends.
+		RouteTests.ToPreMatch();
 		QuestData quest = DataManagerCore<QuestDataManager, QuestData>.Instance.GetData("Chapter1_Q1");
-		PreMatchController.OpenPvePrematch(quest, 0);
-		GameRun.RunUntil(() => GameObject.Find("FightButton") != null);
 
 		PVEPrepScreenController screen = Singleton<UIManager>.Instance.TryGetScreen<PVEPrepScreenController>();
 		Assert.Single(screen.PlayerTeam);

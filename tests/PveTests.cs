@@ -17,9 +17,7 @@ public class PveTests
 	[Fact]
 	public void ModeSelectListsTheChaptersAndSaysWhatUnlocksALockedOne()
 	{
-		GameRun.ToFrontEnd();
-		new RedirectToModeSelect(ModeSelectPVEController.Mode.PVE).Go();
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is ModeSelectPVEController, 300);
+		RouteTests.ToModeSelect();
 		GameRun.Run(30);
 		string shown = Shown();
 		Assert.Contains("eventNameText: !!BOOK_1", shown);
@@ -34,9 +32,7 @@ public class PveTests
 
 	static void OpenChapter1Map()
 	{
-		GameRun.ToFrontEnd();
-		new RedirectToModeSelect(ModeSelectPVEController.Mode.PVE).Go();
-		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		RouteTests.ToModeSelect();
 		GameRun.Tap("ChapterTile(Clone)");
 		GameRun.RunUntil(() => GameObject.Find("Chapter1_Q1") != null, 300);
 	}

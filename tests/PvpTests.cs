@@ -2,9 +2,8 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: PVP tournaments and the battle log. Nothing in the front end's files calls the hub's
-// OnClickRivalries, and "frontEnd_pvp_hub" has no screen class, so the hub is entered here as its
-// callers would.
+// Issue 14: PVP tournaments and the battle log, entered by the play hub world tab's rivalries
+// button; "frontEnd_pvp_hub" has no screen class.
 public class PvpTests
 {
 	[Fact]
@@ -12,7 +11,9 @@ public class PvpTests
 	{
 		GameRun.ToFrontEnd();
 		PlayerInfoScript.Instance.SaveData.PlayerData.MultiplayerPlayerName = "Tester";
-		Singleton<PVPHubController>.Instance.OnClickRivalries();
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RivalriesButton") != null, 300);
+		GameRun.Tap("RivalriesButton");
 		GameRun.RunUntil(() => Singleton<PVPHubController>.Instance.BattleLog != null, 60);
 		Assert.Equal("Tournament1", Singleton<PVPHubController>.Instance.ActiveTournament?.TournamentID);
 		Assert.NotNull(ICMultiplayer.lastTournamentPlayerData);
