@@ -22,6 +22,9 @@ public abstract class QuestLoadoutDataManagerBase<T> : DataManager<T, QuestLoado
         this.AddDependency(DataManagerCore<WeaponDataManager, WeaponData>.Instance);
         this.AddDependency(DataManagerCore<WrestlerDataManager, WrestlerData>.Instance);
         this.AddDependency(DataManagerCore<SkinVisualDataManager, SkinVisualData>.Instance);
+        // The entries look their ability up as a move, then as a passive.
+        this.AddDependency(DataManagerCore<AbilityDataManager, AbilityData>.Instance);
+        this.AddDependency(DataManagerCore<PassiveAbilityDataManager, PassiveAbilityData>.Instance);
     }
 
     /// <summary>

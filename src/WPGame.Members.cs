@@ -395,7 +395,8 @@ public partial class WPGame : Singleton<WPGame>
 
 	/* Function Overview:
 	 *		Takes the amount off the target (a negative amount heals it) and returns what was done.
-	 *	Immunity stops damage, heal block stops healing, a player who can't lose keeps 1 HP, and a
+	 *	Immunity stops damage, a dodge stops the other side's hits (not bleeding or burning, which
+	 *	have no attacker), heal block stops healing, a player who can't lose keeps 1 HP, and a
 	 *	target with a counter effect queues its counter on the attacker.
 	 */
 	public int ApplyDamage(PlayerState attacker, PlayerState target, int amount, bool isAbility, bool updateHealthBar = true)
@@ -407,7 +408,8 @@ public partial class WPGame : Singleton<WPGame>
 		int hp = target.HP;
 		if (amount > 0)
 		{
-			if (target.HasRecurringEffect(RecurringEffectInfo.Types.Immunity))
+			if (target.HasRecurringEffect(RecurringEffectInfo.Types.Immunity)
+				|| (attacker != null && attacker.Type != target.Type && target.HasRecurringEffect(RecurringEffectInfo.Types.Dodge)))
 			{
 				return 0;
 			}

@@ -90,4 +90,131 @@ public class AbilityTests
 		Assert.Equal(0, bleed.turnsLeft);
 		Assert.Empty(opponent.GetStatusEffects());
 	}
+
+	static void PlayAMatch()
+	{
+		GemMatch match = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+		BattleTests.Drag(match.SwappedGridCells[0].gameObject, match.SwappedGridCells[1].gameObject);
+	}
+
+	// Plays matches until the condition holds, running each frame through the watcher.
+	static void PlayUntil(System.Func<bool> done, System.Action watch, int matches = 8)
+	{
+		for (int i = 0; i < matches && !done(); i++)
+		{
+			PlayAMatch();
+			GameRun.RunUntil(() =>
+			{
+				watch();
+				return done() || (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play);
+			});
+		}
+		Assert.True(done());
+	}
+
+	// Job 2: a dodge keeps the opponent's hits off the player while it lasts; the first hit after it lands.
+	[Fact]
+	public void ADodgeKeepsTheOpponentsHitsOffWhileItLasts()
+	{
+		StartBattleWithMove("Move_Guard");
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = user.HP = opponent.MaxHP = opponent.HP = 1000;
+		UseChargedMove();
+		BattleTests.ToPlayerTurn();
+		RecurringEffectInfo dodge = Assert.IsType<RecurringEffectInfo>(Assert.Single(user.GetStatusEffects()));
+		Assert.Equal(RecurringEffectInfo.Types.Dodge, dodge.Type);
+
+		int opponentTurns = 0;
+		bool inOpponentTurn = false;
+		PlayUntil(() => !user.HasRecurringEffect(RecurringEffectInfo.Types.Dodge), () =>
+		{
+			bool now = WPGame.Instance.GetCurrentGameState() == GameState.P2AI;
+			opponentTurns += now && !inOpponentTurn ? 1 : 0;
+			inOpponentTurn = now;
+			Assert.Equal(1000, (int)user.HP);
+		});
+		Assert.True(opponentTurns > 0);
+		PlayUntil(() => user.HP < 1000, () => { });
+	}
+
+	// Job 3: a gem damage boost doubles each gem in the match's damage breakdown, and the opponent takes its total.
+	[Fact]
+	public void AGemDamageBoostDoublesTheMatchDamageInItsBreakdown()
+	{
+		StartBattleWithMove("Move_Pump");
+		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
+		opponent.MaxHP = opponent.HP = 1000;
+		UseChargedMove();
+		BattleTests.ToPlayerTurn();
+		Assert.IsType<DamageBoostInfo>(Assert.Single(WPGame.Instance.UserPlayers[0].GetStatusEffects()));
+
+		PlayAMatch();
+		GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2TurnBanner || WPGame.Instance.GetCurrentGameState() == GameState.P1TurnBanner, 900);
+		CalculatedNumberComposite damage = PZGame.Instance.GetTotalGemDamage(0);
+		Assert.Contains("x2 GemDamageBoostPercent", damage.ToString());
+		Assert.Equal(1000 - damage.GetFinalValue(), (int)opponent.HP);
+	}
+
+	// Job 4: a heal move heals its user.
+	[Fact]
+	public void AHealMoveHealsItsUser()
+	{
+		StartBattleWithMove("Move_Mend");
+		PlayerState user = WPGame.Instance.UserPlayers[0];
+		user.MaxHP = 1000;
+		user.HP = 500;
+		UseChargedMove();
+		BattleTests.ToPlayerTurn();
+		Assert.Equal(520, (int)user.HP);
+	}
+
+	// Job 4: under heal block the opponent's turn-start heal fires but heals nothing.
+	[Fact]
+	public void HealBlockStopsTheOpponentsHeal()
+	{
+		StartBattleWithMove("Move_Sever");
+		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
+		opponent.MaxHP = 1000;
+		opponent.HP = 500;
+		UseChargedMove();
+		BattleTests.ToPlayerTurn();
+		Assert.True(opponent.HasRecurringEffect(RecurringEffectInfo.Types.HealBlock));
+		AbilityState toughness = opponent.PassiveAbilitySet[0];
+		toughness.CurrentCooldown = 0;
+
+		int hp = opponent.HP;
+		PlayUntil(() => toughness.CurrentCooldown > 0, () =>
+		{
+			Assert.True(opponent.HP <= hp);
+			hp = opponent.HP;
+		});
+		Assert.True(opponent.HasRecurringEffect(RecurringEffectInfo.Types.HealBlock));
+	}
+
+	// Job 5: the wrestler's passive heal fires at the start of its turn once its cooldown has run out, and starts it again.
+	[Fact]
+	public void APassiveHealFiresAtTurnStartWhenItsCooldownRunsOut()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		BattleTests.ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = opponent.MaxHP = opponent.HP = 1000;
+		user.HP = 500;
+		AbilityState toughness = Assert.Single(user.PassiveAbilitySet);
+		Assert.Equal("Passive_Toughness", toughness.Item.Form.ID);
+
+		int hp = user.HP;
+		System.Collections.Generic.List<string> heals = new System.Collections.Generic.List<string>();
+		PlayUntil(() => heals.Count > 0, () =>
+		{
+			if (user.HP > hp)
+			{
+				heals.Add((user.HP - hp) + " " + WPGame.Instance.GetCurrentGameState());
+			}
+			hp = user.HP;
+		});
+		// The turn-start phase runs the passive as the user's ability, before the user can move.
+		Assert.Equal("10 P1Ability", Assert.Single(heals));
+		Assert.Equal(3f, (float)toughness.CurrentCooldown);
+	}
 }
