@@ -217,4 +217,50 @@ public class AbilityTests
 		Assert.Equal("10 P1Ability", Assert.Single(heals));
 		Assert.Equal(3f, (float)toughness.CurrentCooldown);
 	}
+
+	// The breakdown's rules: steps apply in order, neutral steps are left out, Set records the
+	// change, a child breakdown counts in its parent, and a step changed deep down rebuilds both.
+	[Fact]
+	public void ABreakdownAppliesItsStepsInOrderAndRebuildsOnAChange()
+	{
+		CalculatedNumberComposite gem = new CalculatedNumberComposite("GemTotal");
+		gem.Add("Base", 10f);
+		gem.Multiply("Boost", 1.5f);
+		gem.Add("Flat", 0f);
+		gem.Multiply("Neutral", 1f);
+		gem.Set("Cap", 12f);
+		Assert.Equal("12 GemTotal\n    10 Base\n    x1.5 Boost\n    -3 Cap", gem.ToString().Replace("\r", ""));
+
+		CalculatedNumberComposite total = new CalculatedNumberComposite("All");
+		total.Apply(gem);
+		total.Multiply("Combo", 2f);
+		Assert.Equal(24, total.GetFinalValue());
+		total.UpdateValues("Boost", 2f, true);
+		Assert.Equal(34, total.GetFinalValue());
+		// A step set to its neutral value is dropped.
+		total.UpdateValues("Boost", 1f, true);
+		Assert.Equal(2, gem.EntryCount());
+		Assert.Equal(14, total.GetFinalValue());
+	}
+
+	// What a hit or heal does to a player: heals stop at full health, a dodge stops only the other
+	// side's hits (not a bleed, which has no attacker), immunity stops every hit.
+	[Fact]
+	public void DamageAndHealingFollowTheTargetsEffects()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		BattleTests.ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = 100;
+		user.HP = 90;
+		Assert.Equal(-10, WPGame.Instance.ApplyDamage(null, user, -25, true));
+		Assert.Equal(100, (int)user.HP);
+
+		user.AddRecurringEffect(null, 2, null, null, RecurringEffectInfo.Types.Dodge, false, false);
+		Assert.Equal(0, WPGame.Instance.ApplyDamage(opponent, user, 30, true));
+		Assert.Equal(10, WPGame.Instance.ApplyDamage(null, user, 10, false));
+		user.AddRecurringEffect(null, 2, null, null, RecurringEffectInfo.Types.Immunity, false, false);
+		Assert.Equal(0, WPGame.Instance.ApplyDamage(null, user, 10, false));
+		Assert.Equal(90, (int)user.HP);
+	}
 }
