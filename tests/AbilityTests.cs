@@ -137,6 +137,29 @@ public class AbilityTests
 		PlayUntil(() => user.HP < 1000, () => { });
 	}
 
+	// Job 2: a stunned opponent skips its turn, so the player moves again unhurt; then the stun is gone.
+	[Fact]
+	public void AStunnedOpponentSkipsItsTurn()
+	{
+		StartBattleWithMove("Move_Stun");
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = user.HP = opponent.MaxHP = opponent.HP = 1000;
+		UseChargedMove();
+		BattleTests.ToPlayerTurn();
+		Assert.True(opponent.ShouldSkipTurn());
+
+		bool opponentsTurn = false, opponentMoved = false;
+		PlayUntil(() => !opponent.ShouldSkipTurn(), () =>
+		{
+			GameState state = WPGame.Instance.GetCurrentGameState();
+			opponentsTurn |= state >= GameState.P2Cooldown && state <= GameState.P2TurnStart;
+			opponentMoved |= state == GameState.P2AI;
+		});
+		Assert.True(opponentsTurn);
+		Assert.False(opponentMoved);
+		Assert.Equal(1000, (int)user.HP);
+	}
+
 	// Job 3: a gem damage boost doubles each gem in the match's damage breakdown, and the opponent takes its total.
 	[Fact]
 	public void AGemDamageBoostDoublesTheMatchDamageInItsBreakdown()
