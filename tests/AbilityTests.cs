@@ -286,4 +286,24 @@ public class AbilityTests
 		Assert.Equal(0, WPGame.Instance.ApplyDamage(null, user, 10, false));
 		Assert.Equal(90, (int)user.HP);
 	}
+
+	// Out of battle a heal takes whole health packs for the missing health, one more to lift an
+	// injury, and only the packs not owned are bought.
+	[Fact]
+	public void AHealTakesWholeHealthPacksAndOneMoreForAnInjury()
+	{
+		GameRun.ToFrontEnd();
+		WrestlerItem wrestler = PreMatchController.BuildDefaultTeam(1)[0];
+		HealingManager healing = Singleton<HealingManager>.Instance;
+		wrestler.SetCurrentHP(wrestler.HP);
+		Assert.Equal(0, healing.GetTotalNumHealthPacksRequiredForFullHP(wrestler));
+		wrestler.SetCurrentHP(wrestler.HP - 1);
+		Assert.Equal(1, healing.GetTotalNumHealthPacksRequiredForFullHP(wrestler));
+
+		wrestler.SetCurrentHP(0);
+		int packs = MiscParams.HealthPackRemoveInjuryCost + Mathf.CeilToInt((wrestler.HP + 1) / (float)MiscParams.HealthPackHealAmount);
+		Assert.Equal(packs, healing.GetTotalNumHealthPacksRequiredForFullHP(wrestler));
+		Assert.Equal(packs - 1, healing.GetNumHealthPacksNeedingToBePurchasedForFullHP(wrestler, 1));
+		Assert.Equal(0, healing.GetNumHealthPacksNeedingToBePurchasedForFullHP(wrestler, packs + 1));
+	}
 }
