@@ -61,14 +61,33 @@ public static class GameRun
 		}
 	}
 
-	// A new player's launch up to the front end: log in, load, accept the terms.
+	// A new player's launch up to the front end: log in, load, accept the terms, play the
+	// tutorial's steps (it ends by loading the first fight), then launch again: the finished
+	// tutorial is not shown again and the front end opens.
 	public static void ToFrontEnd()
 	{
 		Start();
 		RunUntil(() => GameObject.Find("CheckmarkButton") != null);
 		Tap("CheckmarkButton");
 		Tap("AcceptButton");
+		while (!MisaFen.Singleton<TutorialController>.Instance.IsFTUEComplete())
+		{
+			RunUntil(() => GameObject.Find("ContinueButton") != null);
+			Tap("ContinueButton");
+		}
+		Run(10);
+		Relaunch();
 		RunUntil(() => InFrontEnd);
+	}
+
+	// Starts the program again on the same save folder, as a second launch of the host does.
+	public static void Relaunch()
+	{
+		EngineLoop.Reset();
+		Application.quitRequested = false;
+		GameServer.GameServer.Reload();
+		SceneManager.scenes.Clear();
+		SceneManager.LoadFirstScene(Program.FillSceneTable());
 	}
 
 	public static bool InFrontEnd
