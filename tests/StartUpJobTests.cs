@@ -137,4 +137,46 @@ public class StartUpJobTests
 		Assert.Equal(0, PlayerPrefs.GetInt("forceLowEndDevice"));
 		Assert.False(KFFLODManager.forceLowEndDevice);
 	}
+	static void Choose(string languageName)
+	{
+		foreach (Toggle toggle in Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>().TglGroup.GetComponentsInChildren<Toggle>())
+		{
+			if (toggle.GetComponentInChildren<TMPro.LORNETIATextMeshProUGUI>().text == languageName)
+			{
+				UnityEngine.EventSystems.EventSystem.Tap(toggle.gameObject);
+			}
+		}
+		GameRun.Tap("LanguageOKButton");
+	}
+
+	[Fact]
+	public void SwitchingLanguageReloadsTheTextsInTheChosenLanguage()
+	{
+		GameRun.ToFrontEnd();
+		Push("frontEnd_switch_language");
+		Choose("Français");
+		Assert.Equal("Language", Shown("SimplePopup_Title"));
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => !GameRun.InFrontEnd);
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.Equal("FR", PlayerPrefs.GetString("M2H_lastLanguage"));
+
+		Push("frontEnd_switch_language");
+		Choose("English");
+		Assert.Equal("Langue", Shown("SimplePopup_Title"));
+	}
+
+	[Fact]
+	public void BackKeyClosesTheTopScreen()
+	{
+		GameRun.ToFrontEnd();
+		Push("frontEnd_power_options");
+		Assert.NotNull(GameObject.Find("PowerOKButton"));
+		Input.SetKey(KeyCode.Escape, true);
+		GameRun.Run(1);
+		Input.SetKey(KeyCode.Escape, false);
+		Input.EndFrame();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<PowerOptionsScreen>() == null);
+		Assert.True(GameRun.InFrontEnd);
+	}
 }
