@@ -156,14 +156,21 @@ public class StartUpJobTests
 		Push("frontEnd_switch_language");
 		Choose("Français");
 		Assert.Equal("Language", Shown("SimplePopup_Title"));
-		GameRun.Tap("SimplePopup_OK");
-		GameRun.RunUntil(() => !GameRun.InFrontEnd);
-		GameRun.RunUntil(() => GameRun.InFrontEnd);
-		Assert.Equal("FR", PlayerPrefs.GetString("M2H_lastLanguage"));
+		try
+		{
+			GameRun.Tap("SimplePopup_OK");
+			GameRun.RunUntil(() => !GameRun.InFrontEnd);
+			GameRun.RunUntil(() => GameRun.InFrontEnd);
+			Assert.Equal("FR", PlayerPrefs.GetString("M2H_lastLanguage"));
 
-		Push("frontEnd_switch_language");
-		Choose("English");
-		Assert.Equal("Langue", Shown("SimplePopup_Title"));
+			Push("frontEnd_switch_language");
+			Choose("English");
+			Assert.Equal("Langue", Shown("SimplePopup_Title"));
+		}
+		finally
+		{
+			Language.SwitchLanguage("EN");
+		}
 	}
 
 	[Fact]
