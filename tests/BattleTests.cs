@@ -1,0 +1,66 @@
+using System.Linq;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 5: the battle, from the pre-match screen's fight button on.
+public class BattleTests
+{
+	// What the pre-match screen's fight button does for the quest: the team and the quest's wave in the state data, then the battle scene.
+	public static void StartQuestBattle(string questId)
+	{
+		GameRun.ToFrontEnd();
+		QuestData quest = QuestDataManager.Instance.GetData(questId);
+		GameStateData state = PlayerInfoScript.Instance.StateData;
+		state.SetActiveQuest(quest, quest.League);
+		state.IsPVP = false;
+		state.PlayerWrestlers = PreMatchController.BuildDefaultTeam(quest.PlayerTeamSize).ToArray();
+		state.OpponentWrestlers = quest.SetLoadouts.Select(l => PVEPrepScreenController.BuildOpponentWrestler(l)).ToArray();
+		state.CurrentWave = 0;
+		LORNETIASingleton<SceneFlowManager>.Instance.LoadBattleScene(false, false);
+	}
+
+	// The host's drag: the mouse goes down on one object, moves to the other over four frames and comes up there.
+	public static void Drag(GameObject from, GameObject to)
+	{
+		Vector3 a = from.transform.position, b = to.transform.position;
+		Input.mousePosition = a;
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.EndFrame();
+		for (int i = 1; i <= 4; i++)
+		{
+			Input.mousePosition = Vector3.Lerp(a, b, i / 4f);
+			EngineLoop.Step();
+		}
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+		Input.EndFrame();
+		GameRun.Run(5);
+	}
+
+	public static void ToPlayerTurn()
+	{
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play);
+	}
+
+	// Issue 5, job 1 (as far as the HUD lets it run): the quest's battle loads both teams, the turn
+	// machine reaches the player's turn, and a matching swap damages the opponent and ends the turn.
+	[Fact]
+	public void QuestBattleReachesThePlayersTurnAndAMatchDamagesTheOpponent()
+	{
+		StartQuestBattle("Chapter1_Q1");
+		ToPlayerTurn();
+		WPGame game = WPGame.Instance;
+		Assert.Single(game.UserPlayers);
+		Assert.Equal("wrestler_grappler", game.OpponentPlayers[0].Wrestler.Form.ID);
+		int hp = game.OpponentPlayers[0].HP;
+
+		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+		Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+
+		GameRun.RunUntil(() => game.OpponentPlayers[0].HP < hp, 600);
+		Assert.NotEqual(GameState.P1Turn, game.GetCurrentGameState());
+	}
+}
+
