@@ -113,6 +113,9 @@ namespace UnityEngine.SceneManagement
 		public static void LoadFirstScene(string sceneName)
 		{
 			Load(Named(sceneName), LoadSceneMode.Single);
+			// The event system that takes the mouse stands from the start, as a scene's own one
+			// does, not only from the first tap on.
+			GameObject events = EventSystems.EventSystem.current.gameObject;
 		}
 
 		static void LoadPending()
