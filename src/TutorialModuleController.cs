@@ -23,6 +23,14 @@ public class TutorialModuleController : Singleton <TutorialModuleController>
 	public void Start()
 	{
 		Dict = new Dictionary<string, List<TutorialModuleData>>();
+		// The modules: the states with a condition, of the blocks not done yet.
+		foreach (TutorialState state in TutorialDataManager.Instance.GetDatabase())
+		{
+			if (!TutorialDataManager.Instance.GetBlock(state.Block).Completed)
+			{
+				AddToDict(state);
+			}
+		}
 	}
 
 	public void AddToDict(TutorialState _tstate)

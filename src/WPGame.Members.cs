@@ -63,7 +63,7 @@ public partial class WPGame : Singleton<WPGame>
 	GameState mGameState = GameState.LoadingData;
 	float gameStateStartTime;
 	bool IsWPGameInitDone;
-	bool IsDoneLoadingNarrativeAssets = true;
+	bool IsDoneLoadingNarrativeAssets;
 	int waveTurnCount;
 	int extraTurnCount;
 	bool takingExtraTurn;
