@@ -62,5 +62,53 @@ public class BattleTests
 		GameRun.RunUntil(() => game.OpponentPlayers[0].HP < hp, 600);
 		Assert.NotEqual(GameState.P1Turn, game.GetCurrentGameState());
 	}
-}
 
+	// Plays the board's first swap on each of the player's turns (a 4-gem line gives another) until the opponent's turn comes.
+	public static void PlayUntilTheOpponentsTurn()
+	{
+		for (int turn = 0; turn < 5 && WPGame.Instance.GetCurrentGameState() != GameState.P2AI; turn++)
+		{
+			ToPlayerTurn();
+			GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+			Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+			GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2AI || WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		}
+		Assert.Equal(GameState.P2AI, WPGame.Instance.GetCurrentGameState());
+	}
+
+	// Job 2: on the opponent's turn its AI picks a swap on the board (or a ready ability), hurts the player and hands the turn back.
+	[Fact]
+	public void TheOpponentsAIPlaysItsTurnAndHandsItBack()
+	{
+		StartQuestBattle("Chapter1_Q1");
+		ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		// Sturdy wrestlers, so that neither turn ends the battle.
+		user.MaxHP = user.HP = 10000;
+		opponent.MaxHP = opponent.HP = 10000;
+		PlayUntilTheOpponentsTurn();
+		GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2PlayingMove, 300);
+		GameRun.RunUntil(() => user.HP < 10000, 900);
+		ToPlayerTurn();
+	}
+
+	// Job 3: when the opponent's team falls and a wave is left, the next wave's wrestlers come in and the player fights on.
+	[Fact]
+	public void ClearingAWaveBringsInTheNextOne()
+	{
+		StartQuestBattle("Chapter1_Q3");
+		ToPlayerTurn();
+		WPGame game = WPGame.Instance;
+		Assert.Equal("wrestler_striker", game.OpponentPlayers[0].Wrestler.Form.ID);
+		game.UserPlayers[0].MaxHP = game.UserPlayers[0].HP = 10000;
+		game.OpponentPlayers[0].HP = 1;
+		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+		Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+
+		GameRun.RunUntil(() => game.GetCurrentGameState() == GameState.P1WaveDefeated, 900);
+		GameRun.RunUntil(() => game.OpponentPlayers[0].Wrestler.Form.ID == "wrestler_champion", 900);
+		Assert.Equal(1, PlayerInfoScript.Instance.StateData.CurrentWave);
+		Assert.True(game.OpponentPlayers[0].HP > 1);
+		GameRun.RunUntil(() => game.GetCurrentGameState() == GameState.P1Turn || game.GetCurrentGameState() == GameState.P2AI, 1500);
+	}
+}
