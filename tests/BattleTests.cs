@@ -111,4 +111,26 @@ public class BattleTests
 		Assert.True(game.OpponentPlayers[0].HP > 1);
 		GameRun.RunUntil(() => game.GetCurrentGameState() == GameState.P1Turn || game.GetCurrentGameState() == GameState.P2AI, 1500);
 	}
+
+	// Job 5: a defeated player is offered the resurrection popup; Yes pays its cost in hard currency and brings the team back to its turn.
+	[Fact]
+	public void ADefeatedPlayerPaysToBeResurrectedAndFightsOn()
+	{
+		StartQuestBattle("Chapter1_Q1");
+		ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		opponent.MaxHP = opponent.HP = 10000;
+		user.HP = 1;
+		int cash = PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency;
+		PlayUntilTheOpponentsTurn();
+
+		GameRun.RunUntil(() => GameObject.Find("YesButton") != null, 1500);
+		Assert.Equal(0, (int)user.HP);
+		Assert.Equal("10", GameObject.Find("Cost").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		GameRun.Tap("YesButton");
+		ToPlayerTurn();
+		Assert.Equal((int)user.MaxHP, (int)user.HP);
+		Assert.Equal(cash - 10, PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency);
+		Assert.Null(GameObject.Find("YesButton"));
+	}
 }
