@@ -133,4 +133,41 @@ public class BattleTests
 		Assert.Equal(cash - 10, PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency);
 		Assert.Null(GameObject.Find("YesButton"));
 	}
+
+	// Job 4: with AI against AI and its settings, both sides are played by the AI with the settings' wrestlers until one wins, and the match logs its stats.
+	[Fact]
+	public void AIAgainstAIPlaysItselfOutAndLogsItsStats()
+	{
+		System.Collections.Generic.List<string> logs = new System.Collections.Generic.List<string>();
+		Application.LogCallback keep = (condition, trace, type) => logs.Add(condition);
+		// What the battle scene's WPGame would carry for AI against AI, set as the scene loads.
+		UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> loaded = (scene, mode) =>
+		{
+			if (WPGame.HasInstance)
+			{
+				WPGame.Instance.useAIvsAISettings = WPGame.Instance.enableAIvsAILogging = true;
+				WPGame.Instance.SetAIvsAI(true);
+			}
+		};
+		Application.logMessageReceived += keep;
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += loaded;
+		try
+		{
+			StartQuestBattle("Chapter1_Q1");
+			GameRun.RunUntil(() => WPGame.HasInstance, 300);
+			WPGame game = WPGame.Instance;
+			Assert.True(game.useAIvsAISettings);
+			GameRun.RunUntil(() => game.GetCurrentGameState() == GameState.P1AI, 900);
+			Assert.Equal("wrestler_striker", game.UserPlayers[0].Wrestler.Form.ID);
+			Assert.Equal("wrestler_grappler", game.OpponentPlayers[0].Wrestler.Form.ID);
+			GameRun.RunUntil(() => game.GetCurrentGameState() == GameState.P1Victory || game.GetCurrentGameState() == GameState.P2Victory, 20000);
+			GameRun.Run(30);
+			Assert.Contains(logs, l => l.StartsWith("AIvsAI Wrestler1ID") && l.Contains("\nwrestler_striker,"));
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded -= loaded;
+		}
+	}
 }
