@@ -112,19 +112,47 @@ public class BattleTests
 		GameRun.RunUntil(() => game.GetCurrentGameState() == GameState.P1Turn || game.GetCurrentGameState() == GameState.P2AI, 1500);
 	}
 
-	// Job 5: a defeated player is offered the resurrection popup; Yes pays its cost in hard currency and brings the team back to its turn.
-	[Fact]
-	public void ADefeatedPlayerPaysToBeResurrectedAndFightsOn()
+	// A quest battle played until the opponent's turn defeats the player (at 1 HP, against a sturdy opponent) and the popup offers resurrection.
+	static PlayerState ToResurrectionPopup()
 	{
 		StartQuestBattle("Chapter1_Q1");
 		ToPlayerTurn();
 		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
 		opponent.MaxHP = opponent.HP = 10000;
 		user.HP = 1;
-		int cash = PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency;
 		PlayUntilTheOpponentsTurn();
-
 		GameRun.RunUntil(() => GameObject.Find("YesButton") != null, 1500);
+		return user;
+	}
+
+	// Declining the resurrection ends the match in the opponent's victory.
+	[Fact]
+	public void DecliningTheResurrectionLosesTheMatch()
+	{
+		ToResurrectionPopup();
+		GameRun.Tap("NoButton");
+		GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2Victory, 300);
+		Assert.Null(GameObject.Find("YesButton"));
+	}
+
+	// Too little hard currency for the cost: Yes offers a gem pack instead of reviving.
+	[Fact]
+	public void ResurrectingWithoutEnoughHardCurrencyOffersAPack()
+	{
+		PlayerState user = ToResurrectionPopup();
+		PlayerInfoScript.Instance.SaveData.ResourcesData.SetCurrencyToInventoryLocal("HardCurrency", 5, null);
+		GameRun.Tap("YesButton");
+		GameRun.RunUntil(() => Object.FindObjectOfType<StorePackOfferPopup>() != null, 300);
+		Assert.Equal(0, (int)user.HP);
+		Assert.NotNull(GameObject.Find("YesButton"));
+	}
+
+	// Job 5: a defeated player is offered the resurrection popup; Yes pays its cost in hard currency and brings the team back to its turn.
+	[Fact]
+	public void ADefeatedPlayerPaysToBeResurrectedAndFightsOn()
+	{
+		PlayerState user = ToResurrectionPopup();
+		int cash = PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency;
 		Assert.Equal(0, (int)user.HP);
 		Assert.Equal("10", GameObject.Find("Cost").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
 		GameRun.Tap("YesButton");
