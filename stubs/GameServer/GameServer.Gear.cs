@@ -1,0 +1,148 @@
+// Stand-in for the game server's superstar gear: equipping a gear piece in a slot of the wrestler's
+// gear level (its row of Blueprints/db_JaegerGear.json: "gid" the group, "a0" the level, "b<slot>" the
+// piece "Currency:Amount", "d<slot>" an unlock "level:N", "cost" the upgrade's price), and raising
+// the gear level once every slot of it is filled. The wrestler keeps "GearLevel" and "GearSlots".
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public static partial class GameServer
+	{
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void RegisterGear()
+		{
+			handlers[12000] = EquipGear;
+			handlers[12001] = UpgradeGearLevel;
+		}
+
+		// The wrestler's record, its gear row for its gear level, and its filled slots.
+		static Dictionary<string, object> GearWrestler(Dictionary<string, object> player, object id, out Dictionary<string, object> tier, out List<object> slots)
+		{
+			Dictionary<string, object> wrestler = ((List<object>)player["wrestlers"]).Find(w => Convert.ToString(((Dictionary<string, object>)w)["ID"]) == Convert.ToString(id)) as Dictionary<string, object>;
+			tier = null;
+			slots = null;
+			if (wrestler == null)
+			{
+				return null;
+			}
+			string group = GroupOf(Row("db_Wrestlers.json", "ID", Convert.ToString(id)));
+			int level = Number(wrestler, "GearLevel", 1);
+			tier = Blueprint("db_JaegerGear.json").Find(r => Text((Dictionary<string, object>)r, "gid", "") == group && Number((Dictionary<string, object>)r, "a0", 0) == level) as Dictionary<string, object>;
+			if (!wrestler.ContainsKey("GearSlots"))
+			{
+				wrestler["GearSlots"] = new List<object>();
+			}
+			slots = (List<object>)wrestler["GearSlots"];
+			return wrestler;
+		}
+
+		static bool Filled(List<object> slots, int slot)
+		{
+			return slot < slots.Count && Convert.ToBoolean(slots[slot]);
+		}
+
+		/// <summary>
+		/// Takes the slot's piece from the inventory; a piece short is made from its recipe's parts
+		/// (db_Recipes.json), as the client crafts it on its side before it equips.
+		/// </summary>
+		static void EquipGear(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> tier;
+			List<object> slots;
+			Dictionary<string, object> wrestler = GearWrestler(player, args["jaeger_id"], out tier, out slots);
+			int slot = Convert.ToInt32(args["slot"]);
+			string[] piece = tier == null ? null : Text(tier, "b" + slot, "").Split(':');
+			if (piece == null || piece[0].Length == 0)
+			{
+				messages.Add(Message(12000, UNKNOWN_ITEM));
+				return;
+			}
+			string[] unlock = Text(tier, "d" + slot, "").Split(':');
+			if (Filled(slots, slot) || (unlock[0] == "level" && Number(wrestler, "Level", 1) < Convert.ToInt32(unlock[1])))
+			{
+				messages.Add(Message(12000, NOT_ALLOWED));
+				return;
+			}
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			int need = piece.Length > 1 ? Convert.ToInt32(piece[1]) : 1;
+			int have = inventory.ContainsKey(piece[0]) ? Convert.ToInt32(inventory[piece[0]]) : 0;
+			Dictionary<string, object> recipe = Row("db_Recipes.json", "ProductID", piece[0]);
+			if (have < need && recipe != null)
+			{
+				Dictionary<string, object> parts = new Dictionary<string, object>(inventory);
+				bool made = true;
+				foreach (string part in Text(recipe, "Ingredients", "").Split(','))
+				{
+					string[] p = part.Trim().Split(':');
+					made = made && Pay(parts, p[0], (need - have) * (p.Length > 1 ? Convert.ToInt32(p[1]) : 1));
+				}
+				if (made)
+				{
+					inventory.Clear();
+					foreach (KeyValuePair<string, object> pair in parts)
+					{
+						inventory[pair.Key] = pair.Value;
+					}
+					inventory[piece[0]] = need;
+				}
+			}
+			if (!Pay(inventory, piece[0], need))
+			{
+				messages.Add(Message(12000, NOT_ENOUGH));
+				return;
+			}
+			while (slots.Count <= slot)
+			{
+				slots.Add(false);
+			}
+			slots[slot] = true;
+			Save();
+			messages.Add(Message(7002, OK, new List<object> { wrestler }));
+			messages.Add(Message(9001, OK, inventory));
+			messages.Add(Message(12000, OK));
+		}
+
+		/// <summary>
+		/// Every slot of the gear level filled: pays the level's cost, and the next level starts empty.
+		/// </summary>
+		static void UpgradeGearLevel(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> tier;
+			List<object> slots;
+			Dictionary<string, object> wrestler = GearWrestler(player, args["jaeger_id"], out tier, out slots);
+			if (tier == null)
+			{
+				messages.Add(Message(12001, UNKNOWN_ITEM));
+				return;
+			}
+			// The last level names no cost: there is nothing above it.
+			if (!tier.ContainsKey("cost"))
+			{
+				messages.Add(Message(12001, NOT_ALLOWED));
+				return;
+			}
+			for (int i = 0; tier.ContainsKey("b" + i); i++)
+			{
+				if (!Filled(slots, i))
+				{
+					messages.Add(Message(12001, NOT_ALLOWED));
+					return;
+				}
+			}
+			string[] cost = Text(tier, "cost", "").Split(':');
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			if (!Pay(inventory, cost[0], Convert.ToInt32(cost[1])))
+			{
+				messages.Add(Message(12001, NOT_ENOUGH));
+				return;
+			}
+			wrestler["GearLevel"] = Number(wrestler, "GearLevel", 1) + 1;
+			wrestler["GearSlots"] = new List<object>();
+			Save();
+			messages.Add(Message(7002, OK, new List<object> { wrestler }));
+			messages.Add(Message(9001, OK, inventory));
+			messages.Add(Message(12001, OK));
+		}
+	}
+}

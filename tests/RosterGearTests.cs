@@ -1,0 +1,24 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 10, jobs 4 to 6: gear craft and equip, customising, the inventory, driven from the start.
+public class RosterGearTests
+{
+	[Fact]
+	public void CraftingTheSlotsGearFromItsPartsAndEquippingItFillsTheSlot()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		FrontEndTests.TapUntil("GearTab", "GearCraft");
+		FrontEndTests.TapUntil("GearCraft", "CraftButton");
+		GameRun.Tap("CraftButton");
+		Assert.Equal(1, resources.GetCurrencyAmount("Gear1"));
+		Assert.Equal(0, resources.GetCurrencyAmount("GearPart1"));
+
+		FrontEndTests.TapUntil("EquipButton", "GearEquipped");
+		Assert.True(resources.GetWrestler("wrestler_striker").GearSlotState[0]);
+		Assert.Equal(0, resources.GetCurrencyAmount("Gear1"));
+		Assert.Null(GameObject.Find("GearEquip(Clone)"));
+	}
+}
