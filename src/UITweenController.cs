@@ -9,6 +9,9 @@ public class UITweenController : MonoBehaviour
 {
 	// The tweeners of the group; when none are set, the ones on this object are used.
 	public UITweener[] Tweens;
+	// Objects the group switches on as it starts, and off as it ends (a popup's frame, say).
+	public GameObject[] showOnPlay;
+	public GameObject[] hideOnFinish;
 
 	bool mPlaying;
 	float mEndTime;
@@ -56,6 +59,7 @@ public class UITweenController : MonoBehaviour
 				tween.PlayForward();
 			}
 		}
+		SetActive(showOnPlay, true);
 		mPlaying = true;
 		mEndTime = Time.time + GetLength();
 		if (GetLength() <= 0f)
@@ -143,9 +147,18 @@ public class UITweenController : MonoBehaviour
 		}
 	}
 
+	static void SetActive(GameObject[] objects, bool active)
+	{
+		foreach (GameObject go in objects ?? new GameObject[0])
+		{
+			go.SetActive(active);
+		}
+	}
+
 	void Finish()
 	{
 		mPlaying = false;
+		SetActive(hideOnFinish, false);
 		// Callbacks may play this group again, so they are taken off before being called.
 		List<EventDelegate.Callback> callbacks = new List<EventDelegate.Callback>(mCallbacks);
 		List<System.Action<object>> paramCallbacks = new List<System.Action<object>>(mParamCallbacks);
