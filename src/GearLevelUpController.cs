@@ -45,7 +45,15 @@ public class GearLevelUpController : PopupContentScreen
 			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!GEAR_LEVEL_UP"), body, true);
 			return;
 		}
-		RosterSuperstarGearController.GearLevelUpgrade(mWrestler.Form.ID);
+		RosterSuperstarGearController.GearLevelUpgrade(mWrestler.Form.ID, delegate(bool success, Dictionary<string, object> dict)
+		{
+			// The superstar under this popup takes the focus back, which plays the gear upgrade.
+			RosterSuperstarHubController hub = Singleton<UIManager>.Instance.TryGetScreen<RosterSuperstarHubController>();
+			if (success && hub != null)
+			{
+				hub.OnFocus();
+			}
+		});
 		CloseScreen();
 	}
 }

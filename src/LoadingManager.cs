@@ -91,8 +91,9 @@ public class LoadingManager : Singleton<LoadingManager>
 				}
 			}
 		}
-		// A fixed order, so every start loads the tables the same way.
-		return found.OrderBy(t => t.FullName, StringComparer.Ordinal);
+		// A fixed order, so every start loads the tables the same way; the tuning values first, as
+		// other tables read them while they load (the gear slot count).
+		return found.OrderBy(t => t != typeof(MiscParams)).ThenBy(t => t.FullName, StringComparer.Ordinal);
 	}
 
 	// The DataManagerCore<P, T> that t derives from, or null.

@@ -19,4 +19,32 @@ public class BannerTests
 		GameRun.Tap("CloseButton");
 		GameRun.RunUntil(() => !Singleton<UIToolTipController>.Instance.IsActive(), 100);
 	}
+
+	[Fact]
+	public void AFullGearLevelUpgradesAndItsBannerShowsThenGoes()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		// The fourth gear slot opens at level 2.
+		FrontEndTests.TapUntil("DetailsTab", "LevelUpButton");
+		GameRun.Tap("LevelUpButton");
+		GameRun.RunUntil(() => resources.GetWrestler("wrestler_striker").Level == 2, 300);
+		FrontEndTests.TapUntil("GearTab", "GearCraft");
+		for (int slot = 0; slot < MiscParams.JaegerGearSlotCount; slot++)
+		{
+			FrontEndTests.TapUntil("GearCraft", "CraftButton");
+			GameRun.Tap("CraftButton");
+			GameRun.Tap("EquipButton");
+			GameRun.RunUntil(() => GameObject.Find("EquipButton") == null, 100);
+		}
+		int coins = resources.SoftCurrency;
+
+		FrontEndTests.TapUntil("GearUpgradeButton", "GearLevelUpButton");
+		GameRun.Tap("GearLevelUpButton");
+		GameRun.RunUntil(() => Object.FindObjectOfType<BannerController>() != null, 300);
+		Assert.Equal("!!LOC_GEARLEVELUP", Object.FindObjectOfType<BannerController>().val_BannerText.text);
+		Assert.Equal(2, resources.GetWrestler("wrestler_striker").GearLevel);
+		Assert.True(resources.SoftCurrency < coins);
+		GameRun.RunUntil(() => Object.FindObjectOfType<BannerController>() == null, 100);
+	}
 }

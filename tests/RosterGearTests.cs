@@ -14,7 +14,7 @@ public class RosterGearTests
 		FrontEndTests.TapUntil("GearCraft", "CraftButton");
 		GameRun.Tap("CraftButton");
 		Assert.Equal(1, resources.GetCurrencyAmount("Gear1"));
-		Assert.Equal(0, resources.GetCurrencyAmount("GearPart1"));
+		Assert.Equal(10, resources.GetCurrencyAmount("GearPart1"));
 
 		FrontEndTests.TapUntil("EquipButton", "GearEquipped");
 		Assert.True(resources.GetWrestler("wrestler_striker").GearSlotState[0]);

@@ -1,6 +1,6 @@
 // Stand-in for the game server's superstar gear: equipping a gear piece in a slot of the wrestler's
 // gear level (its row of Blueprints/db_JaegerGear.json: "gid" the group, "a0" the level, "b<slot>" the
-// piece "Currency:Amount", "d<slot>" an unlock "level:N", "cost" the upgrade's price), and raising
+// piece "Currency:Amount", "cost" the upgrade's price; the client keeps slots locked by level), and raising
 // the gear level once every slot of it is filled. The wrestler keeps "GearLevel" and "GearSlots".
 using System;
 using System.Collections.Generic;
@@ -58,13 +58,14 @@ namespace GameServer
 				messages.Add(Message(12000, UNKNOWN_ITEM));
 				return;
 			}
-			string[] unlock = Text(tier, "d" + slot, "").Split(':');
-			if (Filled(slots, slot) || (unlock[0] == "level" && Number(wrestler, "Level", 1) < Convert.ToInt32(unlock[1])))
+			if (Filled(slots, slot))
 			{
 				messages.Add(Message(12000, NOT_ALLOWED));
 				return;
 			}
 			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			// The counts this answer changes, as a partial inventory.
+			Dictionary<string, object> changed = new Dictionary<string, object>();
 			int need = piece.Length > 1 ? Convert.ToInt32(piece[1]) : 1;
 			int have = inventory.ContainsKey(piece[0]) ? Convert.ToInt32(inventory[piece[0]]) : 0;
 			Dictionary<string, object> recipe = Row("db_Recipes.json", "ProductID", piece[0]);
@@ -79,10 +80,11 @@ namespace GameServer
 				}
 				if (made)
 				{
-					inventory.Clear();
-					foreach (KeyValuePair<string, object> pair in parts)
+					foreach (string part in Text(recipe, "Ingredients", "").Split(','))
 					{
-						inventory[pair.Key] = pair.Value;
+						string id = part.Trim().Split(':')[0];
+						inventory[id] = parts[id];
+						changed[id] = parts[id];
 					}
 					inventory[piece[0]] = need;
 				}
@@ -97,9 +99,10 @@ namespace GameServer
 				slots.Add(false);
 			}
 			slots[slot] = true;
+			changed[piece[0]] = inventory[piece[0]];
 			Save();
 			messages.Add(Message(7002, OK, new List<object> { wrestler }));
-			messages.Add(Message(9001, OK, inventory));
+			messages.Add(Message(9000, OK, changed));
 			messages.Add(Message(12000, OK));
 		}
 
@@ -141,7 +144,7 @@ namespace GameServer
 			wrestler["GearSlots"] = new List<object>();
 			Save();
 			messages.Add(Message(7002, OK, new List<object> { wrestler }));
-			messages.Add(Message(9001, OK, inventory));
+			messages.Add(Message(9000, OK, Counts(inventory, cost[0])));
 			messages.Add(Message(12001, OK));
 		}
 	}
