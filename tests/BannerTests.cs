@@ -47,4 +47,26 @@ public class BannerTests
 		Assert.True(resources.SoftCurrency < coins);
 		GameRun.RunUntil(() => Object.FindObjectOfType<BannerController>() == null, 100);
 	}
+
+	[Fact]
+	public void TheSlideShowStepsThroughEveryTipEachIntervalAndWraps()
+	{
+		GameRun.ToFrontEnd();
+		SlideShowController slides = Singleton<SlideShowController>.Instance;
+		slides.TriggerSlideShow(TipsType.Common);
+		int interval = (int)(slides.SlideShowInterval * 30);
+		GameRun.Run(interval / 2);
+		System.Collections.Generic.List<string> shown = new System.Collections.Generic.List<string>();
+		for (int i = 0; i <= 4; i++)
+		{
+			shown.Add(slides.title.text);
+			GameRun.Run(interval);
+		}
+		// The common slide show takes every tip, in a shuffled order.
+		Assert.Equal(4, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(shown.GetRange(0, 4))));
+		Assert.Equal(shown[0], shown[4]);
+
+		slides.StopSlideShow();
+		GameRun.RunUntil(() => !slides.IsNowShowing, 100);
+	}
 }
