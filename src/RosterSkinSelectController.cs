@@ -35,7 +35,14 @@ public class RosterSkinSelectController : UIScreen
 				continue;
 			}
 			PosterSkinTileScript tile = SkinTileGroup.InstantiateAsChild(SkinTilePrefab).GetComponent<PosterSkinTileScript>();
+			tile.name = "Skin_" + visual.ID;
 			tile.Populate(Wrestler, visual);
+			// A tap on the tile chooses its skin.
+			UnityEngine.UI.Button button = tile.GetComponent<UnityEngine.UI.Button>();
+			if (button != null)
+			{
+				button.onClick.AddListener(() => OnClickSkinTile(tile));
+			}
 		}
 		return base.PushRoutine(info);
 	}

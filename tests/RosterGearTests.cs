@@ -21,4 +21,20 @@ public class RosterGearTests
 		Assert.Equal(0, resources.GetCurrencyAmount("Gear1"));
 		Assert.Null(GameObject.Find("GearEquip(Clone)"));
 	}
+
+	[Fact]
+	public void ASkinIsWornOnlyOnceTheSuperstarHoldsIt()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
+		FrontEndTests.TapUntil("SkinButton", "Skin_striker_gold");
+		Assert.NotNull(GameObject.Find("Skin_striker_gold/SkinLock"));
+		GameRun.Tap("Skin_striker_gold");
+		Assert.Equal("striker", striker.EquipedSkinVisualID);
+
+		// A new player holds no skin: this one comes as a reward would give it.
+		striker.acquiredSkinIDs = new[] { "Skin_striker_gold" };
+		GameRun.Tap("Skin_striker_gold");
+		Assert.Equal("striker_gold", Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker").EquipedSkinVisualID);
+	}
 }
