@@ -1,0 +1,72 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 9, jobs 3 and 5: banners and the slide show, tooltips, driven from the start.
+public class BannerTests
+{
+	[Fact]
+	public void FavouringAWeaponOpensATooltipThatItsCloseButtonCloses()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("RosterButton", "WeaponsTab");
+		FrontEndTests.TapUntil("WeaponsTab", "Weapon_weapon_chair");
+		GameRun.RunUntil(() => !InputLock.IsLocked(), 100);
+		Assert.Null(GameObject.Find("CloseButton"));
+
+		FrontEndTests.TapUntil("FavoriteButton", "CloseButton");
+		Assert.Equal("!!WEAPON_CACHE_FAVORTIE_LOCKED", GameObject.Find("Text").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		GameRun.Tap("CloseButton");
+		GameRun.RunUntil(() => !Singleton<UIToolTipController>.Instance.IsActive(), 100);
+	}
+
+	[Fact]
+	public void AFullGearLevelUpgradesAndItsBannerShowsThenGoes()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		// The fourth gear slot opens at level 2.
+		FrontEndTests.TapUntil("DetailsTab", "LevelUpButton");
+		GameRun.Tap("LevelUpButton");
+		GameRun.RunUntil(() => resources.GetWrestler("wrestler_striker").Level == 2, 300);
+		FrontEndTests.TapUntil("GearTab", "GearCraft");
+		for (int slot = 0; slot < MiscParams.JaegerGearSlotCount; slot++)
+		{
+			FrontEndTests.TapUntil("GearCraft", "CraftButton");
+			GameRun.Tap("CraftButton");
+			GameRun.Tap("EquipButton");
+			GameRun.RunUntil(() => GameObject.Find("EquipButton") == null, 100);
+		}
+		int coins = resources.SoftCurrency;
+
+		FrontEndTests.TapUntil("GearUpgradeButton", "GearLevelUpButton");
+		GameRun.Tap("GearLevelUpButton");
+		GameRun.RunUntil(() => Object.FindObjectOfType<BannerController>() != null, 300);
+		Assert.Equal("!!LOC_GEARLEVELUP", Object.FindObjectOfType<BannerController>().val_BannerText.text);
+		Assert.Equal(2, resources.GetWrestler("wrestler_striker").GearLevel);
+		Assert.True(resources.SoftCurrency < coins);
+		GameRun.RunUntil(() => Object.FindObjectOfType<BannerController>() == null, 100);
+	}
+
+	[Fact]
+	public void TheSlideShowStepsThroughEveryTipEachIntervalAndWraps()
+	{
+		GameRun.ToFrontEnd();
+		SlideShowController slides = Singleton<SlideShowController>.Instance;
+		slides.TriggerSlideShow(TipsType.Common);
+		int interval = (int)(slides.SlideShowInterval * 30);
+		GameRun.Run(interval / 2);
+		System.Collections.Generic.List<string> shown = new System.Collections.Generic.List<string>();
+		for (int i = 0; i <= 4; i++)
+		{
+			shown.Add(slides.title.text);
+			GameRun.Run(interval);
+		}
+		// The common slide show takes every tip, in a shuffled order.
+		Assert.Equal(4, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(shown.GetRange(0, 4))));
+		Assert.Equal(shown[0], shown[4]);
+
+		slides.StopSlideShow();
+		GameRun.RunUntil(() => !slides.IsNowShowing, 100);
+	}
+}

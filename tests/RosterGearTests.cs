@@ -1,0 +1,40 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 10, jobs 4 to 6: gear craft and equip, customising, the inventory, driven from the start.
+public class RosterGearTests
+{
+	[Fact]
+	public void CraftingTheSlotsGearFromItsPartsAndEquippingItFillsTheSlot()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		FrontEndTests.TapUntil("GearTab", "GearCraft");
+		FrontEndTests.TapUntil("GearCraft", "CraftButton");
+		GameRun.Tap("CraftButton");
+		Assert.Equal(1, resources.GetCurrencyAmount("Gear1"));
+		Assert.Equal(10, resources.GetCurrencyAmount("GearPart1"));
+
+		FrontEndTests.TapUntil("EquipButton", "GearEquipped");
+		Assert.True(resources.GetWrestler("wrestler_striker").GearSlotState[0]);
+		Assert.Equal(0, resources.GetCurrencyAmount("Gear1"));
+		Assert.Null(GameObject.Find("GearEquip(Clone)"));
+	}
+
+	[Fact]
+	public void ASkinIsWornOnlyOnceTheSuperstarHoldsIt()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
+		FrontEndTests.TapUntil("SkinButton", "Skin_striker_gold");
+		Assert.NotNull(GameObject.Find("Skin_striker_gold/SkinLock"));
+		GameRun.Tap("Skin_striker_gold");
+		Assert.Equal("striker", striker.EquipedSkinVisualID);
+
+		// A new player holds no skin: this one comes as a reward would give it.
+		striker.acquiredSkinIDs = new[] { "Skin_striker_gold" };
+		GameRun.Tap("Skin_striker_gold");
+		Assert.Equal("striker_gold", Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker").EquipedSkinVisualID);
+	}
+}
