@@ -43,7 +43,7 @@ public class ServicesTests
 	public void SegmentationVariablesAreDefinedWithLeanplumAndReadBackByTheAdsAndOffers()
 	{
 		GameRun.ToFrontEnd();
-		GameRun.RunUntil(() => DetachedSingleton<GameSegmentationManager>.Instance.IsInitialized);
+		GameRun.RunUntil(() => DetachedSingleton<GameSegmentationManager>.Instance.IsInitialized && Leanplum.UserId == SessionManager.Instance.PlayerID);
 		Leanplum.TrackedEvents.Clear();
 
 		Assert.Equal("false", ((Var<string>)Leanplum.Variables["ads.Interstitial"]).Value);
