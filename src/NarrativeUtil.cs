@@ -257,7 +257,7 @@ public static class NarrativeUtil
         locID = rgx.Replace(locID, string.Empty);
 
         // Removing duplicate underscores. 
-        locID = Regex.Replace(locID, @"(\_)\1+", "$1");
+        locID = Regex.Replace(locID, @"(_)\1+", "$1");
 
         return "!!" + locID.ToUpper();
     }

@@ -721,6 +721,11 @@ public partial class WPGame : Singleton<WPGame>
 		switch (mGameState)
 		{
 			case GameState.WrestlerEntrance:
+				// The quest's pre-wave narrative, loaded with the wave, plays before the intro.
+				if (NarrativeController.HasInstance && ((entered && NarrativeController.Instance.PlayLoadedNarrative()) || NarrativeController.Instance.IsNarrativeActive()))
+				{
+					break;
+				}
 				WrestlerEntranceDoneCallback();
 				break;
 			case GameState.Intro:
