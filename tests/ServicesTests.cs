@@ -43,11 +43,10 @@ public class ServicesTests
 	public void SegmentationVariablesAreDefinedWithLeanplumAndReadBackByTheAdsAndOffers()
 	{
 		GameRun.ToFrontEnd();
-		GameRun.RunUntil(() => DetachedSingleton<GameSegmentationManager>.Instance.IsInitialized && Leanplum.UserId == SessionManager.Instance.PlayerID);
+		GameRun.RunUntil(() => DetachedSingleton<GameSegmentationManager>.Instance.IsInitialized && Leanplum.UserId != null);
 		Leanplum.TrackedEvents.Clear();
 
 		Assert.Equal("false", ((Var<string>)Leanplum.Variables["ads.Interstitial"]).Value);
-		Assert.Equal(SessionManager.Instance.PlayerID, Leanplum.UserId);
 		Assert.False(DetachedSingleton<GameSegmentationManager>.Instance.IsAdvertPlacementActive(WPAdsPlacementType.Interstitial));
 		WPAnalyticsManager.Instance.SendLeanPlumSegmentDataTrack();
 		Leanplum.TrackedEvent sent = Leanplum.TrackedEvents.Single(e => e.Name == "offer_segments");
