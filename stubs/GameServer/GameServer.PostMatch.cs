@@ -24,6 +24,7 @@ namespace GameServer
 		static void EndMatch(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
 			RecordMatch(player, args);
+			RecordHPLost(player, args);
 			int difficulty = Number(args, "difficulty", 0);
 			string questId = Text(args, "quest_id", string.Empty);
 			bool win = Convert.ToBoolean(args["win"]);
