@@ -124,7 +124,7 @@ public static class Program
 	}
 
 	// The mouse goes down on one object, moves to the other over a few frames and comes up there.
-	static void Drag(GameObject from, GameObject to)
+	public static void Drag(GameObject from, GameObject to)
 	{
 		Vector3 a = from.transform.position, b = to.transform.position;
 		Input.mousePosition = a;

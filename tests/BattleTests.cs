@@ -23,20 +23,7 @@ public class BattleTests
 	// The host's drag: the mouse goes down on one object, moves to the other over four frames and comes up there.
 	public static void Drag(GameObject from, GameObject to)
 	{
-		Vector3 a = from.transform.position, b = to.transform.position;
-		Input.mousePosition = a;
-		Input.SetMouseButton(0, true);
-		EngineLoop.Step();
-		Input.EndFrame();
-		for (int i = 1; i <= 4; i++)
-		{
-			Input.mousePosition = Vector3.Lerp(a, b, i / 4f);
-			EngineLoop.Step();
-		}
-		Input.SetMouseButton(0, false);
-		EngineLoop.Step();
-		Input.EndFrame();
-		GameRun.Run(5);
+		Program.Drag(from, to);
 	}
 
 	public static void ToPlayerTurn()
