@@ -8,7 +8,8 @@ using UnityEngine;
 /// The feud hub ("frontEnd_factionfeud"): the player's faction and the opponent faction of the
 /// current feud, one lineup tile a member, filled again at each unified update. The tiles route
 /// their taps here: the player's team, choosing an opponent, the battle with the claimed one,
-/// setting up or joining a lineup, and leaving.
+/// setting up or joining a lineup, and leaving. The hub also holds the live feed of the feud's
+/// fights and the history tiles of the current and the previous brawl.
 /// </summary>
 public class FactionFeudController : UIScreen
 {
@@ -19,6 +20,12 @@ public class FactionFeudController : UIScreen
 	public Transform EnemyTileParent;
 	public FactionFeudBrawlJaegerListScript[] OpponentSquads;
 	public GameObject ChatPopup;
+	public FactionFeudLiveFeedTileScript LiveFeed;
+	public GameObject HistoryTilePrefab;
+	public Transform HistoryTileParent;
+
+	// How many of the manager's live feed entries the live feed tile has been given.
+	private int liveFeedShown;
 
 	// What the hub does when it next refreshes, e.g. "join" once a heal let the player join.
 	public string routing = string.Empty;
@@ -58,6 +65,45 @@ public class FactionFeudController : UIScreen
 		FactionFeudManager manager = Singleton<FactionFeudManager>.Instance;
 		PopulateTiles(AllyTileParent, manager.curAllianceMatchup, true);
 		PopulateTiles(EnemyTileParent, manager.curOpponentMatchup, false);
+		for (; LiveFeed != null && liveFeedShown < manager.curLiveFeed.Count; liveFeedShown++)
+		{
+			LiveFeedData lfd = manager.curLiveFeed[liveFeedShown];
+			LiveFeed.AddToLiveFeed(lfd.allyName, lfd.oppName, lfd.allyPortraitPath, lfd.oppPortraitPath, lfd.isAllyWinner, lfd.warScorePlus);
+		}
+		if (HistoryTileParent != null && HistoryTilePrefab != null)
+		{
+			HistoryTileParent.DestroyAllChildren();
+			PopulateHistory(manager.curAllianceMatchup, manager.curOpponentMatchup, true);
+			PopulateHistory(manager.prevAllianceMatchup, manager.prevOpponentMatchup, false);
+		}
+	}
+
+	/// <summary>
+	/// Adds a history tile of a brawl's two factions: the time left while it runs, else whether the
+	/// player's faction won it on war score. A brawl without both sides gets no tile.
+	/// </summary>
+	void PopulateHistory(FactionFeudMatchup ally, FactionFeudMatchup opponent, bool isCurrent)
+	{
+		if (ally == null || opponent == null)
+		{
+			return;
+		}
+		FactionFeudHistoryTileScript tile = HistoryTileParent.InstantiateAsChild(HistoryTilePrefab).GetComponent<FactionFeudHistoryTileScript>();
+		tile.CurrentRoot.SetActive(isCurrent);
+		tile.PastRoot.SetActive(!isCurrent);
+		tile.VictoryRoot.SetActive(!isCurrent && ally.factionWarScore > opponent.factionWarScore);
+		tile.DefeatRoot.SetActive(!isCurrent && ally.factionWarScore <= opponent.factionWarScore);
+		tile.val_CurrentFeudTimeRemaining.text = isCurrent ? Singleton<FactionFeudManager>.Instance.warTimeLeftInFeudInString : string.Empty;
+		tile.playerFactionTile.PopulateValues(ally.name, ally.factionLogo, ally.factionLevel, ally.factionCount, ally.factionWarScore, Rank(ally), ally.GetTotalTalent());
+		tile.opponentFactionTile.PopulateValues(opponent.name, opponent.factionLogo, opponent.factionLevel, opponent.factionCount, opponent.factionWarScore, Rank(opponent), opponent.GetTotalTalent());
+	}
+
+	// The side's rank on the feud's leaderboard, or 0 when it is not on it.
+	int Rank(FactionFeudMatchup side)
+	{
+		List<FactionFeudLeaderboardEntryData> board = Singleton<FactionFeudManager>.Instance.curFactionFeudLeaderBoard;
+		FactionFeudLeaderboardEntryData entry = board == null ? null : board.Find(e => e.ID == side.teamID);
+		return entry == null ? 0 : entry.rank;
 	}
 
 	void PopulateTiles(Transform parent, FactionFeudMatchup matchup, bool isAlly)

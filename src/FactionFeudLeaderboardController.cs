@@ -4,7 +4,8 @@ using MisaFen;
 using UnityEngine;
 
 /// <summary>
-/// Leaderboard of the current feud: one row per faction, best first.
+/// Leaderboard of the current feud: one row per faction, best first, and the members of the
+/// player's faction by war score, highest first. Its prize button opens the prize popup over it.
 /// </summary>
 public class FactionFeudLeaderboardController : PopupContentScreen
 {
@@ -12,6 +13,9 @@ public class FactionFeudLeaderboardController : PopupContentScreen
 
 	[SerializeField]
 	private ScrollerController scroller;
+
+	[SerializeField]
+	private ScrollerController memberScroller;
 
 	public override IEnumerator PushRoutine(ScreenInfo info)
 	{
@@ -31,6 +35,23 @@ public class FactionFeudLeaderboardController : PopupContentScreen
 		cells.Sort((a, b) => a.FF_Entry.rank.CompareTo(b.FF_Entry.rank));
 		scroller.SetData(cells.ToArray());
 		scroller.Reset();
+
+		List<FactionFeudLeaderboardMemberTileCell> memberCells = new List<FactionFeudLeaderboardMemberTileCell>();
+		FactionFeudMatchup matchup = Singleton<FactionFeudManager>.Instance.curAllianceMatchup;
+		if (matchup != null)
+		{
+			List<FactionFeudMember> members = new List<FactionFeudMember>(matchup.members);
+			members.Sort((a, b) => b.warScore.CompareTo(a.warScore));
+			for (int i = 0; i < members.Count; i++)
+			{
+				FactionFeudLeaderboardMemberTileCell cell = new FactionFeudLeaderboardMemberTileCell();
+				cell.Entry = members[i];
+				cell.DataPopulateCallback = PopulateMemberTile;
+				memberCells.Add(cell);
+			}
+		}
+		memberScroller.SetData(memberCells.ToArray());
+		memberScroller.Reset();
 		return base.PushRoutine(info);
 	}
 
@@ -44,5 +65,22 @@ public class FactionFeudLeaderboardController : PopupContentScreen
 		FactionFeudLeaderboardTierInfo tierInfo = new FactionFeudLeaderboardTierInfo();
 		tierInfo.DebugPopulate(entry.name, entry.membercount, feud == null ? 0 : feud.maxMember, entry.rank, entry.level, entry.score);
 		go.GetComponent<FactionFeudLeaderboardFactionTileScript>().Populate(tierInfo);
+	}
+
+	/// <summary>
+	/// Shows one member's row as the lineup tiles show it, with the war score in place of the
+	/// multiplier.
+	/// </summary>
+	private void PopulateMemberTile(EnhancedUI.EnhancedScroller.EnhancedScrollerCellView view, ScrollerDataBase data, GameObject go)
+	{
+		go.GetComponent<FactionFeudMemberLineupTileScript>().Populate(((FactionFeudLeaderboardMemberTileCell)data).Entry, -1, true, false, false, true);
+	}
+
+	/// <summary>
+	/// Opens what each rank wins: the trophies and prizes of the feud's tiers.
+	/// </summary>
+	public void OnClickPrizes()
+	{
+		Singleton<UIManager>.Instance.QueuePush(FactionFeudPrizePopupController.prefabName, new UIScreen.ScreenInfo());
 	}
 }

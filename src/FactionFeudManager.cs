@@ -39,6 +39,8 @@ public class FactionFeudManager : Singleton<FactionFeudManager>
 	public FactionFeudMatchup prevOpponentMatchup;
 	public FactionFeudMember curPlayerRoster;
 	public List<FactionFeudLeaderboardEntryData> curFactionFeudLeaderBoard;
+	// The feud's fights, oldest first, as the hub's live feed shows them.
+	public List<LiveFeedData> curLiveFeed = new List<LiveFeedData>();
 	public State curState = State.None;
 
 	/// <summary>
@@ -92,7 +94,8 @@ public class FactionFeudManager : Singleton<FactionFeudManager>
 	/// <summary>
 	/// Takes in the server's feud state: "feud_id" and "prev_feud_id" (rows of the feud table),
 	/// "state" (a State name), the matchups "alliance", "opponent", "pending", "prev_alliance" and
-	/// "prev_opponent", the player's own "roster" and the "leaderboard" list, best first.
+	/// "prev_opponent", the player's own "roster", the "leaderboard" list, best first, and the
+	/// "live_feed" of fights, oldest first.
 	/// </summary>
 	public void ProcessUnifiedUpdate(Dictionary<string, object> data)
 	{
@@ -118,6 +121,12 @@ public class FactionFeudManager : Singleton<FactionFeudManager>
 			curFactionFeudLeaderBoard.ForEach(e => e.playerRank = myRank);
 		}
 
+		List<object> feed = data.ContainsKey("live_feed") ? data["live_feed"] as List<object> : null;
+		if (feed != null)
+		{
+			curLiveFeed = feed.ConvertAll(f => LoadLiveFeed((Dictionary<string, object>)f));
+		}
+
 		if (OnFactionFeudUnifiedUpdate != null)
 			OnFactionFeudUnifiedUpdate();
 	}
@@ -125,6 +134,18 @@ public class FactionFeudManager : Singleton<FactionFeudManager>
 	private FactionFeudData FindFeud(string id)
 	{
 		return string.IsNullOrEmpty(id) ? null : DataManagerCore<FactionFeudDataManager, FactionFeudData>.Instance.GetData(id, true);
+	}
+
+	private LiveFeedData LoadLiveFeed(Dictionary<string, object> dict)
+	{
+		LiveFeedData lfd = new LiveFeedData();
+		lfd.allyName = TFUtils.LoadString(dict, "ally_name", string.Empty);
+		lfd.oppName = TFUtils.LoadString(dict, "opp_name", string.Empty);
+		lfd.allyPortraitPath = TFUtils.LoadString(dict, "ally_portrait", string.Empty);
+		lfd.oppPortraitPath = TFUtils.LoadString(dict, "opp_portrait", string.Empty);
+		lfd.isAllyWinner = TFUtils.LoadBool(dict, "ally_won", false);
+		lfd.warScorePlus = TFUtils.LoadInt(dict, "war_score", 0);
+		return lfd;
 	}
 
 	private FactionFeudMatchup LoadMatchup(Dictionary<string, object> data, string key)

@@ -55,6 +55,7 @@ namespace GameServer
 				answer["opponent"] = RivalMatchup(faction);
 				answer["roster"] = ((List<object>)alliance["members"]).Find(m => Equals(((Dictionary<string, object>)m)["user_id"], player["ID"]));
 				answer["leaderboard"] = FeudLeaderboard();
+				answer["live_feed"] = FeudFeed(faction);
 			}
 			messages.Add(Message(FEUD_UNIFIED_UPDATE, OK, answer));
 		}

@@ -70,6 +70,7 @@ namespace GameServer
 			if (Text(args, "event", string.Empty) == "ff")
 			{
 				ScoreFeudMatch(player, args, result);
+				RecordFeudFight(player, args, result);
 			}
 			PlayerData(player)["RankXP"] = Number(PlayerData(player), "RankXP", 0) + xp;
 			Save();
