@@ -6,8 +6,8 @@ using MisaFen;
 
 /// <summary>
 /// The "where to find" popup for items the player lacks: each item with how many are held, and
-/// below them the places that give items (the store's open grab bags and the daily reward), each
-/// tile with its go button.
+/// below them the places that give items (the quests that drop them, the store's open grab bags
+/// and the daily reward), each tile with its go button.
 /// </summary>
 public class FindItemController : PopupContentScreen
 {
@@ -62,6 +62,19 @@ public class FindItemController : PopupContentScreen
 		ItemsText.text = string.Join("\n", lines.ToArray());
 
 		Links = new List<FindDialogueLinkData>();
+		foreach (LeagueData league in LeagueDataManager.Instance.GetDatabase())
+		{
+			for (int difficulty = 0; difficulty < LeagueData.DIFFICULTY_COUNT; difficulty++)
+			{
+				foreach (QuestData quest in league.QuestsWithDifficulty[difficulty])
+				{
+					if (quest.GuaranteedDrop != null && Targets.Exists(t => t.GetItemID() == quest.GuaranteedDrop.GetItemID()))
+					{
+						Links.Add(new FindDialoguePVELinkData(quest, difficulty, quest.GuaranteedDrop.GetItemID()));
+					}
+				}
+			}
+		}
 		foreach (GrabBagData bag in GrabBagDataManager.Instance.GetDatabase())
 		{
 			if (bag.ShowInStore && bag.IsActive())

@@ -22,6 +22,20 @@ public class TopMenuController : Singleton<TopMenuController>
 
 	public MenuType CurrentMenu { get; private set; }
 
+	/// <summary>
+	/// The bottom menu's OnEnable asks for the top menu before the scene has made it, which makes
+	/// an empty one; the scene's top menu takes its place.
+	/// </summary>
+	protected override void Awake()
+	{
+		if (HasInstance && the_instance != this)
+		{
+			UnityEngine.Object.Destroy(the_instance.gameObject);
+			the_instance = null;
+		}
+		base.Awake();
+	}
+
 	public void UpdateTopIconSprite(MenuType menu)
 	{
 		CurrentMenu = menu;

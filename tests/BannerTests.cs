@@ -69,4 +69,26 @@ public class BannerTests
 		slides.StopSlideShow();
 		GameRun.RunUntil(() => !slides.IsNowShowing, 100);
 	}
+	[Fact]
+	public void ANewBeginnerMissionShowsItsBannerOnTheMapAndItsIconFliesToTheTopMenu()
+	{
+		GameRun.ToFrontEnd();
+		// The missions menu fetches the events: the mission that the finished tutorial opened is new.
+		new RedirectToMissions().Go();
+		GameRun.RunUntil(() => Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.IsNewFtueMission("FTUE_WinFights"), 300);
+		Singleton<UIManager>.Instance.TopScreen().CloseScreen();
+		FrontEndTests.TapUntil("PlayButton", "RoadButton");
+		FrontEndTests.TapUntil("RoadButton", "ChapterTile(Clone)");
+		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
+
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.RunUntil(() => Object.FindObjectOfType<NewMissionBannerController>() != null, 100);
+		NewMissionBannerController banner = Object.FindObjectOfType<NewMissionBannerController>();
+		Assert.Equal("!!RBE_PM_WIN_PVE", banner.val_BannerText.text);
+		Assert.True(InputLock.IsLocked());
+		GameRun.RunUntil(() => !banner.dummyMissionIconRoot.activeSelf, 100);
+		Assert.Equal(Singleton<TopMenuController>.Instance.missionRoot.transform.position, banner.dummyMissionIconRoot.transform.position);
+		GameRun.RunUntil(() => Object.FindObjectOfType<NewMissionBannerController>() == null && !InputLock.IsLocked(), 100);
+		Assert.False(Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.IsNewFtueMission("FTUE_WinFights"));
+	}
 }

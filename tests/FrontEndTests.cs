@@ -45,5 +45,11 @@ public class FrontEndTests
 		Assert.Contains("(!!OWN: 0)", find.ItemsText.text);
 		Assert.Contains(find.Links, l => l.LinkType == FindDialogueLinkType.DailyReward);
 		Assert.Equal(find.Links.Count, find.LinkGroup.childCount);
+
+		// The first link is the quest that drops the shard; its go button opens that quest's map.
+		Assert.Equal("Chapter2_Q1", ((FindDialoguePVELinkData)find.Links[0]).GetQuest().ID);
+		GameRun.Tap("GoButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is MapCylinderStackController, 300);
+		Assert.Equal("Chapter2", ((MapCylinderStackController)Singleton<UIManager>.Instance.TopScreen()).League.ID);
 	}
 }
