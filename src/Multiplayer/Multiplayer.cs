@@ -238,6 +238,14 @@ namespace Multiplayer
 			return Op(2080, callback);
 		}
 
+		/// <summary>
+		/// The running tournament's top players, best first: {"players": [{"rank", "player_name", "rank_point"}]}.
+		/// </summary>
+		public static TFServerOp GetPVPLeaderboard(Session session, MessageCallback callback)
+		{
+			return Op(2070, callback);
+		}
+
 		public static TFServerOp RequestRevenge(Session session, string revengeId, MessageCallback callback)
 		{
 			return Op(2090, callback, "revenge_id", revengeId);
