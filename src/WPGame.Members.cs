@@ -332,7 +332,8 @@ public partial class WPGame : Singleton<WPGame>
 	{
 		GameStateData stateData = PlayerInfoScript.Instance.StateData;
 		UserPlayers = CreatePlayers(PlayerType.User, stateData.PlayerWrestlers);
-		OpponentPlayers = CreatePlayers(PlayerType.Opponent, stateData.GetCurrentWaveWrestlers() ?? stateData.OpponentWrestlers);
+		// A PVP match is fought against the opponent's team that the pre-match set, not quest waves.
+		OpponentPlayers = CreatePlayers(PlayerType.Opponent, stateData.IsPVP ? stateData.OpponentWrestlers : stateData.GetCurrentWaveWrestlers() ?? stateData.OpponentWrestlers);
 		Teams = new TeamInfo[] { new TeamInfo(), new TeamInfo() };
 		Teams[0].players = UserPlayers;
 		Teams[1].players = OpponentPlayers;

@@ -208,6 +208,14 @@ namespace Multiplayer
 			return Op(2040, callback, "name", playerName, "wrestlers", wrestlers, "talent", talent);
 		}
 
+		/// <summary>
+		/// Other players' defensive teams to fight, and bots where too few are found.
+		/// </summary>
+		public static TFServerOp FindOpponents(Session session, MessageCallback callback)
+		{
+			return Op(2005, callback);
+		}
+
 		public static TFServerOp GetPVPData(Session session, MessageCallback callback)
 		{
 			return Op(2050, callback);

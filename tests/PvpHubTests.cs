@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 14: the PVP hub (tournament, rules) and the opponent search that leads to a PVP battle.
+public class PvpHubTests
+{
+	static PVPHubController Hub
+	{
+		get { return Singleton<PVPHubController>.Instance; }
+	}
+
+	static void EnterHub()
+	{
+		PlayerInfoScript.Instance.SaveData.PlayerData.MultiplayerPlayerName = "Tester";
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RivalriesButton") != null, 300);
+		GameRun.Tap("RivalriesButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPHubScreenController, 300);
+	}
+
+	static void FindOpponents()
+	{
+		GameRun.Tap("FindOpponentsButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
+	}
+
+	[Fact]
+	public void TheHubShowsTheScheduledTournamentAndItsRules()
+	{
+		GameRun.ToFrontEnd();
+		EnterHub();
+		PVPHubScreenController hub = (PVPHubScreenController)Singleton<UIManager>.Instance.TopScreen();
+		Assert.Equal(LORNETIALocalization.Get("!!PVP_TOURNAMENT1"), hub.TournamentName.text);
+		Assert.Equal(LORNETIALocalization.Get("!!PVP_TOURNAMENT2"), hub.NextTournament.text);
+		Assert.Equal(PlayerInfoScript.BuildSeasonDaysString(Hub.SecondsUntilTournamentEnd(Hub.ActiveTournament)), hub.TimeLeft.text);
+		Assert.NotEqual("0m 0s", hub.TimeLeft.text);
+		GameRun.Tap("RulesButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPTournamentRulesScript, 300);
+	}
+
+	[Fact]
+	public void FindingOpponentsListsBotsAndFightingOneStartsAPvpBattle()
+	{
+		GameRun.ToFrontEnd();
+		EnterHub();
+		FindOpponents();
+		// No other player registered a defense, so every opponent is a bot of the bot config.
+		Assert.Equal(3, Hub.RequestedOpponents.Count);
+		foreach (WPOpponentData bot in Hub.RequestedOpponents)
+		{
+			Assert.StartsWith("Bot", bot.playerName);
+			foreach (WPOpponentWrestlerData w in bot.wrestlerData)
+			{
+				WrestlerData form = w.wrestlerItem.Form;
+				Assert.True(PVPBotConfigDataManager.Instance.IsValidForPVP(form.GroupID, form.Rarity));
+				Assert.InRange(w.level, 1, PVPBotConfigDataManager.Instance.GetData(form.GroupID).MaxLevel);
+			}
+		}
+		Assert.Equal(3, GameObject.Find("Opponents").transform.childCount);
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		Assert.True(PlayerInfoScript.Instance.StateData.IsPVP);
+		Assert.Equal(Hub.RequestedOpponents[0].wrestlerData.Length, WPGame.Instance.OpponentPlayers.Length);
+	}
+
+	[Fact]
+	public void AnotherPlayersDefenseComesBeforeTheBots()
+	{
+		GameRun.ToFrontEnd();
+		// Another player registers a defense of its starters.
+		Dictionary<string, object> login = Answer(GameServer.GameServer.Handle(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "op", 1 }, { "player", null }, { "args", new Dictionary<string, object> { { "player_id", "" } } } })));
+		Dictionary<string, object> args = new Dictionary<string, object> { { "name", "Rival" }, { "wrestlers", new List<object> { "wrestler_striker", "wrestler_grappler" } }, { "talent", 0 } };
+		GameServer.GameServer.Handle(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "op", 2040 }, { "player", login["ID"] }, { "args", args } }));
+		EnterHub();
+		FindOpponents();
+		Assert.Equal(new[] { "Rival", "Bot 2", "Bot 3" }, Hub.RequestedOpponents.ConvertAll(o => o.playerName).ToArray());
+		Assert.Equal(new[] { "wrestler_striker", "wrestler_grappler" }, System.Array.ConvertAll(Hub.RequestedOpponents[0].wrestlerData, w => w.ID));
+	}
+
+	static Dictionary<string, object> Answer(string json)
+	{
+		Dictionary<string, object> message = (Dictionary<string, object>)((List<object>)((Dictionary<string, object>)MiniJSON.Json.Deserialize(json))["messages"])[0];
+		return (Dictionary<string, object>)((List<object>)message["data"])[0];
+	}
+}
