@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The PVP hub ("frontEnd_pvp_hub"), pushed at the end of PVPHubController's entry chain: the
 /// running tournament with its season and time left, the next one of its schedule, and the
-/// buttons to the rules, the battle log, the leaderboard and the opponent search.
+/// buttons to the rules, the battle log, the leaderboard, its rank rewards and the opponent search.
 /// </summary>
 public class PVPHubScreenController : UIScreen
 {
@@ -61,6 +61,11 @@ public class PVPHubScreenController : UIScreen
 	public void OnClickLeaderboard()
 	{
 		Singleton<PVPHubController>.Instance.OnClickLeaderboard(false);
+	}
+
+	public void OnClickLeaderboardReward()
+	{
+		Singleton<PVPHubController>.Instance.OnClickLeaderboardReward(false);
 	}
 
 	/// <summary>

@@ -2,8 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: the battle log screen and the rock-paper-scissors popup. The hub has no screen class in
-// the files, so its battle log is opened as the hub's OnClickBattleLog does.
+// Issue 14: the battle log screen, opened from the hub, and the rock-paper-scissors popup.
 public class PvpJobTests
 {
 	[Fact]
@@ -14,11 +13,11 @@ public class PvpJobTests
 		GameRun.Tap("PlayButton");
 		GameRun.RunUntil(() => GameObject.Find("RivalriesButton") != null, 300);
 		GameRun.Tap("RivalriesButton");
-		GameRun.RunUntil(() => Singleton<PVPHubController>.Instance.BattleLog != null, 60);
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPHubScreenController, 300);
 		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
 			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
 
-		Singleton<PVPHubController>.Instance.OnClickBattleLog();
+		GameRun.Tap("BattleLogButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPBattleLogController, 300);
 		// The defence tab opens first and has no fight; the attack tab has the won one.
 		Assert.True(GameObject.Find("Empty").activeSelf);

@@ -4,14 +4,14 @@ using UnityEngine;
 using TMPro;
 using Xunit;
 
-// Issue 14 job 4: the PVP leaderboard and its rank rewards, opened as the hub's code opens them.
+// Issue 14 job 4: the PVP leaderboard and its rank rewards, opened from the hub.
 public class PvpRankingTests
 {
 	[Fact]
 	public void TheLeaderboardListsTheTopPlayersAndTheRankRewards()
 	{
 		EnterPvp();
-		Singleton<PVPHubController>.Instance.OnClickLeaderboard(false);
+		GameRun.Tap("LeaderboardButton");
 		GameRun.RunUntil(() => GameObject.Find("PlayerTile(Clone)") != null, 300);
 		PVPLeaderboardTileScript tile = GameObject.Find("PlayerTile(Clone)").GetComponent<PVPLeaderboardTileScript>();
 		Assert.Equal("1", tile.RankText.text);
@@ -19,7 +19,7 @@ public class PvpRankingTests
 		Assert.Equal("0", tile.Score.text);
 
 		GameRun.Tap("BackButton");
-		Singleton<PVPHubController>.Instance.OnClickLeaderboardReward(false);
+		GameRun.Tap("RankRewardsButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPLeaderboardRewardsController, 300);
 		GameRun.Run(5);
 		Assert.Equal("1: " + new RewardEntry("HardCurrency", 100).DisplayName, GameObject.Find("RewardTile(Clone)").GetComponent<LORNETIATextMeshProUGUI>().text);
@@ -50,7 +50,7 @@ public class PvpRankingTests
 		GameRun.Tap("PlayButton");
 		GameRun.RunUntil(() => GameObject.Find("RivalriesButton") != null, 300);
 		GameRun.Tap("RivalriesButton");
-		GameRun.RunUntil(() => Singleton<PVPHubController>.Instance.BattleLog != null, 60);
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPHubScreenController, 300);
 	}
 
 	static string Row(Transform tile)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Issue 14: PVP tournaments and the battle log, entered by the play hub world tab's rivalries
-// button; "frontEnd_pvp_hub" has no screen class.
+// button.
 public class PvpTests
 {
 	[Fact]
