@@ -6,7 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// The PVP opponent list ("frontEnd_pvp_offensive"): one tile for each opponent that the hub
-/// found; choosing one sets it as the PVP opponent and opens the pre-match.
+/// found; choosing one sets it as the PVP opponent and opens the pre-match. A feud hub squad opens
+/// it with "isFactionFeud" and "feudOppTeamId": then it shows that rival team alone and fights it
+/// as a feud battle.
 /// </summary>
 public class PVPOffensiveSSController : UIScreen
 {
@@ -17,6 +19,8 @@ public class PVPOffensiveSSController : UIScreen
 	public GameObject SSInfoPanel;
 
 	public WPOpponentData selectedOpponent { get; private set; }
+
+	public bool isFactionFeud { get; private set; }
 
 	public List<PVPOpponentMatchTileScript> OpponentTiles = new List<PVPOpponentMatchTileScript>();
 
@@ -36,7 +40,8 @@ public class PVPOffensiveSSController : UIScreen
 
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
 	{
-		List<WPOpponentData> found = Singleton<PVPHubController>.Instance.RequestedOpponents;
+		isFactionFeud = info.TryGet<bool>("isFactionFeud");
+		List<WPOpponentData> found = isFactionFeud ? FeudOpponent(info.TryGet<string>("feudOppTeamId")) : Singleton<PVPHubController>.Instance.RequestedOpponents;
 		mOpponents = found == null ? new List<WPOpponentData>() : new List<WPOpponentData>(found);
 		selectedOpponent = mOpponents.Count > 0 ? mOpponents[0] : null;
 		if (OpponentTilePrefab != null && OpponentTileParent != null)
@@ -54,6 +59,26 @@ public class PVPOffensiveSSController : UIScreen
 			}
 		}
 		return base.PushRoutine(info);
+	}
+
+	/// <summary>
+	/// The rival member's team of that id in the current feud matchup, as an opponent whose
+	/// superstars are the team's own, or an empty list.
+	/// </summary>
+	static List<WPOpponentData> FeudOpponent(string teamId)
+	{
+		List<WPOpponentData> list = new List<WPOpponentData>();
+		FactionFeudMatchup matchup = Singleton<FactionFeudManager>.Instance.curOpponentMatchup;
+		FactionFeudMember member = matchup == null ? null : Array.Find(matchup.members, m => m != null && Array.IndexOf(m.teamIds, teamId) >= 0);
+		if (member != null)
+		{
+			WrestlerItem[] team = member.wrestlerTeams[Array.IndexOf(member.teamIds, teamId)];
+			WPOpponentData opponent = new WPOpponentData { ID = member.ID, playerName = member.name, numWrestlers = team.Length };
+			opponent.wrestlerData = Array.ConvertAll(team, w => w == null ? null : new WPOpponentWrestlerData { ID = w.Form.ID, level = w.Level, wrestlerItem = w });
+			Array.ForEach(team, w => opponent.talent += w == null ? 0 : w.Talent);
+			list.Add(opponent);
+		}
+		return list;
 	}
 
 	public void SelectOpponent(int index)
@@ -84,11 +109,15 @@ public class PVPOffensiveSSController : UIScreen
 		{
 			return;
 		}
-		PVPHubController hub = Singleton<PVPHubController>.Instance;
-		hub.SelectedOpponent = selectedOpponent;
 		GameStateData state = Singleton<PlayerInfoScript>.Instance.StateData;
 		state.PVPOpponent = selectedOpponent;
 		state.RevengeEntry = null;
+		if (isFactionFeud)
+		{
+			PreMatchController.OpenPvpPrematch(PreMatchController.PVPMode.FactionFeud);
+			return;
+		}
+		Singleton<PVPHubController>.Instance.SelectedOpponent = selectedOpponent;
 		PreMatchController.OpenPvpPrematch(PreMatchController.PVPMode.Normal);
 	}
 }

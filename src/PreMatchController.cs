@@ -74,11 +74,12 @@ public class PreMatchController : UIScreen
 	}
 
 	/// <summary>
-	/// Opens the PVP pre-match against the opponent already set in the state data.
+	/// Opens the PVP pre-match against the opponent already set in the state data; a feud fight is
+	/// a feud match, not a PVP one.
 	/// </summary>
 	public static void OpenPvpPrematch(PVPMode mode)
 	{
-		Singleton<PlayerInfoScript>.Instance.StateData.IsPVP = true;
+		Singleton<PlayerInfoScript>.Instance.StateData.SetMatchMode(mode == PVPMode.FactionFeud ? MatchMode.FF : MatchMode.PVP);
 		UIScreen.ScreenInfo info = new UIScreen.ScreenInfo();
 		info.Add(INFO_PVP_MODE, mode);
 		Singleton<UIManager>.Instance.QueuePush(prefabName, info);

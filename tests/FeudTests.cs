@@ -85,4 +85,36 @@ public class FeudTests
 		GameRun.RunUntil(() => Singleton<FactionFeudManager>.Instance.curPlayerRoster.warScore == 70);
 		Assert.Equal(70, Singleton<FactionFeudManager>.Instance.curFactionFeudLeaderBoard[0].score);
 	}
+
+	// Job 2: a rival squad's fight loads a feud battle against that team; its end scores by the talent's multiplier.
+	[Fact]
+	public void AttackingARivalSquadStartsAFeudBattleWhoseEndAddsToTheWarScore()
+	{
+		OpenFeudHub();
+		FactionFeudManager feud = Singleton<FactionFeudManager>.Instance;
+		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(0).gameObject);
+		GameRun.Run(5);
+		GameRun.Tap("Squad");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController);
+		Assert.Equal(new[] { "Bo" }, Texts("OpponentName"));
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+
+		WPGame game = WPGame.Instance;
+		Assert.Equal(MatchMode.FF, PlayerInfoScript.Instance.StateData.GetMatchMode());
+		Assert.Equal(feud.curOpponentMatchup.members[0].wrestlerTeams[0].Select(w => w.Form.ID), game.OpponentPlayers.Select(p => p.Wrestler.Form.ID));
+
+		// All three down: 50 each, times the multiplier of the team's talent.
+		foreach (PlayerState opponent in game.OpponentPlayers)
+			opponent.HP = 0;
+		PostMatchUtils.ResetEndMatchResult();
+		BattleServerController.OnMatchOver(true);
+		GameRun.RunUntil(() => PostMatchUtils.matchWarScore != null);
+		float multiplier = FactionFeudMultiplierDataManager.Instance.GetMultiplier(PlayerInfoScript.Instance.SaveData.ResourcesData.GetTotalTalentOfWrestlersOnTeam(true));
+		Assert.Equal((int)System.Math.Round(150 * multiplier), PostMatchUtils.matchWarScore);
+		feud.UnifiedUpdate(FactionFeudManager.UnifiedUpdateCallbackFlag.None);
+		GameRun.RunUntil(() => feud.curPlayerRoster.warScore == PostMatchUtils.matchWarScore);
+	}
 }
