@@ -40,7 +40,7 @@ public class PVPOffensiveSSController : UIScreen
 
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
 	{
-		isFactionFeud = info.TryGet<bool>("isFactionFeud");
+		isFactionFeud = info != null && info.TryGet<bool>("isFactionFeud");
 		List<WPOpponentData> found = isFactionFeud ? FeudOpponent(info.TryGet<string>("feudOppTeamId")) : Singleton<PVPHubController>.Instance.RequestedOpponents;
 		mOpponents = found == null ? new List<WPOpponentData>() : new List<WPOpponentData>(found);
 		selectedOpponent = mOpponents.Count > 0 ? mOpponents[0] : null;
