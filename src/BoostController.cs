@@ -806,16 +806,17 @@ public class BoostController : Singleton<BoostController>
             DuplicateBuffsForTeam(team_buffs);
 
 			buffs.Add(team_buffs);
+		}
 
-			// at battle start only, set all stats to reflect newly acquried data
-			if (init)
+		// at battle start only, set all stats to reflect newly acquried data; after the loop, as a
+		// boost is read only once both teams' buffs are in
+		for (int idx1 = 0; init && idx1 < buffs.Count; idx1++)
+		{
+			foreach (PlayerState player in WPGame.Instance.Teams[idx1].players)
 			{
-				foreach (PlayerState player in WPGame.Instance.Teams[idx1].players)
+				if (player != null)
 				{
-					if (player != null)
-					{
-						player.UpdateStats();
-					}
+					player.UpdateStats();
 				}
 			}
 		}

@@ -205,9 +205,13 @@ public class PlayerState
         return state;
     }
 
+    /// <summary>
+    /// At battle start all stats are rebuilt with the live boosts; HP alone lost the opponent's
+    /// quest scaling and could exceed an unboosted MaxHP.
+    /// </summary>
     public void UpdateStats()
     {
-        HP = Singleton<BoostController>.Instance.ApplyHealth(Type, _MatchStartHP, Wrestler);
+        InitStats();
     }
 
     /// <summary>

@@ -730,6 +730,10 @@ public partial class WPGame : Singleton<WPGame>
 				WrestlerEntranceDoneCallback();
 				break;
 			case GameState.Intro:
+				// the battle starts: the live boosts need both teams and their portraits, and the
+				// portraits then show the boosted health
+				BattleHUDControllerATL.Instance.Populate();
+				UpdateFightBoost(true, PlayerInfoScript.Instance.StateData.GetMatchMode());
 				BattleHUDControllerATL.Instance.Populate();
 				PZGame.Instance.StartGame();
 				SetGameState(GameState.WaitForIntro);
@@ -747,6 +751,11 @@ public partial class WPGame : Singleton<WPGame>
 				{
 					totalTurnCount = 1;
 					waveTurnCount = 1;
+				}
+				else
+				{
+					// the new wave's opponents get their live boosts
+					UpdateFightBoost(false, PlayerInfoScript.Instance.StateData.GetMatchMode());
 				}
 				SetPassiveAbilityState(AbilityBattlePhase.BattleStart, firstWave ? PlayerType.User : PlayerType.Opponent);
 				SetGameState(firstWave ? GameState.P1TurnStart : GameState.P2TurnStart);
