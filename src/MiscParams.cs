@@ -66,6 +66,8 @@ public class MiscParams : DataManager<MiscParams, DummyData>
 	public static string FirstFTUEQuest { get { return Text("FirstFTUEQuest", string.Empty); } }
 	public static string FirstPostFTUEQuest { get { return Text("FirstPostFTUEQuest", string.Empty); } }
 	public static string LastTutorialQuest { get { return Text("LastTutorialQuest", string.Empty); } }
+	// The quest a faction feud fight is played as; the rival team takes its loadouts' places.
+	public static string FactionFeudQuest { get { return Text("FactionFeudQuest", string.Empty); } }
 	public static string TutorialFirstID { get { return Text("TutorialFirstID", string.Empty); } }
 	public static string TutorialConsumable { get { return Text("TutorialConsumable", string.Empty); } }
 	public static int EndingAmountXP { get { return Int("EndingAmountXP", 0); } }

@@ -114,6 +114,9 @@ public class PVPOffensiveSSController : UIScreen
 		state.RevengeEntry = null;
 		if (isFactionFeud)
 		{
+			// The feud's quest is made active the way the PVP entry does its tournament's.
+			QuestData quest = DataManagerCore<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(MiscParams.FactionFeudQuest, 0);
+			state.SetActiveQuest(quest, quest.League);
 			PreMatchController.OpenPvpPrematch(PreMatchController.PVPMode.FactionFeud);
 			return;
 		}

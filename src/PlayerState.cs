@@ -345,7 +345,7 @@ public class PlayerState
 
         if (Type == PlayerType.Opponent && !Singleton<PlayerInfoScript>.Instance.StateData.IsPVP)
         {
-            QuestLoadoutData questLoadout = Singleton<PlayerInfoScript>.Instance.StateData.IsFactionFeud ? null : Singleton<PlayerInfoScript>.Instance.StateData.CurrentActiveQuest.SetLoadout;
+            QuestLoadoutData questLoadout = Singleton<PlayerInfoScript>.Instance.StateData.CurrentActiveQuest.SetLoadout;
             // Ordinary quests scale both HP and MaxHP. Fight cards scale HP only. Faction feuds
             // leave HP unscaled and also skip the stat scaling below.
             if (!Singleton<PlayerInfoScript>.Instance.StateData.IsFightCard && !Singleton<PlayerInfoScript>.Instance.StateData.IsFactionFeud)

@@ -116,5 +116,8 @@ public class FeudTests
 		Assert.Equal((int)System.Math.Round(150 * multiplier), PostMatchUtils.matchWarScore);
 		feud.UnifiedUpdate(FactionFeudManager.UnifiedUpdateCallbackFlag.None);
 		GameRun.RunUntil(() => feud.curPlayerRoster.warScore == PostMatchUtils.matchWarScore);
+		// The victory screen counts the war score up.
+		GameRun.RunUntil(() => Texts("Total").SequenceEqual(new[] { PostMatchUtils.matchWarScore.ToString() }));
+		Assert.NotNull(UIManager.Instance.TryGetScreen<PostMatchVictoryController>());
 	}
 }
