@@ -722,6 +722,8 @@ public partial class WPGame : Singleton<WPGame>
 		switch (mGameState)
 		{
 			case GameState.WrestlerEntrance:
+				// the first wave's assets are in: the loading screen's wait indicator goes
+				OnNarrativeAssetsLoaded();
 				// The quest's pre-wave narrative, loaded with the wave, plays before the intro.
 				if (NarrativeController.HasInstance && ((entered && NarrativeController.Instance.PlayLoadedNarrative()) || NarrativeController.Instance.IsNarrativeActive()))
 				{

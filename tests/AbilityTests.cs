@@ -221,8 +221,8 @@ public class AbilityTests
 		BattleTests.StartQuestBattle("Chapter1_Q1");
 		BattleTests.ToPlayerTurn();
 		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
-		user.MaxHP = opponent.MaxHP = opponent.HP = 1000;
-		user.HP = 500;
+		user.MaxHP = opponent.MaxHP = opponent.HP = 5000;
+		user.HP = 2500;
 		AbilityState toughness = Assert.Single(user.PassiveAbilitySet);
 		Assert.Equal("Passive_Toughness", toughness.Item.Form.ID);
 

@@ -119,5 +119,7 @@ public class FeudTests
 		// The victory screen counts the war score up.
 		GameRun.RunUntil(() => Texts("Total").SequenceEqual(new[] { PostMatchUtils.matchWarScore.ToString() }));
 		Assert.NotNull(UIManager.Instance.TryGetScreen<PostMatchVictoryController>());
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
 	}
 }
