@@ -41,13 +41,21 @@ public class DeepLinkManager : Singleton<DeepLinkManager>
 	}
 
 	/// <summary>
-	/// Follows the target set by the game, else the cached link. With clearCachedLink the cached
-	/// link is dropped once it is followed.
+	/// Follows the target set by the game (a pending redirect or the scene flow's jump location),
+	/// else the cached link. With clearCachedLink the cached link is dropped once it is followed.
 	/// </summary>
 	public void StartDeepLinkJump(bool clearCachedLink)
 	{
 		Redirect redirect = mPendingRedirect;
 		mPendingRedirect = null;
+		// Back from a feud battle, the jump location alone names the feud.
+		SceneFlowManager flow = LORNETIASingleton<SceneFlowManager>.Instance;
+		SceneFlowManager.ReturnLocation location = flow.GetDeepLinkJumpLocation();
+		flow.SetDeepLinkJumpLocation(SceneFlowManager.ReturnLocation.NotSet);
+		if (redirect == null && (location == SceneFlowManager.ReturnLocation.FactionFeud || location == SceneFlowManager.ReturnLocation.FactionFeudPrep))
+		{
+			redirect = new RedirectToFactionFeud();
+		}
 		if (redirect == null && CachedTargetURI != null)
 		{
 			redirect = Redirect.CreateFromUri(CachedTargetURI);

@@ -120,6 +120,6 @@ public class FeudTests
 		GameRun.RunUntil(() => Texts("Total").SequenceEqual(new[] { PostMatchUtils.matchWarScore.ToString() }));
 		Assert.NotNull(UIManager.Instance.TryGetScreen<PostMatchVictoryController>());
 		GameRun.Tap("ExitButton");
-		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is FactionFeudController);
 	}
 }

@@ -74,6 +74,11 @@ namespace MisaFen
 			mDeepLinkJumpLocation = location;
 		}
 
+		public ReturnLocation GetDeepLinkJumpLocation()
+		{
+			return mDeepLinkJumpLocation;
+		}
+
 		public void LoadFrontEndScene()
 		{
 			LoadScene(Scene.FrontEnd);
