@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class FactionFeudLeaderboardController : PopupContentScreen
 {
-	public const string PREFAB_NAME = "frontEnd_factionFeud_leaderboard";
+	public const string PREFAB_NAME = "frontEnd_factionfeud_leaderboard";
 
 	[SerializeField]
 	private ScrollerController scroller;

@@ -39,6 +39,21 @@ public class FeudTests
 		Assert.All(Texts("Stars"), s => Assert.Equal("3/3", s));
 	}
 
+	// The play hub's events tab lists the running feud with its top factions; its tile opens the feud hub.
+	[Fact]
+	public void TheEventsTabListsTheRunningFeudWhoseTileOpensTheFeudHub()
+	{
+		OpenFeudHub();
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		FrontEndTests.TapUntil("PlayButton", "EventsTab");
+		FrontEndTests.TapUntil("EventsTab", "WarGamesTile(Clone)");
+		GameRun.Run(10);
+		Assert.Equal(new[] { "Faction 1", "Rival Faction 1" }, GameObject.Find("WarGamesTile(Clone)").GetComponentsInChildren<LORNETIATextMeshProUGUI>().Where(t => t.name == "Name").Select(t => t.text));
+		GameRun.Tap("WarGamesTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
+	}
+
 	[Fact]
 	public void TheLeaderboardListsTheFactionsByRankWithTheirMembersOfTheFeudsMaximum()
 	{
