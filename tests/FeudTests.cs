@@ -54,6 +54,23 @@ public class FeudTests
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
 	}
 
+	// Job 1: the player's own lineup tile opens the fight card with the member's squads; it closes back to the hub.
+	[Fact]
+	public void TheOwnMemberTileOpensItsFightCardWithItsSquadsSuperstars()
+	{
+		OpenFeudHub();
+		FactionFeudMember me = Singleton<FactionFeudManager>.Instance.curPlayerRoster;
+		Transform allies = GameObject.Find("Allies").transform;
+		UnityEngine.EventSystems.EventSystem.Tap(Enumerable.Range(0, allies.childCount).Select(i => allies.GetChild(i).gameObject).First(t => t.GetComponent<FactionFeudMemberLineupTileScript>().member.isPlayer));
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudFightCardController);
+		GameRun.Run(5);
+
+		Assert.Equal(new[] { "Ana" }, Texts("CardMemberName"));
+		Assert.Equal(me.wrestlerTeams.SelectMany(t => t).Select(w => w.Form.Name), Texts("CardStarName"));
+		GameRun.Tap("FightCardCloseButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
+	}
+
 	[Fact]
 	public void TheLeaderboardListsTheFactionsByRankWithTheirMembersOfTheFeudsMaximum()
 	{
