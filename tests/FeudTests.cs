@@ -9,7 +9,7 @@ using Xunit;
 public class FeudTests
 {
 	// From the front end: the faction home (a new player's name asked first), then its feud button.
-	static void OpenFeudHub()
+	internal static void OpenFeudHub()
 	{
 		GameRun.ToFrontEnd();
 		GameRun.Tap("AllianceButton");
@@ -21,7 +21,7 @@ public class FeudTests
 		GameRun.Run(10);
 	}
 
-	static string[] Texts(string name)
+	internal static string[] Texts(string name)
 	{
 		return Object.FindObjectsOfType<LORNETIATextMeshProUGUI>().Where(t => t.gameObject.activeInHierarchy && t.name == name && t.text != "").Select(t => t.text).ToArray();
 	}

@@ -11,7 +11,7 @@ public class PvpHubTests
 		get { return Singleton<PVPHubController>.Instance; }
 	}
 
-	static void EnterHub()
+	internal static void EnterHub()
 	{
 		PlayerInfoScript.Instance.SaveData.PlayerData.MultiplayerPlayerName = "Tester";
 		GameRun.Tap("PlayButton");

@@ -9,11 +9,7 @@ public class PvpJobTests
 	public void TheBattleLogListsAPastFightWithItsResult()
 	{
 		GameRun.ToFrontEnd();
-		PlayerInfoScript.Instance.SaveData.PlayerData.MultiplayerPlayerName = "Tester";
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RivalriesButton") != null, 300);
-		GameRun.Tap("RivalriesButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPHubScreenController, 300);
+		PvpHubTests.EnterHub();
 		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
 			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
 

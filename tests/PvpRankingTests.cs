@@ -10,7 +10,8 @@ public class PvpRankingTests
 	[Fact]
 	public void TheLeaderboardListsTheTopPlayersAndTheRankRewards()
 	{
-		EnterPvp();
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
 		GameRun.Tap("LeaderboardButton");
 		GameRun.RunUntil(() => GameObject.Find("PlayerTile(Clone)") != null, 300);
 		PVPLeaderboardTileScript tile = GameObject.Find("PlayerTile(Clone)").GetComponent<PVPLeaderboardTileScript>();
@@ -28,7 +29,8 @@ public class PvpRankingTests
 	[Fact]
 	public void APlayerWithMoreRankPointsIsListedAbove()
 	{
-		EnterPvp();
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
 		// A rival joins after the player and wins a PVP fight.
 		string rival = (string)Server(1, null, new Dictionary<string, object> { { "player_id", "" } })["ID"];
 		Server(2040, rival, new Dictionary<string, object> { { "name", "Rival" } });
@@ -41,16 +43,6 @@ public class PvpRankingTests
 		Transform players = GameObject.Find("Players").transform;
 		Assert.Equal("Rival 10", Row(players.GetChild(0)));
 		Assert.Equal("Tester 0", Row(players.GetChild(1)));
-	}
-
-	static void EnterPvp()
-	{
-		GameRun.ToFrontEnd();
-		PlayerInfoScript.Instance.SaveData.PlayerData.MultiplayerPlayerName = "Tester";
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RivalriesButton") != null, 300);
-		GameRun.Tap("RivalriesButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPHubScreenController, 300);
 	}
 
 	static string Row(Transform tile)
