@@ -6,7 +6,8 @@ using MisaFen;
 
 /// <summary>
 /// The front end's main menu: on start it puts the main menu root (MainMenuStackRoot) at the
-/// bottom of the screen stack, and isPopulated tells when it is shown. It also works out the
+/// bottom of the screen stack, and isPopulated tells when it is shown; back from a battle it goes
+/// on to the return location that the post-match stored. It also works out the
 /// stars of the PVE leagues for their tiles, keeps the missions badge up to date with the
 /// events, and retries loading a rewarded video until one is ready.
 /// </summary>
@@ -40,6 +41,19 @@ public class MainMenuController : Singleton<MainMenuController>
 		}
 		UpdateRBE();
 		isPopulated = true;
+		// Back from a battle, the front end goes on to where the post-match left it to return.
+		SceneFlowManager flow = LORNETIASingleton<SceneFlowManager>.Instance;
+		SceneFlowManager.ReturnLocation returnLocation = flow.GetReturnLocation();
+		flow.SetReturnLocation(SceneFlowManager.ReturnLocation.NotSet);
+		if (returnLocation == SceneFlowManager.ReturnLocation.Pvp)
+		{
+			Singleton<DeepLinkManager>.Instance.JumpToPvPTournament();
+			Singleton<DeepLinkManager>.Instance.StartDeepLinkJump(true);
+		}
+		else if (returnLocation == SceneFlowManager.ReturnLocation.Roster)
+		{
+			new RedirectToRoster().Go();
+		}
 	}
 
 	/// <summary>

@@ -25,7 +25,13 @@ public class PVPHubScreenController : UIScreen
 
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
 	{
-		PVPTournamentEntry active = Singleton<PVPHubController>.Instance.ActiveTournament;
+		PVPHubController hub = Singleton<PVPHubController>.Instance;
+		// Reached by a redirect (back from a PVP battle), the hub takes the tournament last fetched.
+		if (hub.ActiveTournament == null)
+		{
+			hub.ActiveTournament = ICMultiplayer.lastActiveTournamentEntry;
+		}
+		PVPTournamentEntry active = hub.ActiveTournament;
 		TournamentName.text = LORNETIALocalization.Get(active.TournamentName);
 		SeasonName.text = LORNETIALocalization.Get(active.SeasonName);
 		// The tournament after the running one in its season's schedule, if any.

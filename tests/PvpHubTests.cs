@@ -65,6 +65,14 @@ public class PvpHubTests
 		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
 		Assert.True(PlayerInfoScript.Instance.StateData.IsPVP);
 		Assert.Equal(Hub.RequestedOpponents[0].wrestlerData.Length, WPGame.Instance.OpponentPlayers.Length);
+
+		// Won: the post-match opens (its title reads the division), and leaving it goes back to the hub.
+		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+			opponent.HP = 0;
+		BattleServerController.OnMatchOver(true);
+		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchVictoryController>() != null && GameObject.Find("ExitButton") != null);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
 	}
 
 	[Fact]

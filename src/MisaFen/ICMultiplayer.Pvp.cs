@@ -43,7 +43,7 @@ namespace MisaFen
 			}
 			WPTournamentPlayerData data = new WPTournamentPlayerData();
 			data.playerName = TFUtils.LoadString(dict, "player_name", string.Empty);
-			data.leagueID = TFUtils.LoadString(dict, "tournament_id", string.Empty);
+			data.leagueID = TFUtils.LoadString(dict, "league_id", string.Empty);
 			data.battles = TFUtils.LoadInt(dict, "battles", 0);
 			data.attackWins = TFUtils.LoadInt(dict, "attack_wins", 0);
 			data.rankpoint = TFUtils.LoadInt(dict, "rank_point", 0);

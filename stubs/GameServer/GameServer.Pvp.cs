@@ -35,6 +35,8 @@ namespace GameServer
 				{
 					Dictionary<string, object> record = new Dictionary<string, object>();
 					record["tournament_id"] = tournament["tournament_id"];
+					// A player new to the tournament starts in the lowest division.
+					record["league_id"] = "Unranked";
 					record["player_name"] = PlayerData(p)["MultiplayerPlayerName"];
 					record["battles"] = 0;
 					record["attack_wins"] = 0;
