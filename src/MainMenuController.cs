@@ -47,8 +47,7 @@ public class MainMenuController : Singleton<MainMenuController>
 		flow.SetReturnLocation(SceneFlowManager.ReturnLocation.NotSet);
 		if (returnLocation == SceneFlowManager.ReturnLocation.Pvp)
 		{
-			Singleton<DeepLinkManager>.Instance.JumpToPvPTournament();
-			Singleton<DeepLinkManager>.Instance.StartDeepLinkJump(true);
+			new RedirectToPVP().Go();
 		}
 		else if (returnLocation == SceneFlowManager.ReturnLocation.Roster)
 		{

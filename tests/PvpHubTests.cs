@@ -31,6 +31,10 @@ public class PvpHubTests
 	{
 		GameRun.ToFrontEnd();
 		EnterHub();
+		// Entering joined the scheduled tournament and fetched the player's PVP data and battle log.
+		Assert.Equal("Tournament1", Hub.ActiveTournament?.TournamentID);
+		Assert.NotNull(ICMultiplayer.lastTournamentPlayerData);
+		Assert.NotNull(Hub.BattleLog);
 		PVPHubScreenController hub = (PVPHubScreenController)Singleton<UIManager>.Instance.TopScreen();
 		Assert.Equal(LORNETIALocalization.Get("!!PVP_TOURNAMENT1"), hub.TournamentName.text);
 		Assert.Equal(LORNETIALocalization.Get("!!PVP_TOURNAMENT2"), hub.NextTournament.text);
