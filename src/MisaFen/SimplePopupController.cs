@@ -278,12 +278,26 @@ namespace MisaFen
 
 		/// <summary>
 		/// Asks whether to spend amount of a hard currency (the default hard currency when
-		/// currencyId is null) on purchaseMode; yes runs callback, which makes the purchase.
+		/// currencyId is empty) on purchaseMode. Yes runs callback, which makes the purchase, when
+		/// the balance covers amount; short of it, yes offers the gem pack that covers the rest, and
+		/// callback runs once that pack is bought.
 		/// </summary>
 		public PopupData ShowHardCurrencyPurchasePrompt(string message, string purchaseMode, int amount, PopupButtonCallback callback, bool showClose, string title, WPAnalyticsManager.ProposalContext context = null, string currencyId = null, string yesText = null, string noText = null)
 		{
 			string body = message + "\n" + purchaseMode + ": " + amount + (string.IsNullOrEmpty(currencyId) ? string.Empty : " " + currencyId);
-			return ShowPrompt(title, body, callback, null, yesText ?? LORNETIALocalization.Get("!!BUTTON_CONFIRM"), noText ?? LORNETIALocalization.Get("!!BUTTON_CANCEL"), PopupPriority.Normal, showClose);
+			PopupButtonCallback onYes = delegate
+			{
+				int balance = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount(string.IsNullOrEmpty(currencyId) ? WPResourceData.HARD_CURRENCY : currencyId);
+				if (balance >= amount)
+				{
+					callback();
+				}
+				else
+				{
+					StorePackOfferPopup.ShowCashPackOffer(amount - balance, purchaseMode, () => callback(), context);
+				}
+			};
+			return ShowPrompt(title, body, onYes, null, yesText ?? LORNETIALocalization.Get("!!BUTTON_CONFIRM"), noText ?? LORNETIALocalization.Get("!!BUTTON_CANCEL"), PopupPriority.Normal, showClose);
 		}
 
 		public PopupData ShowNotEnoughSoftCurrency(string message, int cost, bool showClose, string title)
