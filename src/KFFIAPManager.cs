@@ -4,8 +4,9 @@ using UnityEngine;
 using MisaFen;
 
 /// <summary>
-/// Talks to the app store for products and payments. This build reaches no app store: product
-/// requests come back empty with an error, and every purchase comes back as a failure, unpaid.
+/// Talks to the app store for products and payments. This build reaches no app store: a product
+/// request lists the store blueprint's packs of those product ids with their US prices, and every
+/// purchase comes back as a failure, unpaid.
 /// </summary>
 public class KFFIAPManager : LORNETIASingleton<KFFIAPManager>
 {
@@ -102,17 +103,27 @@ public class KFFIAPManager : LORNETIASingleton<KFFIAPManager>
 			return false;
 		}
 		mGettingProducts = true;
-		StartCoroutine(AnswerProductData());
+		StartCoroutine(AnswerProductData(productIds));
 		return true;
 	}
 
-	IEnumerator AnswerProductData()
+	// Each asked id that a store blueprint row sells, priced in US cents as the row gives it.
+	IEnumerator AnswerProductData(string[] productIds)
 	{
 		yield return null;
 		mGettingProducts = false;
+		List<KFFIAPProduct> products = new List<KFFIAPProduct>();
+		foreach (string productId in productIds)
+		{
+			StoreData data = StoreDataManager.Instance.GetDataByProductID(productId);
+			if (data != null)
+			{
+				products.Add(new KFFIAPProduct(data.Name, data.Description, productId, data.PriceInUSD, data.PriceInUSD, string.Format("${0}.{1:00}", data.PriceInUSD / 100, data.PriceInUSD % 100), "USD"));
+			}
+		}
 		if (mProductDataCallback != null)
 		{
-			mProductDataCallback(new List<KFFIAPProduct>(), STORE_UNAVAILABLE);
+			mProductDataCallback(products, null);
 		}
 	}
 

@@ -22,21 +22,4 @@ public class StoreAdsTests
 		Assert.Equal(WPAdsManager.NO_AD, LORNETIASingleton<WPAdsManager>.Instance.LastError);
 		Assert.False(LORNETIASingleton<WPAdsManager>.Instance.ShowRewardedVideo(WPAdsPlacementType.Store));
 	}
-
-	// Not enough gems for an action (PVEQuestInfoTileScript, the faction logo, ...): the popup says
-	// what is missing and asks the app store for its packs; the stand-in lists none, so no pack shows.
-	[Fact]
-	public void ThePackOfferPopupSaysWhatIsMissingAndShowsNoPackWithoutAnAppStore()
-	{
-		GameRun.ToFrontEnd();
-		StorePackOfferPopup.ShowCashPackOffer(60, "!!CURRENCY_CASH_ACCESS_LOOT", null, new WPAnalyticsManager.ProposalContext(WPAnalyticsManager.ProposalLocationType.loot, "loot"));
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<StorePackOfferPopup>() != null && !InputLock.IsLocked());
-		GameRun.Run(10);
-
-		StorePackOfferPopup popup = Singleton<UIManager>.Instance.TryGetScreen<StorePackOfferPopup>();
-		Assert.Equal("!!GACHA_NOT_ENOUGH_CURRENCY", popup.TitleText.text);
-		Assert.Equal("!!CURRENCY_NEED_CASH_PROMPT", popup.descLabel.text);
-		Assert.Null(GameObject.Find("CashGroup"));
-		Assert.Equal(0, popup.tileRoot.transform.childCount);
-	}
 }

@@ -10,9 +10,8 @@ public class StoreUpsellTests
 		get { return PlayerInfoScript.Instance.SaveData.ResourcesData; }
 	}
 
-	// Too few gems for a coin pack: the buy-more prompt's confirm offers the gem pack that covers the rest.
-	[Fact]
-	public void ConfirmingTheBuyMorePromptOffersAGemPack()
+	// Too few gems for a coin pack: the store's buy-more prompt, on show.
+	static void ToBuyMorePrompt()
 	{
 		GameRun.ToFrontEnd();
 		GameRun.Tap("StoreButton");
@@ -22,11 +21,36 @@ public class StoreUpsellTests
 		GameRun.RunUntil(() => GameObject.Find("BuyGoldButton") != null);
 		GameRun.Tap("BuyGoldButton");
 		GameRun.RunUntil(() => GameObject.Find("SimplePopup_OK") != null);
-		int gems = Resources.HardCurrency;
+	}
+
+	// Confirming the buy-more prompt offers the gem pack that covers the rest.
+	[Fact]
+	public void ConfirmingTheBuyMorePromptOffersAGemPack()
+	{
+		ToBuyMorePrompt();
 		GameRun.Tap("SimplePopup_OK");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<StorePackOfferPopup>() != null);
 
 		Assert.Null(GameObject.Find("SimplePopup_OK"));
+	}
+
+	// The pack offer shows the smallest blueprint gem pack that covers the shortfall (50 of 100), with
+	// its amount and price; buying it goes to billing, which answers unpaid and gives nothing.
+	[Fact]
+	public void ThePackOfferShowsAPackWhosePurchaseAnswersUnpaid()
+	{
+		ToBuyMorePrompt();
+		int gems = Resources.HardCurrency;
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => GameObject.Find("GetMoreButton") != null && !InputLock.IsLocked());
+		StorePackOfferPopup popup = Singleton<UIManager>.Instance.TryGetScreen<StorePackOfferPopup>();
+		Assert.Equal("100", popup.CashAmount.text);
+		Assert.Equal("$4.99", popup.cash_formattedPrice);
+
+		GameRun.Tap("GetMoreButton");
+		GameRun.RunUntil(() => GameObject.Find("SimplePopup_Title") != null);
+		Assert.Equal("!!PURCHASE_FAILURE_TITLE", GameObject.Find("SimplePopup_Title").GetComponent<TMPro.TMP_Text>().text);
+		GameRun.Run(60);
 		Assert.Equal(gems, Resources.HardCurrency);
 	}
 }
