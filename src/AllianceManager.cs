@@ -49,11 +49,11 @@ public class AllianceManager : Singleton<AllianceManager>
 	}
 
 	/// <summary>
-	/// Asks the server for the faction again, e.g. after a logo was bought.
+	/// Asks the server for the faction again, e.g. after a logo was bought or to list its members.
 	/// </summary>
-	public void ForceNextUpdate()
+	public void ForceNextUpdate(MessageCallback callback = null)
 	{
-		UpdateAllianceData(null);
+		UpdateAllianceData(callback);
 	}
 
 	/// <summary>

@@ -39,6 +39,18 @@ public class FactionTests
 	}
 
 	[Fact]
+	public void TheFactionTileOpensTheDetailsListingTheMembersWithTheirPower()
+	{
+		OpenFactionHome();
+		GameRun.Tap("FactionTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("MemberTile(Clone)") != null);
+
+		Assert.Equal("Ana", Text("MemberName"));
+		Assert.Equal("196", Text("MemberPower"));
+		Assert.Equal("196", Text("FactionPower"));
+	}
+
+	[Fact]
 	public void AMessageSentInFactionChatComesBackInTheList()
 	{
 		ClearRelay();

@@ -90,10 +90,44 @@ namespace GameServer
 			Save();
 		}
 
+		/// <summary>
+		/// The faction's one record, kept in the record of its first member (its founder): a logo
+		/// bought or a war score won shows for every member.
+		/// </summary>
 		static Dictionary<string, object> FactionOf(object player)
 		{
 			object faction;
-			return ((Dictionary<string, object>)player).TryGetValue("alliance", out faction) ? faction as Dictionary<string, object> : null;
+			Dictionary<string, object> own = ((Dictionary<string, object>)player).TryGetValue("alliance", out faction) ? faction as Dictionary<string, object> : null;
+			foreach (object other in Players.Values)
+			{
+				if (own != null && ((Dictionary<string, object>)other).TryGetValue("alliance", out faction) && faction is Dictionary<string, object> && Equals(((Dictionary<string, object>)faction)["alliance_id"], own["alliance_id"]))
+				{
+					return (Dictionary<string, object>)faction;
+				}
+			}
+			return own;
+		}
+
+		/// <summary>
+		/// A member's rank level (from its RankXP, as WPPlayerData counts it) and power: the talent of
+		/// its superstars' forms (ATK, PWR, AGI, TEC, RES, CHT and a tenth of HP).
+		/// </summary>
+		static void MemberStats(Dictionary<string, object> player, Dictionary<string, object> member)
+		{
+			int xp = Number(PlayerData(player), "RankXP", 0);
+			int level = 1;
+			while (level < Blueprint("db_PlayerRankRewards.json").Count && xp >= 100 * level * (level + 1) / 2)
+			{
+				level++;
+			}
+			int power = 0;
+			foreach (Dictionary<string, object> wrestler in (List<object>)player["wrestlers"])
+			{
+				Dictionary<string, object> form = Row("db_Wrestlers.json", "ID", Convert.ToString(wrestler["ID"]));
+				power += form == null ? 0 : Number(form, "ATK", 0) + Number(form, "PWR", 0) + Number(form, "AGI", 0) + Number(form, "TEC", 0) + Number(form, "RES", 0) + Number(form, "CHT", 0) + Number(form, "HP", 0) / 10;
+			}
+			member["level"] = level;
+			member["power"] = power;
 		}
 	}
 }

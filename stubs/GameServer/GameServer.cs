@@ -94,6 +94,7 @@ namespace GameServer
 				return Answer(messages);
 			}
 			Dictionary<string, object> p = (Dictionary<string, object>)player;
+			p["last_online"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			switch (op)
 			{
 				case 17:
@@ -326,18 +327,19 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The player's faction ("alliance", kept in its record) and its "members": each player
+		/// The player's faction ("alliance", its founder's record) and its "members": each player
 		/// whose record names the same alliance_id. Empty for a player without a faction.
 		/// </summary>
 		static Dictionary<string, object> Alliance(Dictionary<string, object> player)
 		{
 			Dictionary<string, object> answer = new Dictionary<string, object>();
-			object alliance;
-			if (!player.TryGetValue("alliance", out alliance) || alliance == null)
+			Dictionary<string, object> alliance = FactionOf(player);
+			if (alliance == null)
 			{
 				return answer;
 			}
-			object id = ((Dictionary<string, object>)alliance)["alliance_id"];
+			object id = alliance["alliance_id"];
+			long power = 0;
 			List<object> members = new List<object>();
 			foreach (KeyValuePair<string, object> pair in Players)
 			{
@@ -347,9 +349,14 @@ namespace GameServer
 					Dictionary<string, object> member = new Dictionary<string, object>();
 					member["user_id"] = pair.Key;
 					member["name"] = PlayerData(pair.Value)["MultiplayerPlayerName"];
+					member["role"] = members.Count == 0 ? "Leader" : "Member";
+					member["last_online"] = ((Dictionary<string, object>)pair.Value).TryGetValue("last_online", out other) ? other : 0;
+					MemberStats((Dictionary<string, object>)pair.Value, member);
+					power += Convert.ToInt32(member["power"]);
 					members.Add(member);
 				}
 			}
+			alliance["power"] = power;
 			answer["alliance"] = alliance;
 			answer["members"] = members;
 			return answer;
