@@ -56,4 +56,9 @@ public class FactionRosterController : PopupContentScreen
 		}
 		yield return base.PushRoutine(info);
 	}
+
+	public void OnClickEdit()
+	{
+		Singleton<UIManager>.Instance.QueuePush(FactionEditController.PREFAB_NAME, new ScreenInfo());
+	}
 }

@@ -4,13 +4,14 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// A faction's tile: name, headline, level, power and members out of the most it may have. A tap
+/// A faction's tile: name, logo, headline, level, power and members out of the most it may have. A tap
 /// calls the data's onClick.
 /// </summary>
 public class FactionTileController : MonoBehaviour, IPointerClickHandler
 {
 	public LORNETIATextMeshProUGUI NameText;
 	public LORNETIATextMeshProUGUI HeadlineText;
+	public LORNETIATextMeshProUGUI LogoText;
 	public LORNETIATextMeshProUGUI LevelText;
 	public LORNETIATextMeshProUGUI PowerText;
 	public LORNETIATextMeshProUGUI MemberCountText;
@@ -29,6 +30,10 @@ public class FactionTileController : MonoBehaviour, IPointerClickHandler
 		if (HeadlineText != null)
 		{
 			HeadlineText.text = data.Alliance.Headline;
+		}
+		if (LogoText != null)
+		{
+			LogoText.text = LORNETIALocalization.Get(AllianceLogoDataManager.Instance.GetLogoData(data.Alliance.Symbol).Name);
 		}
 		UpdateFactionLevel();
 		UpdateFactionPower((int)data.Alliance.Power);

@@ -50,6 +50,68 @@ public class FactionTests
 		Assert.Equal("196", Text("FactionPower"));
 	}
 
+	// A second player on the same server: a new device's launch through the tutorial, then the
+	// front end, as GameRun.ToFrontEnd plays it.
+	static void NewPlayerOnTheSameServer()
+	{
+		PlayerPrefs.DeleteAll();
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameObject.Find("CheckmarkButton") != null);
+		GameRun.Tap("CheckmarkButton");
+		GameRun.Tap("AcceptButton");
+		while (!Singleton<TutorialController>.Instance.IsFTUEComplete())
+		{
+			GameRun.RunUntil(() => GameObject.Find("ContinueButton") != null);
+			GameRun.Tap("ContinueButton");
+		}
+		GameRun.Run(10);
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+	}
+
+	static void ChooseTheLastLogo()
+	{
+		GameRun.Tap("FactionTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("EditButton") != null);
+		GameRun.Tap("EditButton");
+		GameRun.RunUntil(() => GameObject.Find("ChooseLogoButton") != null);
+		GameRun.Tap("ChooseLogoButton");
+		GameRun.RunUntil(() => GameObject.Find("Logos") != null);
+		GameObject[] tiles = GameObject.Find("Logos").GetComponent<ScrollerController>().GetActiveCells();
+		UnityEngine.EventSystems.EventSystem.Tap(tiles[tiles.Length - 1]);
+		GameRun.Run(5);
+		GameRun.Tap("BuyButton");
+		GameRun.Run(30);
+	}
+
+	[Fact]
+	public void ALogoChosenByOneMemberShowsToAnother()
+	{
+		OpenFactionHome();
+		string prefs = System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+		string first = System.IO.File.ReadAllText(prefs);
+		NewPlayerOnTheSameServer();
+		GameRun.Tap("AllianceButton");
+		GameObject.Find("SimplePopup_Input").GetComponent<InputField>().text = "Bea";
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => GameObject.Find("FactionTile(Clone)") != null);
+		ChooseTheLastLogo();
+		Assert.Equal("!!FACTION_LOGO_2", Text("Logo"));
+
+		// The first member's device again.
+		System.IO.File.WriteAllText(prefs, first);
+		typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		GameRun.Tap("AllianceButton");
+		GameRun.RunUntil(() => GameObject.Find("FactionTile(Clone)") != null);
+		GameRun.Tap("FactionTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("MemberTile(Clone)") != null);
+
+		Assert.Equal("2 / 30", Text("MemberCount"));
+		Assert.Equal("!!FACTION_LOGO_2", Text("FactionLogo"));
+	}
+
 	[Fact]
 	public void AMessageSentInFactionChatComesBackInTheList()
 	{

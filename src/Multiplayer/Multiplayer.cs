@@ -282,6 +282,14 @@ namespace Multiplayer
 			return Op(TFServerOps.eMessages.SYNDICATE_OP_PURCHASE_LOGO_RESPONSE, callback, "logo_id", logoId);
 		}
 
+		/// <summary>
+		/// Sets the faction's logo (a logo's Filename); answers the faction as GetAllianceData does.
+		/// </summary>
+		public static TFServerOp SetAllianceLogo(Session session, string allianceId, string logo, MessageCallback callback)
+		{
+			return Op(TFServerOps.eMessages.SYNDICATE_OP_SET_LOGO_RESPONSE, callback, "alliance_id", allianceId, "logo", logo);
+		}
+
 		public static TFServerOp OpenGacha(Session session, string eventId, bool useToken, int amount, int amountGuaranteed, MessageCallback callback)
 		{
 			return Op(6000, callback, "event_id", eventId, "use_token", useToken, "amount", amount, "guaranteed", amountGuaranteed);

@@ -1,6 +1,7 @@
 // Stand-in for the game server's factions: a player who asks for faction data without a faction
 // joins the first faction that has room, or founds a new one when every faction is full; a logo of
-// Blueprints/db_AllianceLogos.json is bought for the faction with its cost.
+// Blueprints/db_AllianceLogos.json is bought for the faction with its cost, and one bought or free is
+// set as the faction's logo.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,7 @@ namespace GameServer
 		internal static void RegisterFaction()
 		{
 			handlers[240] = BuyLogo;
+			handlers[250] = SetLogo;
 		}
 
 		/// <summary>
@@ -44,6 +46,23 @@ namespace GameServer
 			Save();
 			messages.Add(Message(9000, OK, Counts(inventory, currency)));
 			messages.Add(Message(240, OK));
+		}
+
+		/// <summary>
+		/// Gives the faction a logo that costs nothing or that it bought; answers the faction (250).
+		/// </summary>
+		static void SetLogo(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> logo = Row("db_AllianceLogos.json", "Filename", Convert.ToString(args["logo"]));
+			object logos;
+			if (logo == null || FactionOf(player) == null || (Number(logo, "CostAmount", 0) > 0 && !(FactionOf(player).TryGetValue("purchased_logos", out logos) && ((List<object>)logos).Contains(logo["Filename"]))))
+			{
+				messages.Add(Message(250, UNKNOWN_ITEM));
+				return;
+			}
+			FactionOf(player)["logo"] = logo["Filename"];
+			Save();
+			messages.Add(Message(250, OK, Alliance(player)));
 		}
 
 		/// <summary>
