@@ -60,6 +60,11 @@ public class ChatStackController : UIScreen
 				}
 			}
 		}
+		// The global channel is joined on its first showing (a sub-channel of the player's language).
+		if (!alliance && !ChatChannelManager.Instance.GetChannel(ChatChannelType.GLOBAL).IsSubscribed)
+		{
+			((GlobalChatChannel)ChatChannelManager.Instance.GetChannel(ChatChannelType.GLOBAL)).Subscribe();
+		}
 		if (ChatWindow != null && ChatChannelManager.HasInstance)
 		{
 			ChatWindow.SetChannel(ChatChannelManager.Instance.GetChannel(alliance ? ChatChannelType.FACTION : ChatChannelType.GLOBAL));

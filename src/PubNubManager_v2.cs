@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The chat relay the channels talk through: it keeps each channel's messages in order with a
 /// time token, hands a published message to every subscribed channel, and answers history requests.
-/// Messages live for the session on this device only.
+/// The messages are kept in the save folder (ChatRelay.json), so they are there after a relaunch.
 /// </summary>
 public class PubNubManager_v2
 {
@@ -26,9 +26,42 @@ public class PubNubManager_v2
 		get
 		{
 			if (instance == null)
+			{
 				instance = new PubNubManager_v2();
+				instance.Load();
+			}
 			return instance;
 		}
+	}
+
+	private static string FilePath
+	{
+		get { return System.IO.Path.Combine(Application.persistentDataPath, "ChatRelay.json"); }
+	}
+
+	private void Load()
+	{
+		if (!System.IO.File.Exists(FilePath))
+			return;
+		Dictionary<string, object> channels = (Dictionary<string, object>)MiniJSON.Json.Deserialize(System.IO.File.ReadAllText(FilePath));
+		foreach (KeyValuePair<string, object> channel in channels)
+		{
+			foreach (Dictionary<string, object> message in (List<object>)channel.Value)
+			{
+				GetMessages(channel.Key).Add(new Message { TimeToken = Convert.ToInt64(message["token"]), Text = (string)message["text"] });
+				lastToken = Math.Max(lastToken, Convert.ToInt64(message["token"]));
+			}
+		}
+	}
+
+	private void Save()
+	{
+		Dictionary<string, object> channels = new Dictionary<string, object>();
+		foreach (KeyValuePair<string, List<Message>> channel in messages)
+		{
+			channels[channel.Key] = channel.Value.ConvertAll(m => (object)new Dictionary<string, object> { { "token", m.TimeToken }, { "text", m.Text } });
+		}
+		System.IO.File.WriteAllText(FilePath, MiniJSON.Json.Serialize(channels));
 	}
 
 	private List<Message> GetMessages(string channelName)
@@ -64,6 +97,7 @@ public class PubNubManager_v2
 		lastToken = Math.Max(lastToken + 1, DateTime.UtcNow.Ticks);
 		Message message = new Message { TimeToken = lastToken, Text = text };
 		GetMessages(channelName).Add(message);
+		Save();
 		if (!listeners.ContainsKey(channelName))
 			return;
 		foreach (ChatChannel channel in listeners[channelName].ToArray())

@@ -143,15 +143,46 @@ public class FactionTests
 		return System.Array.ConvertAll(GameObject.Find("FactionChat").GetComponentsInChildren<FactionMessageTileController>(), t => t.transform.Find("Message").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
 	}
 
-	[Fact]
-	public void JumpingToTheTopOfFactionChatLoadsOlderMessages()
+	// The program started again on the same save folder: the chat relay reads its messages anew.
+	static void RelaunchToFrontEnd()
 	{
+		ClearRelay();
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+	}
+
+	[Fact]
+	public void AGlobalChatMessageSentFromTheChatButtonIsReadAfterARelaunch()
+	{
+		GameRun.ToFrontEnd();
+		ClearRelay();
+		GameRun.Run(30);
+		GameRun.Tap("ChatButton");
+		GameObject.Find("SimplePopup_Input").GetComponent<InputField>().text = "Ana";
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => GameObject.Find("ChatWindowInput") != null);
+		GameObject.Find("ChatWindowInput").GetComponent<InputField>().text = "hello world";
+		GameRun.Tap("ChatSendButton");
+		Assert.Equal("Ana: hello world", Text("Messages"));
+
+		RelaunchToFrontEnd();
+		GameRun.Run(30);
+		GameRun.Tap("ChatButton");
+		GameRun.RunUntil(() => GameObject.Find("Messages") != null);
+		Assert.Equal("Ana: hello world", Text("Messages"));
+	}
+
+	[Fact]
+	public void JumpingToTheTopOfFactionChatAfterARelaunchLoadsOlderMessages()
+	{
+		GameRun.ToFrontEnd();
 		ClearRelay();
 		for (int i = 1; i <= 25; i++)
 		{
 			PubNubManager_v2.Instance.Publish(Common.CHAT_PREFIX + "Faction 1_$Faction", Entry("other", "Bo", "old " + i));
 		}
-		OpenFactionHome();
+		RelaunchToFrontEnd();
+		OpenFactionHomeFromFrontEnd();
 		Assert.Equal(20, ChatChannelManager.Instance.GetChannel(ChatChannelType.FACTION).chatEntries.Count);
 
 		GameRun.Tap("JumpUp");
@@ -185,9 +216,9 @@ public class FactionTests
 	[Fact]
 	public void ABlockedMembersMessagesAreHiddenUntilUnblockedInTheBlockedList()
 	{
+		GameRun.ToFrontEnd();
 		ClearRelay();
 		PubNubManager_v2.Instance.Publish(Common.CHAT_PREFIX + "Faction 1_$Faction", Entry("other", "Bo", "hi from Bo"));
-		GameRun.ToFrontEnd();
 		PlayerInfoScript.Instance.SaveData.PlayerData.BlockUser("other", "Bo");
 		OpenFactionHomeFromFrontEnd();
 		Assert.DoesNotContain("hi from Bo", ShownMessages());
