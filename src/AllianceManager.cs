@@ -76,10 +76,11 @@ public class AllianceManager : Singleton<AllianceManager>
 	}
 
 	/// <summary>
-	/// Forgets the members, e.g. when the menus close on leaving the front end.
+	/// Forgets the members, e.g. when the faction menu opens, and asks the server for them anew.
 	/// </summary>
 	public void CleanupAllianceUserData()
 	{
 		users.Clear();
+		UpdateAllianceData(null);
 	}
 }

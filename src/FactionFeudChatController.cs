@@ -112,6 +112,8 @@ public class FactionFeudChatController : MonoBehaviour
             (curchannel as FactionChatChannel).OnAllianceHelpUpdate += UpdateAllianceHelp;
         }
         PlayerInfoScript.Instance.SaveData.PlayerData.onUnblockUser += OnUnblockUser;
+        // A block, like an unblock, reloads the tiles, so the blocked player's messages go.
+        PlayerInfoScript.Instance.SaveData.PlayerData.onBlockUser += OnUnblockUser;
         chatScrollerController.OnLoadStatusChanged += SetLoadingSpinnerActive;
         chatScrollerController.myScroller.scrollerScrolled += OnScrollerScrolled;
         chatScrollerController.loadMore = ChatChannelManager.Instance.GetChannel((ChatChannelType)channelType);
@@ -140,6 +142,7 @@ public class FactionFeudChatController : MonoBehaviour
         if (PlayerInfoScript.HasInstance && PlayerInfoScript.Instance.SaveData != null && PlayerInfoScript.Instance.SaveData.PlayerData != null)
         {
             PlayerInfoScript.Instance.SaveData.PlayerData.onUnblockUser -= OnUnblockUser;
+            PlayerInfoScript.Instance.SaveData.PlayerData.onBlockUser -= OnUnblockUser;
         }
         chatScrollerController.loadMore = null;
     }

@@ -4,8 +4,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Popup with a faction member's profile: name, role, level, power and when last online. Opened
-/// for a join request it also shows the request's buttons.
+/// Popup with a faction member's profile: name, role, level, power and when last online, and a
+/// button to block the member. Opened for a join request it also shows the request's buttons.
 /// </summary>
 public class FactionPlayerProfileController : PopupContentScreen
 {
@@ -71,5 +71,15 @@ public class FactionPlayerProfileController : PopupContentScreen
 			requestButtonsRoot.SetActive(info.TryGet<bool>(INFO_REQUEST));
 		}
 		return base.PushRoutine(info);
+	}
+
+	/// <summary>
+	/// Blocks the player: their chat messages are hidden until unblocked in the blocked users list.
+	/// </summary>
+	public void OnClickBlock()
+	{
+		Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.BlockUser(UDID, val_Name.text);
+		Singleton<PlayerInfoScript>.Instance.SaveWP();
+		CloseScreen();
 	}
 }

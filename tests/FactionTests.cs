@@ -84,27 +84,41 @@ public class FactionTests
 		GameRun.Run(30);
 	}
 
-	[Fact]
-	public void ALogoChosenByOneMemberShowsToAnother()
+	// Ana founds the faction, then Bea joins it from another device on the same server and opens
+	// the faction home; returns Ana's device (its PlayerPrefs).
+	static string AnaThenBeaInOneFaction()
 	{
 		OpenFactionHome();
-		string prefs = System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-		string first = System.IO.File.ReadAllText(prefs);
+		string ana = System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
 		NewPlayerOnTheSameServer();
 		GameRun.Tap("AllianceButton");
 		GameObject.Find("SimplePopup_Input").GetComponent<InputField>().text = "Bea";
 		GameRun.Tap("SimplePopup_OK");
 		GameRun.RunUntil(() => GameObject.Find("FactionTile(Clone)") != null);
-		ChooseTheLastLogo();
-		Assert.Equal("!!FACTION_LOGO_2", Text("Logo"));
+		GameRun.Run(30);
+		return ana;
+	}
 
-		// The first member's device again.
-		System.IO.File.WriteAllText(prefs, first);
+	// The program started on the device of those PlayerPrefs, up to its faction home.
+	static void BackToDevice(string prefs)
+	{
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), prefs);
 		typeof(PlayerPrefs).GetField("values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		GameRun.Relaunch();
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		GameRun.Tap("AllianceButton");
 		GameRun.RunUntil(() => GameObject.Find("FactionTile(Clone)") != null);
+		GameRun.Run(30);
+	}
+
+	[Fact]
+	public void ALogoChosenByOneMemberShowsToAnother()
+	{
+		string ana = AnaThenBeaInOneFaction();
+		ChooseTheLastLogo();
+		Assert.Equal("!!FACTION_LOGO_2", Text("Logo"));
+
+		BackToDevice(ana);
 		GameRun.Tap("FactionTile(Clone)");
 		GameRun.RunUntil(() => GameObject.Find("MemberTile(Clone)") != null);
 
@@ -214,23 +228,31 @@ public class FactionTests
 	}
 
 	[Fact]
-	public void ABlockedMembersMessagesAreHiddenUntilUnblockedInTheBlockedList()
+	public void AMemberBlockedFromAChatMessagesSenderIsUnblockedInTheBlockedList()
 	{
-		GameRun.ToFrontEnd();
-		ClearRelay();
-		PubNubManager_v2.Instance.Publish(Common.CHAT_PREFIX + "Faction 1_$Faction", Entry("other", "Bo", "hi from Bo"));
-		PlayerInfoScript.Instance.SaveData.PlayerData.BlockUser("other", "Bo");
-		OpenFactionHomeFromFrontEnd();
-		Assert.DoesNotContain("hi from Bo", ShownMessages());
+		string ana = AnaThenBeaInOneFaction();
+		GameObject.Find("ChatInput").GetComponent<InputField>().text = "hi from Bea";
+		GameRun.Tap("SendButton");
+		BackToDevice(ana);
+		Assert.Contains("hi from Bea", ShownMessages());
 
-		Singleton<UIManager>.Instance.QueuePush("frontEnd_blockedUsers", new UIScreen.ScreenInfo());
+		GameRun.Tap("UserName");
+		GameRun.Tap("SimplePopup_Context0");
+		GameRun.RunUntil(() => GameObject.Find("BlockButton") != null);
+		GameRun.Tap("BlockButton");
+		GameRun.Run(30);
+		Assert.DoesNotContain("hi from Bea", ShownMessages());
+
+		GameRun.Tap("BlockedUsersButton");
 		GameRun.RunUntil(() => GameObject.Find("BlockedUser(Clone)") != null);
-		Assert.Equal("Bo", GameObject.Find("BlockedUser(Clone)").GetComponent<WLUIBlockedUserItem>().Name.text);
+		Assert.Equal("Bea", Text("BlockedName"));
 		GameRun.Tap("BlockedUser(Clone)");
 		GameRun.Tap("SimplePopup_OK");
-
 		Assert.Null(GameObject.Find("BlockedUser(Clone)"));
-		Assert.False(PlayerInfoScript.Instance.SaveData.PlayerData.IsUserBlocked("other"));
-		Assert.Contains("hi from Bo", ShownMessages());
+
+		GameRun.Tap("AllianceButton");
+		GameRun.RunUntil(() => GameObject.Find("FactionChat") != null);
+		GameRun.Run(30);
+		Assert.Contains("hi from Bea", ShownMessages());
 	}
 }
