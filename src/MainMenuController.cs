@@ -7,7 +7,7 @@ using MisaFen;
 /// <summary>
 /// The front end's main menu: on start it puts the main menu root (MainMenuStackRoot) at the
 /// bottom of the screen stack, and isPopulated tells when it is shown; back from a battle it goes
-/// on to the return location that the post-match stored. It also works out the
+/// on to the return location that the post-match stored, or to the map of the quest it fought. It also works out the
 /// stars of the PVE leagues for their tiles, keeps the missions badge up to date with the
 /// events, and retries loading a rewarded video until one is ready.
 /// </summary>
@@ -52,6 +52,15 @@ public class MainMenuController : Singleton<MainMenuController>
 		else if (returnLocation == SceneFlowManager.ReturnLocation.Roster)
 		{
 			new RedirectToRoster().Go();
+		}
+		else if (returnLocation == SceneFlowManager.ReturnLocation.NotSet && flow.GetPreviousScene() == SceneFlowManager.Scene.Battle)
+		{
+			// Back from a quest's battle, the map of its chapter (PVP and feud quests have no league).
+			QuestData quest = Singleton<PlayerInfoScript>.Instance.StateData.CurrentActiveQuest;
+			if (quest != null && quest.League != null)
+			{
+				new RedirectToQuest(quest, quest.Difficulty).Go();
+			}
 		}
 	}
 

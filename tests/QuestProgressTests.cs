@@ -1,0 +1,59 @@
+using System.Linq;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 27: after a quest battle, back to the map; progress across launches, stars, wave quests.
+public class QuestProgressTests
+{
+	// From the front end by taps: chapter 1's map, the quest, its pre-match and fight, then the
+	// board's first swap on each of the player's turns, the opponents left at 1 HP, until the
+	// post-match's exit can be tapped.
+	public static void WinQuest(string questId)
+	{
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
+		GameRun.Tap("RoadButton");
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Tap("ChapterTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find(questId) != null, 300);
+		GameRun.Tap(questId);
+		GameRun.Tap("GoButton");
+		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
+		GameRun.Tap("FightButton");
+		while (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory)
+		{
+			GameRun.RunUntil(() => WPGame.HasInstance && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory
+				|| (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)));
+			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
+			{
+				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
+				foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+				{
+					opponent.HP = 1;
+				}
+				GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+				BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+				GameRun.Run(30);
+			}
+		}
+		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+	}
+
+	static bool Locked(string questId)
+	{
+		return GameObject.Find(questId).GetComponent<MapCylinderNodeScript>().LockedObj.activeSelf;
+	}
+
+	[Fact]
+	public void LeavingAWonQuestsPostMatchOpensItsChapterMapWithTheNextQuestOpen()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1");
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && Singleton<UIManager>.Instance.TopScreen() is MapCylinderStackController && GameObject.Find("Chapter1_Q2") != null);
+		GameRun.Run(30);
+		Assert.False(Locked("Chapter1_Q2"));
+		Assert.True(Locked("Chapter1_Q3"));
+	}
+}
