@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// The player's state: what is saved on the server (SaveData) and what lives for one battle
 /// (StateData). DoLogin logs in to the game server; once the blueprints are loaded the player
-/// record, the wrestlers and the inventory are taken from the answer, and IsReady turns true.
+/// record, the wrestlers, the inventory and the PVE progress are taken from the server, and IsReady turns true.
 /// </summary>
 public class PlayerInfoScript : Singleton<PlayerInfoScript>
 {
@@ -66,11 +66,13 @@ public class PlayerInfoScript : Singleton<PlayerInfoScript>
 		bool wrestlersDone = false;
 		bool inventoryDone = false;
 		bool weaponsDone = false;
+		bool progressDone = false;
 		Multiplayer.Multiplayer.GetWrestlers(SessionManager.Instance.theSession, (success, dict) => { wrestlersDone = true; }).Execute();
 		Multiplayer.Multiplayer.GetWeapons((success, dict) => { weaponsDone = true; }).Execute();
 		CurrencyManager.Instance.RefreshCurrency((success, dict) => { inventoryDone = true; });
+		SaveData.PVEProgressionData.RefreshPVEProgress((success, dict) => { progressDone = true; });
 		AllianceManager.Instance.ForceNextUpdate();
-		while (!wrestlersDone || !inventoryDone || !weaponsDone)
+		while (!wrestlersDone || !inventoryDone || !weaponsDone || !progressDone)
 		{
 			yield return null;
 		}

@@ -11,12 +11,7 @@ public class QuestProgressTests
 	// post-match's exit can be tapped.
 	public static void WinQuest(string questId)
 	{
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
-		GameRun.Tap("RoadButton");
-		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
-		GameRun.Tap("ChapterTile(Clone)");
-		GameRun.RunUntil(() => GameObject.Find(questId) != null, 300);
+		ToChapter1Map();
 		GameRun.Tap(questId);
 		GameRun.Tap("GoButton");
 		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
@@ -40,6 +35,18 @@ public class QuestProgressTests
 		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
 	}
 
+	// From the front end by taps: the play hub's road, mode select, chapter 1's map.
+	static void ToChapter1Map()
+	{
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
+		GameRun.Tap("RoadButton");
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Tap("ChapterTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("Chapter1_Q1") != null, 300);
+		GameRun.Run(30);
+	}
+
 	static bool Locked(string questId)
 	{
 		return GameObject.Find(questId).GetComponent<MapCylinderNodeScript>().LockedObj.activeSelf;
@@ -55,5 +62,17 @@ public class QuestProgressTests
 		GameRun.Run(30);
 		Assert.False(Locked("Chapter1_Q2"));
 		Assert.True(Locked("Chapter1_Q3"));
+	}
+
+	[Fact]
+	public void ARelaunchShowsTheProgressThatTheServerKeeps()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1");
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		ToChapter1Map();
+		Assert.True(GameObject.Find("Chapter1_Q1").GetComponent<MapCylinderNodeScript>().CompletedObj.activeSelf);
+		Assert.False(Locked("Chapter1_Q2"));
 	}
 }
