@@ -31,7 +31,8 @@ public static class RewardManager
 	public static QuestRewards mQuestRewards = new QuestRewards();
 
 	/// <summary>
-	/// 0 for a loss; for a win one star per wrestler of the player's team still standing, 1 to 3.
+	/// 0 for a loss; for a win one star per loot-drop requirement (MiscParams OneLootDropReq,
+	/// TwoLootDropReq, ThreeLootDropReq) that the loot gems the player matched reach, at least one.
 	/// </summary>
 	public static int GetStarCount(bool win)
 	{
@@ -39,19 +40,7 @@ public static class RewardManager
 		{
 			return 0;
 		}
-		if (!Singleton<WPGame>.HasInstance || Singleton<WPGame>.Instance.Teams == null)
-		{
-			return 3;
-		}
-		int standing = 0;
-		foreach (PlayerState player in Singleton<WPGame>.Instance.Teams[0].players)
-		{
-			if (player != null && player.HP > 0)
-			{
-				standing++;
-			}
-		}
-		return Mathf.Clamp(standing, 1, 3);
+		return Mathf.Max(1, LootGemCounter.GetEarnedLootCount());
 	}
 
 	/// <summary>

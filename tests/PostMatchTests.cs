@@ -26,7 +26,8 @@ public class PostMatchTests
 
 		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
 		Assert.NotNull(screen);
-		Assert.Equal(3, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
+		// No loot gems matched: the one star of a win.
+		Assert.Equal(1, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
 		string[] texts = screen.GetComponentsInChildren<LORNETIATextMeshProUGUI>().Select(t => t.text).ToArray();
 		Assert.Contains("!!SOFT_CURRENCY x100", texts);
 		Assert.Contains("+50", texts);

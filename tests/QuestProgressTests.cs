@@ -7,9 +7,9 @@ using Xunit;
 public class QuestProgressTests
 {
 	// From the front end by taps: chapter 1's map, the quest, its pre-match and fight, then the
-	// board's first swap on each of the player's turns, the opponents left at 1 HP, until the
-	// post-match's exit can be tapped.
-	public static void WinQuest(string questId)
+	// board's first swap on each of the player's turns, the opponents left at 1 HP (and the loot
+	// gems matched so far at least lootGems), until the post-match's exit can be tapped.
+	public static void WinQuest(string questId, int lootGems = 0)
 	{
 		ToChapter1Map();
 		GameRun.Tap(questId);
@@ -23,6 +23,7 @@ public class QuestProgressTests
 			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
 				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
+				WPGame.Instance.Teams[0].lootGemCount = System.Math.Max(WPGame.Instance.Teams[0].lootGemCount, lootGems);
 				foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
 				{
 					opponent.HP = 1;
@@ -74,5 +75,20 @@ public class QuestProgressTests
 		ToChapter1Map();
 		Assert.True(GameObject.Find("Chapter1_Q1").GetComponent<MapCylinderNodeScript>().CompletedObj.activeSelf);
 		Assert.False(Locked("Chapter1_Q2"));
+	}
+
+	// Stars: one per loot-drop requirement (5, 10, 15 loot gems) that the matched loot gems reach, at least one.
+	[Fact]
+	public void AWinEarnsAStarPerLootDropRequirementReached()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1", MiscParams.TwoLootDropReq);
+		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
+		Assert.Equal(2, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && GameObject.Find("Chapter1_Q2") != null);
+		int stars;
+		PlayerInfoScript.Instance.SaveData.PVEProgressionData.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q1", true), out stars);
+		Assert.Equal(2, stars);
 	}
 }
