@@ -91,4 +91,20 @@ public class QuestProgressTests
 		PlayerInfoScript.Instance.SaveData.PVEProgressionData.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q1", true), out stars);
 		Assert.Equal(2, stars);
 	}
+
+	[Fact]
+	public void AWonQuestsInfoOpensWithItsStars()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1");
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && GameObject.Find("Chapter1_Q2") != null);
+		GameRun.Run(30);
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 300);
+		GameRun.Run(30);
+		Assert.NotNull(GameObject.Find("StarFilled1"));
+		Assert.Null(GameObject.Find("StarFilled2"));
+		Assert.NotNull(GameObject.Find("StarEmpty2"));
+	}
 }
