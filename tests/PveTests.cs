@@ -30,7 +30,7 @@ public class PveTests
 		Assert.False(second.unlockedGroupObj.activeSelf);
 	}
 
-	static void OpenChapter1Map()
+	internal static void OpenChapter1Map()
 	{
 		RouteTests.ToModeSelect();
 		GameRun.Tap("ChapterTile(Clone)");

@@ -1,0 +1,30 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 29: item tiles, the find dialogue, missions, moves, gear, skins, inventory, healing, gacha detail.
+public class ItemTests
+{
+	static void OpenQuest1Info()
+	{
+		PveTests.OpenChapter1Map();
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 300);
+	}
+
+	[Fact]
+	public void AQuestsLootTileOpensItsLootInfoAndAnItemTileOpensTheItemsFindDialogue()
+	{
+		OpenQuest1Info();
+		GameRun.Tap("Loot1/ItemTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is LootInfoController, 100);
+		GameRun.Tap("CloseButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 100);
+
+		GameRun.Tap("Guaranteed/ItemTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
+		GameRun.Tap("FindButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FindItemController, 100);
+		Assert.Equal("SoftCurrency", ((FindItemController)Singleton<UIManager>.Instance.TopScreen()).Targets[0].GetItemID());
+	}
+}
