@@ -27,4 +27,19 @@ public class ItemTests
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FindItemController, 100);
 		Assert.Equal("SoftCurrency", ((FindItemController)Singleton<UIManager>.Instance.TopScreen()).Targets[0].GetItemID());
 	}
+
+	[Fact]
+	public void TheEventsTabsFightCardTileOpensTheFightCardWhoseAutofillFillsTheLineup()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("PlayButton", "EventsTab");
+		FrontEndTests.TapUntil("EventsTab", "FightCardTile(Clone)");
+		GameRun.Tap("FightCardTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FightClubController, 100);
+		FightClubController card = (FightClubController)Singleton<UIManager>.Instance.TopScreen();
+		Assert.Equal("!!LEAGUE_FIGHTCARD1", card.TitleText.text);
+		GameRun.Tap("AutofillButton");
+		Assert.DoesNotContain(null, card.Lineup);
+		Assert.Equal(card.lastKnownTalent.ToString(), card.TalentText.text);
+	}
 }
