@@ -344,6 +344,7 @@ public class FindDialogueLinkTileScript : MonoBehaviour
 				Singleton<FrontEndWrestlerController>.Instance.HideWrestlerInSSHub();
 			}, true);
 		}
+		Singleton<UIManager>.Instance.TryGetScreen<FindItemController>()?.CloseScreen();
 		Data.OnTapGo();
 	}
 

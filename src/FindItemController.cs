@@ -6,8 +6,8 @@ using MisaFen;
 
 /// <summary>
 /// The "where to find" popup for items the player lacks: each item with how many are held, and
-/// below them the places that give items (the quests that drop them, the store's open grab bags
-/// and the daily reward), each tile with its go button.
+/// below them the places that give them (the quests that drop them, the store's open grab bags
+/// whose pools hold them), each tile with its go button.
 /// </summary>
 public class FindItemController : PopupContentScreen
 {
@@ -77,12 +77,11 @@ public class FindItemController : PopupContentScreen
 		}
 		foreach (GrabBagData bag in GrabBagDataManager.Instance.GetDatabase())
 		{
-			if (bag.ShowInStore && bag.IsActive())
+			if (bag.ShowInStore && bag.IsActive() && bag.BagPoolIDs.Exists(pool => (GrabBagPoolDataManager.Instance.GetPoolDataListByWeightID(pool) ?? new List<GrabBagPoolWeight>()).Exists(w => Targets.Exists(t => t.GetItemID() == w.data.ItemID.Split(':')[0]))))
 			{
 				Links.Add(new FindDialogueGrabBagLinkData(bag));
 			}
 		}
-		Links.Add(new FindDialogueDailyRewardLinkData(0));
 
 		LinkGroup.DestroyAllChildren();
 		foreach (FindDialogueLinkData link in Links)

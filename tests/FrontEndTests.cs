@@ -43,7 +43,8 @@ public class FrontEndTests
 		FindItemController find = Singleton<UIManager>.Instance.TryGetScreen<FindItemController>();
 		Assert.Equal("Shard_striker", find.Targets[0].GetItemID());
 		Assert.Contains("(!!OWN: 0)", find.ItemsText.text);
-		Assert.Contains(find.Links, l => l.LinkType == FindDialogueLinkType.DailyReward);
+		// Only the quests give shards: no grab bag's pools hold them, and no daily reward is listed.
+		Assert.All(find.Links, l => Assert.Equal(FindDialogueLinkType.PVE, l.LinkType));
 		Assert.Equal(find.Links.Count, find.LinkGroup.childCount);
 
 		// The first link is the quest that drops the shard; its go button opens that quest's map.
@@ -51,5 +52,6 @@ public class FrontEndTests
 		GameRun.Tap("GoButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is MapCylinderStackController, 300);
 		Assert.Equal("Chapter2", ((MapCylinderStackController)Singleton<UIManager>.Instance.TopScreen()).League.ID);
+		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<FindItemController>());
 	}
 }

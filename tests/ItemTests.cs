@@ -5,9 +5,12 @@ using Xunit;
 // Issue 29: item tiles, the find dialogue, missions, moves, gear, skins, inventory, healing, gacha detail.
 public class ItemTests
 {
+	// From the front end, by the play hub's road, chapter 1's map and its first quest.
 	static void OpenQuest1Info()
 	{
-		PveTests.OpenChapter1Map();
+		FrontEndTests.TapUntil("PlayButton", "RoadButton");
+		FrontEndTests.TapUntil("RoadButton", "ChapterTile(Clone)");
+		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
 		GameRun.Tap("Chapter1_Q1");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 300);
 	}
@@ -15,6 +18,7 @@ public class ItemTests
 	[Fact]
 	public void AQuestsLootTileOpensItsLootInfoAndAnItemTileOpensTheItemsFindDialogue()
 	{
+		GameRun.ToFrontEnd();
 		OpenQuest1Info();
 		GameRun.Tap("Loot1/ItemTile(Clone)");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is LootInfoController, 100);
@@ -41,5 +45,23 @@ public class ItemTests
 		GameRun.Tap("AutofillButton");
 		Assert.DoesNotContain(null, card.Lineup);
 		Assert.Equal(card.lastKnownTalent.ToString(), card.TalentText.text);
+	}
+
+	[Fact]
+	public void TheFindDialogueListsOnlyTheOpenGrabBagsWhosePoolsHoldTheItem()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.Tap("StoreButton");
+		GameRun.RunUntil(() => Singleton<GrabBagManager>.Instance.purchaseableGrabBags.Count == 3, 300);
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		OpenQuest1Info();
+		GameRun.Tap("Guaranteed/ItemTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
+		FrontEndTests.TapUntil("FindButton", "FindLinkTile(Clone)");
+		// Of the three open bags only the basic bag's common pool gives soft currency.
+		FindItemController find = (FindItemController)Singleton<UIManager>.Instance.TopScreen();
+		Assert.Single(find.Links, l => l.LinkType == FindDialogueLinkType.GrabBag);
+		Assert.DoesNotContain(find.Links, l => l.LinkType == FindDialogueLinkType.DailyReward);
 	}
 }

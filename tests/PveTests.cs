@@ -30,7 +30,7 @@ public class PveTests
 		Assert.False(second.unlockedGroupObj.activeSelf);
 	}
 
-	internal static void OpenChapter1Map()
+	static void OpenChapter1Map()
 	{
 		RouteTests.ToModeSelect();
 		GameRun.Tap("ChapterTile(Clone)");
