@@ -59,6 +59,7 @@ public class MissionMainController : UIScreen
 			if (tile != null)
 			{
 				tile.SetCondition(cell.PointMethod != null ? cell.PointMethod.CompletionCondition : string.Empty, cell.Claimable);
+				tile.SetCell(cell);
 			}
 		}
 	}

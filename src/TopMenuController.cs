@@ -47,6 +47,14 @@ public class TopMenuController : Singleton<TopMenuController>
 	}
 
 	/// <summary>
+	/// The mission root's button: the missions screen, on the first tab with something to claim.
+	/// </summary>
+	public void OnClickMissions()
+	{
+		new RedirectToMissions().Go();
+	}
+
+	/// <summary>
 	/// Back to the main menu: every screen above it is popped.
 	/// </summary>
 	public void OnClickHome()

@@ -74,7 +74,7 @@ public class BannerTests
 	{
 		GameRun.ToFrontEnd();
 		// The missions menu fetches the events: the mission that the finished tutorial opened is new.
-		new RedirectToMissions().Go();
+		GameRun.Tap("MissionRoot");
 		GameRun.RunUntil(() => Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.IsNewFtueMission("FTUE_WinFights"), 300);
 		Singleton<UIManager>.Instance.TopScreen().CloseScreen();
 		FrontEndTests.TapUntil("PlayButton", "RoadButton");

@@ -64,4 +64,21 @@ public class ItemTests
 		Assert.Single(find.Links, l => l.LinkType == FindDialogueLinkType.GrabBag);
 		Assert.DoesNotContain(find.Links, l => l.LinkType == FindDialogueLinkType.DailyReward);
 	}
+
+	[Fact]
+	public void AReachedMissionOpenedFromTheTopMenuIsClaimedOnTheServer()
+	{
+		GameRun.ToFrontEnd();
+		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Book1", "Chapter1", "Chapter1_Q1", true, 0, 0, 0,
+			new string[0], new int[0], 3, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
+		MissionTests.OpenMissions();
+		GameRun.Run(10);
+		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
+		Assert.Equal("!!MISSION_DAILYWINS_NAME 10/10", GameObject.Find("Progress").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		GameRun.Tap("ClaimButton");
+		GameRun.RunUntil(() => GameObject.Find("ClaimButton") == null, 100);
+		// The first milestone's 100 soft currency; the next one needs 50 points.
+		Assert.Equal(soft + 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
+		Assert.Equal("!!MISSION_DAILYWINS_NAME 10/50", GameObject.Find("Progress").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+	}
 }

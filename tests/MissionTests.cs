@@ -5,9 +5,9 @@ using Xunit;
 // Issue 15: missions, from the server's ranked event progress (3401).
 public class MissionTests
 {
-	static MissionTileController[] OpenMissions()
+	internal static MissionTileController[] OpenMissions()
 	{
-		new RedirectToMissions().Go();
+		GameRun.Tap("MissionRoot");
 		GameRun.RunUntil(() => GameObject.Find("Tiles") != null && GameObject.Find("Tiles").GetComponentsInChildren<MissionTileController>().Length > 0, 300);
 		return GameObject.Find("Tiles").GetComponentsInChildren<MissionTileController>();
 	}
