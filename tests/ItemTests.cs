@@ -1,0 +1,84 @@
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 29: item tiles, the find dialogue, missions, moves, gear, skins, inventory, healing, gacha detail.
+public class ItemTests
+{
+	// From the front end, by the play hub's road, chapter 1's map and its first quest.
+	static void OpenQuest1Info()
+	{
+		FrontEndTests.TapUntil("PlayButton", "RoadButton");
+		FrontEndTests.TapUntil("RoadButton", "ChapterTile(Clone)");
+		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 300);
+	}
+
+	[Fact]
+	public void AQuestsLootTileOpensItsLootInfoAndAnItemTileOpensTheItemsFindDialogue()
+	{
+		GameRun.ToFrontEnd();
+		OpenQuest1Info();
+		GameRun.Tap("Loot1/ItemTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is LootInfoController, 100);
+		GameRun.Tap("CloseButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 100);
+
+		GameRun.Tap("Guaranteed/ItemTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
+		GameRun.Tap("FindButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FindItemController, 100);
+		Assert.Equal("SoftCurrency", ((FindItemController)Singleton<UIManager>.Instance.TopScreen()).Targets[0].GetItemID());
+	}
+
+	[Fact]
+	public void TheEventsTabsFightCardTileOpensTheFightCardWhoseAutofillFillsTheLineup()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("PlayButton", "EventsTab");
+		FrontEndTests.TapUntil("EventsTab", "FightCardTile(Clone)");
+		GameRun.Tap("FightCardTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FightClubController, 100);
+		FightClubController card = (FightClubController)Singleton<UIManager>.Instance.TopScreen();
+		Assert.Equal("!!LEAGUE_FIGHTCARD1", card.TitleText.text);
+		GameRun.Tap("AutofillButton");
+		Assert.DoesNotContain(null, card.Lineup);
+		Assert.Equal(card.lastKnownTalent.ToString(), card.TalentText.text);
+	}
+
+	[Fact]
+	public void TheFindDialogueListsOnlyTheOpenGrabBagsWhosePoolsHoldTheItem()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.Tap("StoreButton");
+		GameRun.RunUntil(() => Singleton<GrabBagManager>.Instance.purchaseableGrabBags.Count == 3, 300);
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		OpenQuest1Info();
+		GameRun.Tap("Guaranteed/ItemTile(Clone)");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
+		FrontEndTests.TapUntil("FindButton", "FindLinkTile(Clone)");
+		// Of the three open bags only the basic bag's common pool gives soft currency.
+		FindItemController find = (FindItemController)Singleton<UIManager>.Instance.TopScreen();
+		Assert.Single(find.Links, l => l.LinkType == FindDialogueLinkType.GrabBag);
+		Assert.DoesNotContain(find.Links, l => l.LinkType == FindDialogueLinkType.DailyReward);
+	}
+
+	[Fact]
+	public void AReachedMissionOpenedFromTheTopMenuIsClaimedOnTheServer()
+	{
+		GameRun.ToFrontEnd();
+		Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Book1", "Chapter1", "Chapter1_Q1", true, 0, 0, 0,
+			new string[0], new int[0], 3, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Execute();
+		MissionTests.OpenMissions();
+		GameRun.Run(10);
+		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
+		Assert.Equal("!!MISSION_DAILYWINS_NAME 10/10", GameObject.Find("Progress").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		GameRun.Tap("ClaimButton");
+		GameRun.RunUntil(() => GameObject.Find("ClaimButton") == null, 100);
+		// The first milestone's 100 soft currency; the next one needs 50 points.
+		Assert.Equal(soft + 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
+		Assert.Equal("!!MISSION_DAILYWINS_NAME 10/50", GameObject.Find("Progress").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+	}
+}
