@@ -2,14 +2,14 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 18: ranked events.
+// Issue 18: ranked events; issue 33: the event list opened from the bottom menu.
 public class RBETests
 {
 	[Fact]
 	public void TheEventListShowsTheRunningEventsWithTheirTimeLeft()
 	{
 		GameRun.ToFrontEnd();
-		Singleton<UIManager>.Instance.QueuePush(RBEEventListController.prefabName, new UIScreen.ScreenInfo());
+		GameRun.Tap("EventsButton");
 		GameRun.RunUntil(() => GameObject.Find("Content") != null && GameObject.Find("Content").GetComponentsInChildren<RBEEventListTileScript>().Length > 0);
 		GameRun.Run(35);
 
