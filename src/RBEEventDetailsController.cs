@@ -6,7 +6,9 @@ using MisaFen;
 
 /// <summary>
 /// Details screen of one RBE event ("event" in the screen info): its name as the title, its
-/// description, banner, and the player's score and rank in it.
+/// description, banner, and the player's score and rank in it; its milestone panel (the milestone to
+/// claim, else the next one, and the claim button) and its leaderboard panel (the ranked players and
+/// the rank rewards).
 /// </summary>
 public class RBEEventDetailsController : PopupContentScreen
 {
@@ -16,8 +18,17 @@ public class RBEEventDetailsController : PopupContentScreen
 	public LORNETIATextMeshProUGUI descriptionText;
 	public LORNETIATextMeshProUGUI scoreText;	// Player's current score
 	public LORNETIATextMeshProUGUI rankText;	// Player's current rank
+	public GameObject milestonePanel;
+	public LORNETIATextMeshProUGUI milestoneText;	// The milestone to claim, else the next one to reach, with its rewards
+	public GameObject claimButton;				// Shown while a reached milestone waits to be claimed
+	public GameObject leaderboardPanel;
+	public Transform leaderboardGrid;			// A tile a ranked player
+	public GameObject leaderboardTilePrefab;
+	public Transform leaderboardRewardsGrid;	// A tile a rank range with its rewards
+	public GameObject leaderboardRewardsTilePrefab;
 
 	RBEEventData mEvent = null;
+	RBEPanelMode mPanelMode = RBEPanelMode.Milestone;
 
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
 	{
@@ -57,6 +68,84 @@ public class RBEEventDetailsController : PopupContentScreen
 		{
 			string texture = string.IsNullOrEmpty(mEvent.EventHubBannerTexture) ? mEvent.EventIcon : mEvent.EventHubBannerTexture;
 			LORNETIAResourceManager.Instance.LoadOnDemandLooseTextureToImage(texture, bannerImage);
+		}
+		RBESegmentEntry segment = mEvent.SegmentData == null ? null : mEvent.SegmentData.SegmentEntries.Find(m => playerRbe != null && m.SegmentID == playerRbe.Segment);
+		if (segment == null && mEvent.SegmentData != null && mEvent.SegmentData.SegmentEntries.Count > 0)
+		{
+			segment = mEvent.SegmentData.SegmentEntries[0];
+		}
+		RBEMilestoneEntry milestone = playerRbe == null ? null : playerRbe.GetNextClaimable();
+		if (milestone == null && segment != null && segment.MilestoneReward != null)
+		{
+			milestone = segment.MilestoneReward.GetNextMilestoneEntry(playerRbe == null ? 0 : playerRbe.Score);
+		}
+		if (milestoneText != null)
+		{
+			milestoneText.text = milestone == null ? string.Empty : milestone.MilestonePoint + ": " + string.Join(", ", milestone.RewardEntries.ConvertAll(r => r.GetItemName() + " x" + r.Amount).ToArray());
+		}
+		if (claimButton != null)
+		{
+			claimButton.SetActive(playerRbe != null && playerRbe.ClaimableMilestones.Count > 0);
+		}
+		if (milestonePanel != null)
+		{
+			milestonePanel.SetActive(mPanelMode == RBEPanelMode.Milestone);
+		}
+		if (leaderboardPanel != null)
+		{
+			leaderboardPanel.SetActive(mPanelMode == RBEPanelMode.Leaderboard);
+		}
+		if (mPanelMode == RBEPanelMode.Leaderboard && leaderboardRewardsGrid != null && segment != null && segment.LeaderboardReward != null)
+		{
+			leaderboardRewardsGrid.DestroyAllChildren();
+			foreach (RBELeaderboardEntry entry in segment.LeaderboardReward.LeaderboardEntries)
+			{
+				leaderboardRewardsGrid.InstantiateAsChild(leaderboardRewardsTilePrefab).GetComponent<RBELeaderboardRewardsTileScript>().Populate(mEvent, entry, segment);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Claims the reached milestones; the refreshed progress shows again once the server has answered.
+	/// </summary>
+	public void OnClickClaim()
+	{
+		RBEUser playerRbe = mEvent == null ? null : Singleton<RBEManager>.Instance.GetRBEUser(mEvent.ID);
+		if (playerRbe != null)
+		{
+			playerRbe.OnClickClaim((success, dict) => Populate());
+		}
+	}
+
+	public void OnClickMilestoneTab()
+	{
+		mPanelMode = RBEPanelMode.Milestone;
+		Populate();
+	}
+
+	/// <summary>
+	/// Fetches the event's leaderboard and shows its players, the player's own tile highlighted.
+	/// </summary>
+	public void OnClickLeaderboardTab()
+	{
+		mPanelMode = RBEPanelMode.Leaderboard;
+		Populate();
+		var op = Multiplayer.Multiplayer.GetRulesBasedEventLeaderboard(Singleton<SessionManager>.Instance.theSession, mEvent.ID, OnGetLeaderboard);
+		Singleton<ICMultiplayer>.Instance.BlockTillMessage(3404, null, op);
+		op.Execute();
+	}
+
+	void OnGetLeaderboard(bool success, System.Collections.Generic.Dictionary<string, object> dict)
+	{
+		if (!success)
+		{
+			return;
+		}
+		Singleton<RBEManager>.Instance.ParseRBELeaderboards(dict);
+		leaderboardGrid.DestroyAllChildren();
+		foreach (RBEEntry entry in Singleton<RBEManager>.Instance.lastRBELeaderboard.LeaderboardEntries)
+		{
+			leaderboardGrid.InstantiateAsChild(leaderboardTilePrefab).GetComponent<RBELeaderboardTileScript>().Populate(mEvent, entry, entry.UserId == Singleton<SessionManager>.Instance.PlayerID);
 		}
 	}
 }

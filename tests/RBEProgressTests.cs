@@ -1,8 +1,10 @@
+using System.Linq;
 using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 18: event points from won fights, milestones claimed once.
+// Issue 18: event points from won fights, milestones claimed once; issue 33: shown on the event
+// details screen opened from the event list, claimed by its button, and the event's leaderboard.
 public class RBEProgressTests
 {
 	// A won PVE fight, as BattleServerController.OnMatchOver reports it.
@@ -16,12 +18,15 @@ public class RBEProgressTests
 		GameRun.Run(5);
 	}
 
-	static RBEEventListTileScript[] OpenEventList()
+	// The bottom menu's events button, then the first event's tile: its details screen.
+	static RBEEventDetailsController OpenEventDetails()
 	{
-		Singleton<UIManager>.Instance.QueuePush(RBEEventListController.prefabName, new UIScreen.ScreenInfo());
-		GameRun.RunUntil(() => GameObject.Find("Content") != null && GameObject.Find("Content").GetComponentsInChildren<RBEEventListTileScript>().Length > 0);
-		GameRun.Run(35);
-		return GameObject.Find("Content").GetComponentsInChildren<RBEEventListTileScript>();
+		GameRun.Tap("EventsButton");
+		GameRun.RunUntil(() => GameObject.Find("EventTile(Clone)") != null);
+		GameRun.Tap("EventTile(Clone)");
+		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<RBEEventDetailsController>() != null && !ICMultiplayer.Instance.IsBlocked());
+		GameRun.Run(10);
+		return UIManager.Instance.TryGetScreen<RBEEventDetailsController>();
 	}
 
 	[Fact]
@@ -29,10 +34,11 @@ public class RBEProgressTests
 	{
 		GameRun.ToFrontEnd();
 		WinPveFight();
-		RBEEventListTileScript[] tiles = OpenEventList();
+		RBEEventDetailsController details = OpenEventDetails();
 		// PM_WinPVE: 10 points a win, in both events of the fights group; the player ranks first.
-		Assert.Equal("10", tiles[0].eventScoreText.text);
-		Assert.Equal(1, Singleton<RBEManager>.Instance.GetRBEUser("RBE_WinFights").Rank);
+		Assert.Equal("10", details.scoreText.text);
+		Assert.Equal(LORNETIALocalization.Get("!!RANK") + " 1", details.rankText.text);
+		Assert.Equal("10", GameObject.Find("EventTile(Clone)").GetComponent<RBEEventListTileScript>().eventScoreText.text);
 	}
 
 	[Fact]
@@ -40,19 +46,39 @@ public class RBEProgressTests
 	{
 		GameRun.ToFrontEnd();
 		WinPveFight();
-		OpenEventList();
+		RBEEventDetailsController details = OpenEventDetails();
 		RBEUser user = Singleton<RBEManager>.Instance.GetRBEUser("RBE_WinFights");
 		Assert.Single(user.ClaimableMilestones);
 		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
 
-		user.OnClickClaim(null);
+		GameRun.Tap("ClaimButton");
 		GameRun.Run(10);
 		Assert.Equal(soft + 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
 		Assert.Empty(Singleton<RBEManager>.Instance.GetRBEUser("RBE_WinFights").ClaimableMilestones);
+		// The claim button goes; the next milestone (50 points) shows.
+		Assert.False(details.claimButton.activeSelf);
+		Assert.StartsWith("50: ", details.milestoneText.text);
 
-		// Claimed already: nothing more.
+		// Claimed already: the server gives nothing more.
 		user.OnClickClaim(null);
 		GameRun.Run(10);
 		Assert.Equal(soft + 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
+	}
+
+	[Fact]
+	public void TheLeaderboardRanksThePlayersWithPointsAndListsTheRankRewards()
+	{
+		GameRun.ToFrontEnd();
+		WinPveFight();
+		OpenEventDetails();
+		GameRun.Tap("LeaderboardTab");
+		GameRun.RunUntil(() => !ICMultiplayer.Instance.IsBlocked());
+		GameRun.Run(5);
+
+		RBELeaderboardTileScript tile = Object.FindObjectsOfType<RBELeaderboardTileScript>().Single();
+		Assert.Equal("1", tile.rankText.text);
+		Assert.Equal("10", tile.scoreText.text);
+		Assert.True(tile.MySelfGroup.activeSelf);
+		Assert.Equal(new[] { "!!RANK 1", "!!RANK 2-10" }.Select(t => t.Replace("!!RANK", LORNETIALocalization.Get("!!RANK"))), Object.FindObjectsOfType<RBELeaderboardRewardsTileScript>().Select(r => r.rankTitleText.text));
 	}
 }

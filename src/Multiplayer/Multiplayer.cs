@@ -193,6 +193,14 @@ namespace Multiplayer
 			return Op((int)EMessageCode.RULES_BASED_EVENT_CLAIM_MILESTONE_REWARD, callback, "event_id", eventId);
 		}
 
+		/// <summary>
+		/// The event's leaderboard, most points first: {"eventID", "lb": [{"user_id", "name", "score"}]}.
+		/// </summary>
+		public static TFServerOp GetRulesBasedEventLeaderboard(Session session, string eventId, MessageCallback callback)
+		{
+			return Op(3404, callback, "event_id", eventId);
+		}
+
 		public static TFServerOp GetTournaments(Session session, MessageCallback callback)
 		{
 			return Op(2001, callback);

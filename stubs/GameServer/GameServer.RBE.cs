@@ -3,6 +3,7 @@
 // among the players who scored in the event. A won fight that an event's point methods name
 // (CompletionType1 "WinPVE" or "WinPVP") earns the method's Score every CompletionCount wins; each
 // milestone of the event's segment that the points reach is claimed once (3403) for its rewards.
+// The event's leaderboard (3404): the players who scored in it, best first.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,29 @@ namespace GameServer
 		{
 			handlers[3401] = RBEProgress;
 			handlers[3403] = ClaimRBEMilestones;
+			handlers[3404] = RBELeaderboard;
+		}
+
+		/// <summary>
+		/// Answers {"eventID", "lb": [{"user_id", "name", "score"}]}: the players with points in the
+		/// event ("event_id"), most points first (equal points keep the order the players were stored in).
+		/// </summary>
+		static void RBELeaderboard(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			string eventId = Text(args, "event_id", string.Empty);
+			List<object> others = new List<object>(Players.Values).FindAll(p => RBEScore(p, eventId) > 0);
+			others.Sort((a, b) => RBEScore(b, eventId).CompareTo(RBEScore(a, eventId)));
+			Dictionary<string, object> answer = new Dictionary<string, object>();
+			answer["eventID"] = eventId;
+			answer["lb"] = others.ConvertAll(p =>
+			{
+				Dictionary<string, object> entry = new Dictionary<string, object>();
+				entry["user_id"] = ((Dictionary<string, object>)p)["ID"];
+				entry["name"] = Text(PlayerData(p), "MultiplayerPlayerName", string.Empty);
+				entry["score"] = RBEScore(p, eventId);
+				return (object)entry;
+			});
+			messages.Add(Message(3404, OK, answer));
 		}
 
 		/// <summary>
