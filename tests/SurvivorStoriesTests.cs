@@ -3,17 +3,24 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 20 job 4: survivor stories.
+// Issue 20 job 4: survivor stories; issue 33: opened from the play hub's world tab.
 public class SurvivorStoriesTests
 {
+	static void OpenStories()
+	{
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("StoriesButton") != null, 300);
+		GameRun.Tap("StoriesButton");
+		GameRun.RunUntil(() => Object.FindObjectsOfType<SurvivorStoriesTileScript>().Length > 0);
+		GameRun.Run(30);
+	}
+
 	[Fact]
 	public void TheStoryTilesListTheChaptersWithThePlayersStars()
 	{
 		GameRun.ToFrontEnd();
 		Singleton<PlayerInfoScript>.Instance.SaveData.PVEProgressionData.AddQuestToCompList(0, "Story1_Q1", 2);
-		Singleton<UIManager>.Instance.QueuePush(SurvivorStoriesController.PREFAB_NAME, new UIScreen.ScreenInfo());
-		GameRun.RunUntil(() => Object.FindObjectsOfType<SurvivorStoriesTileScript>().Length > 0);
-		GameRun.Run(30);
+		OpenStories();
 
 		SurvivorStoriesTileScript tile = Object.FindObjectsOfType<SurvivorStoriesTileScript>().Single();
 		Assert.Equal("Story1", tile.cell.League.ID);
@@ -23,5 +30,22 @@ public class SurvivorStoriesTests
 		Assert.False(tile.newGroupObj.activeSelf);
 		Assert.False(tile.checkmarkObj.activeSelf);
 		Assert.Equal("1 / 1", GameObject.Find("Count").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+	}
+
+	[Fact]
+	public void AStorysTileOpensItsMapWhoseQuestStartsItsBattle()
+	{
+		GameRun.ToFrontEnd();
+		OpenStories();
+		GameRun.Tap("Tile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("Story1_Q1") != null, 300);
+		GameRun.Tap("Story1_Q1");
+		GameRun.Tap("GoButton");
+		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => GameObject.Find("GridCell_0_0") != null, 300);
+
+		Assert.True(LORNETIASingleton<SceneFlowManager>.Instance.InBattleScene());
+		Assert.Equal("Story1_Q1", PlayerInfoScript.Instance.StateData.CurrentActiveQuest.ID);
 	}
 }
