@@ -48,4 +48,18 @@ public class SurvivorStoriesTests
 		Assert.True(LORNETIASingleton<SceneFlowManager>.Instance.InBattleScene());
 		Assert.Equal("Story1_Q1", PlayerInfoScript.Instance.StateData.CurrentActiveQuest.ID);
 	}
+
+	// Issue 29 item 10: the tile's reward preview shows the story's weapon at level 1 and at its max level.
+	[Fact]
+	public void AStorysWeaponRewardIsPreviewedFromItsTile()
+	{
+		GameRun.ToFrontEnd();
+		OpenStories();
+		GameRun.Tap("RewardPreview");
+
+		WeaponRewardPreviewTooltip preview = Object.FindObjectsOfType<WeaponRewardPreviewTooltip>().Single();
+		Assert.Equal("Ladder", preview.WeaponPage1.val_WeaponName.text);
+		Assert.Equal(LORNETIALocalization.Get("!!MAX_LV"), preview.WeaponPage2.val_WeaponLevel.text);
+		Assert.NotEqual(preview.WeaponPage1.val_EffectList.text, preview.WeaponPage2.val_EffectList.text);
+	}
 }
