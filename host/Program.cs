@@ -1,5 +1,5 @@
 // The start: builds the first scene of data/prefabs.txt (StartUp), steps the engine stand-in's frames and takes typed input.
-// Commands, one a line: tap NAME | type NAME TEXT | drag FROM TO | run N | key KEY | show | list | quit
+// Commands, one a line: tap NAME [N] | type NAME TEXT | drag FROM TO [N [M]] | run N | key KEY | show | list | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,7 +76,7 @@ public static class Program
 			EngineLoop.Run(words.Length > 1 ? int.Parse(words[1]) : 1);
 			break;
 		case "tap":
-			EventSystem.Tap(Named(words[1]));
+			EventSystem.Tap(Named(words[1], words.Length > 2 ? int.Parse(words[2]) : 1));
 			EngineLoop.Run(FramesAfterInput);
 			break;
 		case "type":
@@ -87,7 +87,7 @@ public static class Program
 			EngineLoop.Run(FramesAfterInput);
 			break;
 		case "drag":
-			Drag(Named(words[1]), Named(words[2]));
+			Drag(Named(words[1], words.Length > 3 ? int.Parse(words[3]) : 1), Named(words[2], words.Length > 4 ? int.Parse(words[4]) : 1));
 			break;
 		case "key":
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
@@ -107,20 +107,35 @@ public static class Program
 			}
 			break;
 		default:
-			Console.WriteLine("? tap NAME | type NAME TEXT | drag FROM TO | run N | key KEY | show | list | quit");
+			Console.WriteLine("? tap NAME [N] | type NAME TEXT | drag FROM TO [N [M]] | run N | key KEY | show | list | quit");
 			break;
 		}
 		return true;
 	}
 
-	static GameObject Named(string name)
+	// The index-th (from 1) active object of that name (or path, "Parent/Name"), in the order that
+	// "list" prints them: of several clones, the first is 1.
+	public static GameObject Named(string name, int index = 1)
 	{
-		GameObject go = GameObject.Find(name);
+		string[] parts = name.Trim('/').Split('/');
+		GameObject go = EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy && Matches(g.transform, parts, name.StartsWith("/"))).Skip(index - 1).FirstOrDefault();
 		if (go == null)
 		{
-			throw new ArgumentException("no active object named " + name);
+			throw new ArgumentException("no active object named " + name + (index > 1 ? " number " + index : ""));
 		}
 		return go;
+	}
+
+	static bool Matches(Transform t, string[] parts, bool fromRoot)
+	{
+		for (int i = parts.Length - 1; i > 0; i--, t = t.parent)
+		{
+			if (t.name != parts[i] || t.parent == null)
+			{
+				return false;
+			}
+		}
+		return t.name == parts[0] && (!fromRoot || t.parent == null);
 	}
 
 	// The mouse goes down on one object, moves to the other over a few frames and comes up there.

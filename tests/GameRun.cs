@@ -42,15 +42,11 @@ public static class GameRun
 		EngineLoop.Run(frames);
 	}
 
-	// Taps the active object of that name and lets five frames pass, as the host's "tap" does.
-	public static void Tap(string name)
+	// Taps the index-th (from 1) active object of that name and lets five frames pass, as the
+	// host's "tap NAME N" does.
+	public static void Tap(string name, int index = 1)
 	{
-		GameObject target = GameObject.Find(name);
-		if (target == null)
-		{
-			throw new InvalidOperationException("no active object named " + name);
-		}
-		EventSystem.Tap(target);
+		EventSystem.Tap(Program.Named(name, index));
 		Run(5);
 	}
 
