@@ -25,9 +25,12 @@ public class StartUpJobTests
 		return go == null ? null : go.GetComponent<TMPro.LORNETIATextMeshProUGUI>().text;
 	}
 
-	static void Push(string prefabShortName)
+	// Opens a setting from the bottom menu's More menu, as a player does.
+	static void OpenFromMore(string entry)
 	{
-		Singleton<UIManager>.Instance.QueuePush(prefabShortName, new UIScreen.ScreenInfo());
+		GameRun.Tap("MoreButton");
+		GameRun.RunUntil(() => GameObject.Find(entry) != null);
+		GameRun.Tap(entry);
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.QueueCount == 0 && !Singleton<UIManager>.Instance.isScreenBusy);
 	}
 
@@ -119,7 +122,7 @@ public class StartUpJobTests
 	public void PowerOptionsTurnLowPowerOnAndOffAndKeepIt()
 	{
 		GameRun.ToFrontEnd();
-		Push("frontEnd_power_options");
+		OpenFromMore("PowerOptionsButton");
 		Assert.False(GameObject.Find("LowPowerToggle").GetComponent<Toggle>().isOn);
 		GameRun.Tap("LowPowerToggle");
 		GameRun.Tap("PowerOKButton");
@@ -129,7 +132,7 @@ public class StartUpJobTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		Assert.True(KFFLODManager.IsLowEndDevice());
 
-		Push("frontEnd_power_options");
+		OpenFromMore("PowerOptionsButton");
 		Assert.True(GameObject.Find("LowPowerToggle").GetComponent<Toggle>().isOn);
 		GameRun.Tap("LowPowerToggle");
 		GameRun.Tap("PowerOKButton");
@@ -137,15 +140,10 @@ public class StartUpJobTests
 		Assert.Equal(0, PlayerPrefs.GetInt("forceLowEndDevice"));
 		Assert.False(KFFLODManager.forceLowEndDevice);
 	}
-	static void Choose(string languageName)
+	// The language toggles are copies of one template: the index-th of them, then OK.
+	static void Choose(int index)
 	{
-		foreach (Toggle toggle in Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>().TglGroup.GetComponentsInChildren<Toggle>())
-		{
-			if (toggle.GetComponentInChildren<TMPro.LORNETIATextMeshProUGUI>().text == languageName)
-			{
-				UnityEngine.EventSystems.EventSystem.Tap(toggle.gameObject);
-			}
-		}
+		GameRun.Tap("LanguageName", index);
 		GameRun.Tap("LanguageOKButton");
 	}
 
@@ -153,8 +151,8 @@ public class StartUpJobTests
 	public void SwitchingLanguageReloadsTheTextsInTheChosenLanguage()
 	{
 		GameRun.ToFrontEnd();
-		Push("frontEnd_switch_language");
-		Choose("Français");
+		OpenFromMore("LanguageButton");
+		Choose(2);
 		Assert.Equal("Language", Shown("SimplePopup_Title"));
 		try
 		{
@@ -163,8 +161,8 @@ public class StartUpJobTests
 			GameRun.RunUntil(() => GameRun.InFrontEnd);
 			Assert.Equal("FR", PlayerPrefs.GetString("M2H_lastLanguage"));
 
-			Push("frontEnd_switch_language");
-			Choose("English");
+			OpenFromMore("LanguageButton");
+			Choose(1);
 			Assert.Equal("Langue", Shown("SimplePopup_Title"));
 		}
 		finally
@@ -177,7 +175,7 @@ public class StartUpJobTests
 	public void BackKeyClosesTheTopScreen()
 	{
 		GameRun.ToFrontEnd();
-		Push("frontEnd_power_options");
+		OpenFromMore("PowerOptionsButton");
 		Assert.NotNull(GameObject.Find("PowerOKButton"));
 		Input.SetKey(KeyCode.Escape, true);
 		GameRun.Run(1);
