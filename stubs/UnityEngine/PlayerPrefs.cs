@@ -68,7 +68,8 @@ namespace UnityEngine
 
 		public static void SetString(string key, string value)
 		{
-			Set(key, value);
+			// The engine keeps a null string as an empty one.
+			Set(key, value ?? string.Empty);
 		}
 
 		public static void SetInt(string key, int value)
