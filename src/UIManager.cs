@@ -246,8 +246,9 @@ public class UIManager : Singleton<UIManager>
 		{
 			Singleton<BackButtonManager>.Instance.AddBackCall(OnBackButton);
 		}
-		else if (Singleton<BackButtonManager>.HasInstance)
+		else
 		{
+			// Made here when missing, so the back key at the bottom screen asks to quit.
 			Singleton<BackButtonManager>.Instance.RemoveBackCall(OnBackButton);
 		}
 	}

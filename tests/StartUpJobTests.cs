@@ -171,17 +171,35 @@ public class StartUpJobTests
 		}
 	}
 
-	[Fact]
-	public void BackKeyClosesTheTopScreen()
+	// The back key, pressed and let go as the host's "key Escape" does.
+	static void Back()
 	{
-		GameRun.ToFrontEnd();
-		OpenFromMore("PowerOptionsButton");
-		Assert.NotNull(GameObject.Find("PowerOKButton"));
 		Input.SetKey(KeyCode.Escape, true);
 		GameRun.Run(1);
 		Input.SetKey(KeyCode.Escape, false);
 		Input.EndFrame();
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<PowerOptionsScreen>() == null);
-		Assert.True(GameRun.InFrontEnd);
+		GameRun.Run(5);
+	}
+
+	[Fact]
+	public void BackKeyClosesAPromptBeforeTheScreenUnderItAndAsksToQuitAtTheFrontEnd()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.RunUntil(() => Singleton<BackButtonManager>.HasInstance && Singleton<BackButtonManager>.Instance.canProcess);
+		Back();
+		Assert.Equal("!!QUIT_GAME_TITLE", Shown("SimplePopup_Title"));
+		Back();
+		Assert.Null(GameObject.Find("SimplePopup_Title"));
+		Assert.False(Application.quitRequested);
+
+		OpenFromMore("LanguageButton");
+		Choose(2);
+		Assert.NotNull(GameObject.Find("SimplePopup_Title"));
+		Back();
+		Assert.Null(GameObject.Find("SimplePopup_Title"));
+		Assert.NotNull(Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>());
+		Back();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>() == null);
+		Assert.NotNull(Singleton<UIManager>.Instance.TryGetScreen<MoreMenuController>());
 	}
 }

@@ -398,6 +398,7 @@ namespace MisaFen
 			CancelButton.gameObject.SetActive(show && current.CancelText != null);
 			CloseButton.gameObject.SetActive(show && current.ShowClose);
 			Input.gameObject.SetActive(show && current.Input != null);
+			TakeBackKey(show);
 			if (!show)
 			{
 				return;
@@ -421,6 +422,32 @@ namespace MisaFen
 					button.onClick.AddListener(() => Close(current, context.OnClickCallback));
 					mContextButtons.Add(button.gameObject);
 				}
+			}
+		}
+
+		// While a popup is on show the back key is its own, taken last so that it comes before the
+		// screen under it: it answers as the cancel button, else the close button, else waits.
+		void TakeBackKey(bool show)
+		{
+			if (Singleton<BackButtonManager>.HasInstance)
+			{
+				Singleton<BackButtonManager>.Instance.RemoveBackCall(OnBackButton);
+			}
+			if (show)
+			{
+				Singleton<BackButtonManager>.Instance.AddBackCall(OnBackButton);
+			}
+		}
+
+		void OnBackButton()
+		{
+			if (CancelButton.gameObject.activeSelf)
+			{
+				OnClickCancel();
+			}
+			else if (CloseButton.gameObject.activeSelf)
+			{
+				OnClickClose();
 			}
 		}
 
