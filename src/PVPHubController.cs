@@ -37,6 +37,11 @@ public class PVPHubController : Singleton<PVPHubController>
 
 	public void OnClickRivalries(MenuType deeplinkJump = MenuType.None)
 	{
+		// A player banned from tournaments gets the ban's message instead of the hub.
+		if (!UserSuspensionManager.Instance.BlockTournamentAccessIfRequested())
+		{
+			return;
+		}
 		if (BottomMenuController.Instance.IsMenuUnlocked(MenuType.PVPHub))
 		{
 			// Stored so the hub screen pushed at the end of the async chain receives it.

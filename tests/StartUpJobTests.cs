@@ -97,10 +97,16 @@ public class StartUpJobTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		UserSuspensionManager bans = UserSuspensionManager.Instance;
 		Assert.True(bans.PlayerBannedFromChat && bans.PlayerBannedFromTournaments);
-		Assert.False(bans.BlockTournamentAccessIfRequested());
+		// The tournament's entry shows the ban instead of the PVP hub.
+		GameRun.Tap("PlayButton");
+		GameRun.Run(30);
+		GameRun.Tap("RivalriesButton");
+		GameRun.Run(60);
+		Assert.Equal("Chat and tournaments suspended", Shown("SimplePopup_Title"));
+		Assert.Contains("spam", Shown("SimplePopup_Body"));
+		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<PVPHubScreenController>());
+		GameRun.Tap("SimplePopup_OK");
 		Assert.True(bans.BlockChatAccessIfRequested());
-		Assert.Equal(bans.BanTitle, Shown("SimplePopup_Title"));
-		Assert.Contains("spam", bans.BanBody);
 		Assert.Equal(bans.BanBody, Shown("SimplePopup_Body"));
 	}
 
