@@ -25,9 +25,12 @@ public class StartUpJobTests
 		return go == null ? null : go.GetComponent<TMPro.LORNETIATextMeshProUGUI>().text;
 	}
 
-	static void Push(string prefabShortName)
+	// Opens a setting from the bottom menu's More menu, as a player does.
+	static void OpenFromMore(string entry)
 	{
-		Singleton<UIManager>.Instance.QueuePush(prefabShortName, new UIScreen.ScreenInfo());
+		GameRun.Tap("MoreButton");
+		GameRun.RunUntil(() => GameObject.Find(entry) != null);
+		GameRun.Tap(entry);
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.QueueCount == 0 && !Singleton<UIManager>.Instance.isScreenBusy);
 	}
 
@@ -94,10 +97,16 @@ public class StartUpJobTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		UserSuspensionManager bans = UserSuspensionManager.Instance;
 		Assert.True(bans.PlayerBannedFromChat && bans.PlayerBannedFromTournaments);
-		Assert.False(bans.BlockTournamentAccessIfRequested());
+		// The tournament's entry shows the ban instead of the PVP hub.
+		GameRun.Tap("PlayButton");
+		GameRun.Run(30);
+		GameRun.Tap("RivalriesButton");
+		GameRun.Run(60);
+		Assert.Equal("Chat and tournaments suspended", Shown("SimplePopup_Title"));
+		Assert.Contains("spam", Shown("SimplePopup_Body"));
+		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<PVPHubScreenController>());
+		GameRun.Tap("SimplePopup_OK");
 		Assert.True(bans.BlockChatAccessIfRequested());
-		Assert.Equal(bans.BanTitle, Shown("SimplePopup_Title"));
-		Assert.Contains("spam", bans.BanBody);
 		Assert.Equal(bans.BanBody, Shown("SimplePopup_Body"));
 	}
 
@@ -119,7 +128,7 @@ public class StartUpJobTests
 	public void PowerOptionsTurnLowPowerOnAndOffAndKeepIt()
 	{
 		GameRun.ToFrontEnd();
-		Push("frontEnd_power_options");
+		OpenFromMore("PowerOptionsButton");
 		Assert.False(GameObject.Find("LowPowerToggle").GetComponent<Toggle>().isOn);
 		GameRun.Tap("LowPowerToggle");
 		GameRun.Tap("PowerOKButton");
@@ -129,7 +138,7 @@ public class StartUpJobTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		Assert.True(KFFLODManager.IsLowEndDevice());
 
-		Push("frontEnd_power_options");
+		OpenFromMore("PowerOptionsButton");
 		Assert.True(GameObject.Find("LowPowerToggle").GetComponent<Toggle>().isOn);
 		GameRun.Tap("LowPowerToggle");
 		GameRun.Tap("PowerOKButton");
@@ -137,15 +146,10 @@ public class StartUpJobTests
 		Assert.Equal(0, PlayerPrefs.GetInt("forceLowEndDevice"));
 		Assert.False(KFFLODManager.forceLowEndDevice);
 	}
-	static void Choose(string languageName)
+	// The language toggles are copies of one template: the index-th of them, then OK.
+	static void Choose(int index)
 	{
-		foreach (Toggle toggle in Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>().TglGroup.GetComponentsInChildren<Toggle>())
-		{
-			if (toggle.GetComponentInChildren<TMPro.LORNETIATextMeshProUGUI>().text == languageName)
-			{
-				UnityEngine.EventSystems.EventSystem.Tap(toggle.gameObject);
-			}
-		}
+		GameRun.Tap("LanguageName", index);
 		GameRun.Tap("LanguageOKButton");
 	}
 
@@ -153,8 +157,8 @@ public class StartUpJobTests
 	public void SwitchingLanguageReloadsTheTextsInTheChosenLanguage()
 	{
 		GameRun.ToFrontEnd();
-		Push("frontEnd_switch_language");
-		Choose("Français");
+		OpenFromMore("LanguageButton");
+		Choose(2);
 		Assert.Equal("Language", Shown("SimplePopup_Title"));
 		try
 		{
@@ -163,8 +167,8 @@ public class StartUpJobTests
 			GameRun.RunUntil(() => GameRun.InFrontEnd);
 			Assert.Equal("FR", PlayerPrefs.GetString("M2H_lastLanguage"));
 
-			Push("frontEnd_switch_language");
-			Choose("English");
+			OpenFromMore("LanguageButton");
+			Choose(1);
 			Assert.Equal("Langue", Shown("SimplePopup_Title"));
 		}
 		finally
@@ -173,17 +177,35 @@ public class StartUpJobTests
 		}
 	}
 
-	[Fact]
-	public void BackKeyClosesTheTopScreen()
+	// The back key, pressed and let go as the host's "key Escape" does.
+	static void Back()
 	{
-		GameRun.ToFrontEnd();
-		Push("frontEnd_power_options");
-		Assert.NotNull(GameObject.Find("PowerOKButton"));
 		Input.SetKey(KeyCode.Escape, true);
 		GameRun.Run(1);
 		Input.SetKey(KeyCode.Escape, false);
 		Input.EndFrame();
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<PowerOptionsScreen>() == null);
-		Assert.True(GameRun.InFrontEnd);
+		GameRun.Run(5);
+	}
+
+	[Fact]
+	public void BackKeyClosesAPromptBeforeTheScreenUnderItAndAsksToQuitAtTheFrontEnd()
+	{
+		GameRun.ToFrontEnd();
+		GameRun.RunUntil(() => Singleton<BackButtonManager>.HasInstance && Singleton<BackButtonManager>.Instance.canProcess);
+		Back();
+		Assert.Equal("!!QUIT_GAME_TITLE", Shown("SimplePopup_Title"));
+		Back();
+		Assert.Null(GameObject.Find("SimplePopup_Title"));
+		Assert.False(Application.quitRequested);
+
+		OpenFromMore("LanguageButton");
+		Choose(2);
+		Assert.NotNull(GameObject.Find("SimplePopup_Title"));
+		Back();
+		Assert.Null(GameObject.Find("SimplePopup_Title"));
+		Assert.NotNull(Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>());
+		Back();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>() == null);
+		Assert.NotNull(Singleton<UIManager>.Instance.TryGetScreen<MoreMenuController>());
 	}
 }
