@@ -179,10 +179,11 @@ public class PVPOpponentMatchTileScript : MonoBehaviour
     public void OnClickInfo()
     {
         // Opens the shared info view on the offensive screen with a fixed first argument of 0, if
-        // that screen is found.
+        // that screen is found. The card's opponent becomes the selected one.
         var controller = Singleton<UIManager>.Instance.GetScreen<PVPOffensiveSSController>();
         if (controller != null)
         {
+            controller.SelectOpponent(controller.Opponents.IndexOf(mData));
             controller.ShowSSInfo(0, true);
         }
     }

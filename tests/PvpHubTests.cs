@@ -20,7 +20,7 @@ public class PvpHubTests
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPHubScreenController, 300);
 	}
 
-	static void FindOpponents()
+	internal static void FindOpponents()
 	{
 		GameRun.Tap("FindOpponentsButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
