@@ -121,6 +121,44 @@ public class PVPOffensiveSSController : UIScreen
 			return;
 		}
 		Singleton<PVPHubController>.Instance.SelectedOpponent = selectedOpponent;
-		PreMatchController.OpenPvpPrematch(PreMatchController.PVPMode.Normal);
+		// The entry rules are checked on the player's PVP data as the server keeps it now.
+		Multiplayer.Multiplayer.ExecuteBlockingGetPVPData(Singleton<SessionManager>.Instance.theSession, (bool success, Dictionary<string, object> dict) =>
+		{
+			if (success && CanEnter(Singleton<PVPHubController>.Instance.ActiveTournament, ICMultiplayer.lastTournamentPlayerData))
+			{
+				PreMatchController.OpenPvpPrematch(PreMatchController.PVPMode.Normal);
+			}
+		});
+	}
+
+	/// <summary>
+	/// A fight is taken from the tournament's free plays while some are left; after them, a
+	/// cooldown tournament waits until the last fight's cooldown is over and a paid one asks its
+	/// entry cost (the server takes it at the fight's end). A refused fight says why.
+	/// </summary>
+	static bool CanEnter(PVPTournamentEntry tournament, WPTournamentPlayerData data)
+	{
+		if (tournament == null || data == null || data.usedFreePlays < tournament.FreePlayCount)
+		{
+			return true;
+		}
+		string freePlays = data.usedFreePlays + "/" + tournament.FreePlayCount;
+		int wait = data.pvpCooldownTime - (int)TFUtils.ServerTimeUtc.UnixTimestamp();
+		if (tournament.EntryType == PVPTournamentEntry.PVPEntryType.Cooldown && wait > 0)
+		{
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!PVP_COOLDOWN_TITLE"),
+				LORNETIALocalization.Get("!!PVP_COOLDOWN_DESC", "Free plays used: <free>. Your next fight is in <time>.").Replace("<free>", freePlays).Replace("<time>", PlayerInfoScript.BuildSeasonDaysString(wait)), true);
+			return false;
+		}
+		ItemDataStrings cost = tournament.EntryCurrencyCost;
+		if (tournament.EntryType == PVPTournamentEntry.PVPEntryType.Paid && cost != null
+			&& Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount(cost.CurrencyID) < cost.CurrencyAmount)
+		{
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!PVP_ENTRY_TITLE"),
+				LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY", "You do not have enough <currency> to <purpose>").Replace("<currency>", cost.CurrencyID)
+					.Replace("<purpose>", LORNETIALocalization.Get("!!PVP_ENTRY_PURPOSE", "pay the entry of " + cost.CurrencyAmount)), true);
+			return false;
+		}
+		return true;
 	}
 }

@@ -34,4 +34,28 @@ public class PvpEntryTests
 		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
 		Assert.Equal(System.Array.ConvertAll(second.wrestlerData, w => w.ID), System.Array.ConvertAll(WPGame.Instance.OpponentPlayers, p => p.Wrestler.Form.ID));
 	}
+
+	[Fact]
+	public void AFightAfterTheFreePlaysWaitsForTheCooldown()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		PvpHubTests.FindOpponents();
+		// The tournament's one free play: the fight starts, and is lost.
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		BattleServerController.OnMatchOver(false);
+		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchDefeatController>() != null && GameObject.Find("ExitButton") != null);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		// The next fight is refused while the cooldown runs, and says why.
+		PvpHubTests.FindOpponents();
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.Run(30);
+		Assert.Equal(1, ICMultiplayer.lastTournamentPlayerData.usedFreePlays);
+		Assert.False(Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
+		Assert.Matches("^Free plays used: 1/1. Your next fight is in (10m 0s|9m [0-9]+s).$", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+	}
 }

@@ -47,6 +47,8 @@ namespace MisaFen
 			data.battles = TFUtils.LoadInt(dict, "battles", 0);
 			data.attackWins = TFUtils.LoadInt(dict, "attack_wins", 0);
 			data.rankpoint = TFUtils.LoadInt(dict, "rank_point", 0);
+			data.usedFreePlays = TFUtils.LoadInt(dict, "used_free_plays", 0);
+			data.pvpCooldownTime = TFUtils.LoadInt(dict, "pvp_cooldown_time", 0);
 			lastTournamentPlayerData = data;
 		}
 

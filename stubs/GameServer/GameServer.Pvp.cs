@@ -90,6 +90,20 @@ namespace GameServer
 			record["battles"] = Convert.ToInt32(record["battles"]) + 1;
 			record["attack_wins"] = Convert.ToInt32(record["attack_wins"]) + (win ? 1 : 0);
 			record["rank_point"] = Convert.ToInt32(record["rank_point"]) + delta;
+			// The fight's entry: one of the tournament's free plays while some are left, else a paid
+			// tournament's entry cost; each fight starts a cooldown tournament's cooldown.
+			Dictionary<string, object> tournament = Row("db_PVPSchedule.json", "TournamentID", Convert.ToString(record["tournament_id"])) ?? new Dictionary<string, object>();
+			int used = Number(record, "used_free_plays", 0);
+			if (used < Number(tournament, "FreePlayCount", 1))
+			{
+				record["used_free_plays"] = used + 1;
+			}
+			else if (Text(tournament, "EntryType", "Cooldown") == "Paid")
+			{
+				string[] cost = Text(tournament, "EntryCurrencyCost", "HardCurrency:100").Split(':');
+				Pay((Dictionary<string, object>)player["inventory"], cost[0], int.Parse(cost[1]));
+			}
+			record["pvp_cooldown_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Number(tournament, "CooldownTime", 600);
 			Dictionary<string, object> entry = new Dictionary<string, object>();
 			entry["opponent_name"] = args.ContainsKey("opponent_name") ? args["opponent_name"] : string.Empty;
 			entry["wrestlers"] = args["wrestler_ids"];
