@@ -32,7 +32,7 @@ public class PZGameBlock : MonoBehaviour
 	public object gemModifierParam1;
 	public object gemModifierParam2;
 	public AbilityState gemModifierAbilityState;
-	public int Counter;
+	public int Counter = 1;
 	public GemType respawnGemType = GemType.None;
 
 	public PZGameGridCell gridCell;
@@ -162,7 +162,7 @@ public class PZGameBlock : MonoBehaviour
 		{
 			interpolatedParamsValue = 0f;
 		}
-		Counter = modifier == GemModifier.Countdown ? Mathf.Max(1, (int)interpolatedParamsValue) : 0;
+		Counter = modifier == GemModifier.Countdown ? Mathf.Max(1, (int)interpolatedParamsValue) : 1;
 	}
 
 	static bool TryGetNumber(object o, out float value)

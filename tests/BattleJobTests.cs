@@ -1,0 +1,36 @@
+using System.Linq;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 26: the battle as a player meets it, played from the start through the game's own code.
+public class BattleJobTests
+{
+	// The board's first swap that makes a line of the colour, else its first swap.
+	static void PlayALineOf(GemType colour)
+	{
+		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList().SelectMany(m => m).FirstOrDefault(m => m.ContainsGemType(colour)) ?? PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+		BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+		GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play, 3000);
+	}
+
+	// Job 1: lines of the superstar's colour fill its meter; a tap on its portrait then fires its ability.
+	[Fact]
+	public void LinesOfTheSuperstarsColourFillItsMeterAndATapFiresIt()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		BattleTests.ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = user.HP = opponent.MaxHP = opponent.HP = 100000;
+		AbilityState move = user.AbilitySet[0];
+		for (int turn = 0; turn < 20 && move.CostFilled < move.GetMaxFillAmount(); turn++)
+		{
+			PlayALineOf(GemType.Blue);
+		}
+		Assert.True(move.CanBeUsed());
+		int hp = opponent.HP;
+		GameRun.Tap("PlayerPortrait(Clone)");
+		GameRun.RunUntil(() => opponent.HP < hp, 600);
+		Assert.Equal(0, (int)move.CostFilled);
+	}
+}
