@@ -265,7 +265,7 @@ public class PZGameBlock : MonoBehaviour
 
 	/* Function Overview:
 	 *		Adds the damage of one gem of the match for the player: the player's stat for the gem's
-	 *	colour times the gem's multiplier, raised by the player's gem damage boosts.
+	 *	colour times the gem's multiplier, raised by the player's gem damage boosts and buffs.
 	 */
 	public static void CalculateDamage(PlayerState player, GemMatch match, int matchIndex, PZGameBlock block, CalculatedNumberComposite result)
 	{
@@ -299,6 +299,8 @@ public class PZGameBlock : MonoBehaviour
 		}
 		int boost = player.CalculateDamageBoostPercent(t, DamageBoostInfo.DamageType.Gem) + extraBoostPercent;
 		gem.Multiply(CalculatedNumberType.GemDamageBoostPercent.ToString(), 1f + boost / 100f);
+		// the trainer, weapon and boost gem damage buffs and the class advantage on the target
+		MisaFen.Singleton<BoostController>.Instance.ApplyGemDamage(player, (int)gem.GetFinalValue(), false, t, modifier, gem);
 		if (result != null)
 		{
 			result.Apply(gem);

@@ -33,4 +33,19 @@ public class BattleJobTests
 		GameRun.RunUntil(() => opponent.HP < hp, 600);
 		Assert.Equal(0, (int)move.CostFilled);
 	}
+
+	// Job 2: a line's damage goes through the buffs, the class advantage among them: the blue flyer's gems hit the red grappler for a quarter less (db_CharacterAdvantage).
+	[Fact]
+	public void ALinesDamageShowsTheClassAdvantage()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		BattleTests.ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = user.HP = opponent.MaxHP = opponent.HP = 1000;
+		GemMatch line = PZGameBoard.Instance.GetPossibleMatchList().SelectMany(m => m).First(m => m.ContainsGemType(GemType.Blue));
+		Assert.Equal(3, line.matches.Count);
+		BattleTests.Drag(line.SwappedGridCells[0].gameObject, line.SwappedGridCells[1].gameObject);
+		GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2AI, 3000);
+		Assert.Equal(3 * Mathf.CeilToInt(user.GetStatForGemType(GemType.Blue) * 0.75f), 1000 - opponent.HP);
+	}
 }
