@@ -48,4 +48,25 @@ public class BattleJobTests
 		GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2AI, 3000);
 		Assert.Equal(3 * Mathf.CeilToInt(user.GetStatForGemType(GemType.Blue) * 0.75f), 1000 - opponent.HP);
 	}
+
+	// Job 3: the second quest's opponent carries a bleed (its loadout); once its lines charge it, its AI fires it and the player's portrait shows the bleed.
+	[Fact]
+	public void TheQuestOpponentsBleedLandsOnThePlayersPortrait()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q2");
+		GameRun.RunUntil(() => GameObject.Find("ContinueButton") != null);
+		GameRun.Tap("ContinueButton"); // the battle tutorial's turn tip
+		BattleTests.ToPlayerTurn();
+		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
+		user.MaxHP = user.HP = opponent.MaxHP = opponent.HP = 100000;
+		for (int turn = 0; turn < 30 && user.GetStatusEffects().Count == 0; turn++)
+		{
+			GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+			BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+			GameRun.RunUntil(() => user.GetStatusEffects().Count > 0 || (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play), 3000);
+		}
+		Assert.Equal(-10, Assert.IsType<HealthEffectInfo>(Assert.Single(user.GetStatusEffects())).hp);
+		HUDCharacterUIController portrait = BattleHUDControllerATL.Instance.GetHeroPortrait(user);
+		GameRun.RunUntil(() => portrait.statusEffectGrid.childCount == 1, 300);
+	}
 }
