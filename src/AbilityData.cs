@@ -61,7 +61,7 @@ public class AbilityData : LoadableData
 
 	public Color GetGemColor()
 	{
-		return BattleHudVFXController.Instance.GetGemColor(CType);
+		return Singleton<SharedSpritesHolder>.Instance.GetGemColor(CType);
 	}
 
 	/// <summary>

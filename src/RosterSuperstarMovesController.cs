@@ -63,6 +63,7 @@ public class RosterSuperstarMovesController : UITabScreen
 			}
 			RosterMovesTileScript tile = TileRoot.InstantiateAsChild(TilePrefab);
 			tile.gameObject.SetActive(true);
+			tile.name = ability.Form.ID;
 			AbilityUpgradeCostData cost = GetUpgradeCost(ability);
 			tile.Populate(ability, cost != null && cost.hasEnoughCurrencyForUpgrade(mWrestler), this);
 			moveTileList.Add(tile);
@@ -118,7 +119,8 @@ public class RosterSuperstarMovesController : UITabScreen
 	}
 
 	/// <summary>
-	/// Pays the selected move's next level and raises it; without the cost a message refuses.
+	/// Asks the server to pay the selected move's next level and raise it; without the cost a
+	/// message refuses.
 	/// </summary>
 	public void OnClickUpgrade()
 	{
@@ -133,26 +135,17 @@ public class RosterSuperstarMovesController : UITabScreen
 			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!UPGRADE_MOVE"), LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY"), true);
 			return;
 		}
-		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
-		foreach (ItemDataStrings item in cost.Costs)
+		// The server pays the cost and sends the new counts and the wrestler with its new level.
+		TFServerOp op = Multiplayer.Multiplayer.UpgradeMove(Singleton<SessionManager>.Instance.theSession, mWrestler.Form.ID, ability.Form.ID, delegate(bool success, Dictionary<string, object> dict)
 		{
-			resources.ConsumeCurrencyFromInventoryLocal(item.CurrencyID, item.CurrencyAmount, WPAnalyticsTransaction.IGNORE);
-		}
-		if (cost.ShardCost > 0)
-		{
-			resources.ConsumeCurrencyFromInventoryLocal(mWrestler.Form.ShardID, cost.ShardCost, WPAnalyticsTransaction.IGNORE);
-		}
-		// The wrestler takes the new level as it takes the server's move levels; its HP is passed
-		// on, since a missing HP would heal it.
-		Dictionary<string, object> moves = new Dictionary<string, object>();
-		moves[ability.Form.ID] = ability.AbilityLevel + 1;
-		Dictionary<string, object> update = new Dictionary<string, object>();
-		update["Moves"] = moves;
-		update["HP"] = mWrestler.CalculateCurrentHP();
-		resources.ProcessUpdateWrestler(update, mWrestler);
-		Singleton<PlayerInfoScript>.Instance.SaveWP();
-		Refresh();
-		StartCoroutine(UpgradePresentation());
+			if (success)
+			{
+				Refresh();
+				StartCoroutine(UpgradePresentation());
+			}
+		});
+		Singleton<ICMultiplayer>.Instance.BlockTillMessage(7009, null, op);
+		op.Execute();
 	}
 
 	IEnumerator UpgradePresentation()

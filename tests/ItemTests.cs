@@ -81,4 +81,22 @@ public class ItemTests
 		Assert.Equal(soft + 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
 		Assert.Equal("!!MISSION_DAILYWINS_NAME 10/50", GameObject.Find("Progress").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
 	}
+
+	[Fact]
+	public void AMoveUpgradedOnItsTabIsPaidAndKeptByTheServer()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		FrontEndTests.TapUntil("MovesTab", "Move_Finisher");
+		GameRun.Tap("Move_Finisher");
+		Assert.Equal("!!MOVE_FINISHER_DESC", GameObject.Find("Description").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
+		GameRun.Tap("UpgradeButton");
+		GameRun.RunUntil(() => GameObject.Find("Cost").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text == "200 !!SOFT_CURRENCY", 100);
+		Assert.Equal(soft - 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
+
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
+		Assert.Equal(2, System.Array.Find(striker.AbilitySet, a => a.Form.ID == "Move_Finisher").AbilityLevel);
+	}
 }

@@ -41,8 +41,8 @@ public class RosterTests
 		Assert.Contains(striker.HP.ToString(), Texts("Value"));
 		Assert.Contains(striker.Talent.ToString(), Texts("Value"));
 
-		FrontEndTests.TapUntil("MovesTab", "MoveTile(Clone)");
-		Assert.Contains("!!MOVE_STRIKE", Texts("val_Name"));
+		FrontEndTests.TapUntil("MovesTab", "Move_Strike");
+		Assert.Contains("!!MOVE_STRIKE", Texts("Name"));
 	}
 
 	[Fact]

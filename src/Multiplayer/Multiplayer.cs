@@ -94,6 +94,14 @@ namespace Multiplayer
 			return Op(PROMOTE_WRESTLER, callback, "wrestler_id", wrestlerId);
 		}
 
+		/// <summary>
+		/// Raises the wrestler's move or passive one level for its upgrade cost.
+		/// </summary>
+		public static TFServerOp UpgradeMove(Session session, string wrestlerId, string moveId, MessageCallback callback)
+		{
+			return Op(7009, callback, "wrestler_id", wrestlerId, "move_id", moveId);
+		}
+
 		public static TFServerOp HealWrestler(Session session, string wrestlerId, MessageCallback callback)
 		{
 			return Op(7006, callback, "wrestler_id", wrestlerId, "max", false);
