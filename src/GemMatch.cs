@@ -267,7 +267,8 @@ public class GemMatch
 
 	/// <summary>
 	/// Scores the match for the AI: the damage, the ability charge and the modifiers it takes,
-	/// with a bonus per gem over three when the lookahead allows.
+	/// the AI level's five-match priority for a line of five, and a bonus per gem over three when
+	/// the lookahead allows.
 	/// </summary>
 	public void CacheAIPriority(bool forOpponent, int lookaheadLevel, bool pinned, bool inSubmission, List<PZGameBlock> ignoredBlocks = null, List<PZGameBlock> destroyedBlocks = null, PlayerState player = null)
 	{
@@ -292,6 +293,10 @@ public class GemMatch
 				{
 					priority += CalcGemModifierPriority(player, gems[i], ignoredBlocks, null, pinned, inSubmission);
 				}
+			}
+			if (matches.Count >= 5)
+			{
+				priority += player.GetAIFiveMatchPriority();
 			}
 		}
 		if (lookaheadLevel > 0 && matches.Count > PZGame.STANDARD_MATCH_COUNT)

@@ -237,7 +237,8 @@ public partial class WPGame : Singleton<WPGame>
 	}
 
 	/* Function Overview:
-	 *		Chooses the team's target: the weakest enemy it may hit for the AI's side, the first for
+	 *		Chooses the team's target: for the AI's side by the targeting rules of its lead's AI
+	 *	level, in their order (a tie goes to the next rule, then to the team's order); the first for
 	 *	the user. False when no enemy is left.
 	 */
 	public bool SelectTeamTarget(PlayerType team)
@@ -248,7 +249,27 @@ public partial class WPGame : Singleton<WPGame>
 			Teams[(int)team].intendedTarget = null;
 			return false;
 		}
-		PlayerState target = IsCPU(team) ? targetable.OrderBy(p => (int)p.HP).First() : targetable[0];
+		IOrderedEnumerable<PlayerState> ordered = targetable.OrderBy(p => 0);
+		List<AITargetingPriority> rules = IsCPU(team) ? GetLeadPlayer((int)team).GetAITargetingPriorityList() : null;
+		foreach (AITargetingPriority rule in rules ?? new List<AITargetingPriority>())
+		{
+			switch (rule)
+			{
+				case AITargetingPriority.LowestHP:
+					ordered = ordered.ThenBy(p => (int)p.HP);
+					break;
+				case AITargetingPriority.HighestHP:
+					ordered = ordered.ThenByDescending(p => (int)p.HP);
+					break;
+				case AITargetingPriority.HighestDamageDealt:
+					ordered = ordered.ThenByDescending(p => (int)p.totalDamageDealt);
+					break;
+				case AITargetingPriority.Lead:
+					ordered = ordered.ThenBy(p => Array.IndexOf(Teams[(int)p.Type].players, p));
+					break;
+			}
+		}
+		PlayerState target = ordered.First();
 		SetTeamTarget(team, target);
 		return true;
 	}
@@ -890,6 +911,11 @@ public partial class WPGame : Singleton<WPGame>
 			yield return StartCoroutine(board.AreThereAnyPotentialMatchesCoroutine(false, true, false, null, current.GetAILookaheadLevel(), current.pinned, current.inSubmission, PZGame.STANDARD_MATCH_COUNT, current));
 			List<List<GemMatch>> moves = board.GetPossibleMatchList();
 			move = moves.Count > 0 ? moves[0][0] : null;
+			// the AI level's chance to play the line that deals the most damage instead of the one it rates highest
+			if (move != null && LORNETIARandom.GetRandomIndex(100) < current.GetAIHighestDamageChancePercent())
+			{
+				move = moves.SelectMany(m => m).OrderByDescending(m => m.CalculateDamage(current, -1)).First();
+			}
 		}
 		runningAI = false;
 		PZGame.Instance.PlayMove(move);

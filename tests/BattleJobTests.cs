@@ -69,4 +69,27 @@ public class BattleJobTests
 		HUDCharacterUIController portrait = BattleHUDControllerATL.Instance.GetHeroPortrait(user);
 		GameRun.RunUntil(() => portrait.statusEffectGrid.childCount == 1, 300);
 	}
+
+	// Job 4: the AI reads its level's targeting rules: once the player's lead falls, the feud quest's opponent lead (AI level 1, "Lead") goes for the next in the team's order, not for the weakest.
+	[Fact]
+	public void TheAITargetsByItsLevelsTargetingRules()
+	{
+		BattleTests.StartQuestBattle("FF_Q1");
+		BattleTests.ToPlayerTurn();
+		PlayerState[] users = WPGame.Instance.UserPlayers;
+		users[0].HP = 1;
+		users[1].MaxHP = users[1].HP = 800;
+		users[2].MaxHP = users[2].HP = 500;
+		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+		{
+			opponent.MaxHP = opponent.HP = 100000;
+		}
+		BattleTests.PlayUntilTheOpponentsTurn();
+		GameRun.RunUntil(() => users[0].Eliminated, 900);
+		BattleTests.ToPlayerTurn();
+		GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+		BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+		GameRun.RunUntil(() => users[1].HP < 800 || users[2].HP < 500, 3000);
+		Assert.Equal(500, (int)users[2].HP);
+	}
 }
