@@ -16,10 +16,15 @@ public class QuestProgressTests
 		GameRun.Tap("GoButton");
 		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
 		GameRun.Tap("FightButton");
-		while (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory)
+		for (int turn = 0; turn < 20 && (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory); turn++)
 		{
 			GameRun.RunUntil(() => WPGame.HasInstance && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory
 				|| (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)));
+			// A battle tutorial's dialog holds the board until it is read.
+			if (GameObject.Find("ContinueButton") != null)
+			{
+				GameRun.Tap("ContinueButton");
+			}
 			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
 				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
@@ -106,5 +111,27 @@ public class QuestProgressTests
 		Assert.NotNull(GameObject.Find("StarFilled1"));
 		Assert.Null(GameObject.Find("StarFilled2"));
 		Assert.NotNull(GameObject.Find("StarEmpty2"));
+	}
+
+	// Won one a launch: chapter 1's wave quest is fought wave by wave from its map, and its win opens chapter 2.
+	[Fact]
+	public void TheWaveQuestIsFoughtFromTheMapAcrossLaunchesAndOpensChapter2()
+	{
+		GameRun.ToFrontEnd();
+		foreach (string questId in new[] { "Chapter1_Q1", "Chapter1_Q2", "Chapter1_Q3" })
+		{
+			WinQuest(questId);
+			// Past the last wave: the wave quest was won in its second.
+			Assert.Equal(questId == "Chapter1_Q3" ? 2 : 1, PlayerInfoScript.Instance.StateData.CurrentWave);
+			GameRun.Relaunch();
+			GameRun.RunUntil(() => GameRun.InFrontEnd);
+		}
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
+		GameRun.Tap("RoadButton");
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Run(30);
+		PVEChapterTileScript second = System.Array.Find(Object.FindObjectsOfType<PVEChapterTileScript>(), c => c.league != null && c.league.ID == "Chapter2");
+		Assert.True(second.unlockedGroupObj.activeSelf);
 	}
 }
