@@ -134,4 +134,26 @@ public class QuestProgressTests
 		PVEChapterTileScript second = System.Array.Find(Object.FindObjectsOfType<PVEChapterTileScript>(), c => c.league != null && c.league.ID == "Chapter2");
 		Assert.True(second.unlockedGroupObj.activeSelf);
 	}
+
+	// One star won: the second box is locked; its unlock button pays the slot's cost (10 hard
+	// currency) and shows what the server rolled, which the inventory gets.
+	[Fact]
+	public void ALockedStarLootBoxOpensForItsCostAndPaysWhatTheServerRolls()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1");
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		int gems = resources.HardCurrency;
+		GameRun.Tap("Loot2/StarLoot(Clone)/UnlockButton");
+		GameRun.RunUntil(() => PostMatchUtils.resultRewardsReceived, 60);
+		GameRun.Run(10);
+		RewardEntry reward = PostMatchUtils.resultRewards[0];
+		Assert.Equal(reward.GetItemID(), GameObject.Find("Loot2/StarLoot(Clone)/Item").GetComponentInChildren<ItemTileScript>().rewardEntry.GetItemID());
+		Assert.Equal(gems - 10 + (reward.GetItemID() == "HardCurrency" ? reward.Amount : 0), resources.HardCurrency);
+
+		// Opened: a second tap pays nothing more.
+		GameRun.Tap("Loot2/StarLoot(Clone)/UnlockButton");
+		GameRun.Run(10);
+		Assert.Equal(gems - 10 + (reward.GetItemID() == "HardCurrency" ? reward.Amount : 0), resources.HardCurrency);
+	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace MisaFen
 {
 	/// <summary>
-	/// The server's answer to the end of a match.
+	/// The server's answer to the end of a match, and to opening a locked loot box of it.
 	/// </summary>
 	public partial class ICMultiplayer
 	{
@@ -58,6 +58,29 @@ namespace MisaFen
 				RewardManager.mQuestRewards = rewards;
 			}
 			PostMatchUtils.EndMatchResultReceived(lastPVPBattleReward);
+		}
+
+		/// <summary>
+		/// A locked loot box of the last match opened (paid for; the new inventory follows): its
+		/// "rewards", which the box then shows.
+		/// </summary>
+		[CommMessageHandler(8005)]
+		protected void ProcessOpenLockedLootBox(int message, List<object>.Enumerator dataEnumerator)
+		{
+			ICMessageResponse response = GetMessageResponse(message);
+			if (response.errorCode < 0)
+			{
+				LogErrorToConsole(response, message);
+				return;
+			}
+			List<RewardEntry> rewards = new List<RewardEntry>();
+			foreach (object o in (List<object>)((Dictionary<string, object>)dataEnumerator.Current)["rewards"])
+			{
+				Dictionary<string, object> reward = (Dictionary<string, object>)o;
+				rewards.Add(new RewardEntry(TFUtils.LoadString(reward, "item_id"), TFUtils.LoadInt(reward, "amount", 1)));
+			}
+			PostMatchUtils.resultRewards = rewards.ToArray();
+			PostMatchUtils.resultRewardsReceived = true;
 		}
 	}
 }

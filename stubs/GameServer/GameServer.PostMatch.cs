@@ -1,5 +1,6 @@
 // Stand-in for the game server's end of a match (8001): rolls the quest's rewards from its weight
-// tables, adds them to the player's inventory and rank XP, and answers what was given.
+// tables, adds them to the player's inventory and rank XP, and answers what was given; and the
+// opening of a locked loot box of the last won quest (8005), paid at the LootOpenCost of its slot.
 using System;
 using System.Collections.Generic;
 
@@ -13,13 +14,15 @@ namespace GameServer
 		internal static void RegisterPostMatch()
 		{
 			handlers[END_MATCH] = EndMatch;
+			handlers[8005] = OpenLockedLootBox;
 		}
 
 		/// <summary>
 		/// Answers {"rewards": [{"item_id", "amount"}], "base_count", "xp", "guaranteed"} and the
-		/// new inventory (9001). The base tables are rolled always; on a win the loot tables too,
-		/// the quest's XPReward, and its GuaranteedDrop the first time the quest is won. An event
-		/// without a quest row (pvp, ff) gives nothing.
+		/// new inventory (9001). The base tables are rolled always; on a win the loot tables of the
+		/// stars won too (one a star; the others stay locked until paid for), the quest's XPReward,
+		/// and its GuaranteedDrop the first time the quest is won. An event without a quest row
+		/// (pvp, ff) gives nothing.
 		/// </summary>
 		static void EndMatch(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
@@ -33,13 +36,25 @@ namespace GameServer
 			List<object> rewards = new List<object>();
 			int baseCount = 0;
 			int xp = 0;
+			player.Remove("last_match");
 			if (quest != null && Text(args, "event", string.Empty) == "pve")
 			{
 				rewards.AddRange(RollTables(Text(quest, "BaseRewardWeightTables", string.Empty)));
 				baseCount = rewards.Count;
 				if (win)
 				{
-					rewards.AddRange(RollTables(Text(quest, "WeightTables", string.Empty)));
+					string[] lootTables = Text(quest, "WeightTables", string.Empty).Split(',');
+					int stars = Math.Min(Number(args, "stars", 0), lootTables.Length);
+					rewards.AddRange(RollTables(string.Join(",", lootTables, 0, stars)));
+					Dictionary<string, object> lastMatch = new Dictionary<string, object>();
+					lastMatch["quest_id"] = questId;
+					lastMatch["difficulty"] = difficulty;
+					lastMatch["opened"] = new List<object>();
+					for (int i = 0; i < stars; i++)
+					{
+						((List<object>)lastMatch["opened"]).Add(i);
+					}
+					player["last_match"] = lastMatch;
 					xp = Number(quest, "XPReward", 0);
 					if (!player.ContainsKey("quests_won"))
 					{
@@ -82,6 +97,47 @@ namespace GameServer
 			result["base_count"] = baseCount;
 			result["xp"] = xp;
 			messages.Add(Message(END_MATCH, OK, result));
+			messages.Add(Message(9001, OK, inventory));
+		}
+
+		/// <summary>
+		/// Opens the loot box of the slot "loot_index" of the last won quest, if it is still locked:
+		/// pays the slot's LootOpenCost ("ID:Amount" a slot, db_MiscParams.json, else the game's own
+		/// default), rolls the quest's loot table of that slot and adds it. Answers {"rewards"} and
+		/// the new inventory (9001).
+		/// </summary>
+		static void OpenLockedLootBox(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> lastMatch = player.ContainsKey("last_match") ? (Dictionary<string, object>)player["last_match"] : null;
+			int index = Number(args, "loot_index", -1);
+			int difficulty = lastMatch == null ? 0 : Number(lastMatch, "difficulty", 0);
+			Dictionary<string, object> quest = lastMatch == null ? null : Row(difficulty == 0 ? "db_Quest.json" : "db_Quest_" + difficulty + ".json", "ID", Text(lastMatch, "quest_id", string.Empty));
+			string[] lootTables = quest == null ? new string[0] : Text(quest, "WeightTables", string.Empty).Split(',');
+			if (index < 0 || index >= lootTables.Length || ((List<object>)lastMatch["opened"]).Exists(o => Convert.ToInt32(o) == index))
+			{
+				messages.Add(Message(8005, UNKNOWN_ITEM));
+				return;
+			}
+			Dictionary<string, object> row = Row("db_MiscParams.json", "Key", "LootOpenCost");
+			string[] costs = Text(row ?? new Dictionary<string, object>(), "Value", "HardCurrency:0,HardCurrency:10,HardCurrency:20").Split(',');
+			string[] cost = costs[Math.Min(index, costs.Length - 1)].Trim().Split(':');
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			if (!Pay(inventory, cost[0], int.Parse(cost[1])))
+			{
+				messages.Add(Message(8005, NOT_ENOUGH));
+				return;
+			}
+			List<object> rewards = RollTables(lootTables[index]);
+			foreach (Dictionary<string, object> reward in rewards)
+			{
+				string id = Convert.ToString(reward["item_id"]);
+				inventory[id] = (inventory.ContainsKey(id) ? Convert.ToInt32(inventory[id]) : 0) + Convert.ToInt32(reward["amount"]);
+			}
+			((List<object>)lastMatch["opened"]).Add(index);
+			Save();
+			Dictionary<string, object> result = new Dictionary<string, object>();
+			result["rewards"] = rewards;
+			messages.Add(Message(8005, OK, result));
 			messages.Add(Message(9001, OK, inventory));
 		}
 
