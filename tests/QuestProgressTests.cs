@@ -1,5 +1,6 @@
 using System.Linq;
 using MisaFen;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -155,5 +156,58 @@ public class QuestProgressTests
 		GameRun.Tap("Loot2/StarLoot(Clone)/UnlockButton");
 		GameRun.Run(10);
 		Assert.Equal(gems - 10 + (reward.GetItemID() == "HardCurrency" ? reward.Amount : 0), resources.HardCurrency);
+	}
+
+	// The server's answer to a message of the player, as JSON.
+	static string Server(int op, System.Collections.Generic.Dictionary<string, object> args)
+	{
+		return GameServer.GameServer.Handle(MiniJSON.Json.Serialize(new System.Collections.Generic.Dictionary<string, object> { { "op", op }, { "player", ICMultiplayer.LoggedInPlayerID }, { "args", args } }));
+	}
+
+	// The player's rank points as the server keeps them.
+	static int RankPoints()
+	{
+		return System.Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(Server(2050, new System.Collections.Generic.Dictionary<string, object>()), "\"rank_point\":\\s*(-?\\d+)").Groups[1].Value);
+	}
+
+	// A PVP fight lost in play (the player's superstars at 1 HP) lists on the defeat screen the rank
+	// points that it cost.
+	[Fact]
+	public void ALostPvpFightListsTheRankPointsItCost()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		// A fight won before (as the server has it), so that there are rank points to lose.
+		TFServerOp won = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
+			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null);
+		Server(8001, won.Args);
+		int before = RankPoints();
+		GameRun.Tap("FindOpponentsButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		for (int turn = 0; turn < 20 && UIManager.Instance.TryGetScreen<PostMatchDefeatController>() == null; turn++)
+		{
+			GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchDefeatController>() != null || (WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play));
+			if (UIManager.Instance.TryGetScreen<PostMatchDefeatController>() == null)
+			{
+				foreach (PlayerState user in WPGame.Instance.UserPlayers)
+				{
+					user.HP = System.Math.Min(user.HP, 1);
+				}
+				foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+				{
+					opponent.MaxHP = opponent.HP = 10000;
+				}
+				GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+				BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+				GameRun.Run(30);
+			}
+		}
+		GameRun.RunUntil(() => GameObject.Find("StatLosses/StatLoss(Clone)/Qty") != null);
+		Assert.True(RankPoints() < before);
+		Assert.Equal("!!PVP_RANK_POINTS", GameObject.Find("StatLosses/StatLoss(Clone)/Name").GetComponent<LORNETIATextMeshProUGUI>().text);
+		Assert.Equal((before - RankPoints()).ToString(), GameObject.Find("StatLosses/StatLoss(Clone)/Qty").GetComponent<LORNETIATextMeshProUGUI>().text);
 	}
 }

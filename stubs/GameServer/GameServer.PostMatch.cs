@@ -1,6 +1,7 @@
 // Stand-in for the game server's end of a match (8001): rolls the quest's rewards from its weight
 // tables, adds them to the player's inventory and rank XP, and answers what was given; and the
 // opening of a locked loot box of the last won quest (8005), paid at the LootOpenCost of its slot.
+// A lost PVP fight answers the rank points it cost as its base entries, the defeat screen's stat losses.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +10,8 @@ namespace GameServer
 	public static partial class GameServer
 	{
 		const int END_MATCH = 8001;
+		// The currency row that names the PVP rank points in a lost fight's stat losses.
+		const string PVP_RANK_POINTS = "PVPRankPoints";
 
 		[System.Runtime.CompilerServices.ModuleInitializer]
 		internal static void RegisterPostMatch()
@@ -22,10 +25,11 @@ namespace GameServer
 		/// new inventory (9001). The base tables are rolled always; on a win the loot tables of the
 		/// stars won too (one a star; the others stay locked until paid for), the quest's XPReward,
 		/// and its GuaranteedDrop the first time the quest is won. An event without a quest row
-		/// (pvp, ff) gives nothing.
+		/// (pvp, ff) gives nothing; a lost PVP fight lists the rank points lost, not added.
 		/// </summary>
 		static void EndMatch(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
+			int rankPoints = PvpRankPoints(player);
 			RecordMatch(player, args);
 			RecordHPLost(player, args);
 			int difficulty = Number(args, "difficulty", 0);
@@ -81,6 +85,12 @@ namespace GameServer
 			{
 				string id = Convert.ToString(reward["item_id"]);
 				inventory[id] = (inventory.ContainsKey(id) ? Convert.ToInt32(inventory[id]) : 0) + Convert.ToInt32(reward["amount"]);
+			}
+			if (Text(args, "event", string.Empty) == "pvp" && !win && player.ContainsKey("pvp_player"))
+			{
+				// A lost PVP fight's stat losses, as the base entries: the rank points it cost.
+				rewards.Add(Reward(PVP_RANK_POINTS, rankPoints - PvpRankPoints(player)));
+				baseCount = rewards.Count;
 			}
 			if (Text(args, "event", string.Empty) == "ff")
 			{
@@ -175,6 +185,12 @@ namespace GameServer
 			return rolled;
 		}
 
+
+		static int PvpRankPoints(Dictionary<string, object> player)
+		{
+			object record;
+			return player.TryGetValue("pvp_player", out record) ? Convert.ToInt32(((Dictionary<string, object>)record)["rank_point"]) : 0;
+		}
 
 		static Dictionary<string, object> Reward(string itemId, int amount)
 		{
