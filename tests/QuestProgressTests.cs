@@ -1,5 +1,6 @@
 using System.Linq;
 using MisaFen;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -16,10 +17,15 @@ public class QuestProgressTests
 		GameRun.Tap("GoButton");
 		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
 		GameRun.Tap("FightButton");
-		while (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory)
+		for (int turn = 0; turn < 20 && (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory); turn++)
 		{
 			GameRun.RunUntil(() => WPGame.HasInstance && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory
 				|| (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)));
+			// A battle tutorial's dialog holds the board until it is read.
+			if (GameObject.Find("ContinueButton") != null)
+			{
+				GameRun.Tap("ContinueButton");
+			}
 			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
 				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
@@ -106,5 +112,102 @@ public class QuestProgressTests
 		Assert.NotNull(GameObject.Find("StarFilled1"));
 		Assert.Null(GameObject.Find("StarFilled2"));
 		Assert.NotNull(GameObject.Find("StarEmpty2"));
+	}
+
+	// Won one a launch: chapter 1's wave quest is fought wave by wave from its map, and its win opens chapter 2.
+	[Fact]
+	public void TheWaveQuestIsFoughtFromTheMapAcrossLaunchesAndOpensChapter2()
+	{
+		GameRun.ToFrontEnd();
+		foreach (string questId in new[] { "Chapter1_Q1", "Chapter1_Q2", "Chapter1_Q3" })
+		{
+			WinQuest(questId);
+			// Past the last wave: the wave quest was won in its second.
+			Assert.Equal(questId == "Chapter1_Q3" ? 2 : 1, PlayerInfoScript.Instance.StateData.CurrentWave);
+			GameRun.Relaunch();
+			GameRun.RunUntil(() => GameRun.InFrontEnd);
+		}
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
+		GameRun.Tap("RoadButton");
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Run(30);
+		PVEChapterTileScript second = System.Array.Find(Object.FindObjectsOfType<PVEChapterTileScript>(), c => c.league != null && c.league.ID == "Chapter2");
+		Assert.True(second.unlockedGroupObj.activeSelf);
+	}
+
+	// One star won: the second box is locked; its unlock button pays the slot's cost (10 hard
+	// currency) and shows what the server rolled, which the inventory gets.
+	[Fact]
+	public void ALockedStarLootBoxOpensForItsCostAndPaysWhatTheServerRolls()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1");
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		int gems = resources.HardCurrency;
+		GameRun.Tap("Loot2/StarLoot(Clone)/UnlockButton");
+		GameRun.RunUntil(() => PostMatchUtils.resultRewardsReceived, 60);
+		GameRun.Run(10);
+		RewardEntry reward = PostMatchUtils.resultRewards[0];
+		Assert.Equal(reward.GetItemID(), GameObject.Find("Loot2/StarLoot(Clone)/Item").GetComponentInChildren<ItemTileScript>().rewardEntry.GetItemID());
+		Assert.Equal(gems - 10 + (reward.GetItemID() == "HardCurrency" ? reward.Amount : 0), resources.HardCurrency);
+
+		// Opened: a second tap pays nothing more.
+		GameRun.Tap("Loot2/StarLoot(Clone)/UnlockButton");
+		GameRun.Run(10);
+		Assert.Equal(gems - 10 + (reward.GetItemID() == "HardCurrency" ? reward.Amount : 0), resources.HardCurrency);
+	}
+
+	// The server's answer to a message of the player, as JSON.
+	static string Server(int op, System.Collections.Generic.Dictionary<string, object> args)
+	{
+		return GameServer.GameServer.Handle(MiniJSON.Json.Serialize(new System.Collections.Generic.Dictionary<string, object> { { "op", op }, { "player", ICMultiplayer.LoggedInPlayerID }, { "args", args } }));
+	}
+
+	// The player's rank points as the server keeps them.
+	static int RankPoints()
+	{
+		return System.Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(Server(2050, new System.Collections.Generic.Dictionary<string, object>()), "\"rank_point\":\\s*(-?\\d+)").Groups[1].Value);
+	}
+
+	// A PVP fight lost in play (the player's superstars at 1 HP) lists on the defeat screen the rank
+	// points that it cost.
+	[Fact]
+	public void ALostPvpFightListsTheRankPointsItCost()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		// A fight won before (as the server has it), so that there are rank points to lose.
+		TFServerOp won = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
+			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null);
+		Server(8001, won.Args);
+		int before = RankPoints();
+		GameRun.Tap("FindOpponentsButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		for (int turn = 0; turn < 20 && UIManager.Instance.TryGetScreen<PostMatchDefeatController>() == null; turn++)
+		{
+			GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchDefeatController>() != null || (WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play));
+			if (UIManager.Instance.TryGetScreen<PostMatchDefeatController>() == null)
+			{
+				foreach (PlayerState user in WPGame.Instance.UserPlayers)
+				{
+					user.HP = System.Math.Min(user.HP, 1);
+				}
+				foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+				{
+					opponent.MaxHP = opponent.HP = 10000;
+				}
+				GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+				BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+				GameRun.Run(30);
+			}
+		}
+		GameRun.RunUntil(() => GameObject.Find("StatLosses/StatLoss(Clone)/Qty") != null);
+		Assert.True(RankPoints() < before);
+		Assert.Equal("!!PVP_RANK_POINTS", GameObject.Find("StatLosses/StatLoss(Clone)/Name").GetComponent<LORNETIATextMeshProUGUI>().text);
+		Assert.Equal((before - RankPoints()).ToString(), GameObject.Find("StatLosses/StatLoss(Clone)/Qty").GetComponent<LORNETIATextMeshProUGUI>().text);
 	}
 }
