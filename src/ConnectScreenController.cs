@@ -605,6 +605,7 @@ public class ConnectScreenController : MonoBehaviour
 	{
 		if (UserSuspensionManager.Instance.BlockOnlyIfPermaBanned())
 		{
+			WPAnalyticsManager.Instance.SendLeanPlumSegmentDataTrack();
 			SceneFlowManager.Instance.LoadFrontEndScene();
 		}
 	}

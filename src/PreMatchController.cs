@@ -181,6 +181,7 @@ public class PreMatchController : UIScreen
 		state.PlayerWrestlers = PlayerTeam.ToArray();
 		state.OpponentWrestlers = OpponentTeam.ToArray();
 		state.CurrentWave = 0;
+		WPAnalyticsManager.Instance.TrackBattleStart();
 		LORNETIASingleton<SceneFlowManager>.Instance.LoadBattleScene(false, false);
 	}
 }

@@ -1884,6 +1884,7 @@ public partial class TutorialController : Singleton<TutorialController>
         switch (tutorialID)
         {
             case "Fight1_v2_LoadBattleScene":
+                WPAnalyticsManager.Instance.SetParametersForBattleDataTrack();
                 LORNETIASingleton<SceneFlowManager>.Instance.LoadBattleScene(false, false);
                 break;
             case "Fight1_v2_SetupBoard":

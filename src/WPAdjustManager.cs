@@ -49,6 +49,24 @@ public class WPAdjustManager : LORNETIAAdjustManager
 
     #region Methods
 
+    /// <summary>
+    /// The milestones read the player's tutorial and quest progress, so the service starts once the
+    /// session has loaded them.
+    /// </summary>
+    protected override void Start()
+    {
+        StartCoroutine(StartWhenSessionReady());
+    }
+
+    System.Collections.IEnumerator StartWhenSessionReady()
+    {
+        while (!Singleton<SessionManager>.Instance.IsReady())
+        {
+            yield return null;
+        }
+        base.Start();
+    }
+
     protected override void Initialize()
     {
         base.Initialize();
@@ -196,11 +214,12 @@ public class WPAdjustManager : LORNETIAAdjustManager
             }
 
             // The save-data flag makes the survivor-story milestone fire once per account. It
-            // fires on the first boss stage won in the Character quest line.
+            // fires on the first boss stage won in the Character quest line (a feud's quest has
+            // no league).
             if (Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.IsExperienced(Adjust_FirstSurvivorStory) == false)
             {
                 QuestData questData = DataManagerCore<QuestDataManager, QuestData>.Instance.GetDataWithDifficulty(lastQuestId, 0);
-                if (questData.League.QuestLine == QuestLineEnum.Character)
+                if (questData.League != null && questData.League.QuestLine == QuestLineEnum.Character)
                 {
                     if (questData.IsBoss == true)
                     {

@@ -252,6 +252,8 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
 		break;
 
 		case GameState.Intro:
+			WPAnalyticsManager.Instance.SetLoadingTimeParametersForBattleDataTrack();
+			WPAnalyticsManager.Instance.SetBattleStartTimeForBattleDataTrack();
 			if ( LootGemCounter.HasInstance )
 			{
 				LootGemCounter.Instance.HACKFixLabel ();

@@ -42,6 +42,7 @@ public class WPPlayerData
 
 	// Rank XP a rank level needs over the one before: level L takes RANK_XP_STEP * (L - 1) more.
 	public const int RANK_XP_STEP = 100;
+	const string LAST_RANKUP_TIME = "last_rankup_time";
 
 	// Chat times (server seconds) of the newest message seen, for the unread counters.
 	public uint ChatLastReceivedAt;
@@ -105,9 +106,21 @@ public class WPPlayerData
 		return value + amount;
 	}
 
+	/// <summary>
+	/// A rank up is sent to analytics with the time since the last one (0 for the first one seen).
+	/// </summary>
 	public void SetPlayerRankXP(int rankXP, WPAnalyticsTransaction transaction)
 	{
+		int oldRank = GetPlayerRank();
 		RankXP = rankXP;
+		if (GetPlayerRank() > oldRank)
+		{
+			object last;
+			DateTime now = TFUtils.ServerTimeUtc;
+			double seconds = TryGetAnalyticsProperty(LAST_RANKUP_TIME, out last) ? (now - (DateTime)last).TotalSeconds : 0;
+			SetAnalyticsProperty(LAST_RANKUP_TIME, now);
+			WPAnalyticsManager.Instance.TrackPlayerLevelup(GetPlayerRank(), seconds);
+		}
 	}
 
 	#region Rank

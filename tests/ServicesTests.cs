@@ -17,40 +17,71 @@ public class ServicesTests
 		return MobileAnalyticsManager.GetOrCreateInstance("local-app", new CognitoAWSCredentials("pool", RegionEndpoint.USEast1), RegionEndpoint.USEast1, null).RecordedEvents;
 	}
 
+	// From the front end by taps: the quest's pre-match, its fight, and its win (all opponents
+	// down), up to the post-match's leaving to the front end.
+	static void WinQuest(string questId)
+	{
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
+		GameRun.Tap("RoadButton");
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Tap("ChapterTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find(questId) != null, 300);
+		GameRun.Tap(questId);
+		GameRun.Tap("GoButton");
+		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+			opponent.HP = 0;
+		BattleServerController.OnMatchOver(true);
+		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
+	}
+
+	// Issue 28: the pre-match's fight starts the battle's tracking and its win completes it; the
+	// rank that the second win's XP reaches is sent too.
 	[Fact]
-	public void AWonBattleIsSentWithItsQuestAndStars()
+	public void WonBattlesAndTheRankUpTheyGiveAreSentWithTheQuestAndStars()
 	{
 		GameRun.ToFrontEnd();
 		AwsEvents().Clear();
-		PlayerInfoScript.Instance.StateData.SetActiveQuest(QuestDataManager.Instance.GetData("Chapter1_Q2", true), null);
-		WPGame.Instance.Teams[0].players = WPGame.Instance.UserPlayers;
-		// As the battle's start tracks it; then it ends as BattleServerController.OnMatchOver ends it.
-		WPAnalyticsManager.Instance.TrackBattleStart();
-		PostMatchUtils.ResetEndMatchResult();
-		PostMatchUtils.StartPostMatch(true);
-		TFServerOp op = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Default", "Chapter1", "Chapter1_Q2", true, 0, 0, 0,
-			new string[0], new int[0], 1, 0, 0, 0, 0, 0, new float[0], new string[0], string.Empty, new Dictionary<string, int>(), null);
-		ICMultiplayer.Instance.BlockTillMessage(8001, null, op);
-		op.Execute();
-		GameRun.RunUntil(() => PostMatchUtils.resultReceived);
-
+		WinQuest("Chapter1_Q1");
+		Assert.Equal("Chapter1_Q1", AwsEvents().Single(e => e.EventType == "play_starts").AllAttributes["map_name"]);
 		CustomEvent ended = AwsEvents().Single(e => e.EventType == "play_ends");
-		Assert.Equal("Chapter1_Q2", ended.AllAttributes["map_name"]);
+		Assert.Equal("Chapter1_Q1", ended.AllAttributes["map_name"]);
 		Assert.Equal(1, ended.AllMetrics["stars"]);
+		Assert.DoesNotContain(AwsEvents(), e => e.EventType == "player_level_ups");
+
+		WinQuest("Chapter1_Q2");
+		Assert.Equal(2, PlayerInfoScript.Instance.SaveData.PlayerData.GetPlayerRank());
+		Assert.Equal(2, AwsEvents().Single(e => e.EventType == "player_level_ups").AllMetrics["new_level"]);
 	}
 
 	[Fact]
 	public void SegmentationVariablesAreDefinedWithLeanplumAndReadBackByTheAdsAndOffers()
 	{
+		Leanplum.TrackedEvents.Clear();
 		GameRun.ToFrontEnd();
 		GameRun.RunUntil(() => DetachedSingleton<GameSegmentationManager>.Instance.IsInitialized && Leanplum.UserId != null);
-		Leanplum.TrackedEvents.Clear();
 
 		Assert.Equal("false", ((Var<string>)Leanplum.Variables["ads.Interstitial"]).Value);
 		Assert.False(DetachedSingleton<GameSegmentationManager>.Instance.IsAdvertPlacementActive(WPAdsPlacementType.Interstitial));
-		WPAnalyticsManager.Instance.SendLeanPlumSegmentDataTrack();
+		// The front end's load sends the offer segments once the segmentation is in.
+		GameRun.RunUntil(() => Leanplum.TrackedEvents.Any(e => e.Name == "offer_segments"));
 		Leanplum.TrackedEvent sent = Leanplum.TrackedEvents.Single(e => e.Name == "offer_segments");
 		Assert.Equal(new[] { "device_token" }, sent.Parameters.Keys);
+	}
+
+	// Issue 28: the tutorial's end reaches Adjust as its milestone, and only once.
+	[Fact]
+	public void TheTutorialsEndIsSentToAdjustOnce()
+	{
+		com.adjust.sdk.Adjust.TrackedEvents.Clear();
+		GameRun.ToFrontEnd();
+		GameRun.Run(10);
+		Assert.Equal(new[] { "tutorial" }, com.adjust.sdk.Adjust.TrackedEvents.Select(e => e.EventToken));
 	}
 
 	// A manager of the game's own would add its notifications; the base's rule is what is tested.

@@ -1,5 +1,5 @@
 // Stand-in for the Adjust attribution SDK: it keeps its settings and the events it is handed, so that
-// they can be read back, and answers as a fresh device with no attribution and no ad id. Nothing is
+// they can be read back (and logs the events), and answers as a fresh device with no attribution and no ad id. Nothing is
 // sent.
 using System;
 using System.Collections.Generic;
@@ -157,6 +157,7 @@ namespace com.adjust.sdk
 				return;
 			}
 			TrackedEvents.Add(adjustEvent);
+			UnityEngine.Debug.Log("Adjust: event " + adjustEvent.EventToken + (adjustEvent.Revenue.HasValue ? " " + adjustEvent.Revenue + " " + adjustEvent.Currency : ""));
 		}
 
 		/// <summary>

@@ -1,5 +1,5 @@
 // Stand-in for the AWS Mobile Analytics manager: events are kept in memory per app id, in the order
-// recorded, so that they can be read back; nothing is sent.
+// recorded, so that they can be read back, and logged; nothing is sent.
 using System;
 using System.Collections.Generic;
 using Amazon.Runtime;
@@ -114,6 +114,7 @@ namespace Amazon.MobileAnalytics.MobileAnalyticsManager
 				throw new ArgumentNullException("customEvent");
 			}
 			RecordedEvents.Add(customEvent);
+			UnityEngine.Debug.Log("AWS analytics: " + customEvent.EventType + " " + string.Join(", ", customEvent.AllAttributes) + " " + string.Join(", ", customEvent.AllMetrics));
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the deltaDNA analytics SDK: the configuration read from XML, the SDK singleton that
-// keeps the events it is handed (stamped by the timestamp function) so that they can be read back,
+// keeps the events it is handed (stamped by the timestamp function) so that they can be read back, logs them,
 // and the transaction and product builders. Nothing is sent.
 using System;
 using System.Collections.Generic;
@@ -179,6 +179,7 @@ namespace DeltaDNA
 			DateTime? timestamp = timestampFunc != null ? timestampFunc() : null;
 			gameEvent.Timestamp = timestamp ?? DateTime.UtcNow;
 			RecordedEvents.Add(gameEvent);
+			UnityEngine.Debug.Log("deltaDNA: " + gameEvent.Name + " " + string.Join(", ", gameEvent.Parameters ?? new Dictionary<string, object>()));
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Leanplum SDK: it keeps the app keys, ids, user attributes, defined variables and
-// tracked events that the game hands it, so that they can be read back, and answers as a fresh device
+// tracked events that the game hands it, so that they can be read back (the events are logged), and answers as a fresh device
 // that the server has sent nothing: every variable keeps its default. Nothing is sent.
 using System;
 using System.Collections.Generic;
@@ -249,6 +249,7 @@ namespace LeanplumSDK
 				Info = info,
 				Parameters = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>()
 			});
+			UnityEngine.Debug.Log("Leanplum: " + eventName + " " + string.Join(", ", TrackedEvents[TrackedEvents.Count - 1].Parameters));
 		}
 	}
 }

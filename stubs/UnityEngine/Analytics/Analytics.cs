@@ -1,5 +1,5 @@
 // Stand-in for the engine's analytics service. There is no service here: events and facts about
-// the user are kept in memory (Sent, User) for the host and the tests to read.
+// the user are kept in memory (Sent, User) for the host and the tests to read; each event is logged.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -38,6 +38,7 @@ namespace UnityEngine.Analytics
 				return AnalyticsResult.TooManyItems;
 			}
 			Sent.Add(new KeyValuePair<string, IDictionary<string, object>>(name, new Dictionary<string, object>(data ?? new Dictionary<string, object>())));
+			Debug.Log("Unity analytics: " + name + " " + string.Join(", ", Sent[Sent.Count - 1].Value));
 			return AnalyticsResult.Ok;
 		}
 
