@@ -18,4 +18,9 @@ public class MoreMenuController : PopupContentScreen
 	{
 		Singleton<UIManager>.Instance.QueuePush(POWER_OPTIONS_PREFAB_NAME, null);
 	}
+
+	public void OnClickFacebookConnect()
+	{
+		WPFacebookManager.Instance.Link();
+	}
 }

@@ -74,7 +74,8 @@ public class SessionManager : Singleton<SessionManager>
 		LORNETIASingleton<WPAssetBundleDownloader>.GetInstance();
 		State = States.WAITING_FOR_USERID;
 		theSession.ThePlayer.isNew = string.IsNullOrEmpty(PlayerPrefs.GetString(PlayerInfoScript.PLAYER_ID_KEY, string.Empty));
-		PlayerInfoScript.Instance.DoLogin();
+		// Facebook starts first; its start logs in to the game server.
+		WPFacebookManager.Instance.Init();
 		float waited = 0f;
 		while (!IsLoggedIn())
 		{

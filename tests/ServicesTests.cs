@@ -112,8 +112,10 @@ public class ServicesTests
 	public void ARefusedFacebookLoginLeavesTheDeviceAccountAndTheGameGoesOn()
 	{
 		GameRun.ToFrontEnd();
-		WPFacebookManager.Instance.Link();
-		GameRun.Run(5);
+		GameRun.Tap("MoreButton");
+		GameRun.RunUntil(() => GameObject.Find("FacebookConnectButton") != null);
+		GameRun.Tap("FacebookConnectButton");
+		GameRun.Tap("MoreCloseButton");
 
 		Assert.False(WPFacebookManager.Instance.IsLoggedIn());
 		Assert.Equal("device", SessionManager.Instance.theSession.authMethod);

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK: its entry point FB (named without a namespace by the game) and the
-// Facebook.Unity access token. A fresh device is signed out and a LogIn is refused. Nothing is sent.
+// Facebook.Unity access token. A fresh device is signed out and a LogIn is refused (and logged). Nothing is sent.
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
@@ -30,9 +30,11 @@ public static class FB
 	/// </summary>
 	public static void LogIn(LogInFlags flags, IEnumerable<string> permissions, Action<bool, string> callback)
 	{
+		string error = IsInitialized ? "no Facebook account on this device" : "FB.Init has not been called";
+		UnityEngine.Debug.Log("Facebook: login refused: " + error);
 		if (callback != null)
 		{
-			callback(false, IsInitialized ? "no Facebook account on this device" : "FB.Init has not been called");
+			callback(false, error);
 		}
 	}
 
