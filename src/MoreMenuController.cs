@@ -1,4 +1,6 @@
 using MisaFen;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The front end's More menu (MenuType.More, whose screen is "More_Screen"): the entries of the
@@ -22,5 +24,17 @@ public class MoreMenuController : PopupContentScreen
 	public void OnClickFacebookConnect()
 	{
 		WPFacebookManager.Instance.Link();
+	}
+
+	// The scene's debug menu hides itself at start; this shows it again.
+	public void OnClickDebugMenu()
+	{
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+		{
+			if (root.GetComponent<DebugMenuController>() != null)
+			{
+				root.SetActive(true);
+			}
+		}
 	}
 }

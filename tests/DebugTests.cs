@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 21: the debug menu of the FrontEnd scene. It hides itself at start and nothing in the game
-// opens it or gives its dropdown options, so each test opens it as a tester's hook would.
+// Issue 21: the debug menu of the FrontEnd scene. It hides itself at start; the More menu's debug
+// entry shows it (issue 28). Nothing in the game gives its dropdown options or opens its prompt.
 public class DebugTests
 {
 	static GameObject OpenDebugMenu()
@@ -14,8 +14,10 @@ public class DebugTests
 		GameRun.ToFrontEnd();
 		GameObject menu = EngineLoop.AllGameObjects().Single(g => g.name == "DebugMenu");
 		Assert.False(menu.activeSelf);
-		menu.SetActive(true);
-		GameRun.Run(1);
+		GameRun.Tap("MoreButton");
+		GameRun.RunUntil(() => GameObject.Find("DebugMenuButton") != null);
+		GameRun.Tap("DebugMenuButton");
+		Assert.True(menu.activeSelf);
 		return menu;
 	}
 
