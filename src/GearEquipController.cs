@@ -76,10 +76,10 @@ public class GearEquipController : UIScreen
 
 	public void OnTapCraft()
 	{
-		if (RecipeDataManager.Instance.Craft(Shown.GetItemID()))
+		RecipeDataManager.Instance.Craft(Shown.GetItemID(), delegate(bool success, Dictionary<string, object> dict)
 		{
 			Populate(Shown);
-		}
+		});
 	}
 
 	/// <summary>
@@ -87,10 +87,10 @@ public class GearEquipController : UIScreen
 	/// </summary>
 	public void OnTapCraftFromGearTile(ItemDataStrings part)
 	{
-		if (RecipeDataManager.Instance.Craft(part.CurrencyID))
+		RecipeDataManager.Instance.Craft(part.CurrencyID, delegate(bool success, Dictionary<string, object> dict)
 		{
 			Populate(Shown);
-		}
+		});
 	}
 
 	public void OnTapEquip()

@@ -32,22 +32,18 @@ public class RecipeDataManager : DataManager<RecipeDataManager, RecipeData>
 	}
 
 	/// <summary>
-	/// Takes the ingredients, adds one of the currency and saves the player; false, and nothing
-	/// taken, when it cannot be crafted now.
+	/// Has the server take the ingredients and give one of the currency; the callback runs with its
+	/// answer, after the new counts. False, and nothing sent, when it cannot be crafted now.
 	/// </summary>
-	public bool Craft(string currencyId)
+	public bool Craft(string currencyId, MessageCallback callback)
 	{
 		if (!CanCraftNow(currencyId))
 		{
 			return false;
 		}
-		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
-		foreach (ItemDataStrings ingredient in GetData(currencyId).Ingredients)
-		{
-			resources.ConsumeCurrencyFromInventoryLocal(ingredient.CurrencyID, ingredient.CurrencyAmount, null);
-		}
-		resources.AddCurrencyToInventoryLocal(currencyId, 1, null);
-		Singleton<PlayerInfoScript>.Instance.SaveWP();
+		TFServerOp op = Multiplayer.Multiplayer.CraftItem(Singleton<SessionManager>.Instance.theSession, currencyId, callback);
+		Singleton<ICMultiplayer>.Instance.BlockTillMessage(12002, null, op);
+		op.Execute();
 		return true;
 	}
 }

@@ -99,4 +99,30 @@ public class ItemTests
 		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
 		Assert.Equal(2, System.Array.Find(striker.AbilitySet, a => a.Form.ID == "Move_Finisher").AbilityLevel);
 	}
+
+	[Fact]
+	public void ALockedGearSlotIsRefusedAndACraftedPieceIsKeptAfterARelaunch()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		FrontEndTests.TapUntil("GearTab", "Slot1/GearSlot(Clone)");
+		FrontEndTests.TapUntil("Slot1/GearSlot(Clone)", "CraftButton");
+		GameRun.Tap("CraftButton");
+		GameRun.RunUntil(() => Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Gear1") == 1, 100);
+		Singleton<UIManager>.Instance.TopScreen().CloseScreen();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is RosterSuperstarHubController, 100);
+
+		// Slot 4 opens at level 2: the slot says so and opens nothing, and the server refuses it too.
+		GameRun.Tap("Slot4/GearSlot(Clone)");
+		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<GearEquipController>());
+		Assert.Equal("!!MOVES_REQ_JAEGER_LEVEL2", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		bool equipped = true;
+		RosterSuperstarGearController.EquipGear("wrestler_striker", 3, (success, dict) => equipped = success);
+		GameRun.Run(5);
+		Assert.False(equipped);
+
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.Equal(1, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Gear1"));
+		Assert.Equal(10, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("GearPart1"));
+	}
 }

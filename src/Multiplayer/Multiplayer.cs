@@ -310,6 +310,14 @@ namespace Multiplayer
 			return Op(6505, callback, "token", tokenBags, "store", isStore);
 		}
 
+		/// <summary>
+		/// Makes one of the currency from its recipe's ingredients.
+		/// </summary>
+		public static TFServerOp CraftItem(Session session, string currencyId, MessageCallback callback)
+		{
+			return Op(12002, callback, "currency_id", currencyId);
+		}
+
 		public static TFServerOp JaegerGearEquip(Session session, string jaegerId, int slotIndex, MessageCallback callback)
 		{
 			return Op(12000, callback, "jaeger_id", jaegerId, "slot", slotIndex);

@@ -1,7 +1,8 @@
 // Stand-in for the game server's superstar gear: equipping a gear piece in a slot of the wrestler's
 // gear level (its row of Blueprints/db_JaegerGear.json: "gid" the group, "a0" the level, "b<slot>" the
-// piece "Currency:Amount", "cost" the upgrade's price; the client keeps slots locked by level), and raising
-// the gear level once every slot of it is filled. The wrestler keeps "GearLevel" and "GearSlots".
+// piece "Currency:Amount", "d<slot>" its unlock "level:N", "cost" the upgrade's price), raising the gear
+// level once every slot of it is filled, and crafting a piece from its recipe's parts (db_Recipes.json).
+// The wrestler keeps "GearLevel" and "GearSlots".
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,7 @@ namespace GameServer
 		{
 			handlers[12000] = EquipGear;
 			handlers[12001] = UpgradeGearLevel;
+			handlers[12002] = Craft;
 		}
 
 		// The wrestler's record, its gear row for its gear level, and its filled slots.
@@ -43,8 +45,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Takes the slot's piece from the inventory; a piece short is made from its recipe's parts
-		/// (db_Recipes.json), as the client crafts it on its side before it equips.
+		/// Takes the slot's piece from the inventory, once the wrestler's level unlocks the slot.
 		/// </summary>
 		static void EquipGear(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
@@ -58,7 +59,8 @@ namespace GameServer
 				messages.Add(Message(12000, UNKNOWN_ITEM));
 				return;
 			}
-			if (Filled(slots, slot))
+			string[] unlock = Text(tier, "d" + slot, "").Split(':');
+			if (Filled(slots, slot) || unlock[0] == "level" && Number(wrestler, "Level", 1) < Convert.ToInt32(unlock[1]))
 			{
 				messages.Add(Message(12000, NOT_ALLOWED));
 				return;
@@ -67,28 +69,6 @@ namespace GameServer
 			// The counts this answer changes, as a partial inventory.
 			Dictionary<string, object> changed = new Dictionary<string, object>();
 			int need = piece.Length > 1 ? Convert.ToInt32(piece[1]) : 1;
-			int have = inventory.ContainsKey(piece[0]) ? Convert.ToInt32(inventory[piece[0]]) : 0;
-			Dictionary<string, object> recipe = Row("db_Recipes.json", "ProductID", piece[0]);
-			if (have < need && recipe != null)
-			{
-				Dictionary<string, object> parts = new Dictionary<string, object>(inventory);
-				bool made = true;
-				foreach (string part in Text(recipe, "Ingredients", "").Split(','))
-				{
-					string[] p = part.Trim().Split(':');
-					made = made && Pay(parts, p[0], (need - have) * (p.Length > 1 ? Convert.ToInt32(p[1]) : 1));
-				}
-				if (made)
-				{
-					foreach (string part in Text(recipe, "Ingredients", "").Split(','))
-					{
-						string id = part.Trim().Split(':')[0];
-						inventory[id] = parts[id];
-						changed[id] = parts[id];
-					}
-					inventory[piece[0]] = need;
-				}
-			}
 			if (!Pay(inventory, piece[0], need))
 			{
 				messages.Add(Message(12000, NOT_ENOUGH));
@@ -146,6 +126,38 @@ namespace GameServer
 			messages.Add(Message(7002, OK, new List<object> { wrestler }));
 			messages.Add(Message(9000, OK, Counts(inventory, cost[0])));
 			messages.Add(Message(12001, OK));
+		}
+
+		/// <summary>
+		/// Makes one of "currency_id" from its recipe's ingredients; answers the new counts (9000),
+		/// then 12002.
+		/// </summary>
+		static void Craft(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
+		{
+			Dictionary<string, object> recipe = Row("db_Recipes.json", "ProductID", Convert.ToString(args["currency_id"]));
+			if (recipe == null)
+			{
+				messages.Add(Message(12002, UNKNOWN_ITEM));
+				return;
+			}
+			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
+			Dictionary<string, object> left = new Dictionary<string, object>(inventory);
+			List<string[]> parts = new List<string>(Text(recipe, "Ingredients", "").Split(',')).ConvertAll(p => p.Trim().Split(':'));
+			if (!parts.TrueForAll(p => Pay(left, p[0], p.Length > 1 ? Convert.ToInt32(p[1]) : 1)))
+			{
+				messages.Add(Message(12002, NOT_ENOUGH));
+				return;
+			}
+			Dictionary<string, object> counts = new Dictionary<string, object>();
+			foreach (string[] part in parts)
+			{
+				inventory[part[0]] = left[part[0]];
+				counts[part[0]] = left[part[0]];
+			}
+			Give(inventory, counts, Text(recipe, "ProductID", ""), 1);
+			Save();
+			messages.Add(Message(9000, OK, counts));
+			messages.Add(Message(12002, OK));
 		}
 	}
 }
