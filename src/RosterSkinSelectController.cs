@@ -6,7 +6,7 @@ using MisaFen;
 /// <summary>
 /// The superstar's skin choice, opened from the superstar hub: one tile per look of its group.
 /// Tapping a tile marks the skin seen and, when the superstar holds it (the default look always),
-/// wears it and saves the player.
+/// wears it on the server.
 /// </summary>
 public class RosterSkinSelectController : UIScreen
 {
@@ -58,8 +58,8 @@ public class RosterSkinSelectController : UIScreen
 		{
 			return false;
 		}
-		Wrestler.EquipedSkinVisualID = visual.ID;
-		Singleton<PlayerInfoScript>.Instance.SaveWP();
+		// The server keeps the look and sends the wrestler wearing it.
+		Multiplayer.Multiplayer.WearSkin(Singleton<SessionManager>.Instance.theSession, Wrestler.Form.ID, visual.ID, null).Execute();
 		return true;
 	}
 

@@ -125,4 +125,32 @@ public class ItemTests
 		Assert.Equal(1, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Gear1"));
 		Assert.Equal(10, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("GearPart1"));
 	}
+
+	[Fact]
+	public void ASkinDrawnFromAGrabBagIsHeldAndWornAndKeptByTheServer()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("StoreButton", "OfferTile_bag_basic");
+		FrontEndTests.TapUntil("OfferTile_bag_basic", "GrabButton");
+		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
+		// The player's 50 gems buy two bags; the server's fixed draws give the gold skin by then.
+		for (int i = 0; i < 2 && System.Array.IndexOf(striker.acquiredSkinIDs, "Skin_striker_gold") < 0; i++)
+		{
+			GameRun.Tap("GrabButton");
+			GameRun.Run(30);
+		}
+		Assert.Contains("Skin_striker_gold", striker.acquiredSkinIDs);
+		Assert.Equal(0, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Skin_striker_gold"));
+
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_wrestler_striker");
+		FrontEndTests.TapUntil("Wrestler_wrestler_striker", "SkinButton");
+		FrontEndTests.TapUntil("SkinButton", "Skin_striker_gold");
+		Assert.Null(GameObject.Find("Skin_striker_gold/SkinLock"));
+		GameRun.Tap("Skin_striker_gold");
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.Equal("striker_gold", Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker").EquipedSkinVisualID);
+	}
 }

@@ -31,10 +31,5 @@ public class RosterGearTests
 		Assert.NotNull(GameObject.Find("Skin_striker_gold/SkinLock"));
 		GameRun.Tap("Skin_striker_gold");
 		Assert.Equal("striker", striker.EquipedSkinVisualID);
-
-		// A new player holds no skin: this one comes as a reward would give it.
-		striker.acquiredSkinIDs = new[] { "Skin_striker_gold" };
-		GameRun.Tap("Skin_striker_gold");
-		Assert.Equal("striker_gold", Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker").EquipedSkinVisualID);
 	}
 }

@@ -102,6 +102,14 @@ namespace Multiplayer
 			return Op(7009, callback, "wrestler_id", wrestlerId, "move_id", moveId);
 		}
 
+		/// <summary>
+		/// The wrestler wears the look (a skin visual of its group) that it holds.
+		/// </summary>
+		public static TFServerOp WearSkin(Session session, string wrestlerId, string skinVisualId, MessageCallback callback)
+		{
+			return Op(7020, callback, "wrestler_id", wrestlerId, "skin_visual", skinVisualId);
+		}
+
 		public static TFServerOp HealWrestler(Session session, string wrestlerId, MessageCallback callback)
 		{
 			return Op(7006, callback, "wrestler_id", wrestlerId, "max", false);

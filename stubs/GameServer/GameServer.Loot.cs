@@ -70,6 +70,7 @@ namespace GameServer
 				Give(inventory, counts, item, count);
 				rewards.Add(new Dictionary<string, object> { { "item", item }, { "amount", count } });
 			}
+			HandOnSkins(player, inventory, counts, messages);
 			Save();
 			messages.Add(Message(9000, OK, counts));
 			messages.Add(Message(6000, OK, rewards));
@@ -157,7 +158,8 @@ namespace GameServer
 				}
 			}
 			// Each item's balance is what the player holds of it after the whole opening.
-			items.ForEach(item => ((Dictionary<string, object>)item)["balance"] = inventory[Convert.ToString(((Dictionary<string, object>)item)["item_id"])]);
+			HandOnSkins(player, inventory, counts, messages);
+			items.ForEach(item => ((Dictionary<string, object>)item)["balance"] = Number(inventory, Convert.ToString(((Dictionary<string, object>)item)["item_id"]), 0));
 			Save();
 			messages.Add(Message(9000, OK, counts));
 			messages.Add(Message(6500, OK, items));
@@ -189,6 +191,44 @@ namespace GameServer
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// A skin given (db_Skins.json) is held by its superstar group's wrestlers, in their "Skins",
+		/// not counted in the inventory; answers the wrestlers that took one (7002).
+		/// </summary>
+		static void HandOnSkins(Dictionary<string, object> player, Dictionary<string, object> inventory, Dictionary<string, object> counts, List<object> messages)
+		{
+			List<object> changed = new List<object>();
+			foreach (Dictionary<string, object> skin in Blueprint("db_Skins.json"))
+			{
+				string id = Text(skin, "ID", string.Empty);
+				if (!inventory.Remove(id))
+				{
+					continue;
+				}
+				counts.Remove(id);
+				foreach (Dictionary<string, object> wrestler in (List<object>)player["wrestlers"])
+				{
+					if (GroupOf(Row("db_Wrestlers.json", "ID", Text(wrestler, "ID", string.Empty))) != Text(skin, "SSGroup", string.Empty))
+					{
+						continue;
+					}
+					if (!wrestler.ContainsKey("Skins"))
+					{
+						wrestler["Skins"] = new List<object>();
+					}
+					if (!((List<object>)wrestler["Skins"]).Contains(id))
+					{
+						((List<object>)wrestler["Skins"]).Add(id);
+					}
+					changed.Add(wrestler);
+				}
+			}
+			if (changed.Count > 0)
+			{
+				messages.Add(Message(7002, OK, changed));
+			}
 		}
 
 		static void Give(Dictionary<string, object> inventory, Dictionary<string, object> counts, string itemId, int amount)
