@@ -153,4 +153,20 @@ public class ItemTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		Assert.Equal("striker_gold", Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker").EquipedSkinVisualID);
 	}
+
+	[Fact]
+	public void TheRosterItemsTabListsTheHeldItemsByCategory()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("RosterButton", "ItemsTab");
+		FrontEndTests.TapUntil("ItemsTab", "Item_HealthPack");
+		Transform tiles = GameObject.Find("Item_HealthPack").transform.parent;
+		string[] rows = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, tiles.childCount), i => tiles.GetChild(i).name));
+		// A category tile before its items; nothing the player lacks (Gear1, XP_Large) is listed.
+		Assert.Equal(new[] { "Category_NormalCurrency", "Item_SoftCurrency", "Item_HardCurrency", "Category_HealthPack", "Item_HealthPack" }, rows[..5]);
+		Assert.DoesNotContain("Item_Gear1", rows);
+		Assert.Equal("3", GameObject.Find("Item_HealthPack").GetComponent<InventoryTileScript>().ItemAmount.text);
+		GameRun.Tap("Item_HealthPack");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
+	}
 }
