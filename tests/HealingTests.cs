@@ -6,7 +6,7 @@ using Xunit;
 public class HealingTests
 {
 	// A lost match that takes hpLost from the superstar, on the server and on the client, as a battle does.
-	static void LoseMatch(WrestlerItem wrestler, int hpLost)
+	internal static void LoseMatch(WrestlerItem wrestler, int hpLost)
 	{
 		PostMatchUtils.ResetEndMatchResult();
 		TFServerOp op = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", "Default", string.Empty, string.Empty, false, 0, 0, 0,

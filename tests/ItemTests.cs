@@ -169,4 +169,21 @@ public class ItemTests
 		GameRun.Tap("Item_HealthPack");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
 	}
+
+	[Fact]
+	public void AHurtSuperstarIsHealedWithAPackFromItsHub()
+	{
+		GameRun.ToFrontEnd();
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		int packs = resources.HealthPack;
+		HealingTests.LoseMatch(resources.GetWrestler("wrestler_striker"), 40);
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_wrestler_striker");
+		FrontEndTests.TapUntil("Wrestler_wrestler_striker", "HealButton");
+		Assert.Equal("60 / 100", GameObject.Find("FillText").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		GameRun.Tap("HealButton");
+		GameRun.RunUntil(() => resources.HealthPack == packs - 1, 100);
+		WrestlerItem striker = resources.GetWrestler("wrestler_striker");
+		Assert.Equal(striker.HP, striker.CalculateCurrentHP());
+		GameRun.RunUntil(() => GameObject.Find("HealButton") == null, 100);
+	}
 }
