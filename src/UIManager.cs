@@ -324,6 +324,7 @@ public class UIManager : Singleton<UIManager>
 		if (top != null && showUnderlying)
 		{
 			top.OnShowByOtherScreen();
+			top.OnFocus();
 		}
 	}
 

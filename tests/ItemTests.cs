@@ -186,4 +186,25 @@ public class ItemTests
 		Assert.Equal(striker.HP, striker.CalculateCurrentHP());
 		GameRun.RunUntil(() => GameObject.Find("HealButton") == null, 100);
 	}
+
+	[Fact]
+	public void ASecondGachaDrawFromAReopenedDetailShowsTheNewAmountHeld()
+	{
+		GachaDetailController detail = LootTests.OpenGachaDetails();
+		GameRun.Tap("OpenSingleButton");
+		GameRun.RunUntil(() => GameObject.Find("frontEnd_gacha_result/LootButton") != null, 300);
+		GameRun.Tap("frontEnd_gacha_result/LootButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() == detail, 100);
+		Assert.Equal(PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency.ToString(), detail.HeldText.text);
+
+		detail.Back();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is GachaMainController, 100);
+		FrontEndTests.TapUntil("GachaTile(Clone)", "OpenSingleButton");
+		detail = Singleton<UIManager>.Instance.TryGetScreen<GachaDetailController>();
+		GameRun.Tap("OpenSingleButton");
+		GameRun.RunUntil(() => GameObject.Find("frontEnd_gacha_result/LootButton") != null, 300);
+		GameRun.Tap("frontEnd_gacha_result/LootButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() == detail, 100);
+		Assert.Equal(PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency.ToString(), detail.HeldText.text);
+	}
 }

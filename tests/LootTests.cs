@@ -12,7 +12,7 @@ public class LootTests
 		get { return PlayerInfoScript.Instance.SaveData.ResourcesData; }
 	}
 
-	static GachaDetailController OpenGachaDetails()
+	internal static GachaDetailController OpenGachaDetails()
 	{
 		GameRun.ToFrontEnd();
 		GameRun.Tap("LootButton");
