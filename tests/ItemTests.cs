@@ -99,4 +99,112 @@ public class ItemTests
 		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
 		Assert.Equal(2, System.Array.Find(striker.AbilitySet, a => a.Form.ID == "Move_Finisher").AbilityLevel);
 	}
+
+	[Fact]
+	public void ALockedGearSlotIsRefusedAndACraftedPieceIsKeptAfterARelaunch()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		FrontEndTests.TapUntil("GearTab", "Slot1/GearSlot(Clone)");
+		FrontEndTests.TapUntil("Slot1/GearSlot(Clone)", "CraftButton");
+		GameRun.Tap("CraftButton");
+		GameRun.RunUntil(() => Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Gear1") == 1, 100);
+		Singleton<UIManager>.Instance.TopScreen().CloseScreen();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is RosterSuperstarHubController, 100);
+
+		// Slot 4 opens at level 2: the slot says so and opens nothing, and the server refuses it too.
+		GameRun.Tap("Slot4/GearSlot(Clone)");
+		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<GearEquipController>());
+		Assert.Equal("!!MOVES_REQ_JAEGER_LEVEL2", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		bool equipped = true;
+		RosterSuperstarGearController.EquipGear("wrestler_striker", 3, (success, dict) => equipped = success);
+		GameRun.Run(5);
+		Assert.False(equipped);
+
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.Equal(1, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Gear1"));
+		Assert.Equal(10, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("GearPart1"));
+	}
+
+	[Fact]
+	public void ASkinDrawnFromAGrabBagIsHeldAndWornAndKeptByTheServer()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("StoreButton", "OfferTile_bag_basic");
+		FrontEndTests.TapUntil("OfferTile_bag_basic", "GrabButton");
+		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
+		// The player's 50 gems buy two bags; the server's fixed draws give the gold skin by then.
+		for (int i = 0; i < 2 && System.Array.IndexOf(striker.acquiredSkinIDs, "Skin_striker_gold") < 0; i++)
+		{
+			GameRun.Tap("GrabButton");
+			GameRun.Run(30);
+		}
+		Assert.Contains("Skin_striker_gold", striker.acquiredSkinIDs);
+		Assert.Equal(0, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount("Skin_striker_gold"));
+
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_wrestler_striker");
+		FrontEndTests.TapUntil("Wrestler_wrestler_striker", "SkinButton");
+		FrontEndTests.TapUntil("SkinButton", "Skin_striker_gold");
+		Assert.Null(GameObject.Find("Skin_striker_gold/SkinLock"));
+		GameRun.Tap("Skin_striker_gold");
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.Equal("striker_gold", Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker").EquipedSkinVisualID);
+	}
+
+	[Fact]
+	public void TheRosterItemsTabListsTheHeldItemsByCategory()
+	{
+		GameRun.ToFrontEnd();
+		FrontEndTests.TapUntil("RosterButton", "ItemsTab");
+		FrontEndTests.TapUntil("ItemsTab", "Item_HealthPack");
+		Transform tiles = GameObject.Find("Item_HealthPack").transform.parent;
+		string[] rows = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, tiles.childCount), i => tiles.GetChild(i).name));
+		// A category tile before its items; nothing the player lacks (Gear1, XP_Large) is listed.
+		Assert.Equal(new[] { "Category_NormalCurrency", "Item_SoftCurrency", "Item_HardCurrency", "Category_HealthPack", "Item_HealthPack" }, rows[..5]);
+		Assert.DoesNotContain("Item_Gear1", rows);
+		Assert.Equal("3", GameObject.Find("Item_HealthPack").GetComponent<InventoryTileScript>().ItemAmount.text);
+		GameRun.Tap("Item_HealthPack");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is InventoryModalsScript, 100);
+	}
+
+	[Fact]
+	public void AHurtSuperstarIsHealedWithAPackFromItsHub()
+	{
+		GameRun.ToFrontEnd();
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		int packs = resources.HealthPack;
+		HealingTests.LoseMatch(resources.GetWrestler("wrestler_striker"), 40);
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_wrestler_striker");
+		FrontEndTests.TapUntil("Wrestler_wrestler_striker", "HealButton");
+		Assert.Equal("60 / 100", GameObject.Find("FillText").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		GameRun.Tap("HealButton");
+		GameRun.RunUntil(() => resources.HealthPack == packs - 1, 100);
+		WrestlerItem striker = resources.GetWrestler("wrestler_striker");
+		Assert.Equal(striker.HP, striker.CalculateCurrentHP());
+		GameRun.RunUntil(() => GameObject.Find("HealButton") == null, 100);
+	}
+
+	[Fact]
+	public void ASecondGachaDrawFromAReopenedDetailShowsTheNewAmountHeld()
+	{
+		GachaDetailController detail = LootTests.OpenGachaDetails();
+		GameRun.Tap("OpenSingleButton");
+		GameRun.RunUntil(() => GameObject.Find("frontEnd_gacha_result/LootButton") != null, 300);
+		GameRun.Tap("frontEnd_gacha_result/LootButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() == detail, 100);
+		Assert.Equal(PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency.ToString(), detail.HeldText.text);
+
+		detail.Back();
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is GachaMainController, 100);
+		FrontEndTests.TapUntil("GachaTile(Clone)", "OpenSingleButton");
+		detail = Singleton<UIManager>.Instance.TryGetScreen<GachaDetailController>();
+		GameRun.Tap("OpenSingleButton");
+		GameRun.RunUntil(() => GameObject.Find("frontEnd_gacha_result/LootButton") != null, 300);
+		GameRun.Tap("frontEnd_gacha_result/LootButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() == detail, 100);
+		Assert.Equal(PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency.ToString(), detail.HeldText.text);
+	}
 }

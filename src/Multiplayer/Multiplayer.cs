@@ -102,6 +102,14 @@ namespace Multiplayer
 			return Op(7009, callback, "wrestler_id", wrestlerId, "move_id", moveId);
 		}
 
+		/// <summary>
+		/// The wrestler wears the look (a skin visual of its group) that it holds.
+		/// </summary>
+		public static TFServerOp WearSkin(Session session, string wrestlerId, string skinVisualId, MessageCallback callback)
+		{
+			return Op(7020, callback, "wrestler_id", wrestlerId, "skin_visual", skinVisualId);
+		}
+
 		public static TFServerOp HealWrestler(Session session, string wrestlerId, MessageCallback callback)
 		{
 			return Op(7006, callback, "wrestler_id", wrestlerId, "max", false);
@@ -324,6 +332,14 @@ namespace Multiplayer
 		public static TFServerOp GrabBagPurchasable(Session session, bool tokenBags, bool isStore, MessageCallback callback)
 		{
 			return Op(6505, callback, "token", tokenBags, "store", isStore);
+		}
+
+		/// <summary>
+		/// Makes one of the currency from its recipe's ingredients.
+		/// </summary>
+		public static TFServerOp CraftItem(Session session, string currencyId, MessageCallback callback)
+		{
+			return Op(12002, callback, "currency_id", currencyId);
 		}
 
 		public static TFServerOp JaegerGearEquip(Session session, string jaegerId, int slotIndex, MessageCallback callback)
