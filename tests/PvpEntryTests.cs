@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MisaFen;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -57,5 +58,90 @@ public class PvpEntryTests
 		Assert.Equal(1, ICMultiplayer.lastTournamentPlayerData.usedFreePlays);
 		Assert.False(Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
 		Assert.Matches("^Free plays used: 1/1. Your next fight is in (10m 0s|9m [0-9]+s).$", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+	}
+
+	[Fact]
+	public void TheBattleLogNamesTheOpponentAndItsSuperstarsOnBothSides()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		// A rival registers its defence, joins, and attacks the player and wins.
+		string rival = Rival();
+		Dictionary<string, object> args = Multiplayer.Multiplayer.EndMatch(null, "pvp", "", "", "", true, 0, 0, 0, new[] { "wrestler_striker", "wrestler_grappler" }, new int[0], 0, 0, 0, 0, 0, 0,
+			new float[0], new string[0], "b1", new Dictionary<string, int>(), null).Args;
+		args["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
+		Server(8001, rival, args);
+
+		// The player attacks the rival (listed first) and wins.
+		PvpHubTests.FindOpponents();
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
+			opponent.HP = 0;
+		BattleServerController.OnMatchOver(true);
+		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchVictoryController>() != null && GameObject.Find("ExitButton") != null);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+
+		GameRun.Tap("BattleLogButton");
+		GameRun.RunUntil(() => GameObject.Find("LogTile(Clone)") != null, 300);
+		Assert.Equal("Rival lost rival's 2 superstars", Tile());
+		GameRun.Tap("OffTab");
+		GameRun.Run(30);
+		Assert.Equal("Rival won rival's 2 superstars +10", Tile() + " " + GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>().FamePointDelta.text);
+	}
+
+	[Fact]
+	public void AWonDefenceGainsTheFameBonusAndTheDivisionItReaches()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		Assert.Equal("Unranked", ICMultiplayer.lastTournamentPlayerData.leagueID);
+		// A rival with no points attacks the player's defence and loses: the config's fame_bonus.
+		string rival = Rival();
+		Dictionary<string, object> args = Multiplayer.Multiplayer.EndMatch(null, "pvp", "", "", "", false, 0, 0, 0, new[] { "wrestler_striker", "wrestler_grappler" }, new int[0], 0, 0, 0, 0, 0, 0,
+			new float[0], new string[0], "b1", new Dictionary<string, int>(), null).Args;
+		args["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
+		Server(8001, rival, args);
+
+		// The player's next fight is in the division the points reach.
+		PvpHubTests.FindOpponents();
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		Assert.Equal(PVPConfigDataManager.Instance.fameBonus, ICMultiplayer.lastTournamentPlayerData.rankpoint);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		BattleServerController.OnMatchOver(false);
+		GameRun.RunUntil(() => GameObject.Find("NodeSubTitle") != null);
+		Assert.Equal(LORNETIALocalization.Get("!!PVP_DIVISION_BRONZE").ToUpper(), GameObject.Find("NodeSubTitle").GetComponent<TMPro.TMP_Text>().text);
+	}
+
+	// Another player who registers a defence of two superstars, joins and searches opponents.
+	static string Rival()
+	{
+		string rival = (string)Server(1, null, new Dictionary<string, object> { { "player_id", "" } })["ID"];
+		Server(2040, rival, new Dictionary<string, object> { { "name", "Rival" }, { "wrestlers", new List<object> { "wrestler_striker", "wrestler_grappler" } } });
+		Server(2003, rival, null);
+		Server(2005, rival, null);
+		return rival;
+	}
+
+	// The battle log's tile: the opponent's name, the result and its superstars' tiles.
+	static string Tile()
+	{
+		PVPBattleLogTileScript tile = GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>();
+		Transform portraits = tile.OppPortraitBladeGroup.transform;
+		bool rivals = portraits.childCount == 2 && portraits.GetChild(0).GetComponent<PVPBattleLogTileCharacterTileScript>().Val_Power.text.EndsWith(new WrestlerItem("wrestler_striker", 1).Talent.ToString());
+		return tile.PlayerName.text.Split(' ')[0] + (tile.WinGroup.activeSelf ? " won " : " lost ") + (rivals ? "rival's " : "other ") + portraits.childCount + " superstars";
+	}
+
+	static Dictionary<string, object> Server(int op, string player, Dictionary<string, object> args)
+	{
+		Dictionary<string, object> request = new Dictionary<string, object> { { "op", op }, { "player", player }, { "args", args } };
+		Dictionary<string, object> answer = (Dictionary<string, object>)MiniJSON.Json.Deserialize(GameServer.GameServer.Handle(MiniJSON.Json.Serialize(request)));
+		List<object> data = (List<object>)((Dictionary<string, object>)((List<object>)answer["messages"])[0])["data"];
+		return data.Count > 0 ? data[0] as Dictionary<string, object> : null;
 	}
 }

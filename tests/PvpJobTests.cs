@@ -22,7 +22,7 @@ public class PvpJobTests
 		PVPBattleLogTileScript tile = GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>();
 		Assert.True(tile.WinGroup.activeSelf);
 		Assert.False(tile.LoseGroup.activeSelf);
-		Assert.Equal("+10", tile.FamePointDelta.text);
+		Assert.Equal("+5", tile.FamePointDelta.text);
 	}
 
 	[Fact]

@@ -41,7 +41,7 @@ public class PvpRankingTests
 		Singleton<PVPHubController>.Instance.OnClickLeaderboard(false);
 		GameRun.RunUntil(() => GameObject.Find("PlayerTile(Clone)") != null, 300);
 		Transform players = GameObject.Find("Players").transform;
-		Assert.Equal("Rival 10", Row(players.GetChild(0)));
+		Assert.Equal("Rival 5", Row(players.GetChild(0)));
 		Assert.Equal("Tester 0", Row(players.GetChild(1)));
 	}
 

@@ -70,6 +70,12 @@ namespace MisaFen
 				entry.rankpointdelta = TFUtils.LoadInt(dict, "rank_point_delta", 0);
 				entry.battleTime = DateTimeOffset.FromUnixTimeSeconds(TFUtils.LoadInt(dict, "battle_time", 0)).UtcDateTime;
 				entry.wrestlers = TFUtils.LoadList<object>(dict, "wrestlers").ConvertAll(w => Convert.ToString(w)).ToArray();
+				entry.opponentrankpoint = TFUtils.LoadInt(dict, "opponent_rank_point", 0);
+				entry.opponent.wrestlerData = TFUtils.LoadList<object>(dict, "opponent_wrestlers").ConvertAll(w => new WPOpponentWrestlerData
+				{
+					ID = TFUtils.LoadString((Dictionary<string, object>)w, "ID", string.Empty),
+					level = TFUtils.LoadInt((Dictionary<string, object>)w, "level", 1)
+				}).ToArray();
 				log.AddEntry(entry);
 			}
 			Singleton<PVPHubController>.Instance.BattleLog = log;

@@ -140,7 +140,17 @@ namespace Multiplayer
 				"loot_drop_req", lootDropReq, "four_matches", fourMatchCount, "five_matches", fiveMatchCount, "wrestler_ids", wrestlerIds,
 				"hp_lost", hpLost, "stars", starCount, "solos", solosUsed, "duos", duosUsed, "talent_before", teamTalentBefore,
 				"talent_after", teamTalentAfter, "difficulty", questDifficulty, "opponent_hps", opponentHPs, "opponent_ids", opponentIds,
-				"battle_id", battleId, "damage", wrestlerDamage);
+				"battle_id", battleId, "damage", wrestlerDamage, "opponent_id", PVPOpponentID(eventName));
+		}
+
+		/// <summary>
+		/// The id of the player (or bot) that a PVP match was fought against, so the server can score
+		/// it and log it for both sides.
+		/// </summary>
+		static string PVPOpponentID(string eventName)
+		{
+			WPOpponentData opponent = eventName == "pvp" && Singleton<PlayerInfoScript>.HasInstance ? Singleton<PlayerInfoScript>.Instance.StateData.PVPOpponent : null;
+			return opponent == null ? string.Empty : opponent.ID;
 		}
 
 		public static TFServerOp Resurrect(Session session, string wrestlerId, int rescueCount, string battleId, string questId, MessageCallback callback)

@@ -11,8 +11,6 @@ namespace GameServer
 	{
 		const int NO_TOURNAMENT = -70;
 		const int NOT_JOINED = -71;
-		// The rank points a PVP win gives and a loss takes.
-		const int RANK_POINT_DELTA = 10;
 
 		[System.Runtime.CompilerServices.ModuleInitializer]
 		internal static void RegisterPvp()
@@ -76,7 +74,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A PVP match at its end: the attacker's record counts it, and its battle log keeps it, newest first.
+		/// A PVP match at its end: the attacker's record counts it and its rank points, and its battle
+		/// log keeps it, newest first; an attacked player's record and log take it as a defence.
 		/// </summary>
 		static void RecordPvpFight(Dictionary<string, object> player, Dictionary<string, object> args, bool win)
 		{
@@ -86,10 +85,22 @@ namespace GameServer
 				return;
 			}
 			Dictionary<string, object> record = (Dictionary<string, object>)joined;
-			int delta = win ? RANK_POINT_DELTA : -Math.Min(RANK_POINT_DELTA, Convert.ToInt32(record["rank_point"]));
+			// The opponent is one that the last search (2005) offered.
+			object offered;
+			Dictionary<string, object> opponent = player.TryGetValue("pvp_opponents", out offered)
+				? ((List<object>)offered).Find(o => Text((Dictionary<string, object>)o, "player_id", null) == Text(args, "opponent_id", string.Empty)) as Dictionary<string, object> : null;
+			opponent = opponent ?? new Dictionary<string, object>();
+			object defenderId;
+			Dictionary<string, object> defender = Players.TryGetValue(Text(opponent, "player_id", string.Empty), out defenderId) ? (Dictionary<string, object>)defenderId : null;
+			Dictionary<string, object> defenderRecord = defender != null && defender.TryGetValue("pvp_player", out joined)
+				&& Equals(((Dictionary<string, object>)joined)["tournament_id"], record["tournament_id"]) ? (Dictionary<string, object>)joined : null;
+			int points = Convert.ToInt32(record["rank_point"]);
+			int opponentPoints = defenderRecord != null ? Convert.ToInt32(defenderRecord["rank_point"]) : Number(opponent, "rank_point", 0);
+			int delta = RankPointDelta(win, points, opponentPoints);
 			record["battles"] = Convert.ToInt32(record["battles"]) + 1;
 			record["attack_wins"] = Convert.ToInt32(record["attack_wins"]) + (win ? 1 : 0);
-			record["rank_point"] = Convert.ToInt32(record["rank_point"]) + delta;
+			record["rank_point"] = points + delta;
+			record["league_id"] = Division(points + delta);
 			// The fight's entry: one of the tournament's free plays while some are left, else a paid
 			// tournament's entry cost; each fight starts a cooldown tournament's cooldown.
 			Dictionary<string, object> tournament = Row("db_PVPSchedule.json", "TournamentID", Convert.ToString(record["tournament_id"])) ?? new Dictionary<string, object>();
@@ -104,11 +115,60 @@ namespace GameServer
 				Pay((Dictionary<string, object>)player["inventory"], cost[0], int.Parse(cost[1]));
 			}
 			record["pvp_cooldown_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Number(tournament, "CooldownTime", 600);
+			List<object> team = new List<object>();
+			foreach (object id in (System.Collections.IList)args["wrestler_ids"])
+			{
+				Dictionary<string, object> owned = ((List<object>)player["wrestlers"]).Find(w => Equals(((Dictionary<string, object>)w)["ID"], id)) as Dictionary<string, object>;
+				team.Add(OpponentWrestler(id, owned == null ? 1 : Number(owned, "Level", 1)));
+			}
+			LogFight(player, args["wrestler_ids"], Text(opponent, "player_name", string.Empty), opponentPoints, opponent.ContainsKey("wrestlers") ? opponent["wrestlers"] : new List<object>(), win, false, delta);
+			if (defenderRecord != null)
+			{
+				int defenderDelta = RankPointDelta(!win, opponentPoints, points);
+				defenderRecord["rank_point"] = opponentPoints + defenderDelta;
+				defenderRecord["league_id"] = Division(opponentPoints + defenderDelta);
+				LogFight(defender, ((Dictionary<string, object>)defender["pvp"])["wrestlers"], Text((Dictionary<string, object>)player["pvp"], "name", Convert.ToString(record["player_name"])), points, team, !win, true, defenderDelta);
+			}
+		}
+
+		/// <summary>
+		/// A win gains the PVP config's fame_bonus on top of the points the opponent has more; a loss
+		/// costs the bonus and the points the player has more, down to none.
+		/// </summary>
+		static int RankPointDelta(bool win, int points, int opponentPoints)
+		{
+			Dictionary<string, object> bonus = Row("db_PVPConfig.json", "Key", "fame_bonus");
+			int fameBonus = bonus == null ? 5 : Number(bonus, "Value", 5);
+			return win ? fameBonus + Math.Max(0, opponentPoints - points) : -Math.Min(points, fameBonus + Math.Max(0, points - opponentPoints));
+		}
+
+		// The highest division of Blueprints/db_PVPLeaderboards.json whose MinRankPoint the points reach.
+		static string Division(int points)
+		{
+			string division = "Unranked";
+			int best = -1;
+			foreach (Dictionary<string, object> row in Blueprint("db_PVPLeaderboards.json"))
+			{
+				int min = Number(row, "MinRankPoint", 0);
+				if (min <= points && min > best)
+				{
+					best = min;
+					division = Convert.ToString(row["LeagueID"]);
+				}
+			}
+			return division;
+		}
+
+		// One fight in the player's battle log: its own superstars' ids, the opponent's name, points and team.
+		static void LogFight(Dictionary<string, object> player, object wrestlers, string opponentName, int opponentPoints, object opponentTeam, bool win, bool defender, int delta)
+		{
 			Dictionary<string, object> entry = new Dictionary<string, object>();
-			entry["opponent_name"] = args.ContainsKey("opponent_name") ? args["opponent_name"] : string.Empty;
-			entry["wrestlers"] = args["wrestler_ids"];
+			entry["wrestlers"] = wrestlers;
+			entry["opponent_name"] = opponentName;
+			entry["opponent_rank_point"] = opponentPoints;
+			entry["opponent_wrestlers"] = opponentTeam;
 			entry["win"] = win;
-			entry["defender"] = false;
+			entry["defender"] = defender;
 			entry["rank_point_delta"] = delta;
 			entry["battle_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			if (!player.ContainsKey("battle_log"))

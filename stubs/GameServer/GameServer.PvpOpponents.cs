@@ -28,6 +28,9 @@ namespace GameServer
 				{
 					opponents.Add(BotOpponent(opponents.Count + 1));
 				}
+				// Kept for the match's end, which names the one fought.
+				p["pvp_opponents"] = opponents;
+				Save();
 				Dictionary<string, object> answer = new Dictionary<string, object>();
 				answer["opponents"] = opponents;
 				messages.Add(Message(2005, OK, answer));
