@@ -42,6 +42,9 @@ public class PvpHubTests
 		Assert.NotEqual("0m 0s", hub.TimeLeft.text);
 		GameRun.Tap("RulesButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPTournamentRulesScript, 300);
+		// Below the title, the rules: the entry, the rank points and the division.
+		Assert.Contains("free fights", GameObject.Find("Rule1").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Contains("fame bonus", GameObject.Find("Rule2").GetComponent<TMPro.TMP_Text>().text);
 	}
 
 	[Fact]
