@@ -169,12 +169,15 @@ public class PreMatchController : UIScreen
 	}
 
 	/// <summary>
-	/// Puts the team and the opponents in the state data and loads the battle.
+	/// Puts the team and the opponents in the state data and loads the battle; with no superstar
+	/// healthy enough to fight, the player is told why instead.
 	/// </summary>
 	public virtual void OnClickFight()
 	{
 		if (PlayerTeam.Count == 0)
 		{
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!HEAL_BEFORE_MATCH_TITLE"),
+				LORNETIALocalization.Get("!!HEAL_BEFORE_MATCH_DESC", "All your superstars are knocked out. Heal them or wait until they recover to fight."), true);
 			return;
 		}
 		GameStateData state = Singleton<PlayerInfoScript>.Instance.StateData;

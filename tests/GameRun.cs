@@ -90,6 +90,8 @@ public static class GameRun
 	public static void Relaunch()
 	{
 		EngineLoop.Reset();
+		InputLock.ForceUnlock();
+		InputLock.StopButtonLock();
 		Application.quitRequested = false;
 		GameServer.GameServer.Reload();
 		SceneManager.scenes.Clear();

@@ -118,6 +118,42 @@ public class PvpEntryTests
 		Assert.Equal(LORNETIALocalization.Get("!!PVP_DIVISION_BRONZE").ToUpper(), GameObject.Find("NodeSubTitle").GetComponent<TMPro.TMP_Text>().text);
 	}
 
+	[Fact]
+	public void AKnockedOutTeamIsToldWhyItCannotFight()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		PvpHubTests.FindOpponents();
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		// The whole team is knocked out.
+		foreach (PlayerState player in WPGame.Instance.UserPlayers)
+			player.HP = 0;
+		BattleServerController.OnMatchOver(false);
+		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+
+		// The quest's pre-match: the team would be the healthy superstars.
+		GameRun.Tap("PlayButton");
+		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
+		GameRun.Tap("RoadButton");
+		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		GameRun.Tap("ChapterTile(Clone)");
+		GameRun.RunUntil(() => GameObject.Find("Chapter1_Q1") != null, 300);
+		GameRun.Tap("Chapter1_Q1");
+		GameRun.Tap("GoButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => GameObject.Find("SimplePopup_Body") != null, 60);
+		Assert.StartsWith("All your superstars are knocked out.", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+		Assert.False(WPGame.HasInstance);
+	}
+
 	// Another player who registers a defence of two superstars, joins and searches opponents.
 	static string Rival()
 	{
