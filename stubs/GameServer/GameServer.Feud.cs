@@ -1,6 +1,8 @@
 // Stand-in for the game server's faction feud: the running feud of Blueprints/db_FactionWars.json,
 // the player's faction brawling a rival faction of two members, each member bringing one team of
-// superstars, the war scores kept in the faction's record, and the leaderboard of every faction.
+// superstars, the war scores kept in the faction's record, and the leaderboard of every faction. A
+// brawl lasts the feud's WarTimer minutes from its start (kept in the faction's record); a rival
+// squad beaten in it stays down until the next brawl.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,6 +52,7 @@ namespace GameServer
 			{
 				answer["feud_id"] = feud["FactionWarID"];
 				answer["state"] = "Brawling";
+				StartBrawlIfOver(faction, feud);
 				Dictionary<string, object> alliance = AllianceMatchup(faction);
 				answer["alliance"] = alliance;
 				answer["opponent"] = RivalMatchup(faction);
@@ -100,9 +103,38 @@ namespace GameServer
 			double factor = multiplier == null ? 1 : Convert.ToDouble(multiplier["Multiplier"], CultureInfo.InvariantCulture);
 			breakdown["score_multiplier"] = factor;
 			int score = (int)Math.Round(sum * factor);
-			FeudScores(faction)[Convert.ToString(player["ID"])] = FeudScore(faction, Convert.ToString(player["ID"])) + score;
+			// A won fight scores for the player, a lost one for the rival squad's member (its defence).
+			Dictionary<string, object> rival = FoughtRival(faction, args);
+			string scorer = Convert.ToBoolean(args["win"]) || rival == null ? Convert.ToString(player["ID"]) : Convert.ToString(rival["user_id"]);
+			FeudScores(faction)[scorer] = FeudScore(faction, scorer) + score;
 			result["war_score"] = score;
 			result["score_breakdown"] = breakdown;
+		}
+
+		/// <summary>
+		/// Starts a new brawl, with every rival squad standing, when the faction has none or its
+		/// last one is over.
+		/// </summary>
+		static void StartBrawlIfOver(Dictionary<string, object> faction, Dictionary<string, object> feud)
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			if (!faction.ContainsKey("brawl_start") || now >= Convert.ToInt64(faction["brawl_start"]) + Number(feud, "WarTimer", 60) * 60L)
+			{
+				faction["brawl_start"] = now;
+				faction["feud_beaten"] = new Dictionary<string, object>();
+				Save();
+			}
+		}
+
+		// The rival squads beaten in this brawl: member id to the time (unix seconds) it was beaten.
+		static Dictionary<string, object> FeudBeaten(Dictionary<string, object> faction)
+		{
+			object beaten;
+			if (!faction.TryGetValue("feud_beaten", out beaten))
+			{
+				beaten = faction["feud_beaten"] = new Dictionary<string, object>();
+			}
+			return (Dictionary<string, object>)beaten;
 		}
 
 		static DateTime FeudTime(Dictionary<string, object> row, string key)
@@ -138,29 +170,34 @@ namespace GameServer
 					members.Add(FeudMember(pair.Key, Convert.ToString(PlayerData(pair.Value)["MultiplayerPlayerName"]), wrestlers.GetRange(0, Math.Min(FEUD_TEAM_SIZE, wrestlers.Count)), FeudScore(faction, pair.Key)));
 				}
 			}
-			return Matchup(faction["alliance_id"], faction["name"], members);
+			return Matchup(faction["alliance_id"], faction["name"], members, faction);
 		}
 
-		// The rival: two members, each with the starter superstars.
+		// The rival: two members, each with its own squad, the next superstars of the wrestler table
+		// (the starters first) in turn; a squad beaten in this brawl has its superstars down
+		// (injured when beaten).
 		static Dictionary<string, object> RivalMatchup(Dictionary<string, object> faction)
 		{
-			List<object> starters = new List<object>();
-			foreach (Dictionary<string, object> row in Blueprint("db_Wrestlers.json"))
+			List<object> rows = Blueprint("db_Wrestlers.json").OrderByDescending(row => Convert.ToBoolean(((Dictionary<string, object>)row).ContainsKey("Starter") && Convert.ToBoolean(((Dictionary<string, object>)row)["Starter"]))).ToList();
+			List<object> members = new List<object>();
+			for (int r = 0; r < RivalNames.Length; r++)
 			{
-				if (row.ContainsKey("Starter") && Convert.ToBoolean(row["Starter"]) && starters.Count < FEUD_TEAM_SIZE)
+				string id = "rival_" + RivalNames[r];
+				List<object> squad = new List<object>();
+				for (int i = 0; i < FEUD_TEAM_SIZE; i++)
 				{
 					Dictionary<string, object> wrestler = new Dictionary<string, object>();
-					wrestler["ID"] = row["ID"];
+					wrestler["ID"] = ((Dictionary<string, object>)rows[(r * FEUD_TEAM_SIZE + i) % rows.Count])["ID"];
 					wrestler["Level"] = 1;
-					starters.Add(wrestler);
+					if (FeudBeaten(faction).ContainsKey(id))
+					{
+						wrestler["InjuredTime"] = FeudBeaten(faction)[id];
+					}
+					squad.Add(wrestler);
 				}
+				members.Add(FeudMember(id, RivalNames[r], squad, FeudScore(faction, id)));
 			}
-			List<object> members = new List<object>();
-			foreach (string name in RivalNames)
-			{
-				members.Add(FeudMember("rival_" + name, name, starters, FeudScore(faction, "rival_" + name)));
-			}
-			return Matchup("rival_" + faction["alliance_id"], "Rival " + faction["name"], members);
+			return Matchup("rival_" + faction["alliance_id"], "Rival " + faction["name"], members, faction);
 		}
 
 		static Dictionary<string, object> FeudMember(string id, string name, List<object> wrestlers, int warScore)
@@ -176,7 +213,7 @@ namespace GameServer
 			return member;
 		}
 
-		static Dictionary<string, object> Matchup(object teamId, object name, List<object> members)
+		static Dictionary<string, object> Matchup(object teamId, object name, List<object> members, Dictionary<string, object> faction)
 		{
 			int total = 0;
 			members.ForEach(m => total += Convert.ToInt32(((Dictionary<string, object>)m)["war_score"]));
@@ -186,7 +223,7 @@ namespace GameServer
 			matchup["level"] = 1;
 			matchup["war_score"] = total;
 			matchup["is_active"] = true;
-			matchup["start_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			matchup["start_time"] = faction.ContainsKey("brawl_start") ? faction["brawl_start"] : DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			matchup["members"] = members;
 			return matchup;
 		}

@@ -10,7 +10,8 @@ namespace GameServer
 	{
 		/// <summary>
 		/// After a scored feud fight: the player's name, the rival member whose team holds the
-		/// superstars fought, whether the player won and the war score it brought.
+		/// superstars fought, whether the player won and the war score it brought. A won fight
+		/// knocks that rival squad out for the rest of the brawl.
 		/// </summary>
 		static void RecordFeudFight(Dictionary<string, object> player, Dictionary<string, object> args, Dictionary<string, object> result)
 		{
@@ -19,15 +20,27 @@ namespace GameServer
 			{
 				return;
 			}
-			List<object> fought = args["opponent_ids"] as List<object> ?? new List<object>();
-			Dictionary<string, object> rival = ((List<object>)RivalMatchup(faction)["members"]).Cast<Dictionary<string, object>>()
-				.FirstOrDefault(m => ((List<object>)((Dictionary<string, object>)((List<object>)m["teams"])[0])["wrestlers"]).Any(w => fought.Contains(((Dictionary<string, object>)w)["ID"])));
+			Dictionary<string, object> rival = FoughtRival(faction, args);
+			if (rival != null && Convert.ToBoolean(args["win"]))
+			{
+				FeudBeaten(faction)[Convert.ToString(rival["user_id"])] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			}
 			Dictionary<string, object> fight = new Dictionary<string, object>();
 			fight["ally_name"] = PlayerData(player)["MultiplayerPlayerName"];
 			fight["opp_name"] = rival == null ? string.Empty : rival["name"];
 			fight["ally_won"] = args["win"];
 			fight["war_score"] = result["war_score"];
 			FeudFeed(faction).Add(fight);
+		}
+
+		/// <summary>
+		/// The rival member whose squad is the superstars fought ("opponent_ids"), or null.
+		/// </summary>
+		static Dictionary<string, object> FoughtRival(Dictionary<string, object> faction, Dictionary<string, object> args)
+		{
+			List<object> fought = args["opponent_ids"] as List<object> ?? new List<object>();
+			return ((List<object>)RivalMatchup(faction)["members"]).Cast<Dictionary<string, object>>()
+				.FirstOrDefault(m => ((List<object>)((Dictionary<string, object>)((List<object>)m["teams"])[0])["wrestlers"]).All(w => fought.Contains(((Dictionary<string, object>)w)["ID"])));
 		}
 
 		static List<object> FeudFeed(Dictionary<string, object> faction)

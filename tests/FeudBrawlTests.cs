@@ -1,0 +1,78 @@
+using System.Linq;
+using MisaFen;
+using UnityEngine;
+using Xunit;
+
+// Issue 32: the feud's brawl: its time left, the rival squads, the token boosts.
+public class FeudBrawlTests
+{
+	// From the feud hub: the rival's lineup tile of that index, its squad, the offensive screen and
+	// the pre-match, then the battle, won (every opponent down) or lost (the player's team down),
+	// and back to the hub.
+	static void FightRivalSquad(int index, bool win)
+	{
+		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(index).gameObject);
+		GameRun.Run(5);
+		GameRun.Tap("Squad");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController);
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+		foreach (PlayerState down in win ? WPGame.Instance.OpponentPlayers : WPGame.Instance.UserPlayers)
+			down.HP = 0;
+		PostMatchUtils.ResetEndMatchResult();
+		BattleServerController.OnMatchOver(win);
+		GameRun.RunUntil(() => PostMatchUtils.matchWarScore != null);
+		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is FactionFeudController);
+		GameRun.Run(10);
+	}
+
+	[Fact]
+	public void TheBrawlsTimeLeftCountsDownFromItsStart()
+	{
+		FeudTests.OpenFeudHub();
+		FactionFeudManager feud = Singleton<FactionFeudManager>.Instance;
+		System.DateTime start = feud.curAllianceMatchup.startTime;
+		System.Threading.Thread.Sleep(1100);
+		feud.UnifiedUpdate(FactionFeudManager.UnifiedUpdateCallbackFlag.None);
+		GameRun.Run(10);
+
+		Assert.Equal(start, feud.curAllianceMatchup.startTime);
+		Assert.True(feud.warTimeLeftInFeud < 3599);
+	}
+
+	[Fact]
+	public void EachRivalSquadFoughtAndBeatenIsCreditedAndKnockedOut()
+	{
+		FeudTests.OpenFeudHub();
+		FactionFeudManager feud = Singleton<FactionFeudManager>.Instance;
+		Assert.NotEqual(feud.curOpponentMatchup.members[0].wrestlerTeams[0].Select(w => w.Form.ID), feud.curOpponentMatchup.members[1].wrestlerTeams[0].Select(w => w.Form.ID));
+
+		FightRivalSquad(0, true);
+		FightRivalSquad(1, true);
+
+		Assert.Equal(new[] { "Bo", "Cy" }, feud.curLiveFeed.Select(f => f.oppName));
+		Assert.True(feud.curOpponentMatchup.members.All(m => m.IsDefeated()));
+		Assert.Equal(new[] { "!!FF_DEFEATED", "!!FF_DEFEATED" }, FeudTests.Texts("PlateLine"));
+		// A knocked-out squad is not offered to fight again.
+		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(0).gameObject);
+		GameRun.Run(5);
+		Assert.Null(GameObject.Find("Squad"));
+	}
+
+	[Fact]
+	public void ALostFightScoresForTheRivalSquadsMember()
+	{
+		FeudTests.OpenFeudHub();
+		FightRivalSquad(1, false);
+
+		FactionFeudManager feud = Singleton<FactionFeudManager>.Instance;
+		Assert.Equal(0, feud.curPlayerRoster.warScore);
+		Assert.Equal(PostMatchUtils.matchWarScore, feud.curOpponentMatchup.members[1].warScore);
+		Assert.Equal(0, feud.curOpponentMatchup.members[0].warScore);
+		Assert.False(feud.curOpponentMatchup.members[1].IsDefeated());
+	}
+}
