@@ -713,7 +713,12 @@ public class BoostController : Singleton<BoostController>
 	public void UpdateFightBoosts(bool init, MatchMode matchMode)
 	{
         // Rebuilds the live buffs for every team from scratch. The index in buffs must equal the
-        // team index, so a null team stops the loop rather than being skipped.
+        // team index, so a null team stops the loop rather than being skipped. At the battle's
+        // start the boost lists are built first, so slot and token boosts resolve.
+        if (init)
+        {
+            InitLegalBoosts();
+        }
         ClearAllBuffs();
 
 		for (int idx1 = 0; idx1 < WPGame.Instance.Teams.Length; idx1++)

@@ -27,6 +27,7 @@ public class FactionFeudModalsScript : PopupContentScreen
     public const string infoMatchVictory = "isMatchVictory";
     public const string infoIsAutofillHeal = "isAutoFillFeal";
     public const string infoGoHome = "goHome";
+    public const string infoTokenID = "tokenId";
 
     public AudioClip clickSound;
     public enum modalModes
@@ -94,6 +95,7 @@ public class FactionFeudModalsScript : PopupContentScreen
     private int numTokensNeeded;
     private FactionFeudData currentFeud;
     private List<string> joinWrestlers;
+    private string joinTokenID;
     private bool mIsJoining;
     private Action mConfirmCallback;
 
@@ -118,6 +120,7 @@ public class FactionFeudModalsScript : PopupContentScreen
         int packCost = info.TryGet<int>(infoPackCost);
         int cashCost = info.TryGet<int>(infoCashCost);
         joinWrestlers = info.TryGet<List<string>>(infoJoinWrestlers);
+        joinTokenID = info.TryGet<string>(infoTokenID);
  		mConfirmCallback = info.TryGet<Action>(infoConfirmCallback);
         int tokenCost = info.TryGet<int>(infoTokenCost);
         int numMembers = info.TryGet<int>(infoNumMembers);
@@ -489,7 +492,21 @@ public class FactionFeudModalsScript : PopupContentScreen
             return;
         }
         mIsJoining = true;
-
+        // The server takes the token and answers the feud's state; the popup then closes and the
+        // caller goes on.
+        Multiplayer.Multiplayer.JoinFactionFeud(SessionManager.Instance.theSession, joinTokenID, joinWrestlers, delegate(bool success, Dictionary<string, object> dict)
+        {
+            mIsJoining = false;
+            if (success)
+            {
+                TweenAutomatically = false;
+                CloseScreen();
+                if (mConfirmCallback != null)
+                {
+                    mConfirmCallback();
+                }
+            }
+        }).Execute();
     }
 
     public void GoToSearch()

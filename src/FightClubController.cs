@@ -35,6 +35,10 @@ public class FightClubController : UIScreen
 
 	public FightCard CurrentFightCard { get; private set; }
 
+	// Opened from the feud hub ("isFactionFeud"): the lineup is the player's feud team, joined with
+	// a feud token.
+	bool mIsFactionFeud;
+
 	public int CurrentRewardTier { get; private set; }
 
 	public int lastKnownTalent { get; private set; }
@@ -60,6 +64,7 @@ public class FightClubController : UIScreen
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
 	{
 		CurrentFightCard = info.TryGet<FightCard>(INFO_FIGHT_CARD);
+		mIsFactionFeud = info.TryGet<bool>("isFactionFeud");
 		isLeaveAlreadyConfirmed = false;
 		navAway = false;
 		mAutofilled = false;
@@ -78,6 +83,15 @@ public class FightClubController : UIScreen
 			if (TitleText != null && CurrentFightCard.League != null)
 			{
 				TitleText.text = LORNETIALocalization.Get(CurrentFightCard.League.Name);
+			}
+		}
+		FactionFeudManager feud = Singleton<FactionFeudManager>.Instance;
+		if (mIsFactionFeud && feud.curPlayerRoster != null && feud.curPlayerRoster.wrestlerTeams.Length > 0)
+		{
+			mLineup.AddRange(feud.curPlayerRoster.wrestlerTeams[0]);
+			if (TitleText != null)
+			{
+				TitleText.text = LORNETIALocalization.Get(feud.curFactionFeud.Name);
 			}
 		}
 		PopulateBlades();
@@ -283,6 +297,27 @@ public class FightClubController : UIScreen
 			info.Add(FightClubModalsScript.infoIsAutofill, mAutofilled);
 		}
 		Singleton<UIManager>.Instance.QueuePush(FightClubModalsScript.prefabName, info);
+	}
+
+	/// <summary>
+	/// Joins the feud's brawl with the lineup and the token: the feud modals confirm it, with the
+	/// tokens still needed (none when the player holds the feud's cost); the join then closes this
+	/// screen, back to the feud hub.
+	/// </summary>
+	public void OnClickJoinFeud(string tokenId)
+	{
+		FactionFeudData feud = Singleton<FactionFeudManager>.Instance.curFactionFeud;
+		if (!mIsFactionFeud || feud == null || !mLineup.Exists(w => w != null))
+		{
+			return;
+		}
+		UIScreen.ScreenInfo info = new UIScreen.ScreenInfo();
+		info.Add(FactionFeudModalsScript.infoModalMode, FactionFeudModalsScript.modalModes.joinConfirm);
+		info.Add(FactionFeudModalsScript.infoTokenCost, Math.Max(0, feud.costAmount - PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount(tokenId)));
+		info.Add(FactionFeudModalsScript.infoTokenID, tokenId);
+		info.Add(FactionFeudModalsScript.infoJoinWrestlers, mLineup.FindAll(w => w != null).ConvertAll(w => w.Form.ID));
+		info.Add(FactionFeudModalsScript.infoConfirmCallback, new Action(() => OnClickLeave(false)));
+		Singleton<UIManager>.Instance.QueuePush(FactionFeudModalsScript.prefabName, info);
 	}
 
 	/// <summary>

@@ -75,4 +75,28 @@ public class FeudBrawlTests
 		Assert.Equal(0, feud.curOpponentMatchup.members[0].warScore);
 		Assert.False(feud.curOpponentMatchup.members[1].IsDefeated());
 	}
+
+	[Fact]
+	public void ATokenJoinedFromTheLineupAppliesItsBoostInTheFeudFight()
+	{
+		FeudTests.OpenFeudHub();
+		GameRun.Tap("JoinFeudButton");
+		GameRun.RunUntil(() => GameObject.Find("JoinBoostButton") != null);
+		GameRun.Tap("JoinBoostButton");
+		GameRun.RunUntil(() => GameObject.Find("ModalJoinButton") != null);
+		GameRun.Tap("ModalJoinButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
+		Assert.Equal(0, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("FFToken_Boost"));
+
+		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(0).gameObject);
+		GameRun.Run(5);
+		GameRun.Tap("Squad");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController);
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+		// The token's boost: ten percent more health for each superstar of the player's team.
+		Assert.All(WPGame.Instance.UserPlayers, p => Assert.Equal(p.Wrestler.HP * 110 / 100, (int)p.HP));
+	}
 }

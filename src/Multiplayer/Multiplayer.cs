@@ -290,6 +290,15 @@ namespace Multiplayer
 			return Op(TFServerOps.eMessages.SYNDICATE_OP_SET_LOGO_RESPONSE, callback, "alliance_id", allianceId, "logo", logo);
 		}
 
+		/// <summary>
+		/// Joins the running feud's brawl with a lineup and a feud token; the server answers the
+		/// feud's state as a unified update.
+		/// </summary>
+		public static TFServerOp JoinFactionFeud(Session session, string tokenId, List<string> wrestlerIds, MessageCallback callback)
+		{
+			return Op(11001, callback, "token_id", tokenId, "wrestler_ids", wrestlerIds);
+		}
+
 		public static TFServerOp OpenGacha(Session session, string eventId, bool useToken, int amount, int amountGuaranteed, MessageCallback callback)
 		{
 			return Op(6000, callback, "event_id", eventId, "use_token", useToken, "amount", amount, "guaranteed", amountGuaranteed);

@@ -112,8 +112,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Starts a new brawl, with every rival squad standing, when the faction has none or its
-		/// last one is over.
+		/// Starts a new brawl, with every rival squad standing and no token joined, when the faction
+		/// has none or its last one is over.
 		/// </summary>
 		static void StartBrawlIfOver(Dictionary<string, object> faction, Dictionary<string, object> feud)
 		{
@@ -122,6 +122,7 @@ namespace GameServer
 			{
 				faction["brawl_start"] = now;
 				faction["feud_beaten"] = new Dictionary<string, object>();
+				faction["feud_tokens"] = new Dictionary<string, object>();
 				Save();
 			}
 		}
@@ -167,10 +168,18 @@ namespace GameServer
 				if (FactionOf(pair.Value) != null && Equals(FactionOf(pair.Value)["alliance_id"], faction["alliance_id"]))
 				{
 					List<object> wrestlers = (List<object>)((Dictionary<string, object>)pair.Value)["wrestlers"];
+					// The lineup the member joined with, else its first superstars.
+					object team;
+					if (((Dictionary<string, object>)pair.Value).TryGetValue("feud_team", out team))
+					{
+						wrestlers = wrestlers.FindAll(w => ((List<object>)team).Contains(((Dictionary<string, object>)w)["ID"]));
+					}
 					members.Add(FeudMember(pair.Key, Convert.ToString(PlayerData(pair.Value)["MultiplayerPlayerName"]), wrestlers.GetRange(0, Math.Min(FEUD_TEAM_SIZE, wrestlers.Count)), FeudScore(faction, pair.Key)));
 				}
 			}
-			return Matchup(faction["alliance_id"], faction["name"], members, faction);
+			Dictionary<string, object> matchup = Matchup(faction["alliance_id"], faction["name"], members, faction);
+			AddTokenBoosts(matchup, faction);
+			return matchup;
 		}
 
 		// The rival: two members, each with its own squad, the next superstars of the wrestler table
