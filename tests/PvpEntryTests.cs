@@ -155,7 +155,7 @@ public class PvpEntryTests
 	}
 
 	// Another player who registers a defence of two superstars, joins and searches opponents.
-	static string Rival()
+	internal static string Rival()
 	{
 		string rival = (string)Server(1, null, new Dictionary<string, object> { { "player_id", "" } })["ID"];
 		Server(2040, rival, new Dictionary<string, object> { { "name", "Rival" }, { "wrestlers", new List<object> { "wrestler_striker", "wrestler_grappler" } } });
@@ -173,7 +173,7 @@ public class PvpEntryTests
 		return tile.PlayerName.text.Split(' ')[0] + (tile.WinGroup.activeSelf ? " won " : " lost ") + (rivals ? "rival's " : "other ") + portraits.childCount + " superstars";
 	}
 
-	static Dictionary<string, object> Server(int op, string player, Dictionary<string, object> args)
+	internal static Dictionary<string, object> Server(int op, string player, Dictionary<string, object> args)
 	{
 		Dictionary<string, object> request = new Dictionary<string, object> { { "op", op }, { "player", player }, { "args", args } };
 		Dictionary<string, object> answer = (Dictionary<string, object>)MiniJSON.Json.Deserialize(GameServer.GameServer.Handle(MiniJSON.Json.Serialize(request)));

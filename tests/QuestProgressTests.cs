@@ -177,10 +177,13 @@ public class QuestProgressTests
 	{
 		GameRun.ToFrontEnd();
 		PvpHubTests.EnterHub();
-		// A fight won before (as the server has it), so that there are rank points to lose.
-		TFServerOp won = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", string.Empty, string.Empty, string.Empty, true, 0, 0, 0,
-			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null);
-		Server(8001, won.Args);
+		// A rival's attack lost against the player's defence (as the server has it), so that there are
+		// rank points to lose and the player's free play is still there.
+		string rival = PvpEntryTests.Rival();
+		System.Collections.Generic.Dictionary<string, object> lost = Multiplayer.Multiplayer.EndMatch(null, "pvp", string.Empty, string.Empty, string.Empty, false, 0, 0, 0,
+			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Args;
+		lost["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
+		PvpEntryTests.Server(8001, rival, lost);
 		int before = RankPoints();
 		GameRun.Tap("FindOpponentsButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
