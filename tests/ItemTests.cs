@@ -45,6 +45,11 @@ public class ItemTests
 		GameRun.Tap("AutofillButton");
 		Assert.DoesNotContain(null, card.Lineup);
 		Assert.Equal(card.lastKnownTalent.ToString(), card.TalentText.text);
+
+		// Leaving with a lineup not joined asks first; quitting then goes home.
+		FrontEndTests.TapUntil("HomeButton", "QuitButton");
+		GameRun.Tap("QuitButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
 	}
 
 	[Fact]
