@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The PVP opponent list ("frontEnd_pvp_offensive"): one tile for each opponent that the hub
-/// found; choosing one sets it as the PVP opponent and opens the pre-match. A feud hub squad opens
+/// found; tapping one chooses it, and the fight button sets it as the PVP opponent and opens the
+/// pre-match when the tournament's entry rules let the player fight. A feud hub squad opens
 /// it with "isFactionFeud" and "feudOppTeamId": then it shows that rival team alone and fights it
 /// as a feud battle.
 /// </summary>

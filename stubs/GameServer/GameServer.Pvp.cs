@@ -1,6 +1,7 @@
 // Stand-in for the game server's PVP tournaments: the running tournament is the row of
 // Blueprints/db_PVPSchedule.json whose Start and End (Pacific time) hold now; a player who joins it
-// gets a tournament record ("pvp_player"), and each PVP match that ends goes to its battle log.
+// gets a tournament record ("pvp_player"), and each PVP match that ends goes to its battle log (and
+// the attacked player's), with its rank points, division and entry (free play, cost, cooldown).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -90,8 +91,8 @@ namespace GameServer
 			Dictionary<string, object> opponent = player.TryGetValue("pvp_opponents", out offered)
 				? ((List<object>)offered).Find(o => Text((Dictionary<string, object>)o, "player_id", null) == Text(args, "opponent_id", string.Empty)) as Dictionary<string, object> : null;
 			opponent = opponent ?? new Dictionary<string, object>();
-			object defenderId;
-			Dictionary<string, object> defender = Players.TryGetValue(Text(opponent, "player_id", string.Empty), out defenderId) ? (Dictionary<string, object>)defenderId : null;
+			object found;
+			Dictionary<string, object> defender = Players.TryGetValue(Text(opponent, "player_id", string.Empty), out found) ? (Dictionary<string, object>)found : null;
 			Dictionary<string, object> defenderRecord = defender != null && defender.TryGetValue("pvp_player", out joined)
 				&& Equals(((Dictionary<string, object>)joined)["tournament_id"], record["tournament_id"]) ? (Dictionary<string, object>)joined : null;
 			int points = Convert.ToInt32(record["rank_point"]);
