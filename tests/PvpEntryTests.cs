@@ -154,6 +154,16 @@ public class PvpEntryTests
 		Assert.False(WPGame.HasInstance);
 	}
 
+	[Fact]
+	public void ThePacificTimeZoneOfTheScheduleKeepsDaylightTime()
+	{
+		GameRun.ToFrontEnd();
+		// The zone the schedule's times fall back on where the system has none, from the shipped rules.
+		System.TimeZoneInfo pacific = Singleton<PVPHubController>.Instance.GetPacificTimeZone();
+		Assert.Equal(System.TimeSpan.FromHours(-7), pacific.GetUtcOffset(new System.DateTime(2027, 7, 1, 12, 0, 0, System.DateTimeKind.Utc)));
+		Assert.Equal(System.TimeSpan.FromHours(-8), pacific.GetUtcOffset(new System.DateTime(2027, 1, 15, 12, 0, 0, System.DateTimeKind.Utc)));
+	}
+
 	// Another player who registers a defence of two superstars, joins and searches opponents.
 	static string Rival()
 	{
