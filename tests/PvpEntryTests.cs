@@ -58,6 +58,18 @@ public class PvpEntryTests
 		Assert.Equal(1, ICMultiplayer.lastTournamentPlayerData.usedFreePlays);
 		Assert.False(Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
 		Assert.Matches("^Free plays used: 1/1. Your next fight is in (10m 0s|9m [0-9]+s).$", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+		// Once the cooldown is over, the fight starts.
+		GameRun.Tap("SimplePopup_OK");
+		try
+		{
+			TFUtils.serverTimeDiff = System.TimeSpan.FromSeconds(PVPScheduleDataManager.Instance.GetDatabase()[0].Tournaments[0].CooldownTimeInSeconds + 1);
+			GameRun.Tap("OffensiveFightButton");
+			GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		}
+		finally
+		{
+			TFUtils.serverTimeDiff = System.TimeSpan.Zero;
+		}
 	}
 
 	[Fact]
