@@ -58,6 +58,18 @@ public class PvpEntryTests
 		Assert.Equal(1, ICMultiplayer.lastTournamentPlayerData.usedFreePlays);
 		Assert.False(Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
 		Assert.Matches("^Free plays used: 1/1. Your next fight is in (10m 0s|9m [0-9]+s).$", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+		// Once the cooldown is over, the fight starts.
+		GameRun.Tap("SimplePopup_OK");
+		try
+		{
+			TFUtils.serverTimeDiff = System.TimeSpan.FromSeconds(PVPScheduleDataManager.Instance.GetDatabase()[0].Tournaments[0].CooldownTimeInSeconds + 1);
+			GameRun.Tap("OffensiveFightButton");
+			GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		}
+		finally
+		{
+			TFUtils.serverTimeDiff = System.TimeSpan.Zero;
+		}
 	}
 
 	[Fact]
@@ -152,6 +164,16 @@ public class PvpEntryTests
 		GameRun.RunUntil(() => GameObject.Find("SimplePopup_Body") != null, 60);
 		Assert.StartsWith("All your superstars are knocked out.", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
 		Assert.False(WPGame.HasInstance);
+	}
+
+	[Fact]
+	public void ThePacificTimeZoneOfTheScheduleKeepsDaylightTime()
+	{
+		GameRun.ToFrontEnd();
+		// The zone the schedule's times fall back on where the system has none, from the shipped rules.
+		System.TimeZoneInfo pacific = Singleton<PVPHubController>.Instance.GetPacificTimeZone();
+		Assert.Equal(System.TimeSpan.FromHours(-7), pacific.GetUtcOffset(new System.DateTime(2027, 7, 1, 12, 0, 0, System.DateTimeKind.Utc)));
+		Assert.Equal(System.TimeSpan.FromHours(-8), pacific.GetUtcOffset(new System.DateTime(2027, 1, 15, 12, 0, 0, System.DateTimeKind.Utc)));
 	}
 
 	// Another player who registers a defence of two superstars, joins and searches opponents.
