@@ -79,6 +79,18 @@ public class FactionFeudController : UIScreen
 	}
 
 	/// <summary>
+	/// Once the screens have settled with the hub on top, the feud's next step not yet shown comes
+	/// over it.
+	/// </summary>
+	public override void OnScreenUpdateDone()
+	{
+		if (Singleton<UIManager>.Instance.TopScreen() == this)
+		{
+			Singleton<FactionFeudManager>.Instance.ShowWarAnims();
+		}
+	}
+
+	/// <summary>
 	/// Adds a history tile of a brawl's two factions: the time left while it runs, else whether the
 	/// player's faction won it on war score. A brawl without both sides gets no tile.
 	/// </summary>

@@ -50,6 +50,9 @@ public class FactionFeudManager : Singleton<FactionFeudManager>
 
 	private HashSet<string> notifiedFeudIDs = new HashSet<string>();
 
+	// The war screen step last queued, so that it is not queued twice before it marks itself shown.
+	private string queuedWarAnim;
+
 	/// <summary>
 	/// Seconds left to attack in the current brawl: the brawl's war timer from its start, but never
 	/// past the feud's end. Without a brawl it is the time left in the feud.
@@ -201,12 +204,57 @@ public class FactionFeudManager : Singleton<FactionFeudManager>
 	}
 
 	/// <summary>
-	/// Announces a feud's start once per session; the badge stays until it is marked seen.
+	/// Announces a feud's start once per session with its message to all players; the badge stays
+	/// until it is marked seen.
 	/// </summary>
 	public void ShowFeudStartNotification(string feudID)
 	{
-		if (notifiedFeudIDs.Add(feudID))
-			Debug.Log("Faction feud started: " + feudID);
+		FactionFeudData feud = FindFeud(feudID);
+		if (feud != null && notifiedFeudIDs.Add(feudID))
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get(feud.Name), LORNETIALocalization.Get(feud.MassMessage));
+	}
+
+	/// <summary>
+	/// Shows the feud's next step not yet shown on the war screen, which marks it shown (the
+	/// Show...Anim steps below): the feud's end once none runs, else the last brawl's end, else the
+	/// current brawl's matchmaking. A brawl goes by its side's team and start; a step is queued once.
+	/// </summary>
+	public void ShowWarAnims()
+	{
+		UIScreen.ScreenInfo info = new UIScreen.ScreenInfo();
+		string step;
+		if (curFactionFeud == null && prevFactionFeud != null)
+		{
+			step = "FeudEnd" + prevFactionFeud.ID;
+			info.Add(FactionFeudWarAnimsScript.infoWarAnimMode, FactionFeudWarAnimsScript.WarAnimModes.END_OF_FEUD);
+			info.Add(FactionFeudWarAnimsScript.infoFeudID, prevFactionFeud.ID);
+		}
+		else if (prevAllianceMatchup != null && PlayerPrefs.GetInt(ANIM_SEEN_KEY + "EndBrawl" + BrawlID(prevAllianceMatchup), 0) == 0)
+		{
+			step = "EndBrawl" + BrawlID(prevAllianceMatchup);
+			info.Add(FactionFeudWarAnimsScript.infoWarAnimMode, FactionFeudWarAnimsScript.WarAnimModes.END_OF_BRAWL);
+			info.Add(FactionFeudWarAnimsScript.infoBrawlID, BrawlID(prevAllianceMatchup));
+		}
+		else if (curAllianceMatchup != null && curOpponentMatchup != null)
+		{
+			step = "MatchMake" + BrawlID(curAllianceMatchup);
+			info.Add(FactionFeudWarAnimsScript.infoWarAnimMode, FactionFeudWarAnimsScript.WarAnimModes.OPPONENT_FOUND);
+			info.Add(FactionFeudWarAnimsScript.infoBrawlID, BrawlID(curAllianceMatchup));
+		}
+		else
+		{
+			return;
+		}
+		if (PlayerPrefs.GetInt(ANIM_SEEN_KEY + step, 0) == 0 && step != queuedWarAnim)
+		{
+			queuedWarAnim = step;
+			Singleton<UIManager>.Instance.QueuePush(FactionFeudWarAnimsScript.prefabName, info);
+		}
+	}
+
+	private static string BrawlID(FactionFeudMatchup side)
+	{
+		return side.teamID + "_" + side.startTime.Ticks;
 	}
 
 	public void ShowEndBrawlAnim(string brawlID)

@@ -99,4 +99,40 @@ public class FeudBrawlTests
 		// The token's boost: ten percent more health for each superstar of the player's team.
 		Assert.All(WPGame.Instance.UserPlayers, p => Assert.Equal(p.Wrestler.HP * 110 / 100, (int)p.HP));
 	}
+
+	static string WarTitle()
+	{
+		GameRun.RunUntil(() => GameObject.Find("TapToContinueButton") != null);
+		GameRun.Run(300);
+		return FeudTests.Texts("WarTitle").Single();
+	}
+
+	[Fact]
+	public void TheFeudsStartAndItsBrawlsStepsShowOnceOverTheHub()
+	{
+		FeudTests.ToFeudHub();
+		Assert.Equal("!!FF_MASS_OPEN", FeudTests.Texts("SimplePopup_Body").Single());
+		GameRun.Tap("SimplePopup_OK");
+		Assert.Equal("!!FF_OPP_FOUND", WarTitle());
+		GameRun.Tap("TapToContinueButton");
+		GameRun.Run(30);
+		Assert.Null(GameObject.Find("TapToContinueButton"));
+
+		// An hour later the brawl is over: its end shows, then the next brawl's opponent.
+		string server = System.IO.Path.Combine(Application.persistentDataPath, "GameServer.json");
+		System.Collections.Generic.Dictionary<string, object> players = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(System.IO.File.ReadAllText(server));
+		foreach (System.Collections.Generic.Dictionary<string, object> player in players.Values)
+			((System.Collections.Generic.Dictionary<string, object>)player["alliance"])["brawl_start"] = System.Convert.ToInt64(((System.Collections.Generic.Dictionary<string, object>)player["alliance"])["brawl_start"]) - 3600;
+		System.IO.File.WriteAllText(server, MiniJSON.Json.Serialize(players));
+		GameServer.GameServer.Reload();
+		GameRun.Tap("LeaveButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionHomeController);
+		GameRun.Tap("FeudHubButton");
+		Assert.Equal("!!FF_BRAWL_ENDED", WarTitle());
+		GameRun.Tap("TapToContinueButton");
+		Assert.Equal("!!FF_OPP_FOUND", WarTitle());
+		GameRun.Tap("TapToContinueButton");
+		GameRun.Run(30);
+		Assert.Null(GameObject.Find("TapToContinueButton"));
+	}
 }

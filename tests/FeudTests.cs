@@ -8,8 +8,20 @@ using Xunit;
 // Issue 17: the faction feud.
 public class FeudTests
 {
-	// From the front end: the faction home (a new player's name asked first), then its feud button.
+	// From the front end: the faction home (a new player's name asked first), then its feud button;
+	// the feud's start message and the brawl's opponent, shown over the hub first, are tapped away.
 	internal static void OpenFeudHub()
+	{
+		ToFeudHub();
+		GameRun.RunUntil(() => GameObject.Find("TapToContinueButton") != null);
+		GameRun.Run(300);
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.Tap("TapToContinueButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
+		GameRun.Run(10);
+	}
+
+	internal static void ToFeudHub()
 	{
 		GameRun.ToFrontEnd();
 		GameRun.Tap("AllianceButton");

@@ -53,6 +53,12 @@ namespace GameServer
 				answer["feud_id"] = feud["FactionWarID"];
 				answer["state"] = "Brawling";
 				StartBrawlIfOver(faction, feud);
+				object prev;
+				if (faction.TryGetValue("prev_brawl", out prev))
+				{
+					answer["prev_alliance"] = ((Dictionary<string, object>)prev)["alliance"];
+					answer["prev_opponent"] = ((Dictionary<string, object>)prev)["opponent"];
+				}
 				Dictionary<string, object> alliance = AllianceMatchup(faction);
 				answer["alliance"] = alliance;
 				answer["opponent"] = RivalMatchup(faction);
@@ -113,13 +119,20 @@ namespace GameServer
 
 		/// <summary>
 		/// Starts a new brawl, with every rival squad standing and no token joined, when the faction
-		/// has none or its last one is over.
+		/// has none or its last one is over; the last one's two sides are kept as "prev_brawl".
 		/// </summary>
 		static void StartBrawlIfOver(Dictionary<string, object> faction, Dictionary<string, object> feud)
 		{
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			if (!faction.ContainsKey("brawl_start") || now >= Convert.ToInt64(faction["brawl_start"]) + Number(feud, "WarTimer", 60) * 60L)
 			{
+				if (faction.ContainsKey("brawl_start"))
+				{
+					Dictionary<string, object> prev = new Dictionary<string, object>();
+					prev["alliance"] = AllianceMatchup(faction);
+					prev["opponent"] = RivalMatchup(faction);
+					faction["prev_brawl"] = prev;
+				}
 				faction["brawl_start"] = now;
 				faction["feud_beaten"] = new Dictionary<string, object>();
 				faction["feud_tokens"] = new Dictionary<string, object>();
