@@ -78,7 +78,7 @@ public partial class WPGame : Singleton<WPGame>
 	CalculateDamageState calcDmgState;
 	List<AttackInfo> counterAttackQueue = new List<AttackInfo>();
 	List<GemMatch> matchList = new List<GemMatch>();
-	PlayerControlType[] playerControlTypes = new PlayerControlType[] { PlayerControlType.Human, PlayerControlType.CPU };
+	public PlayerControlType[] playerControlTypes = new PlayerControlType[] { PlayerControlType.Human, PlayerControlType.CPU };
 	AIvsAILogInfo aivsaiLogInfo;
 	string[] lastAbilities;
 	string[] lastTrainers;

@@ -92,4 +92,31 @@ public class BattleJobTests
 		GameRun.RunUntil(() => users[1].HP < 800 || users[2].HP < 500, 3000);
 		Assert.Equal(500, (int)users[2].HP);
 	}
+
+	// Job 5: with the AI against AI fields set on the battle scene's WPGame (its line in the prefab table), the settings' superstars fight each other out and the match logs their stats.
+	[Fact]
+	public void TheScenesAIvsAISettingsPlayTheBattleOutAndLogItsStats()
+	{
+		WPGame scene = Resources.Load<GameObject>("Scenes/Battle/WPGame").GetComponent<WPGame>();
+		scene.useAIvsAISettings = scene.enableAIvsAILogging = true;
+		scene.playerControlTypes = new[] { WPGame.PlayerControlType.CPU, WPGame.PlayerControlType.CPU };
+		System.Text.StringBuilder log = new System.Text.StringBuilder();
+		Application.LogCallback keep = (condition, stack, type) => log.AppendLine(condition);
+		Application.logMessageReceived += keep;
+		try
+		{
+			BattleTests.StartQuestBattle("Chapter1_Q1");
+			GameRun.RunUntil(() => WPGame.HasInstance && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory || WPGame.Instance.GetCurrentGameState() == GameState.P2Victory), 9000);
+			Assert.Equal("wrestler_striker", WPGame.Instance.UserPlayers[0].Wrestler.Form.ID);
+			GameRun.RunUntil(() => log.ToString().Contains("AIvsAI"), 300);
+			Assert.Contains("\nwrestler_striker,1,", log.ToString());
+			Assert.Contains("\nwrestler_grappler,1,", log.ToString());
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+			scene.useAIvsAISettings = scene.enableAIvsAILogging = false;
+			scene.playerControlTypes = new[] { WPGame.PlayerControlType.Human, WPGame.PlayerControlType.CPU };
+		}
+	}
 }
