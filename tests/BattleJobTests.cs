@@ -119,4 +119,18 @@ public class BattleJobTests
 			scene.playerControlTypes = new[] { WPGame.PlayerControlType.Human, WPGame.PlayerControlType.CPU };
 		}
 	}
+
+	// Job 6: the resurrection popup, left open a while as a player would, closes on Yes and charges its cost once.
+	[Fact]
+	public void TheResurrectionPopupClosesOnYesAndChargesOnce()
+	{
+		PlayerState user = BattleTests.ToResurrectionPopup();
+		GameRun.Run(60);
+		int cash = PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency;
+		GameRun.Tap("YesButton");
+		BattleTests.ToPlayerTurn();
+		Assert.Null(GameObject.Find("YesButton"));
+		Assert.Equal((int)user.MaxHP, (int)user.HP);
+		Assert.Equal(cash - 10, PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency);
+	}
 }

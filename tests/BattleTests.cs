@@ -100,7 +100,7 @@ public class BattleTests
 	}
 
 	// A quest battle played until the opponent's turn defeats the player (at 1 HP, against a sturdy opponent) and the popup offers resurrection.
-	static PlayerState ToResurrectionPopup()
+	internal static PlayerState ToResurrectionPopup()
 	{
 		StartQuestBattle("Chapter1_Q1");
 		ToPlayerTurn();
