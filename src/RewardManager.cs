@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The rewards of the last match, rolled on the client from the quest's tables: the base rewards,
-/// one loot-box reward per loot table, the first-clear drop and the rank XP.
+/// one loot-box reward per star won (from the loot table of its slot), the first-clear drop and the rank XP.
 /// </summary>
 public static class RewardManager
 {
@@ -128,7 +128,8 @@ public static class RewardManager
 			{
 				if (quest.WeightsTables != null)
 				{
-					foreach (GachaWeightTable table in quest.WeightsTables)
+					// A loot box a star won, from the loot table of its slot.
+					foreach (GachaWeightTable table in quest.WeightsTables.GetRange(0, Mathf.Min(GetStarCount(win), quest.WeightsTables.Count)))
 					{
 						RewardEntry loot = Roll(table);
 						if (loot != null)

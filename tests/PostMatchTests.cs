@@ -28,6 +28,8 @@ public class PostMatchTests
 		Assert.NotNull(screen);
 		// No loot gems matched: the one star of a win.
 		Assert.Equal(1, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
+		// One loot box a star, though the quest has a loot table for each of the three.
+		Assert.Single(RewardManager.mQuestRewards.GetLootBoxRewardsOnly());
 		string[] texts = screen.GetComponentsInChildren<LORNETIATextMeshProUGUI>().Select(t => t.text).ToArray();
 		Assert.Contains("!!SOFT_CURRENCY x100", texts);
 		Assert.Contains("+50", texts);
