@@ -26,6 +26,11 @@ public class MoreMenuController : PopupContentScreen
 		WPFacebookManager.Instance.Link();
 	}
 
+	public void OnClickBlockedUsers()
+	{
+		Singleton<BottomMenuController>.Instance.OnClickButton(MenuType.Blocked_Users);
+	}
+
 	// The scene's debug menu hides itself at start; this shows it again.
 	public void OnClickDebugMenu()
 	{

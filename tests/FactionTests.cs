@@ -243,6 +243,8 @@ public class FactionTests
 		GameRun.Run(30);
 		Assert.DoesNotContain("hi from Bea", ShownMessages());
 
+		GameRun.Tap("MoreButton");
+		GameRun.RunUntil(() => GameObject.Find("BlockedUsersButton") != null);
 		GameRun.Tap("BlockedUsersButton");
 		GameRun.RunUntil(() => GameObject.Find("BlockedUser(Clone)") != null);
 		Assert.Equal("Bea", Text("BlockedName"));
