@@ -47,7 +47,9 @@ public class PosterSkinTileScript : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
-        CancelSkinImageLoad();
+        // During teardown the manager may already be gone; skip rather than create it.
+        if (LORNETIAResourceManager.HasInstance)
+            CancelSkinImageLoad();
         UnsubscribeToSkinStackChanged();
     }
 
