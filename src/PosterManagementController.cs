@@ -6,11 +6,12 @@ using MisaFen;
 
 /// <summary>
 /// The poster details popup: a poster's name, picture and the superstar it recruits, with how
-/// many of it the player holds.
+/// many of it the player holds. Opened with the poster, or with a superstar ("wrestler"), whose
+/// group's poster it shows.
 /// </summary>
 public class PosterManagementController : PopupContentScreen
 {
-	public const string prefabName = "frontEnd_poster_details";
+	public const string prefabName = "frontEnd_poster_detail";
 	const string infoPoster = "poster";
 
 	public LORNETIATextMeshProUGUI WrestlerText;
@@ -32,7 +33,8 @@ public class PosterManagementController : PopupContentScreen
 
 	public override IEnumerator PushRoutine(UIScreen.ScreenInfo info)
 	{
-		Poster = info.TryGet<PosterData>(infoPoster);
+		WrestlerItem wrestler = info.TryGet<WrestlerItem>("wrestler");
+		Poster = info.TryGet<PosterData>(infoPoster) ?? PosterDataManager.Instance.GetPosterBySSGroupId(wrestler.Form.GroupID);
 		SetTitle(Poster.Name);
 		if (WrestlerText != null && Poster.WrestlerToRecruit != null)
 		{
