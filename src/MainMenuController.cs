@@ -7,9 +7,9 @@ using MisaFen;
 /// <summary>
 /// The front end's main menu: on start it puts the main menu root (MainMenuStackRoot) at the
 /// bottom of the screen stack, and isPopulated tells when it is shown; back from a battle it goes
-/// on to the return location that the post-match stored, or to the map of the quest it fought. It also works out the
-/// stars of the PVE leagues for their tiles, keeps the missions badge up to date with the
-/// events, and retries loading a rewarded video until one is ready.
+/// on to the return location that the post-match stored, or else to the map of the quest fought.
+/// It also works out the stars of the PVE leagues for their tiles, keeps the missions badge up to
+/// date with the events, and retries loading a rewarded video until one is ready.
 /// </summary>
 public class MainMenuController : Singleton<MainMenuController>
 {

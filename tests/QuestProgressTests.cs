@@ -158,6 +158,29 @@ public class QuestProgressTests
 		Assert.Equal(gems - 10 + (reward.GetItemID() == "HardCurrency" ? reward.Amount : 0), resources.HardCurrency);
 	}
 
+	// The server opens only a locked box of the last won quest, once, and only when it is paid for.
+	[Fact]
+	public void TheServerRefusesAWonOrOpenedBoxAndOneNotPaidFor()
+	{
+		GameRun.ToFrontEnd();
+		WinQuest("Chapter1_Q1");
+		System.Func<int, string> open = slot => Server(8005, new System.Collections.Generic.Dictionary<string, object> { { "loot_index", slot }, { "talent", 0 } });
+		Assert.Contains("\"error\":-31", open(0));
+		Assert.Contains("\"error\":0", open(1));
+		Assert.Contains("\"error\":-31", open(1));
+
+		// One-star wins and their third box (20 hard currency) until the hard currency runs short.
+		TFServerOp won = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pve", "Book1", "Chapter1", "Chapter1_Q1", true, 0, 0, 0,
+			new string[0], new int[0], 1, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null);
+		string answer = string.Empty;
+		for (int i = 0; i < 10 && !answer.Contains("\"error\":-30"); i++)
+		{
+			Server(8001, won.Args);
+			answer = open(2);
+		}
+		Assert.Contains("\"error\":-30", answer);
+	}
+
 	// The server's answer to a message of the player, as JSON.
 	static string Server(int op, System.Collections.Generic.Dictionary<string, object> args)
 	{
