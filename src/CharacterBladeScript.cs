@@ -37,12 +37,28 @@ public class CharacterBladeScript : MonoBehaviour
 		}
 		if (HealthText != null)
 		{
-			HealthText.text = wrestler == null ? string.Empty : wrestler.CalculateCurrentHP() + " / " + wrestler.HP;
+			HealthText.text = wrestler == null ? string.Empty : HealthShown(wrestler, isOpponent, index);
 		}
 		if (healthInfoGroup != null)
 		{
 			healthInfoGroup.isOpponent = isOpponent;
 			healthInfoGroup.Populate(wrestler);
 		}
+	}
+
+	// A quest's opponent fights with the health factor of its loadout (the fight card's scales its
+	// current health only, a feud's none), as PlayerState sets it up when the battle starts.
+	static string HealthShown(WrestlerItem wrestler, bool isOpponent, int index)
+	{
+		GameStateData state = Singleton<PlayerInfoScript>.Instance.StateData;
+		QuestData quest = state.CurrentActiveQuest;
+		int hp = wrestler.CalculateCurrentHP(), maxHp = wrestler.HP;
+		if (isOpponent && !state.IsPVP && !state.IsFactionFeud && quest != null && index < quest.SetLoadouts.Count)
+		{
+			float factor = quest.SetLoadouts[index].AIStatsFactors[0];
+			hp = Mathf.CeilToInt(hp * factor);
+			maxHp = state.IsFightCard ? maxHp : Mathf.CeilToInt(maxHp * factor);
+		}
+		return hp + " / " + maxHp;
 	}
 }

@@ -133,4 +133,16 @@ public class BattleJobTests
 		Assert.Equal((int)user.MaxHP, (int)user.HP);
 		Assert.Equal(cash - 10, PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency);
 	}
+
+	// Job 8: the quest's pre-match shows the opponent's health as the battle starts it (the loadout's health factor).
+	[Fact]
+	public void TheQuestPreMatchShowsTheOpponentsHealthAsTheBattleStartsIt()
+	{
+		RouteTests.ToPreMatch();
+		string shown = Singleton<UIManager>.Instance.TryGetScreen<PVEPrepScreenController>().opponentBlades[0].HealthText.text;
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
+		Assert.Equal(opponent.HP + " / " + opponent.MaxHP, shown);
+	}
 }
