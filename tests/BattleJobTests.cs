@@ -145,4 +145,26 @@ public class BattleJobTests
 		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
 		Assert.Equal(opponent.HP + " / " + opponent.MaxHP, shown);
 	}
+
+	// Job 9: the battle's board is the scene's own: PZGame finds it as it wakes and makes no second one that outlives the battle, whose cells took drags in the front end and while the next battle loaded.
+	[Fact]
+	public void TheBattleHasOneBoardAndADragAsItLoadsThrowsNothing()
+	{
+		System.Text.StringBuilder errors = new System.Text.StringBuilder();
+		Application.LogCallback keep = (condition, stack, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
+		Application.logMessageReceived += keep;
+		try
+		{
+			BattleTests.StartQuestBattle("Chapter1_Q1");
+			GameRun.RunUntil(() => GameObject.Find("GridCell_3_3") != null);
+			BattleTests.Drag(GameObject.Find("GridCell_3_2"), GameObject.Find("GridCell_3_3"));
+			BattleTests.ToPlayerTurn();
+			Assert.Single(Object.FindObjectsOfType<PZGameBoard>());
+			Assert.Equal("", errors.ToString());
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+		}
+	}
 }
