@@ -118,14 +118,18 @@ public class FeudBrawlTests
 		GameRun.Run(30);
 		Assert.Null(GameObject.Find("TapToContinueButton"));
 
-		// An hour later the brawl is over: its end shows, then the next brawl's opponent.
+		// An hour later, on the next launch, the brawl is over: its end shows, then the next brawl's
+		// opponent.
 		string server = System.IO.Path.Combine(Application.persistentDataPath, "GameServer.json");
 		System.Collections.Generic.Dictionary<string, object> players = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(System.IO.File.ReadAllText(server));
 		foreach (System.Collections.Generic.Dictionary<string, object> player in players.Values)
 			((System.Collections.Generic.Dictionary<string, object>)player["alliance"])["brawl_start"] = System.Convert.ToInt64(((System.Collections.Generic.Dictionary<string, object>)player["alliance"])["brawl_start"]) - 3600;
 		System.IO.File.WriteAllText(server, MiniJSON.Json.Serialize(players));
-		GameServer.GameServer.Reload();
-		GameRun.Tap("LeaveButton");
+		// A brawl goes by its start's second: the next one must not start in the second the first did.
+		System.Threading.Thread.Sleep(1100);
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		GameRun.Tap("AllianceButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionHomeController);
 		GameRun.Tap("FeudHubButton");
 		Assert.Equal("!!FF_BRAWL_ENDED", WarTitle());
