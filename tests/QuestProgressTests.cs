@@ -7,20 +7,24 @@ using Xunit;
 public class QuestProgressTests
 {
 	// From the front end by taps: chapter 1's map, the quest, its pre-match and fight, then the
-	// board's first swap on each of the player's turns, the opponents left at 1 HP (and the loot
+	// board's first swap on each of the player's turns (a tutorial dialog's continue first), the opponents left at 1 HP (and the loot
 	// gems matched so far at least lootGems), until the post-match's exit can be tapped.
-	public static void WinQuest(string questId, int lootGems = 0)
+	public static void WinQuest(string questId, int lootGems = 0, string goButton = "GoButton")
 	{
 		ToChapter1Map();
 		GameRun.Tap(questId);
-		GameRun.Tap("GoButton");
+		GameRun.Tap(goButton);
 		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
 		GameRun.Tap("FightButton");
 		while (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory)
 		{
 			GameRun.RunUntil(() => WPGame.HasInstance && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory
 				|| (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)));
-			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
+			if (GameObject.Find("ContinueButton") != null)
+			{
+				GameRun.Tap("ContinueButton");
+			}
+			else if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
 				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
 				WPGame.Instance.Teams[0].lootGemCount = System.Math.Max(WPGame.Instance.Teams[0].lootGemCount, lootGems);

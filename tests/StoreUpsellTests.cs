@@ -53,4 +53,45 @@ public class StoreUpsellTests
 		GameRun.Run(60);
 		Assert.Equal(gems, Resources.HardCurrency);
 	}
+
+	// A new player wins chapter 1, then plays its first quest on hard mode: one play, bought back
+	// for 30 gems. While the player has more, the unlock is confirmed and the server gives the play
+	// back for the gems; once short, the unlock offers the gem pack instead.
+	[Fact]
+	public void AHardQuestsSpentPlayIsBoughtBackOrOffersThePackWhenShort()
+	{
+		GameRun.ToFrontEnd();
+		foreach (string quest in new string[] { "Chapter1_Q1", "Chapter1_Q2", "Chapter1_Q3" })
+		{
+			WinAndOpen(quest, "GoButton");
+		}
+		FrontEndTests.TapUntil("HomeButton", "PlayButton");
+		FrontEndTests.TapUntil("PlayButton", "RoadButton");
+		FrontEndTests.TapUntil("RoadButton", "HardModeButton");
+		GameRun.Tap("HardModeButton");
+		FrontEndTests.TapUntil("HomeButton", "PlayButton");
+		while (Resources.HardCurrency > 30)
+		{
+			WinAndOpen("Chapter1_Q1", "LimitedPlaysButton");
+			int gems = Resources.HardCurrency;
+			FrontEndTests.TapUntil("UnlockNodeButton", "SimplePopup_OK");
+			GameRun.Tap("SimplePopup_OK");
+			GameRun.RunUntil(() => Resources.HardCurrency < gems);
+			FrontEndTests.TapUntil("HomeButton", "PlayButton");
+		}
+		WinAndOpen("Chapter1_Q1", "LimitedPlaysButton");
+		GameRun.Tap("UnlockNodeButton");
+		GameRun.RunUntil(() => GameObject.Find("GetMoreButton") != null);
+		Assert.Equal("100", Singleton<UIManager>.Instance.TryGetScreen<StorePackOfferPopup>().CashAmount.text);
+	}
+
+	// Wins the quest, back to its map and opens its info.
+	static void WinAndOpen(string quest, string goButton)
+	{
+		QuestProgressTests.WinQuest(quest, 0, goButton);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && GameObject.Find(quest) != null);
+		GameRun.Run(30);
+		FrontEndTests.TapUntil(quest, "MatchName");
+	}
 }
