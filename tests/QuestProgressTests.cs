@@ -6,9 +6,10 @@ using Xunit;
 // Issue 27: after a quest battle, back to the map; progress across launches, stars, wave quests.
 public class QuestProgressTests
 {
-	// From the front end by taps: chapter 1's map, the quest, its pre-match and fight, then the
-	// board's first swap on each of the player's turns (a tutorial dialog's continue first), the opponents left at 1 HP (and the loot
-	// gems matched so far at least lootGems), until the post-match's exit can be tapped.
+	// From the front end by taps: chapter 1's map, the quest (by its go button), its pre-match and
+	// fight, then the board's first swap on each of the player's turns (a tutorial dialog's continue
+	// first), the opponents left at 1 HP (and the loot gems matched so far at least lootGems), until
+	// the post-match's exit can be tapped.
 	public static void WinQuest(string questId, int lootGems = 0, string goButton = "GoButton")
 	{
 		ToChapter1Map();
