@@ -7,14 +7,15 @@ using Xunit;
 // Issue 27: after a quest battle, back to the map; progress across launches, stars, wave quests.
 public class QuestProgressTests
 {
-	// From the front end by taps: chapter 1's map, the quest, its pre-match and fight, then the
-	// board's first swap on each of the player's turns, the opponents left at 1 HP (and the loot
-	// gems matched so far at least lootGems), until the post-match's exit can be tapped.
-	public static void WinQuest(string questId, int lootGems = 0)
+	// From the front end by taps: chapter 1's map, the quest (by its go button), its pre-match and
+	// fight, then the board's first swap on each of the player's turns (a tutorial dialog's continue
+	// first), the opponents left at 1 HP (and the loot gems matched so far at least lootGems), until
+	// the post-match's exit can be tapped.
+	public static void WinQuest(string questId, int lootGems = 0, string goButton = "GoButton")
 	{
 		ToChapter1Map();
 		GameRun.Tap(questId);
-		GameRun.Tap("GoButton");
+		GameRun.Tap(goButton);
 		GameRun.RunUntil(() => GameObject.Find("FightButton") != null, 300);
 		GameRun.Tap("FightButton");
 		for (int turn = 0; turn < 20 && (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory); turn++)
@@ -26,7 +27,7 @@ public class QuestProgressTests
 			{
 				GameRun.Tap("ContinueButton");
 			}
-			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
+			else if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
 				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
 				WPGame.Instance.Teams[0].lootGemCount = System.Math.Max(WPGame.Instance.Teams[0].lootGemCount, lootGems);
