@@ -232,9 +232,10 @@ public class BattleSuperstarInfoPopupController : MonoBehaviour
 		}
 	}
 	
-	// Actually update the wrestler info.
+	// Actually update the wrestler info and its boosts.
 	public void FinishCycle() {
 		UpdateWrestlerInfo(Wrestler, isOpponent: isOpp);
+		UpdateActiveBuffs(isOpp);
 	}
 	
 	public void UpdateWrestlerInfo(WrestlerItem wrestler, bool isOpponent = false) {

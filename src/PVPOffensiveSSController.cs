@@ -90,14 +90,25 @@ public class PVPOffensiveSSController : UIScreen
 	}
 
 	/// <summary>
-	/// Shows or hides the info panel of the selected opponent's superstars.
+	/// Shows the superstar info ("frontEnd_ssinfopopup") in the info panel, as the battle HUD's
+	/// ShowSSInfo does: the selected opponent's superstars (else the player's team) from startSlot,
+	/// with the boosts that apply to them in this match.
 	/// </summary>
-	public void ShowSSInfo(int slot, bool show)
+	public void ShowSSInfo(int startSlot, bool isOpponent)
 	{
-		if (SSInfoPanel != null)
+		if (SSInfoPanel == null || selectedOpponent == null)
 		{
-			SSInfoPanel.SetActive(show && selectedOpponent != null);
+			return;
 		}
+		List<WrestlerItem> opponents = OpponentTiles.Find(t => t.data == selectedOpponent).opponentItems;
+		List<WrestlerItem> team = PreMatchController.BuildDefaultTeam(QuestDataManager.PVP_TEAM_SIZE);
+		Singleton<BoostController>.Instance.UpdatePreviewBoosts(team.ToArray(), opponents.ToArray(), isFactionFeud ? MatchMode.FF : MatchMode.PVP);
+		List<WrestlerItem> shown = isOpponent ? opponents : team;
+		SSInfoPanel.SetActive(true);
+		SSInfoPanel.transform.DestroyAllChildren();
+		BattleSuperstarInfoPopupController popup = SSInfoPanel.InstantiateAsChild(UIPrefabs.GetPrefab(BattleSuperstarInfoPopupController.prefabName)).GetComponent<BattleSuperstarInfoPopupController>();
+		popup.ShowList(shown, shown.ConvertAll(w => SSInfoPanel.transform.position), isOpponent, startSlot);
+		popup.UpdateActiveBuffs(isOpponent);
 	}
 
 	/// <summary>
@@ -108,6 +119,11 @@ public class PVPOffensiveSSController : UIScreen
 		if (selectedOpponent == null)
 		{
 			return;
+		}
+		// The superstar info closes as the fight is chosen.
+		if (SSInfoPanel != null)
+		{
+			SSInfoPanel.transform.DestroyAllChildren();
 		}
 		GameStateData state = Singleton<PlayerInfoScript>.Instance.StateData;
 		state.PVPOpponent = selectedOpponent;
