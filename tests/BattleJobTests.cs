@@ -167,4 +167,36 @@ public class BattleJobTests
 			Application.logMessageReceived -= keep;
 		}
 	}
+
+	// Job 7: a line of loot gems flies to the loot counter's icon (its first one was missing, and the throw cut the line's destruction short, which stalled turns) and the turn goes on.
+	[Fact]
+	public void ALineOfLootGemsLeavesTheTurnGoingOn()
+	{
+		System.Text.StringBuilder errors = new System.Text.StringBuilder();
+		Application.LogCallback keep = (condition, stack, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
+		Application.logMessageReceived += keep;
+		try
+		{
+			BattleTests.StartQuestBattle("Chapter1_Q1");
+			BattleTests.ToPlayerTurn();
+			foreach (PlayerState p in WPGame.Instance.AllPlayers)
+			{
+				p.MaxHP = p.HP = 100000;
+			}
+			GemMatch line = null;
+			for (int turn = 0; turn < 40 && line == null; turn++)
+			{
+				line = PZGameBoard.Instance.GetPossibleMatchList().SelectMany(m => m).FirstOrDefault(m => m.ContainsGemType(GemType.Loot));
+				GemMatch move = line ?? PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+				BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+				GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play, 6000);
+			}
+			Assert.NotNull(line);
+			Assert.Equal("", errors.ToString());
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+		}
+	}
 }
