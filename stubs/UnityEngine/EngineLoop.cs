@@ -49,12 +49,17 @@ namespace UnityEngine
 		/// <summary>Called at the end of each frame, after Destroy; the scene manager loads here.</summary>
 		public static event Action EndOfFrame;
 
-		// Puts the stand-in back to its first state: every object gone, time at zero.
+		// Puts the stand-in back to its first state: every object gone, time at zero. What the
+		// teardown itself makes (a singleton that an OnDestroy asks for) goes as well, else it lives
+		// on into the next run.
 		public static void Reset()
 		{
-			foreach (GameObject go in roots.ToList())
+			while (roots.Count > 0)
 			{
-				DestroyNow(go);
+				foreach (GameObject go in roots.ToList())
+				{
+					DestroyNow(go);
+				}
 			}
 			roots.Clear();
 			states.Clear();
