@@ -37,7 +37,7 @@ public class CharacterBladeScript : MonoBehaviour
 		}
 		if (HealthText != null)
 		{
-			HealthText.text = wrestler == null ? string.Empty : HealthShown(wrestler, isOpponent, index);
+			HealthText.text = wrestler == null ? string.Empty : HealthShown(wrestler, isOpponent);
 		}
 		if (healthInfoGroup != null)
 		{
@@ -46,16 +46,16 @@ public class CharacterBladeScript : MonoBehaviour
 		}
 	}
 
-	// A quest's opponent fights with the health factor of its loadout (the fight card's scales its
-	// current health only, a feud's none), as PlayerState sets it up when the battle starts.
-	static string HealthShown(WrestlerItem wrestler, bool isOpponent, int index)
+	// A quest's opponent fights with the health factor of the quest's first loadout (the fight card's
+	// scales its current health only, a feud's none), as PlayerState sets it up when the battle starts.
+	static string HealthShown(WrestlerItem wrestler, bool isOpponent)
 	{
 		GameStateData state = Singleton<PlayerInfoScript>.Instance.StateData;
 		QuestData quest = state.CurrentActiveQuest;
 		int hp = wrestler.CalculateCurrentHP(), maxHp = wrestler.HP;
-		if (isOpponent && !state.IsPVP && !state.IsFactionFeud && quest != null && index < quest.SetLoadouts.Count)
+		if (isOpponent && !state.IsPVP && !state.IsFactionFeud && quest != null && quest.SetLoadout != null)
 		{
-			float factor = quest.SetLoadouts[index].AIStatsFactors[0];
+			float factor = quest.SetLoadout.AIStatsFactors[0];
 			hp = Mathf.CeilToInt(hp * factor);
 			maxHp = state.IsFightCard ? maxHp : Mathf.CeilToInt(maxHp * factor);
 		}
