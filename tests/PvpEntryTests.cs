@@ -78,11 +78,7 @@ public class PvpEntryTests
 		GameRun.ToFrontEnd();
 		PvpHubTests.EnterHub();
 		// A rival registers its defence, joins, and attacks the player and wins.
-		string rival = Rival();
-		Dictionary<string, object> args = Multiplayer.Multiplayer.EndMatch(null, "pvp", "", "", "", true, 0, 0, 0, new[] { "wrestler_striker", "wrestler_grappler" }, new int[0], 0, 0, 0, 0, 0, 0,
-			new float[0], new string[0], "b1", new Dictionary<string, int>(), null).Args;
-		args["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
-		Server(8001, rival, args);
+		RivalAttacks(true);
 
 		// The player attacks the rival (listed first) and wins.
 		PvpHubTests.FindOpponents();
@@ -112,11 +108,7 @@ public class PvpEntryTests
 		PvpHubTests.EnterHub();
 		Assert.Equal("Unranked", ICMultiplayer.lastTournamentPlayerData.leagueID);
 		// A rival with no points attacks the player's defence and loses: the config's fame_bonus.
-		string rival = Rival();
-		Dictionary<string, object> args = Multiplayer.Multiplayer.EndMatch(null, "pvp", "", "", "", false, 0, 0, 0, new[] { "wrestler_striker", "wrestler_grappler" }, new int[0], 0, 0, 0, 0, 0, 0,
-			new float[0], new string[0], "b1", new Dictionary<string, int>(), null).Args;
-		args["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
-		Server(8001, rival, args);
+		RivalAttacks(false);
 
 		// The player's next fight is in the division the points reach.
 		PvpHubTests.FindOpponents();
@@ -176,8 +168,17 @@ public class PvpEntryTests
 		Assert.Equal(System.TimeSpan.FromHours(-8), pacific.GetUtcOffset(new System.DateTime(2027, 1, 15, 12, 0, 0, System.DateTimeKind.Utc)));
 	}
 
+	// Another player (below) attacks the player's defence and wins or loses, as the server has it.
+	internal static void RivalAttacks(bool rivalWins)
+	{
+		Dictionary<string, object> args = Multiplayer.Multiplayer.EndMatch(null, "pvp", "", "", "", rivalWins, 0, 0, 0, new[] { "wrestler_striker", "wrestler_grappler" }, new int[0], 0, 0, 0, 0, 0, 0,
+			new float[0], new string[0], "b1", new Dictionary<string, int>(), null).Args;
+		args["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
+		Server(8001, Rival(), args);
+	}
+
 	// Another player who registers a defence of two superstars, joins and searches opponents.
-	internal static string Rival()
+	static string Rival()
 	{
 		string rival = (string)Server(1, null, new Dictionary<string, object> { { "player_id", "" } })["ID"];
 		Server(2040, rival, new Dictionary<string, object> { { "name", "Rival" }, { "wrestlers", new List<object> { "wrestler_striker", "wrestler_grappler" } } });
@@ -195,7 +196,7 @@ public class PvpEntryTests
 		return tile.PlayerName.text.Split(' ')[0] + (tile.WinGroup.activeSelf ? " won " : " lost ") + (rivals ? "rival's " : "other ") + portraits.childCount + " superstars";
 	}
 
-	internal static Dictionary<string, object> Server(int op, string player, Dictionary<string, object> args)
+	static Dictionary<string, object> Server(int op, string player, Dictionary<string, object> args)
 	{
 		Dictionary<string, object> request = new Dictionary<string, object> { { "op", op }, { "player", player }, { "args", args } };
 		Dictionary<string, object> answer = (Dictionary<string, object>)MiniJSON.Json.Deserialize(GameServer.GameServer.Handle(MiniJSON.Json.Serialize(request)));

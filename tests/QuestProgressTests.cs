@@ -203,11 +203,7 @@ public class QuestProgressTests
 		PvpHubTests.EnterHub();
 		// A rival's attack lost against the player's defence (as the server has it), so that there are
 		// rank points to lose and the player's free play is still there.
-		string rival = PvpEntryTests.Rival();
-		System.Collections.Generic.Dictionary<string, object> lost = Multiplayer.Multiplayer.EndMatch(null, "pvp", string.Empty, string.Empty, string.Empty, false, 0, 0, 0,
-			new[] { "wrestler_striker" }, new int[0], 0, 0, 0, 0, 0, 0, new float[0], new string[0], "b1", new System.Collections.Generic.Dictionary<string, int>(), null).Args;
-		lost["opponent_id"] = PlayerInfoScript.Instance.SaveData.PlayerData.ID;
-		PvpEntryTests.Server(8001, rival, lost);
+		PvpEntryTests.RivalAttacks(false);
 		int before = RankPoints();
 		GameRun.Tap("FindOpponentsButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
