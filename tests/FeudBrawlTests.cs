@@ -11,14 +11,7 @@ public class FeudBrawlTests
 	// and back to the hub.
 	static void FightRivalSquad(int index, bool win)
 	{
-		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(index).gameObject);
-		GameRun.Run(5);
-		GameRun.Tap("Squad");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController);
-		GameRun.Tap("OffensiveFightButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
-		GameRun.Tap("FightButton");
-		BattleTests.ToPlayerTurn();
+		ToRivalSquadBattle(index);
 		foreach (PlayerState down in win ? WPGame.Instance.OpponentPlayers : WPGame.Instance.UserPlayers)
 			down.HP = 0;
 		PostMatchUtils.ResetEndMatchResult();
@@ -28,6 +21,19 @@ public class FeudBrawlTests
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is FactionFeudController);
 		GameRun.Run(10);
+	}
+
+	// The rival member's squad, from its tile to the player's turn in its battle.
+	static void ToRivalSquadBattle(int index)
+	{
+		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(index).gameObject);
+		GameRun.Run(5);
+		GameRun.Tap("Squad");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController);
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
 	}
 
 	[Fact]
@@ -88,14 +94,7 @@ public class FeudBrawlTests
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
 		Assert.Equal(0, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("FFToken_Boost"));
 
-		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(0).gameObject);
-		GameRun.Run(5);
-		GameRun.Tap("Squad");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController);
-		GameRun.Tap("OffensiveFightButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController);
-		GameRun.Tap("FightButton");
-		BattleTests.ToPlayerTurn();
+		ToRivalSquadBattle(0);
 		// The token's boost: ten percent more health for each superstar of the player's team.
 		Assert.All(WPGame.Instance.UserPlayers, p => Assert.Equal(p.Wrestler.HP * 110 / 100, (int)p.HP));
 	}
