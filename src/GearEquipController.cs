@@ -99,14 +99,9 @@ public class GearEquipController : UIScreen
 		{
 			if (success)
 			{
-				// The superstar under this screen stays in place: it takes the focus back here,
-				// which fills its gear tab again.
+				// The superstar under this screen stays in place: it takes the focus back as this
+				// screen closes, which fills its gear tab again.
 				CloseScreen();
-				RosterSuperstarHubController hub = Singleton<UIManager>.Instance.TryGetScreen<RosterSuperstarHubController>();
-				if (hub != null)
-				{
-					hub.OnFocus();
-				}
 			}
 		});
 	}

@@ -43,14 +43,8 @@ public class PvpEntryTests
 		PvpHubTests.EnterHub();
 		PvpHubTests.FindOpponents();
 		// The tournament's one free play: the fight starts, and is lost.
-		GameRun.Tap("OffensiveFightButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
-		GameRun.Tap("FightButton");
-		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
-		BattleServerController.OnMatchOver(false);
-		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchDefeatController>() != null && GameObject.Find("ExitButton") != null);
-		GameRun.Tap("ExitButton");
-		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		PvpHubTests.FightChosenOpponent();
+		PvpHubTests.EndFightToHub(false);
 		// The next fight is refused while the cooldown runs, and says why.
 		PvpHubTests.FindOpponents();
 		GameRun.Tap("OffensiveFightButton");
@@ -82,16 +76,10 @@ public class PvpEntryTests
 
 		// The player attacks the rival (listed first) and wins.
 		PvpHubTests.FindOpponents();
-		GameRun.Tap("OffensiveFightButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
-		GameRun.Tap("FightButton");
-		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		PvpHubTests.FightChosenOpponent();
 		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
 			opponent.HP = 0;
-		BattleServerController.OnMatchOver(true);
-		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchVictoryController>() != null && GameObject.Find("ExitButton") != null);
-		GameRun.Tap("ExitButton");
-		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		PvpHubTests.EndFightToHub(true);
 
 		GameRun.Tap("BattleLogButton");
 		GameRun.RunUntil(() => GameObject.Find("LogTile(Clone)") != null, 300);
@@ -128,25 +116,16 @@ public class PvpEntryTests
 		GameRun.ToFrontEnd();
 		PvpHubTests.EnterHub();
 		PvpHubTests.FindOpponents();
-		GameRun.Tap("OffensiveFightButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
-		GameRun.Tap("FightButton");
-		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		PvpHubTests.FightChosenOpponent();
 		// The whole team is knocked out.
 		foreach (PlayerState player in WPGame.Instance.UserPlayers)
 			player.HP = 0;
-		BattleServerController.OnMatchOver(false);
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null);
-		GameRun.Tap("ExitButton");
-		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		PvpHubTests.EndFightToHub(false);
 		GameRun.Relaunch();
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 
 		// The quest's pre-match: the team would be the healthy superstars.
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
-		GameRun.Tap("RoadButton");
-		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		RouteTests.ToChapterTiles();
 		GameRun.Tap("ChapterTile(Clone)");
 		GameRun.RunUntil(() => GameObject.Find("Chapter1_Q1") != null, 300);
 		GameRun.Tap("Chapter1_Q1");

@@ -26,6 +26,24 @@ public class PvpHubTests
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVPOffensiveSSController, 300);
 	}
 
+	// The chosen opponent's pre-match, then its battle up to the player's turn.
+	internal static void FightChosenOpponent()
+	{
+		GameRun.Tap("OffensiveFightButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+	}
+
+	// The PVP battle ends, won or lost, and its post-match's exit goes back to the hub.
+	internal static void EndFightToHub(bool win)
+	{
+		BattleServerController.OnMatchOver(win);
+		GameRun.RunUntil(() => (win ? UIManager.Instance.TryGetScreen<PostMatchVictoryController>() != null : UIManager.Instance.TryGetScreen<PostMatchDefeatController>() != null) && GameObject.Find("ExitButton") != null);
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+	}
+
 	[Fact]
 	public void TheHubShowsTheScheduledTournamentAndItsRules()
 	{
@@ -66,20 +84,14 @@ public class PvpHubTests
 			}
 		}
 		Assert.Equal(3, GameObject.Find("Opponents").transform.childCount);
-		GameRun.Tap("OffensiveFightButton");
-		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
-		GameRun.Tap("FightButton");
-		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		FightChosenOpponent();
 		Assert.True(PlayerInfoScript.Instance.StateData.IsPVP);
 		Assert.Equal(Hub.RequestedOpponents[0].wrestlerData.Length, WPGame.Instance.OpponentPlayers.Length);
 
 		// Won: the post-match opens (its title reads the division), and leaving it goes back to the hub.
 		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
 			opponent.HP = 0;
-		BattleServerController.OnMatchOver(true);
-		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<PostMatchVictoryController>() != null && GameObject.Find("ExitButton") != null);
-		GameRun.Tap("ExitButton");
-		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		EndFightToHub(true);
 	}
 
 	[Fact]

@@ -46,10 +46,7 @@ public class QuestProgressTests
 	// From the front end by taps: the play hub's road, mode select, chapter 1's map.
 	static void ToChapter1Map()
 	{
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
-		GameRun.Tap("RoadButton");
-		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		RouteTests.ToChapterTiles();
 		GameRun.Tap("ChapterTile(Clone)");
 		GameRun.RunUntil(() => GameObject.Find("Chapter1_Q1") != null, 300);
 		GameRun.Run(30);
@@ -128,10 +125,7 @@ public class QuestProgressTests
 			GameRun.Relaunch();
 			GameRun.RunUntil(() => GameRun.InFrontEnd);
 		}
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
-		GameRun.Tap("RoadButton");
-		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		RouteTests.ToChapterTiles();
 		GameRun.Run(30);
 		PVEChapterTileScript second = System.Array.Find(Object.FindObjectsOfType<PVEChapterTileScript>(), c => c.league != null && c.league.ID == "Chapter2");
 		Assert.True(second.unlockedGroupObj.activeSelf);

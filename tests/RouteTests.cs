@@ -10,6 +10,12 @@ public class RouteTests
 	public static void ToModeSelect()
 	{
 		GameRun.ToFrontEnd();
+		ToChapterTiles();
+	}
+
+	// From the front end: the play hub's world tab, then its road button, up to the chapter tiles.
+	public static void ToChapterTiles()
+	{
 		GameRun.Tap("PlayButton");
 		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
 		GameRun.Tap("RoadButton");

@@ -21,10 +21,7 @@ public class ServicesTests
 	// down), up to the post-match's leaving to the front end.
 	static void WinQuest(string questId)
 	{
-		GameRun.Tap("PlayButton");
-		GameRun.RunUntil(() => GameObject.Find("RoadButton") != null, 300);
-		GameRun.Tap("RoadButton");
-		GameRun.RunUntil(() => GameObject.Find("ChapterTile(Clone)") != null, 300);
+		RouteTests.ToChapterTiles();
 		GameRun.Tap("ChapterTile(Clone)");
 		GameRun.RunUntil(() => GameObject.Find(questId) != null, 300);
 		GameRun.Tap(questId);

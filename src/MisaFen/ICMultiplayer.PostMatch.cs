@@ -26,11 +26,7 @@ namespace MisaFen
 			}
 			Dictionary<string, object> result = (Dictionary<string, object>)dataEnumerator.Current;
 			RewardManager.QuestRewards rewards = new RewardManager.QuestRewards();
-			foreach (object o in (List<object>)result["rewards"])
-			{
-				Dictionary<string, object> reward = (Dictionary<string, object>)o;
-				rewards.ItemLooted.Add(new RewardEntry(TFUtils.LoadString(reward, "item_id"), TFUtils.LoadInt(reward, "amount", 1)));
-			}
+			rewards.ItemLooted.AddRange(RewardEntries(result["rewards"]));
 			rewards.BaseRewardsCount = TFUtils.LoadInt(result, "base_count", 0);
 			rewards.XP = TFUtils.LoadInt(result, "xp", 0);
 			Dictionary<string, object> guaranteed = result.ContainsKey("guaranteed") ? (Dictionary<string, object>)result["guaranteed"] : null;
@@ -73,14 +69,20 @@ namespace MisaFen
 				LogErrorToConsole(response, message);
 				return;
 			}
+			PostMatchUtils.resultRewards = RewardEntries(((Dictionary<string, object>)dataEnumerator.Current)["rewards"]).ToArray();
+			PostMatchUtils.resultRewardsReceived = true;
+		}
+
+		// The server's reward records ("item_id" and "amount") as reward entries.
+		static List<RewardEntry> RewardEntries(object records)
+		{
 			List<RewardEntry> rewards = new List<RewardEntry>();
-			foreach (object o in (List<object>)((Dictionary<string, object>)dataEnumerator.Current)["rewards"])
+			foreach (object o in (List<object>)records)
 			{
 				Dictionary<string, object> reward = (Dictionary<string, object>)o;
 				rewards.Add(new RewardEntry(TFUtils.LoadString(reward, "item_id"), TFUtils.LoadInt(reward, "amount", 1)));
 			}
-			PostMatchUtils.resultRewards = rewards.ToArray();
-			PostMatchUtils.resultRewardsReceived = true;
+			return rewards;
 		}
 	}
 }
