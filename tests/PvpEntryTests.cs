@@ -89,6 +89,30 @@ public class PvpEntryTests
 		Assert.Equal("Rival won rival's 2 superstars +10", Tile() + " " + GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>().FamePointDelta.text);
 	}
 
+	// Issue 37: a battle log tile shows the player's own rank points at the fight and the opponent's
+	// division then.
+	[Fact]
+	public void TheBattleLogShowsThePlayersPointsAndTheOpponentsDivisionAtTheFight()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		// A first rival wins its attack (Bronze), a second loses its own: the player has the fame bonus.
+		RivalAttacks(true);
+		RivalAttacks(false);
+
+		// The player attacks the first rival (listed first) and loses.
+		PvpHubTests.FindOpponents();
+		PvpHubTests.FightChosenOpponent();
+		PvpHubTests.EndFightToHub(false);
+
+		GameRun.Tap("BattleLogButton");
+		GameRun.Tap("OffTab");
+		GameRun.RunUntil(() => GameObject.Find("LogTile(Clone)") != null, 300);
+		PVPBattleLogTileScript tile = GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>();
+		Assert.Equal(PVPConfigDataManager.Instance.fameBonus.ToString(), tile.UserRankPoint.text);
+		Assert.Equal("Rival <color=#878888>" + LORNETIALocalization.Get("!!PVP_DIVISION_BRONZE") + "</color>", tile.PlayerName.text);
+	}
+
 	[Fact]
 	public void AWonDefenceGainsTheFameBonusAndTheDivisionItReaches()
 	{

@@ -65,12 +65,14 @@ namespace MisaFen
 				WPBattleLogEntry entry = new WPBattleLogEntry();
 				entry.opponent = new WPOpponentData();
 				entry.opponent.playerName = TFUtils.LoadString(dict, "opponent_name", string.Empty);
+				entry.opponent.currentLeagueName = LORNETIALocalization.Get(PVPLeaderboardDataManager.Instance.GetData(TFUtils.LoadString(dict, "opponent_league_id", "Unranked")).LeagueName);
 				entry.win = TFUtils.LoadBool(dict, "win", false);
 				entry.defender = TFUtils.LoadBool(dict, "defender", false);
 				entry.rankpointdelta = TFUtils.LoadInt(dict, "rank_point_delta", 0);
 				entry.battleTime = DateTimeOffset.FromUnixTimeSeconds(TFUtils.LoadInt(dict, "battle_time", 0)).UtcDateTime;
 				entry.wrestlers = TFUtils.LoadList<object>(dict, "wrestlers").ConvertAll(w => Convert.ToString(w)).ToArray();
 				entry.opponentrankpoint = TFUtils.LoadInt(dict, "opponent_rank_point", 0);
+				entry.elosnapshot = TFUtils.LoadInt(dict, "rank_point", 0);
 				entry.opponent.wrestlerData = TFUtils.LoadList<object>(dict, "opponent_wrestlers").ConvertAll(w => new WPOpponentWrestlerData
 				{
 					ID = TFUtils.LoadString((Dictionary<string, object>)w, "ID", string.Empty),

@@ -122,13 +122,13 @@ namespace GameServer
 				Dictionary<string, object> owned = ((List<object>)player["wrestlers"]).Find(w => Equals(((Dictionary<string, object>)w)["ID"], id)) as Dictionary<string, object>;
 				team.Add(OpponentWrestler(id, owned == null ? 1 : Number(owned, "Level", 1)));
 			}
-			LogFight(player, args["wrestler_ids"], Text(opponent, "player_name", string.Empty), opponentPoints, opponent.ContainsKey("wrestlers") ? opponent["wrestlers"] : new List<object>(), win, false, delta);
+			LogFight(player, args["wrestler_ids"], points, Text(opponent, "player_name", string.Empty), opponentPoints, opponent.ContainsKey("wrestlers") ? opponent["wrestlers"] : new List<object>(), win, false, delta);
 			if (defenderRecord != null)
 			{
 				int defenderDelta = RankPointDelta(!win, opponentPoints, points);
 				defenderRecord["rank_point"] = opponentPoints + defenderDelta;
 				defenderRecord["league_id"] = Division(opponentPoints + defenderDelta);
-				LogFight(defender, ((Dictionary<string, object>)defender["pvp"])["wrestlers"], Text((Dictionary<string, object>)player["pvp"], "name", Convert.ToString(record["player_name"])), points, team, !win, true, defenderDelta);
+				LogFight(defender, ((Dictionary<string, object>)defender["pvp"])["wrestlers"], opponentPoints, Text((Dictionary<string, object>)player["pvp"], "name", Convert.ToString(record["player_name"])), points, team, !win, true, defenderDelta);
 			}
 		}
 
@@ -160,13 +160,16 @@ namespace GameServer
 			return division;
 		}
 
-		// One fight in the player's battle log: its own superstars' ids, the opponent's name, points and team.
-		static void LogFight(Dictionary<string, object> player, object wrestlers, string opponentName, int opponentPoints, object opponentTeam, bool win, bool defender, int delta)
+		// One fight in the player's battle log: its own superstars' ids and points at the fight, the
+		// opponent's name, points, division and team.
+		static void LogFight(Dictionary<string, object> player, object wrestlers, int points, string opponentName, int opponentPoints, object opponentTeam, bool win, bool defender, int delta)
 		{
 			Dictionary<string, object> entry = new Dictionary<string, object>();
 			entry["wrestlers"] = wrestlers;
+			entry["rank_point"] = points;
 			entry["opponent_name"] = opponentName;
 			entry["opponent_rank_point"] = opponentPoints;
+			entry["opponent_league_id"] = Division(opponentPoints);
 			entry["opponent_wrestlers"] = opponentTeam;
 			entry["win"] = win;
 			entry["defender"] = defender;
