@@ -18,12 +18,12 @@ public class RBEProgressTests
 		GameRun.Run(5);
 	}
 
-	// The bottom menu's events button, then the first event's tile: its details screen.
-	static RBEEventDetailsController OpenEventDetails()
+	// The bottom menu's events button, then an event's tile (the first, else the index-th): its details screen.
+	static RBEEventDetailsController OpenEventDetails(int index = 1)
 	{
 		GameRun.Tap("EventsButton");
 		GameRun.RunUntil(() => GameObject.Find("EventTile(Clone)") != null);
-		GameRun.Tap("EventTile(Clone)");
+		GameRun.Tap("EventTile(Clone)", index);
 		GameRun.RunUntil(() => UIManager.Instance.TryGetScreen<RBEEventDetailsController>() != null && !ICMultiplayer.Instance.IsBlocked());
 		GameRun.Run(10);
 		return UIManager.Instance.TryGetScreen<RBEEventDetailsController>();
@@ -80,5 +80,22 @@ public class RBEProgressTests
 		Assert.Equal("10", tile.scoreText.text);
 		Assert.True(tile.MySelfGroup.activeSelf);
 		Assert.Equal(new[] { "!!RANK 1", "!!RANK 2-10" }.Select(t => t.Replace("!!RANK", LORNETIALocalization.Get("!!RANK"))), Object.FindObjectsOfType<RBELeaderboardRewardsTileScript>().Select(r => r.rankTitleText.text));
+	}
+
+	// Issue 37: the faction event's leaderboard names the faction of each player with points, from
+	// the server's faction record.
+	[Fact]
+	public void TheFactionEventsLeaderboardNamesTheFaction()
+	{
+		GameRun.ToFrontEnd();
+		WinPveFight();
+		OpenEventDetails(2);
+		GameRun.Tap("LeaderboardTab");
+		GameRun.RunUntil(() => !ICMultiplayer.Instance.IsBlocked());
+		GameRun.Run(5);
+
+		RBELeaderboardTileScript tile = Object.FindObjectsOfType<RBELeaderboardTileScript>().Single();
+		Assert.Equal("10", tile.scoreText.text);
+		Assert.Equal("Faction 1", tile.primaryNameText.text);
 	}
 }

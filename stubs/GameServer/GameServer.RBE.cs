@@ -3,7 +3,7 @@
 // among the players who scored in the event. A won fight that an event's point methods name
 // (CompletionType1 "WinPVE" or "WinPVP") earns the method's Score every CompletionCount wins; each
 // milestone of the event's segment that the points reach is claimed once (3403) for its rewards.
-// The event's leaderboard (3404): the players who scored in it, best first.
+// The event's leaderboard (3404): the players who scored in it, best first, with their factions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,8 +21,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Answers {"eventID", "lb": [{"user_id", "name", "score"}]}: the players with points in the
-		/// event ("event_id"), most points first (equal points keep the order the players were stored in).
+		/// Answers {"eventID", "lb": [{"user_id", "name", "score", and the player's faction: "alliance_id",
+		/// "alliance_name", "alliance_symbol", "members", "level", "max_count"}]}: the players with points
+		/// in the event ("event_id"), most points first (equal points keep the order the players were stored in).
 		/// </summary>
 		static void RBELeaderboard(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
@@ -37,6 +38,17 @@ namespace GameServer
 				entry["user_id"] = ((Dictionary<string, object>)p)["ID"];
 				entry["name"] = Text(PlayerData(p), "MultiplayerPlayerName", string.Empty);
 				entry["score"] = RBEScore(p, eventId);
+				// The player's faction, from its record: the faction event's tile names it.
+				Dictionary<string, object> faction = FactionOf(p);
+				if (faction != null)
+				{
+					entry["alliance_id"] = faction["alliance_id"];
+					entry["alliance_name"] = faction["name"];
+					entry["alliance_symbol"] = faction["logo"];
+					entry["members"] = ((List<object>)faction["member_ids"]).Count;
+					entry["level"] = faction["level"];
+					entry["max_count"] = faction["max_members"];
+				}
 				return (object)entry;
 			});
 			messages.Add(Message(3404, OK, answer));
