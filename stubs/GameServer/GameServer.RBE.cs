@@ -3,7 +3,8 @@
 // among the players who scored in the event. A won fight that an event's point methods name
 // (CompletionType1 "WinPVE" or "WinPVP") earns the method's Score every CompletionCount wins; each
 // milestone of the event's segment that the points reach is claimed once (3403) for its rewards.
-// The event's leaderboard (3404): the players who scored in it, best first, with their factions.
+// The event's leaderboard (3404): the players who scored in it, best first, with their factions; a
+// faction event's, the factions of those players, their members' points summed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,7 +24,8 @@ namespace GameServer
 		/// <summary>
 		/// Answers {"eventID", "lb": [{"user_id", "name", "score", and the player's faction: "alliance_id",
 		/// "alliance_name", "alliance_symbol", "members", "level", "max_count"}]}: the players with points
-		/// in the event ("event_id"), most points first (equal points keep the order the players were stored in).
+		/// in the event ("event_id"), most points first (equal points keep the order the players were stored in);
+		/// for a faction event, the factions of those players, each once with its members' points summed.
 		/// </summary>
 		static void RBELeaderboard(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
@@ -51,6 +53,26 @@ namespace GameServer
 				}
 				return (object)entry;
 			});
+			// A faction event ranks the factions: one row a faction, its members' points summed.
+			Dictionary<string, object> row = Row("db_RBEEvents.json", "EventID", eventId);
+			if (row != null && Text(row, "EventType", string.Empty) == "Faction")
+			{
+				List<object> factions = new List<object>();
+				foreach (Dictionary<string, object> entry in ((List<object>)answer["lb"]).FindAll(e => ((Dictionary<string, object>)e).ContainsKey("alliance_id")))
+				{
+					Dictionary<string, object> same = (Dictionary<string, object>)factions.Find(f => Equals(((Dictionary<string, object>)f)["alliance_id"], entry["alliance_id"]));
+					if (same != null)
+					{
+						same["score"] = Convert.ToInt32(same["score"]) + Convert.ToInt32(entry["score"]);
+					}
+					else
+					{
+						factions.Add(entry);
+					}
+				}
+				factions.Sort((a, b) => Convert.ToInt32(((Dictionary<string, object>)b)["score"]).CompareTo(Convert.ToInt32(((Dictionary<string, object>)a)["score"])));
+				answer["lb"] = factions;
+			}
 			messages.Add(Message(3404, OK, answer));
 		}
 
