@@ -79,4 +79,30 @@ public class PveTests
 		Assert.True(progress.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q2", true), out stars));
 		Assert.False(progress.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q3", true), out stars));
 	}
+
+	// Issue 36 item 5: the map's sidebar shows its links (db_SidebarLinks' Map rows) and a link opens
+	// its address; going home from the map logs no exception (the chapter tile's height).
+	[Fact]
+	public void TheMapsSidebarShowsItsLinksAndGoingHomeThrowsNothing()
+	{
+		System.Text.StringBuilder errors = new System.Text.StringBuilder();
+		Application.LogCallback keep = (condition, stack, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
+		Application.logMessageReceived += keep;
+		try
+		{
+			OpenChapter1Map();
+			GameRun.RunUntil(() => GameObject.Find("SidebarLink(Clone)") != null, 100);
+			Assert.Contains("Title: !!SIDEBAR_NEWS", Shown());
+			Assert.Contains("Title: !!SIDEBAR_OFFER", Shown());
+			GameRun.Tap("SidebarLink(Clone)");
+			Assert.Equal("https://example.com/news", Application.lastOpenedUrl);
+			GameRun.Tap("HomeButton");
+			GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+			Assert.Equal("", errors.ToString());
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+		}
+	}
 }
