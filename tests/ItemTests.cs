@@ -212,4 +212,28 @@ public class ItemTests
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() == detail, 100);
 		Assert.Equal(PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency.ToString(), detail.HeldText.text);
 	}
+
+	// Issue 37 item 1: short of packs, the hub's heal button opens the heal modal with the packs
+	// needed and held; its heal button gets the missing packs first (here the find dialogue).
+	[Fact]
+	public void ShortOfPacksTheHealButtonOpensTheHealModalWithThePacksNeededAndHeld()
+	{
+		GameRun.ToFrontEnd();
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		HealingTests.LoseMatch(resources.GetWrestler("wrestler_striker"), 40);
+		HealingTests.LoseMatch(resources.GetWrestler("wrestler_grappler"), resources.GetWrestler("wrestler_grappler").HP);
+		bool healed = false;
+		HealingManager.Instance.HealWrestlerWithHealthPacks(resources.GetWrestler("wrestler_striker"), (success, dict) => healed = success);
+		GameRun.RunUntil(() => healed);
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_wrestler_grappler");
+		FrontEndTests.TapUntil("Wrestler_wrestler_grappler", "HealButton");
+		GameRun.Tap("HealButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is CharacterHealModalController, 100);
+		CharacterHealModalController modal = (CharacterHealModalController)Singleton<UIManager>.Instance.TopScreen();
+		Assert.Equal(HealingManager.Instance.GetTotalNumHealthPacksRequiredForFullHP(resources.GetWrestler("wrestler_grappler")).ToString(), modal.PacksNeededText.text);
+		Assert.Equal(resources.HealthPack.ToString(), modal.PacksOwnedText.text);
+		Assert.True(modal.PacksNeeded > resources.HealthPack);
+		GameRun.Tap("ModalHealButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FindItemController, 100);
+	}
 }
