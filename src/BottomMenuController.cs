@@ -461,6 +461,12 @@ public class BottomMenuController : Singleton<BottomMenuController>
     void OnFactionFeudUpdate()
     {
         OnAllianceStackCountChanged();
+        // A feud first loaded with the Alliance menu open (its feud hub button) is seen there, as
+        // at OnClickAllianceMenu.
+        if (UIManager.Instance.TryGetScreen<FactionHomeController>() != null && FactionFeudManager.Instance.curFactionFeud != null)
+        {
+            FactionFeudManager.Instance.SeenFeudStartNotification(FactionFeudManager.Instance.curFactionFeud.ID);
+        }
     }
 
 	void OnApplicationQuit()

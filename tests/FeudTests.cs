@@ -166,4 +166,22 @@ public class FeudTests
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is FactionFeudController);
 	}
+
+	// Issue 37 item 4: the feud's start message, shown at the first hub visit, is seen for good: the
+	// next launch's visit does not show it again.
+	[Fact]
+	public void TheFeudsStartMessageShowsOnceOverLaunches()
+	{
+		ToFeudHub();
+		Assert.Equal("!!FF_MASS_OPEN", Texts("SimplePopup_Body").Single());
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		GameRun.Tap("AllianceButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionHomeController);
+		GameRun.Tap("FeudHubButton");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is FactionFeudController);
+		GameRun.Run(10);
+		Assert.Empty(Texts("SimplePopup_Body"));
+	}
 }
