@@ -77,9 +77,8 @@ public class SwitchLanguageScreen : PopupContentScreen
         string curText = betaSelText.text;
 
 
-        // This compares the current language code with the displayed name, not with the code
-        // stored in LoadedLanguages.
-        if (Language.CurrentLanguage().ToString() != curText)
+        // The current language code is compared with the code stored for the displayed name.
+        if (Language.CurrentLanguage().ToString() != LoadedLanguages[curText])
         {
             string title = LORNETIALocalization.Get("!!LANGUAGE_TITLE");
             string contents = LORNETIALocalization.Get("!!LANGUAGE_PROMPT").Replace("<LanguageName>", curText);

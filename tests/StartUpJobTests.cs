@@ -177,6 +177,17 @@ public class StartUpJobTests
 		}
 	}
 
+	// Issue 37 item 5: OK on the current language closes the screen, asking nothing.
+	[Fact]
+	public void OKOnTheCurrentLanguageClosesTheScreen()
+	{
+		GameRun.ToFrontEnd();
+		OpenFromMore("LanguageButton");
+		Choose(1);
+		Assert.Null(GameObject.Find("SimplePopup_Title"));
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<SwitchLanguageScreen>() == null, 100);
+	}
+
 	// The back key, pressed and let go as the host's "key Escape" does.
 	static void Back()
 	{
