@@ -780,6 +780,8 @@ public partial class WPGame : MisaFen.Singleton<WPGame>
 		}
 		
 		BattleMessagesController.Instance.HideAbilityBanner();
+		// The opponents' portraits, hidden for the ability's animation, come back as after the opponent's ability.
+		BattleHUDControllerATL.Instance.ShowPortraits(true, PlayerType.Opponent);
 		
 		// Update health and gain ability gems
 		PlayerState damagedCharacter = ApplyCalculatedDamage();

@@ -199,4 +199,21 @@ public class BattleJobTests
 			Application.logMessageReceived -= keep;
 		}
 	}
+
+	// Issue 36, job 1: in a new player's first quest, reached by taps and fought as it comes, one line of the flyer's colours (its finisher's purple charges the same meter) charges its move (Move_Dive), and a tap on its portrait fires it: the opponent's portrait shows the health it took.
+	[Fact]
+	public void ANewPlayersQuestBattleChargesAMoveThatATapFires()
+	{
+		RouteTests.ToPreMatch();
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
+		AbilityState move = WPGame.Instance.UserPlayers[0].AbilitySet[0];
+		PlayALineOf(GemType.Purple);
+		Assert.True(move.CanBeUsed());
+		int hp = opponent.HP;
+		GameRun.Tap("PlayerPortrait(Clone)");
+		HUDCharacterUIController portrait = BattleHUDControllerATL.Instance.GetHeroPortrait(opponent);
+		GameRun.RunUntil(() => opponent.HP < hp && portrait.gameObject.activeInHierarchy && portrait.healthAmtText.text == opponent.HP.ToString(), 600);
+	}
 }
