@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using MisaFen;
+using TMPro;
 
 /* Class Overview:
  *		The panel that tells the player how to use a chosen ability and keeps the cells, rows,
@@ -25,6 +26,9 @@ public class AbilityHelp : Singleton<AbilityHelp>
 	public bool selectArea { get; private set; }
 	public string gemInfoName { get; private set; }
 	public string gemInfoDescription { get; private set; }
+	// The gem info panel's texts.
+	public LORNETIATextMeshProUGUI gemInfoNameText;
+	public LORNETIATextMeshProUGUI gemInfoDescriptionText;
 
 	Action confirmedCallback;
 
@@ -172,6 +176,7 @@ public class AbilityHelp : Singleton<AbilityHelp>
 	{
 		gemInfoName = name;
 		gemInfoDescription = description;
+		SetGemInfoTexts();
 		if (OnGemInfoShown != null)
 		{
 			OnGemInfoShown(true);
@@ -182,9 +187,22 @@ public class AbilityHelp : Singleton<AbilityHelp>
 	{
 		gemInfoName = null;
 		gemInfoDescription = null;
+		SetGemInfoTexts();
 		if (OnGemInfoShown != null)
 		{
 			OnGemInfoShown(false);
+		}
+	}
+
+	void SetGemInfoTexts()
+	{
+		if (gemInfoNameText != null)
+		{
+			gemInfoNameText.text = gemInfoName;
+		}
+		if (gemInfoDescriptionText != null)
+		{
+			gemInfoDescriptionText.text = gemInfoDescription;
 		}
 	}
 }

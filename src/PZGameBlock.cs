@@ -32,6 +32,8 @@ public class PZGameBlock : MonoBehaviour
 	public object gemModifierParam1;
 	public object gemModifierParam2;
 	public AbilityState gemModifierAbilityState;
+	// The modifier's texture over the gem, as the player sees its owner's (db_GemModifier's Texture1 or Texture2).
+	public Texture2D gemModifierTexture;
 	public int Counter = 1;
 	public GemType respawnGemType = GemType.None;
 
@@ -71,7 +73,7 @@ public class PZGameBlock : MonoBehaviour
 	public void ChangeGemType(GemType newType)
 	{
 		gemType = newType;
-		name = "Gem_" + newType;
+		UpdateSpriteColor();
 	}
 
 	#endregion
@@ -163,6 +165,15 @@ public class PZGameBlock : MonoBehaviour
 			interpolatedParamsValue = 0f;
 		}
 		Counter = modifier == GemModifier.Countdown ? Mathf.Max(1, (int)interpolatedParamsValue) : 1;
+		UpdateGemModifierTexture();
+	}
+
+	void UpdateGemModifierTexture()
+	{
+		GemModifierData data = gemModifier == GemModifier.None ? null : GemModifierDataManager.Instance.GetData(gemModifier.ToString(), true);
+		string path = data != null ? data.GetTexturePath(ownerPlayerIndex, GetMultiplier()) : null;
+		gemModifierTexture = path != null ? Resources.Load<Texture2D>(path) : null;
+		UpdateSpriteColor();
 	}
 
 	static bool TryGetNumber(object o, out float value)
@@ -230,6 +241,7 @@ public class PZGameBlock : MonoBehaviour
 		gemModifierAbilityState = info.abilityState;
 		Counter = info.counter;
 		interpolatedParamsValue = info.interpolatedParamsValue;
+		UpdateGemModifierTexture();
 	}
 
 	public string GetDisplayName()
@@ -418,7 +430,7 @@ public class PZGameBlock : MonoBehaviour
 
 	public void UpdateSpriteColor()
 	{
-		name = "Gem_" + gemType + (isBeingDestroyed ? "_destroyed" : string.Empty);
+		name = "Gem_" + gemType + (gemModifierTexture != null && gemModifierTexture.name != "" ? "_" + gemModifierTexture.name : string.Empty) + (isBeingDestroyed ? "_destroyed" : string.Empty);
 	}
 
 	/* Function Overview:

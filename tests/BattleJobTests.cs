@@ -216,4 +216,42 @@ public class BattleJobTests
 		HUDCharacterUIController portrait = BattleHUDControllerATL.Instance.GetHeroPortrait(opponent);
 		GameRun.RunUntil(() => opponent.HP < hp && portrait.gameObject.activeInHierarchy && portrait.healthAmtText.text == opponent.HP.ToString(), 600);
 	}
+
+	// Issue 36, job 2: in a feud battle the grappler's Move_Salve, fired whenever a green line has charged it, stamps heal gems that bear their modifier's texture (named Gem_Green_Heal_Own) and show it in the gem info of a tap; a line of them heals the team.
+	[Fact]
+	public void HealGemsAreToldApartAndALineOfThemHeals()
+	{
+		FeudTests.OpenFeudHub();
+		FeudBrawlTests.ToRivalSquadBattle(0);
+		foreach (PlayerState p in WPGame.Instance.AllPlayers)
+		{
+			p.MaxHP = 100000;
+			p.HP = 50000;
+		}
+		PlayerState grappler = WPGame.Instance.UserPlayers[1];
+		GemMatch healLine = null;
+		for (int turn = 0; turn < 12 && healLine == null; turn++)
+		{
+			if (grappler.AbilitySet[0].CanBeUsed())
+			{
+				GameRun.Tap("PlayerPortrait(Clone)", 2);
+				BattleTests.ToPlayerTurn();
+			}
+			healLine = PZGameBoard.Instance.GetPossibleMatchList().SelectMany(m => m).FirstOrDefault(m => Enumerable.Range(0, m.matches.Count).Any(i => m.GetGemModifier(i, 0) == GemModifier.Heal));
+			if (healLine == null)
+			{
+				// a green line charges the Salve; the opponents' turns, with their charged moves and extra turns, take a while
+				GemMatch move = PZGameBoard.Instance.GetPossibleMatchList().SelectMany(m => m).FirstOrDefault(m => m.ContainsGemType(GemType.Green)) ?? PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+				BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+				GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play, 9000);
+			}
+		}
+		PZGameBlock healGem = Object.FindObjectsOfType<PZGameBlock>().First(b => b.gemModifier == GemModifier.Heal && b.ownerPlayerIndex == 0);
+		Assert.Equal("Gem_Green_Heal_Own", healGem.name);
+		GameRun.Tap(healGem.gridCell.name);
+		Assert.Equal("Technique (!!GEMMOD_HEAL)", AbilityHelp.Instance.gemInfoNameText.text);
+		int hp = grappler.HP;
+		BattleTests.Drag(healLine.SwappedGridCells[0].gameObject, healLine.SwappedGridCells[1].gameObject);
+		GameRun.RunUntil(() => grappler.HP > hp, 3000);
+	}
 }

@@ -24,7 +24,7 @@ public class FeudBrawlTests
 	}
 
 	// The rival member's squad, from its tile to the player's turn in its battle.
-	static void ToRivalSquadBattle(int index)
+	internal static void ToRivalSquadBattle(int index)
 	{
 		UnityEngine.EventSystems.EventSystem.Tap(GameObject.Find("Enemies").transform.GetChild(index).gameObject);
 		GameRun.Run(5);
