@@ -59,9 +59,10 @@ public class LootGemCounter : MisaFen.Singleton<LootGemCounter>
 			return;
 		}
 		string str = string.Empty;
-		// This value is the number of thresholds reached (0 to 3), not a gem count. The "/" label
-		// pairs it with a gem threshold.
-		int earnedLootCount = LootGemCounter.GetEarnedLootCount();
+		// The loot gems that the player's team has matched; the "/" label pairs it with a gem
+		// threshold.
+		WPGame.TeamInfo team = Singleton<WPGame>.Instance.GetTeam(MisaFen.PlayerType.User);
+		int earnedLootCount = (team == null ? 0 : (int)team.lootGemCount);
 		if (earnedLootCount != this.lootGemCount)
 		{
 			this.lootGemCount = earnedLootCount;

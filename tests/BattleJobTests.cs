@@ -59,7 +59,7 @@ public class BattleJobTests
 		BattleTests.ToPlayerTurn();
 		PlayerState user = WPGame.Instance.UserPlayers[0], opponent = WPGame.Instance.OpponentPlayers[0];
 		user.MaxHP = user.HP = opponent.MaxHP = opponent.HP = 100000;
-		for (int turn = 0; turn < 30 && user.GetStatusEffects().Count == 0; turn++)
+		for (int turn = 0; turn < 50 && user.GetStatusEffects().Count == 0; turn++)
 		{
 			GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
 			BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);

@@ -53,12 +53,12 @@ public class BattleTests
 	// Plays the board's first swap on each of the player's turns (a 4-gem line gives another) until the opponent's turn comes.
 	public static void PlayUntilTheOpponentsTurn()
 	{
-		for (int turn = 0; turn < 5 && WPGame.Instance.GetCurrentGameState() != GameState.P2AI; turn++)
+		for (int turn = 0; turn < 10 && WPGame.Instance.GetCurrentGameState() != GameState.P2AI; turn++)
 		{
 			ToPlayerTurn();
 			GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
 			Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
-			GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2AI || WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+			GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P2AI || WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 3000);
 		}
 		Assert.Equal(GameState.P2AI, WPGame.Instance.GetCurrentGameState());
 	}

@@ -77,7 +77,7 @@ public class HudTests
 		Assert.Equal(0, (int)move.CostFilled);
 	}
 
-	// Job 4: after a match the attacker's portrait counts up the damage it dealt; the loot gem counter shows the loot gems against the first drop's need.
+	// Job 4: after a match the attacker's portrait counts up the damage it dealt; the loot gem counter shows the loot gems matched against the next drop's need.
 	[Fact]
 	public void AMatchShowsTheDamageItDealtOnTheAttackersPortrait()
 	{
@@ -92,6 +92,6 @@ public class HudTests
 		GameRun.RunUntil(() => opponent.HP < 1000, 600);
 		int shown = 0;
 		GameRun.RunUntil(() => int.TryParse(mine.AttackVal.text, out shown) && shown > 0, 300);
-		Assert.Equal("0/5", GameObject.Find("LootGemCount").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		Assert.Equal(WPGame.Instance.Teams[0].lootGemCount + "/" + MiscParams.TwoLootDropReq, GameObject.Find("LootGemCount").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
 	}
 }

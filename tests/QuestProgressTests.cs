@@ -87,13 +87,41 @@ public class QuestProgressTests
 	{
 		GameRun.ToFrontEnd();
 		WinQuest("Chapter1_Q1", MiscParams.TwoLootDropReq);
+		int won = LootGemCounter.GetEarnedLootCount();
+		Assert.InRange(won, 2, 3);
 		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
-		Assert.Equal(2, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
+		Assert.Equal(won, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && GameObject.Find("Chapter1_Q2") != null);
 		int stars;
 		PlayerInfoScript.Instance.SaveData.PVEProgressionData.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q1", true), out stars);
-		Assert.Equal(2, stars);
+		Assert.Equal(won, stars);
+	}
+
+	// Issue 36: loot gems come with the refills (their weight in db_Gem); the battle HUD's loot counter
+	// counts those matched against the next requirement, and a quest won in three moves that take the
+	// loot lines (the superstars kept standing until then) earns two stars or three.
+	[Fact]
+	public void AWinPlayedForTheLootLinesEarnsTwoOrThreeStarsAndTheHudCountsTheLootGems()
+	{
+		RouteTests.ToPreMatch();
+		GameRun.Tap("FightButton");
+		for (int move = 0; move < 3; move++)
+		{
+			BattleTests.ToPlayerTurn();
+			foreach (PlayerState p in WPGame.Instance.AllPlayers)
+			{
+				p.HP = p.MaxHP = move < 2 ? 1000 : 1;
+			}
+			GemMatch line = PZGameBoard.Instance.GetPossibleMatchList().OrderByDescending(m => m.Sum(l => l.GetGemCount(GemType.Loot, GemModifier.None, -1))).First()[0];
+			BattleTests.Drag(line.SwappedGridCells[0].gameObject, line.SwappedGridCells[1].gameObject);
+			GameRun.Run(30);
+		}
+		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		int loot = WPGame.Instance.Teams[0].lootGemCount;
+		Assert.Equal(loot >= MiscParams.ThreeLootDropReq ? "!!MAX" : loot + "/" + MiscParams.ThreeLootDropReq, GameObject.Find("LootGemCount").GetComponent<TMP_Text>().text);
+		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
+		Assert.InRange(screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f), 2, 3);
 	}
 
 	[Fact]
