@@ -126,6 +126,7 @@ public class PVEEventTileScript : ModeSelectPVETile
 			num = 0;
 		}
 		playerData.SetBookDifficulty(this.tileData.League.BookID, num);
+		Singleton<PlayerInfoScript>.Instance.SaveWP();
 		this.RefreshDifficulty();
 		this.UpdateChapters(string.Empty);
 	}
