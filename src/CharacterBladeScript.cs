@@ -46,13 +46,15 @@ public class CharacterBladeScript : MonoBehaviour
 		}
 	}
 
-	// A quest's opponent fights with the health factor of the quest's first loadout (the fight card's
-	// scales its current health only, a feud's none), as PlayerState sets it up when the battle starts.
+	// The health with the match's boosts (the pre-match's preview boosts); a quest's opponent fights
+	// with the health factor of the quest's first loadout (the fight card's scales its current health
+	// only, a feud's none), as PlayerState sets it up when the battle starts.
 	static string HealthShown(WrestlerItem wrestler, bool isOpponent)
 	{
 		GameStateData state = Singleton<PlayerInfoScript>.Instance.StateData;
 		QuestData quest = state.CurrentActiveQuest;
-		int hp = wrestler.CalculateCurrentHP(), maxHp = wrestler.HP;
+		int hp = Singleton<BoostController>.Instance.GetWrestlerHealthBoost(wrestler, false, isOpponent);
+		int maxHp = Singleton<BoostController>.Instance.GetWrestlerHealthBoost(wrestler, true, isOpponent);
 		if (isOpponent && !state.IsPVP && !state.IsFactionFeud && quest != null && quest.SetLoadout != null)
 		{
 			float factor = quest.SetLoadout.AIStatsFactors[0];

@@ -149,6 +149,8 @@ public class PreMatchController : UIScreen
 
 	protected void PopulateBlades()
 	{
+		// The boosts of both teams in this match, which the blades' health counts as the battle does.
+		Singleton<BoostController>.Instance.UpdatePreviewBoosts(PlayerTeam.ToArray(), OpponentTeam.ToArray(), PreMatchUtils.GetGameMode());
 		PopulateBlades(playerBlades, PlayerTeam, PlayerBladePrefab, PlayerBladeParent, false);
 		PopulateBlades(opponentBlades, OpponentTeam, OpponentBladePrefab, OpponentBladeParent, true);
 	}
