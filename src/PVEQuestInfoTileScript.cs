@@ -1042,6 +1042,8 @@ public class PVEQuestInfoTileScript : UIScreen
         CurrencyData data = DataManagerCore<CurrencyDataManager, CurrencyData>.Instance.GetData("HardCurrency");
         string text = LORNETIALocalization.Get("!!PVE_UNLOCK_NODE_CONFIRM");
         text = text.Replace("<val1>", Quest.RefreshCost + " " + data.CurrencyName);
+        // The progress read again after a buy-back shows the play bought back here.
+        Singleton<ICMultiplayer>.Instance.pveProgressCallbackAfterReplayRefresh = QuestInfo_RefreshPVEProgress_CompleteCallback;
         ProcessClickUnlockNode(text, Quest, OnClickUnlockNode);
     }
 
@@ -1053,9 +1055,8 @@ public class PVEQuestInfoTileScript : UIScreen
         yesClick = _repeteAction;
         compCallback = _compCallback;
         unlockQuest = _q;
-        // Strictly greater than: a balance exactly equal to RefreshCost goes to the cash pack
-        // offer, asking for a shortfall of 0.
-        if (Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.HardCurrency > unlockQuest.RefreshCost)
+        // A balance of RefreshCost or more is asked to confirm; less goes to the cash pack offer.
+        if (Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.HardCurrency >= unlockQuest.RefreshCost)
         {
             Singleton<SimplePopupController>.Instance.ShowPrompt(LORNETIALocalization.Get("!!BUTTON_CONFIRM"), _str, delegate
             {

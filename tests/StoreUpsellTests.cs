@@ -60,20 +60,12 @@ public class StoreUpsellTests
 	[Fact]
 	public void AHardQuestsSpentPlayIsBoughtBackOrOffersThePackWhenShort()
 	{
-		GameRun.ToFrontEnd();
-		foreach (string quest in new string[] { "Chapter1_Q1", "Chapter1_Q2", "Chapter1_Q3" })
-		{
-			WinAndOpen(quest, "GoButton");
-		}
-		FrontEndTests.TapUntil("HomeButton", "PlayButton");
-		FrontEndTests.TapUntil("PlayButton", "RoadButton");
-		FrontEndTests.TapUntil("RoadButton", "HardModeButton");
-		GameRun.Tap("HardModeButton");
+		ToHardMode();
 		FrontEndTests.TapUntil("HomeButton", "PlayButton");
 		while (Resources.HardCurrency > 30)
 		{
 			WinAndOpen("Chapter1_Q1", "LimitedPlaysButton");
-			int gems = Resources.HardCurrency;
+				int gems = Resources.HardCurrency;
 			FrontEndTests.TapUntil("UnlockNodeButton", "SimplePopup_OK");
 			GameRun.Tap("SimplePopup_OK");
 			GameRun.RunUntil(() => Resources.HardCurrency < gems);
@@ -83,6 +75,81 @@ public class StoreUpsellTests
 		GameRun.Tap("UnlockNodeButton");
 		GameRun.RunUntil(() => GameObject.Find("GetMoreButton") != null);
 		Assert.Equal("100", Singleton<UIManager>.Instance.TryGetScreen<StorePackOfferPopup>().CashAmount.text);
+	}
+
+	// A new player wins chapter 1, then switches the book to hard mode on mode select.
+	static void ToHardMode()
+	{
+		GameRun.ToFrontEnd();
+		foreach (string quest in new string[] { "Chapter1_Q1", "Chapter1_Q2", "Chapter1_Q3" })
+		{
+			WinAndOpen(quest, "GoButton");
+		}
+		FrontEndTests.TapUntil("HomeButton", "PlayButton");
+		FrontEndTests.TapUntil("PlayButton", "RoadButton");
+		FrontEndTests.TapUntil("RoadButton", "HardModeButton");
+		GameRun.Tap("HardModeButton");
+	}
+
+	// Issue 36: with exactly the refresh cost in gems (30/30; set as the resurrection tests set theirs),
+	// the unlock of the hard quest's spent play asks to confirm and buys it back, not a pack.
+	[Fact]
+	public void ExactlyTheRefreshCostBuysBackTheSpentPlay()
+	{
+		ToHardMode();
+		FrontEndTests.TapUntil("HomeButton", "PlayButton");
+		WinAndOpen("Chapter1_Q1", "LimitedPlaysButton");
+		Resources.SetCurrencyToInventoryLocal("HardCurrency", 30, null);
+		FrontEndTests.TapUntil("UnlockNodeButton", "SimplePopup_OK");
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => GameObject.Find("LimitedPlaysButton") != null);
+	}
+
+	// Issue 36: once bought back, the quest shows its play, not the unlock, and the server refuses to
+	// sell the play that is held again (the gems stay).
+	[Fact]
+	public void ABoughtBackPlayIsNotSoldAgain()
+	{
+		ToHardMode();
+		FrontEndTests.TapUntil("HomeButton", "PlayButton");
+		WinAndOpen("Chapter1_Q1", "LimitedPlaysButton");
+		FrontEndTests.TapUntil("UnlockNodeButton", "SimplePopup_OK");
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => GameObject.Find("LimitedPlaysButton") != null);
+		Assert.Null(GameObject.Find("UnlockNodeButton"));
+		int gems = Resources.HardCurrency;
+		bool? paid = null;
+		Multiplayer.Multiplayer.RefreshPVELimitByHC(SessionManager.Instance.theSession, "Book1", 1, "Chapter1", "Chapter1_Q1", (success, dict) => paid = success).Execute();
+		GameRun.RunUntil(() => paid.HasValue, 60);
+		Assert.False(paid.Value);
+		Assert.Equal(gems, Resources.HardCurrency);
+	}
+
+	// Issue 36: the book switched to hard mode is kept by the server: a relaunch opens it on hard.
+	[Fact]
+	public void TheBookSwitchedToHardIsHardOnTheNextLaunch()
+	{
+		ToHardMode();
+		GameRun.Relaunch();
+		GameRun.RunUntil(() => GameRun.InFrontEnd);
+		Assert.Equal(1, PlayerInfoScript.Instance.SaveData.PlayerData.GetBookDifficulty("Book1"));
+	}
+
+	// Issue 36: hard Chapter1_Q1's pre-match shows its opponent's health as the battle starts it,
+	// with the boosts of its loadout's gear level.
+	[Fact]
+	public void TheHardQuestsPreMatchShowsTheOpponentsHealthAsTheBattleStartsIt()
+	{
+		ToHardMode();
+		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
+		GameRun.Run(30);
+		FrontEndTests.TapUntil("Chapter1_Q1", "LimitedPlaysButton");
+		FrontEndTests.TapUntil("LimitedPlaysButton", "FightButton");
+		string shown = Singleton<UIManager>.Instance.TryGetScreen<PVEPrepScreenController>().opponentBlades[0].HealthText.text;
+		GameRun.Tap("FightButton");
+		BattleTests.ToPlayerTurn();
+		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
+		Assert.Equal(opponent.HP + " / " + opponent.MaxHP, shown);
 	}
 
 	// Wins the quest, back to its map and opens its info.

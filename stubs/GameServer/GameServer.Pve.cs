@@ -3,7 +3,7 @@
 // (WPPVEProgressionData.LoadFromDict: "status_list", one list of quest entries per difficulty).
 // A win opens the next quest of its league (an entry with stars -1), the league's last quest its
 // first quest one difficulty up; a replay-limited quest counts its plays ("played", "refresh_time"),
-// which hard currency buys back (3157, the quest's RefreshCost).
+// which hard currency buys back once spent (3157, the quest's RefreshCost).
 using System;
 using System.Collections.Generic;
 
@@ -27,6 +27,12 @@ namespace GameServer
 			if (entry == null)
 			{
 				messages.Add(Message(3157, UNKNOWN_ITEM));
+				return;
+			}
+			// Only a spent play is bought back.
+			if (Number(entry, "played", 0) < Number(quest, "ReplayLimit", 0))
+			{
+				messages.Add(Message(3157, NOT_ALLOWED));
 				return;
 			}
 			if (!Pay(inventory, "HardCurrency", Number(quest, "RefreshCost", 0)))
