@@ -92,6 +92,7 @@ public class HudTests
 		GameRun.RunUntil(() => opponent.HP < 1000, 600);
 		int shown = 0;
 		GameRun.RunUntil(() => int.TryParse(mine.AttackVal.text, out shown) && shown > 0, 300);
-		Assert.Equal(WPGame.Instance.Teams[0].lootGemCount + "/" + MiscParams.TwoLootDropReq, GameObject.Find("LootGemCount").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
+		int loot = WPGame.Instance.Teams[0].lootGemCount;
+		Assert.Equal(loot >= MiscParams.ThreeLootDropReq ? "!!MAX" : loot + "/" + (loot < MiscParams.OneLootDropReq ? MiscParams.OneLootDropReq : loot < MiscParams.TwoLootDropReq ? MiscParams.TwoLootDropReq : MiscParams.ThreeLootDropReq), GameObject.Find("LootGemCount").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
 	}
 }

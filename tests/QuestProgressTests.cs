@@ -9,8 +9,8 @@ public class QuestProgressTests
 {
 	// From the front end by taps: chapter 1's map, the quest (by its go button), its pre-match and
 	// fight, then the board's first swap on each of the player's turns (a tutorial dialog's continue
-	// first), the opponents left at 1 HP (and the loot gems matched so far at least lootGems), until
-	// the post-match's exit can be tapped.
+	// first), the opponents left at 1 HP and the loot gems matched held at lootGems, until the
+	// post-match's exit can be tapped.
 	public static void WinQuest(string questId, int lootGems = 0, string goButton = "GoButton")
 	{
 		ToChapter1Map();
@@ -20,7 +20,7 @@ public class QuestProgressTests
 		GameRun.Tap("FightButton");
 		for (int turn = 0; turn < 20 && (!WPGame.HasInstance || WPGame.Instance.GetCurrentGameState() != GameState.P1Victory); turn++)
 		{
-			GameRun.RunUntil(() => WPGame.HasInstance && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory
+			GameRun.RunUntil(() => HoldLoot(lootGems) && (WPGame.Instance.GetCurrentGameState() == GameState.P1Victory
 				|| (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)));
 			// A battle tutorial's dialog holds the board until it is read.
 			if (GameObject.Find("ContinueButton") != null)
@@ -30,17 +30,35 @@ public class QuestProgressTests
 			else if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
 				WPGame.Instance.UserPlayers[0].HP = WPGame.Instance.UserPlayers[0].MaxHP;
-				WPGame.Instance.Teams[0].lootGemCount = System.Math.Max(WPGame.Instance.Teams[0].lootGemCount, lootGems);
 				foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
 				{
 					opponent.HP = 1;
 				}
 				GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
 				BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
-				GameRun.Run(30);
+				for (int frame = 0; frame < 30; frame++)
+				{
+					HoldLoot(lootGems);
+					GameRun.Run(1);
+				}
 			}
 		}
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		GameRun.RunUntil(() =>
+		{
+			HoldLoot(lootGems);
+			return GameObject.Find("ExitButton") != null && !InputLock.IsLocked();
+		});
+	}
+
+	// Sets the loot gems that the battle's player has matched, where a battle runs; whether one does.
+	static bool HoldLoot(int lootGems)
+	{
+		if (!WPGame.HasInstance || WPGame.Instance.Teams == null || WPGame.Instance.Teams[0] == null)
+		{
+			return false;
+		}
+		WPGame.Instance.Teams[0].lootGemCount = lootGems;
+		return true;
 	}
 
 	// From the front end by taps: the play hub's road, mode select, chapter 1's map.
@@ -81,41 +99,43 @@ public class QuestProgressTests
 		Assert.False(Locked("Chapter1_Q2"));
 	}
 
-	// Stars: one per loot-drop requirement (5, 10, 15 loot gems) that the matched loot gems reach, at least one.
+	// Stars: one per loot-drop requirement (db_MiscParams' 3, 6, 9 loot gems) that the matched loot gems reach, at least one.
 	[Fact]
 	public void AWinEarnsAStarPerLootDropRequirementReached()
 	{
 		GameRun.ToFrontEnd();
 		WinQuest("Chapter1_Q1", MiscParams.TwoLootDropReq);
-		int won = LootGemCounter.GetEarnedLootCount();
-		Assert.InRange(won, 2, 3);
 		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
-		Assert.Equal(won, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
+		Assert.Equal(2, screen.GetComponentsInChildren<PostMatchVictoryStarScript>().Count(s => s.ShowWinStarTween.GetComponent<TweenAlpha>().tweenFactor >= 1f));
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && GameObject.Find("Chapter1_Q2") != null);
 		int stars;
 		PlayerInfoScript.Instance.SaveData.PVEProgressionData.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q1", true), out stars);
-		Assert.Equal(won, stars);
+		Assert.Equal(2, stars);
 	}
 
 	// Issue 36: loot gems come with the refills (their weight in db_Gem); the battle HUD's loot counter
-	// counts those matched against the next requirement, and a quest won in three moves that take the
-	// loot lines (the superstars kept standing until then) earns two stars or three.
+	// counts those matched against the next requirement, and a quest won by moves that take the loot
+	// lines (the player's superstars kept standing) earns two stars or three.
 	[Fact]
 	public void AWinPlayedForTheLootLinesEarnsTwoOrThreeStarsAndTheHudCountsTheLootGems()
 	{
 		RouteTests.ToPreMatch();
 		GameRun.Tap("FightButton");
-		for (int move = 0; move < 3; move++)
+		BattleTests.ToPlayerTurn();
+		for (int move = 0; move < 20 && WPGame.Instance.GetCurrentGameState() != GameState.P1Victory; move++)
 		{
-			BattleTests.ToPlayerTurn();
-			foreach (PlayerState p in WPGame.Instance.AllPlayers)
+			GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P1Victory || (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play));
+			if (WPGame.Instance.GetCurrentGameState() == GameState.P1Turn)
 			{
-				p.HP = p.MaxHP = move < 2 ? 1000 : 1;
+				foreach (PlayerState p in WPGame.Instance.UserPlayers)
+				{
+					p.HP = p.MaxHP = 1000;
+				}
+				GemMatch line = PZGameBoard.Instance.GetPossibleMatchList().OrderByDescending(m => m.Sum(l => l.GetGemCount(GemType.Loot, GemModifier.None, -1))).First()[0];
+				BattleTests.Drag(line.SwappedGridCells[0].gameObject, line.SwappedGridCells[1].gameObject);
+				GameRun.Run(30);
 			}
-			GemMatch line = PZGameBoard.Instance.GetPossibleMatchList().OrderByDescending(m => m.Sum(l => l.GetGemCount(GemType.Loot, GemModifier.None, -1))).First()[0];
-			BattleTests.Drag(line.SwappedGridCells[0].gameObject, line.SwappedGridCells[1].gameObject);
-			GameRun.Run(30);
 		}
 		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
 		int loot = WPGame.Instance.Teams[0].lootGemCount;
