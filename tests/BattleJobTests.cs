@@ -150,32 +150,21 @@ public class BattleJobTests
 	[Fact]
 	public void TheBattleHasOneBoardAndADragAsItLoadsThrowsNothing()
 	{
-		System.Text.StringBuilder errors = new System.Text.StringBuilder();
-		Application.LogCallback keep = (condition, stack, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
-		Application.logMessageReceived += keep;
-		try
+		Assert.Equal("", GameRun.Exceptions(() =>
 		{
 			BattleTests.StartQuestBattle("Chapter1_Q1");
 			GameRun.RunUntil(() => GameObject.Find("GridCell_3_3") != null);
 			BattleTests.Drag(GameObject.Find("GridCell_3_2"), GameObject.Find("GridCell_3_3"));
 			BattleTests.ToPlayerTurn();
 			Assert.Single(Object.FindObjectsOfType<PZGameBoard>());
-			Assert.Equal("", errors.ToString());
-		}
-		finally
-		{
-			Application.logMessageReceived -= keep;
-		}
+		}));
 	}
 
 	// Job 7: a line of loot gems flies to the loot counter's icon (its first one was missing, and the throw cut the line's destruction short, which stalled turns) and the turn goes on.
 	[Fact]
 	public void ALineOfLootGemsLeavesTheTurnGoingOn()
 	{
-		System.Text.StringBuilder errors = new System.Text.StringBuilder();
-		Application.LogCallback keep = (condition, stack, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
-		Application.logMessageReceived += keep;
-		try
+		Assert.Equal("", GameRun.Exceptions(() =>
 		{
 			BattleTests.StartQuestBattle("Chapter1_Q1");
 			BattleTests.ToPlayerTurn();
@@ -192,12 +181,7 @@ public class BattleJobTests
 				GameRun.RunUntil(() => WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play, 6000);
 			}
 			Assert.NotNull(line);
-			Assert.Equal("", errors.ToString());
-		}
-		finally
-		{
-			Application.logMessageReceived -= keep;
-		}
+		}));
 	}
 
 	// Issue 36, job 1: in a new player's first quest, reached by taps and fought as it comes, one line of the flyer's colours (its finisher's purple charges the same meter) charges its move (Move_Dive), and a tap on its portrait fires it: the opponent's portrait shows the health it took.

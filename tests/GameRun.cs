@@ -37,6 +37,23 @@ public static class GameRun
 		}
 	}
 
+	// The exceptions that the game logs while play runs, one a line.
+	public static string Exceptions(Action play)
+	{
+		System.Text.StringBuilder errors = new System.Text.StringBuilder();
+		Application.LogCallback keep = (condition, stackTrace, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
+		Application.logMessageReceived += keep;
+		try
+		{
+			play();
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+		}
+		return errors.ToString();
+	}
+
 	public static void Run(int frames)
 	{
 		EngineLoop.Run(frames);

@@ -85,10 +85,7 @@ public class PveTests
 	[Fact]
 	public void TheMapsSidebarShowsItsLinksAndGoingHomeThrowsNothing()
 	{
-		System.Text.StringBuilder errors = new System.Text.StringBuilder();
-		Application.LogCallback keep = (condition, stack, type) => { if (type == LogType.Exception) errors.AppendLine(condition); };
-		Application.logMessageReceived += keep;
-		try
+		Assert.Equal("", GameRun.Exceptions(() =>
 		{
 			OpenChapter1Map();
 			GameRun.RunUntil(() => GameObject.Find("SidebarLink(Clone)") != null, 100);
@@ -98,11 +95,6 @@ public class PveTests
 			Assert.Equal("https://example.com/news", Application.lastOpenedUrl);
 			GameRun.Tap("HomeButton");
 			GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
-			Assert.Equal("", errors.ToString());
-		}
-		finally
-		{
-			Application.logMessageReceived -= keep;
-		}
+		}));
 	}
 }

@@ -18,6 +18,18 @@ public class RBEProgressTests
 		GameRun.Run(5);
 	}
 
+	// After a won quest fight, the index-th event's leaderboard tab: its one row, the player's (or its faction's).
+	static RBELeaderboardTileScript WonFightsLeaderboard(int index)
+	{
+		GameRun.ToFrontEnd();
+		WinPveFight();
+		OpenEventDetails(index);
+		GameRun.Tap("LeaderboardTab");
+		GameRun.RunUntil(() => !ICMultiplayer.Instance.IsBlocked());
+		GameRun.Run(5);
+		return Object.FindObjectsOfType<RBELeaderboardTileScript>().Single();
+	}
+
 	// The bottom menu's events button, then an event's tile (the first, else the index-th): its details screen.
 	static RBEEventDetailsController OpenEventDetails(int index = 1)
 	{
@@ -68,33 +80,19 @@ public class RBEProgressTests
 	[Fact]
 	public void TheLeaderboardRanksThePlayersWithPointsAndListsTheRankRewards()
 	{
-		GameRun.ToFrontEnd();
-		WinPveFight();
-		OpenEventDetails();
-		GameRun.Tap("LeaderboardTab");
-		GameRun.RunUntil(() => !ICMultiplayer.Instance.IsBlocked());
-		GameRun.Run(5);
-
-		RBELeaderboardTileScript tile = Object.FindObjectsOfType<RBELeaderboardTileScript>().Single();
+		RBELeaderboardTileScript tile = WonFightsLeaderboard(1);
 		Assert.Equal("1", tile.rankText.text);
 		Assert.Equal("10", tile.scoreText.text);
 		Assert.True(tile.MySelfGroup.activeSelf);
 		Assert.Equal(new[] { "!!RANK 1", "!!RANK 2-10" }.Select(t => t.Replace("!!RANK", LORNETIALocalization.Get("!!RANK"))), Object.FindObjectsOfType<RBELeaderboardRewardsTileScript>().Select(r => r.rankTitleText.text));
 	}
 
-	// Issue 37: the faction event's leaderboard names the faction of each player with points, from
-	// the server's faction record.
+	// Issue 37: the faction event's leaderboard names the factions of the players with points, from
+	// the server's faction records.
 	[Fact]
 	public void TheFactionEventsLeaderboardNamesTheFaction()
 	{
-		GameRun.ToFrontEnd();
-		WinPveFight();
-		OpenEventDetails(2);
-		GameRun.Tap("LeaderboardTab");
-		GameRun.RunUntil(() => !ICMultiplayer.Instance.IsBlocked());
-		GameRun.Run(5);
-
-		RBELeaderboardTileScript tile = Object.FindObjectsOfType<RBELeaderboardTileScript>().Single();
+		RBELeaderboardTileScript tile = WonFightsLeaderboard(2);
 		Assert.Equal("10", tile.scoreText.text);
 		Assert.Equal("Faction 1", tile.primaryNameText.text);
 	}
