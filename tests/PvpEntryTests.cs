@@ -113,6 +113,24 @@ public class PvpEntryTests
 		Assert.Equal("Rival <color=#878888>" + LORNETIALocalization.Get("!!PVP_DIVISION_BRONZE") + "</color>", tile.PlayerName.text);
 	}
 
+	// Issue 41: a defence's entry offers a revenge against the attacker's team.
+	[Fact]
+	public void ADefenceEntrysRevengeFightsTheAttackersTeam()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		RivalAttacks(true);
+		GameRun.Tap("BattleLogButton");
+		GameRun.RunUntil(() => GameObject.Find("LogTile(Clone)") != null, 300);
+		GameRun.Tap("Revenge");
+		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PreMatchController, 300);
+		Assert.Equal(PreMatchController.PVPMode.Revenge, ((PreMatchController)Singleton<UIManager>.Instance.TopScreen()).Mode);
+		GameRun.Tap("FightButton");
+		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
+		Assert.Equal("Rival", PlayerInfoScript.Instance.StateData.PVPOpponent.playerName);
+		Assert.Equal(new[] { "wrestler_striker", "wrestler_grappler" }, System.Array.ConvertAll(WPGame.Instance.OpponentPlayers, p => p.Wrestler.Form.ID));
+	}
+
 	[Fact]
 	public void AWonDefenceGainsTheFameBonusAndTheDivisionItReaches()
 	{

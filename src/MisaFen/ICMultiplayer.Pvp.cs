@@ -68,6 +68,7 @@ namespace MisaFen
 				entry.opponent.currentLeagueName = LORNETIALocalization.Get(PVPLeaderboardDataManager.Instance.GetData(TFUtils.LoadString(dict, "opponent_league_id", "Unranked")).LeagueName);
 				entry.win = TFUtils.LoadBool(dict, "win", false);
 				entry.defender = TFUtils.LoadBool(dict, "defender", false);
+				entry.revengeId = TFUtils.LoadString(dict, "revenge_id", string.Empty);
 				entry.rankpointdelta = TFUtils.LoadInt(dict, "rank_point_delta", 0);
 				entry.battleTime = DateTimeOffset.FromUnixTimeSeconds(TFUtils.LoadInt(dict, "battle_time", 0)).UtcDateTime;
 				entry.wrestlers = TFUtils.LoadList<object>(dict, "wrestlers").ConvertAll(w => Convert.ToString(w)).ToArray();

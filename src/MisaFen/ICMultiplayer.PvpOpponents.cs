@@ -35,5 +35,15 @@ namespace MisaFen
 			}
 			Singleton<PVPHubController>.Instance.RequestedOpponents = opponents;
 		}
+
+		/// <summary>
+		/// The answer to a revenge request: the attacker, with its defensive team, as the opponent.
+		/// </summary>
+		[CommMessageHandler(2009)]
+		protected void ProcessRevenge(int message, List<object>.Enumerator dataEnumerator)
+		{
+			ProcessOpponents(message, dataEnumerator);
+			Singleton<PVPHubController>.Instance.RevengeOpponent = Singleton<PVPHubController>.Instance.RequestedOpponents[0];
+		}
 	}
 }

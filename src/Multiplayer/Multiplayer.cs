@@ -290,7 +290,7 @@ namespace Multiplayer
 
 		public static TFServerOp RequestRevenge(Session session, string revengeId, MessageCallback callback)
 		{
-			return Op(2090, callback, "revenge_id", revengeId);
+			return Op(2009, callback, "revenge_id", revengeId);
 		}
 
 		public static TFServerOp PostChat(Session session, ChatChannel channel, string message, MessageCallback callback)

@@ -1,7 +1,8 @@
 // Stand-in for the game server's PVP tournaments: the running tournament is the row of
 // Blueprints/db_PVPSchedule.json whose Start and End (Pacific time) hold now; a player who joins it
 // gets a tournament record ("pvp_player"), and each PVP match that ends goes to its battle log (and
-// the attacked player's), with its rank points, division and entry (free play, cost, cooldown).
+// the attacked player's, naming the attacker for a revenge), with its rank points, division and entry
+// (free play, cost, cooldown).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,6 +54,22 @@ namespace GameServer
 				Dictionary<string, object> log = new Dictionary<string, object>();
 				log["entries"] = p.ContainsKey("battle_log") ? p["battle_log"] : new List<object>();
 				messages.Add(Message(2080, OK, log));
+			};
+			// A revenge: the attacker that a defence's entry names, as the one opponent offered.
+			handlers[2009] = (p, args, messages) =>
+			{
+				object attacker;
+				if (!Players.TryGetValue(Text(args, "revenge_id", string.Empty), out attacker) || !((Dictionary<string, object>)attacker).ContainsKey("pvp"))
+				{
+					messages.Add(Message(2009, UNKNOWN_ITEM));
+					return;
+				}
+				// Kept for the match's end, which names the one fought.
+				p["pvp_opponents"] = new List<object> { PlayerOpponent(Text(args, "revenge_id", string.Empty), (Dictionary<string, object>)attacker) };
+				Save();
+				Dictionary<string, object> answer = new Dictionary<string, object>();
+				answer["opponents"] = p["pvp_opponents"];
+				messages.Add(Message(2009, OK, answer));
 			};
 		}
 
@@ -129,6 +146,8 @@ namespace GameServer
 				defenderRecord["rank_point"] = opponentPoints + defenderDelta;
 				defenderRecord["league_id"] = Division(opponentPoints + defenderDelta);
 				LogFight(defender, ((Dictionary<string, object>)defender["pvp"])["wrestlers"], opponentPoints, Text((Dictionary<string, object>)player["pvp"], "name", Convert.ToString(record["player_name"])), points, team, !win, true, defenderDelta);
+				// The defence's entry names the attacker, whose defence a revenge (2009) fights.
+				((Dictionary<string, object>)((List<object>)defender["battle_log"])[0])["revenge_id"] = player["ID"];
 			}
 		}
 
