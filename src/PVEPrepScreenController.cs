@@ -25,6 +25,19 @@ public class PVEPrepScreenController : PreMatchController
 		return base.PushRoutine(info);
 	}
 
+	/// <summary>
+	/// Backing out shows the quest info under it again with its quest, which its Go cleared.
+	/// </summary>
+	public override IEnumerator PopRoutine()
+	{
+		PVEQuestInfoTileScript info = Singleton<UIManager>.Instance.TryGetScreen<PVEQuestInfoTileScript>();
+		if (info != null)
+		{
+			info.ReSelectCurrentSelectedQuest();
+		}
+		return base.PopRoutine();
+	}
+
 	protected override int TeamSize()
 	{
 		return Quest == null ? 1 : Quest.PlayerTeamSize;

@@ -97,4 +97,26 @@ public class PveTests
 			GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
 		}));
 	}
+
+	// Issue 41 item 1: backing out of the pre-match by the back key shows the quest's info again,
+	// from which the quest is fought; no exception is logged.
+	[Fact]
+	public void BackingOutOfThePreMatchLeavesTheQuestToBeFoughtAgain()
+	{
+		Assert.Equal("", GameRun.Exceptions(() =>
+		{
+			OpenChapter1Map();
+			GameRun.Tap("Chapter1_Q1");
+			GameRun.Tap("GoButton");
+			GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEPrepScreenController, 300);
+			GameRun.Run(30);
+			StartUpJobTests.Back();
+			GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEQuestInfoTileScript, 300);
+			GameRun.Run(60);
+			GameRun.Tap("GoButton");
+			GameRun.RunUntil(() => Singleton<UIManager>.Instance.TopScreen() is PVEPrepScreenController, 300);
+			GameRun.Tap("FightButton");
+			Assert.True(LORNETIASingleton<SceneFlowManager>.Instance.InBattleScene());
+		}));
+	}
 }

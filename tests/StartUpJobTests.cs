@@ -189,7 +189,7 @@ public class StartUpJobTests
 	}
 
 	// The back key, pressed and let go as the host's "key Escape" does.
-	static void Back()
+	public static void Back()
 	{
 		Input.SetKey(KeyCode.Escape, true);
 		GameRun.Run(1);
