@@ -238,4 +238,21 @@ public class BattleJobTests
 		BattleTests.Drag(healLine.SwappedGridCells[0].gameObject, healLine.SwappedGridCells[1].gameObject);
 		GameRun.RunUntil(() => grappler.HP > hp, 3000);
 	}
+
+	// Issue 41 item 2: the HUD's pause button shows the pause menu, which stops the battle, and its
+	// resume button goes on; the back key pauses it too.
+	[Fact]
+	public void ThePauseButtonAndTheBackKeyPauseTheBattle()
+	{
+		BattleTests.StartQuestBattle("Chapter1_Q1");
+		BattleTests.ToPlayerTurn();
+		GameRun.Tap("pauseButton");
+		Assert.Equal(0f, Time.timeScale);
+		GameRun.Tap("ResumeButton");
+		Assert.Null(GameObject.Find("ResumeButton"));
+		Assert.Equal(1f, Time.timeScale);
+		StartUpJobTests.Back();
+		Assert.NotNull(GameObject.Find("ResumeButton"));
+		Assert.Equal(0f, Time.timeScale);
+	}
 }
