@@ -60,10 +60,15 @@ public class ChatStackController : UIScreen
 				}
 			}
 		}
-		// The global channel is joined on its first showing (a sub-channel of the player's language).
+		// The global channel is joined on its first showing (a sub-channel of the player's language),
+		// the faction's as the faction home joins it.
 		if (!alliance && !ChatChannelManager.Instance.GetChannel(ChatChannelType.GLOBAL).IsSubscribed)
 		{
 			((GlobalChatChannel)ChatChannelManager.Instance.GetChannel(ChatChannelType.GLOBAL)).Subscribe();
+		}
+		else if (alliance && !ChatChannelManager.Instance.IsSubscribedToFaction() && Singleton<AllianceManager>.Instance.PlayerAlliance != null)
+		{
+			ChatChannelManager.Instance.GetChannel(ChatChannelType.FACTION).Subscribe(Singleton<AllianceManager>.Instance.PlayerAlliance.Name);
 		}
 		if (ChatWindow != null && ChatChannelManager.HasInstance)
 		{

@@ -6,8 +6,8 @@ using TMPro;
 
 /// <summary>
 /// The weapons tab of the superstar hub: the weapon the superstar carries, and a tile for each
-/// weapon of the player that no superstar carries. Tapping one of those equips it through the
-/// server.
+/// weapon of the player of the superstar's colour that no superstar carries. Tapping one of those
+/// equips it through the server.
 /// </summary>
 public class RosterWeaponController : UITabScreen
 {
@@ -42,12 +42,12 @@ public class RosterWeaponController : UITabScreen
 		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
 		foreach (WeaponItem weapon in resources.Weapons.Values)
 		{
-			if (weapon.Weapon == null || resources.GetWrestlerWithWeapon(weapon) != null)
+			if (weapon.Weapon == null || weapon.Weapon.Color != mWrestler.Form.GetCharacterClass() || resources.GetWrestlerWithWeapon(weapon) != null)
 			{
 				continue;
 			}
 			GameObject tile = TileRoot.InstantiateAsChild(TilePrefab);
-			tile.name = weapon.UniqueID;
+			tile.name = weapon.Weapon.ID;
 			tile.SetActive(true);
 			SetTileText(tile, weapon);
 			Button button = tile.GetComponent<Button>();

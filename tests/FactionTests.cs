@@ -186,6 +186,23 @@ public class FactionTests
 		Assert.Equal("Ana: hello world", Text("Messages"));
 	}
 
+	// Issue 41 item 5: the chat's faction tab joins the faction's channel itself, the faction home
+	// not opened.
+	[Fact]
+	public void TheChatsFactionTabOpenedFirstShowsTheFactionsMessages()
+	{
+		GameRun.ToFrontEnd();
+		ClearRelay();
+		PubNubManager_v2.Instance.Publish(Common.CHAT_PREFIX + "Faction 1_$Faction", Entry("other", "Bo", "hi team"));
+		GameRun.Run(30);
+		GameRun.Tap("ChatButton");
+		GameObject.Find("SimplePopup_Input").GetComponent<InputField>().text = "Ana";
+		GameRun.Tap("SimplePopup_OK");
+		GameRun.RunUntil(() => GameObject.Find("AllianceTab") != null);
+		GameRun.Tap("AllianceTab");
+		Assert.Equal("Bo: hi team", Text("Messages"));
+	}
+
 	[Fact]
 	public void JumpingToTheTopOfFactionChatAfterARelaunchLoadsOlderMessages()
 	{

@@ -99,4 +99,19 @@ public class WeaponTests : System.IDisposable
 		Assert.Equal(700, resources.SoftCurrency);
 		Assert.Equal(2, resources.Weapons.Count);
 	}
+
+	// Issue 41 item 4: the superstar hub's tabs stand in the code's order, and its weapon tab
+	// equips a weapon of the superstar's colour on it.
+	[Fact]
+	public void TheSuperstarHubsWeaponTabEquipsAWeaponOnItsSuperstar()
+	{
+		RosterTests.OpenSuperstar("wrestler_grappler");
+		Transform buttons = Object.FindObjectOfType<RosterSuperstarHubController>().transform.Find("Tabs/TabButtons");
+		Assert.Equal(new[] { "DetailsTab", "GearTab", "MovesTab", "WeaponTab" }, buttons.Cast<Transform>().Select(t => t.name).ToArray());
+		TapUntil("WeaponTab", "weapon_chair");
+		Tap("weapon_chair");
+		WrestlerItem grappler = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_grappler");
+		GameRun.RunUntil(() => grappler.GetEquippedWeapon(false) != null, 100);
+		Assert.Equal("weapon_chair", grappler.GetEquippedWeapon(false).Weapon.ID);
+	}
 }
