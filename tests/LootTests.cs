@@ -56,7 +56,7 @@ public class LootTests
 		// Ten draws cost 100 gems; a new player holds 50.
 		GameRun.Tap("OpenMultiButton");
 		GameRun.RunUntil(() => GameObject.Find("SimplePopup_Title") != null);
-		Assert.Equal("!!GACHA_NOT_ENOUGH_CURRENCY", GameObject.Find("SimplePopup_Title").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("Not enough !!HARD_CURRENCY", GameObject.Find("SimplePopup_Title").GetComponent<TMPro.TMP_Text>().text);
 		GameRun.Run(30);
 		Assert.Equal(gems, Resources.HardCurrency);
 		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<GachaResultController>());

@@ -152,6 +152,17 @@ public class StoreUpsellTests
 		Assert.Equal(opponent.HP + " / " + opponent.MaxHP, shown);
 	}
 
+	// Issue 40: the hard quest's info shows its plays with the count, the text's mark filled.
+	[Fact]
+	public void TheHardQuestsInfoShowsItsPlaysCount()
+	{
+		ToHardMode();
+		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
+		GameRun.Run(30);
+		FrontEndTests.TapUntil("Chapter1_Q1", "LimitedPlaysButton");
+		Assert.Equal("Plays: 1/1", Object.FindObjectOfType<PVEQuestInfoTileScript>().limitedPlayButtonArt.priceText.text);
+	}
+
 	// Wins the quest, back to its map and opens its info.
 	static void WinAndOpen(string quest, string goButton)
 	{
