@@ -54,4 +54,28 @@ public class FrontEndTests
 		Assert.Equal("Chapter2", ((MapCylinderStackController)Singleton<UIManager>.Instance.TopScreen()).League.ID);
 		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<FindItemController>());
 	}
+
+	// Issue 40: a list shows its entries only, not its entry template, and opens without an exception.
+	[Fact]
+	public void ListsShowTheirEntriesAndNoTemplateRow()
+	{
+		GameRun.ToFrontEnd();
+		string errors = GameRun.Exceptions(() =>
+		{
+			TapUntil("EventsButton", "EventTile(Clone)");
+			Assert.Null(GameObject.Find("EventTile"));
+			TapUntil("StoreButton", "OfferTile_offer_starter");
+			TapUntil("CashTabButton", "CashTile_hc_pack_small");
+			Assert.Null(GameObject.Find("CashTile"));
+			TapUntil("GoldTabButton", "GoldTile_sc_pack_small");
+			Assert.Null(GameObject.Find("GoldTile"));
+			GameRun.Tap("OffersTabButton");
+			Assert.Null(GameObject.Find("OfferTile"));
+			TapUntil("MoreButton", "BlockedUsersButton");
+			GameRun.Tap("BlockedUsersButton");
+			GameRun.Run(30);
+			Assert.Null(GameObject.Find("BlockedUser"));
+		});
+		Assert.Equal("", errors);
+	}
 }

@@ -57,7 +57,7 @@ public class HudTests
 		Assert.Equal(user.GetStatusEffects()[0], mine.statusEffectGrid.GetChild(0).GetComponent<StatusEffectTileScript>().statusEffect);
 	}
 
-	// Job 2: tapping the portrait of a charged ability fires it; an uncharged one does nothing and its tip says what charges it.
+	// Job 2: tapping the portrait of a charged ability fires it; an uncharged one does nothing but show its tip (hidden till then), which says what charges it.
 	[Fact]
 	public void TappingAChargedAbilityFiresItAndAnUnchargedOneSaysWhatChargesIt()
 	{
@@ -65,8 +65,10 @@ public class HudTests
 		BattleTests.ToPlayerTurn();
 		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
 		HUDCharacterUIController mine = Portrait(WPGame.Instance.UserPlayers[0]);
+		Assert.False(mine.abilNotReadyText.gameObject.activeInHierarchy);
 		GameRun.Tap("PlayerPortrait(Clone)");
 		Assert.Equal(GameState.P1Turn, WPGame.Instance.GetCurrentGameState());
+		Assert.True(mine.abilNotReadyText.gameObject.activeInHierarchy);
 		Assert.Contains("Gem_Blue", mine.abilNotReadyText.text);
 
 		int hp = opponent.HP;
