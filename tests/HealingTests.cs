@@ -1,20 +1,50 @@
 using System.Collections.Generic;
 using MisaFen;
+using UnityEngine;
 using Xunit;
 
 // Issue 6 job 4: healing a hurt superstar with health packs outside battle.
 public class HealingTests
 {
-	// A lost match that takes hpLost from the superstar, on the server and on the client, as a battle does.
+	// A lost match that takes hpLost from the superstar on the server, which answers it (7002), as a battle's end does.
 	internal static void LoseMatch(WrestlerItem wrestler, int hpLost)
 	{
 		PostMatchUtils.ResetEndMatchResult();
+		int hp = wrestler.CalculateCurrentHP();
 		TFServerOp op = Multiplayer.Multiplayer.EndMatch(SessionManager.Instance.theSession, "pvp", "Default", string.Empty, string.Empty, false, 0, 0, 0,
 			new[] { wrestler.Form.ID }, new[] { hpLost }, 0, 0, 0, 0, 0, 0, new float[0], new string[0], string.Empty, new Dictionary<string, int>(), null);
 		ICMultiplayer.Instance.BlockTillMessage(8001, null, op);
 		op.Execute();
-		GameRun.RunUntil(() => !InputLock.IsLocked());
-		wrestler.SetCurrentHP(wrestler.CalculateCurrentHP() - hpLost);
+		GameRun.RunUntil(() => !InputLock.IsLocked() && wrestler.CalculateCurrentHP() < hp);
+	}
+
+	// Issue 40 item 1: a superstar knocked out in a lost PVP fight shows its health and heal cost on its
+	// hub in the same launch, and is healed there.
+	[Fact]
+	public void ASuperstarKnockedOutInAFightIsHealedFromItsHubInTheSameLaunch()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		PvpHubTests.FindOpponents();
+		PvpHubTests.FightChosenOpponent();
+		foreach (PlayerState player in WPGame.Instance.UserPlayers)
+		{
+			player.HP = 1;
+		}
+		BattleTests.PlayUntilTheOpponentsTurn();
+		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		FrontEndTests.TapUntil("RosterButton", "Wrestler_wrestler_flyer");
+		FrontEndTests.TapUntil("Wrestler_wrestler_flyer", "HealButton");
+		Assert.Equal("0 / 90", GameObject.Find("FillText").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("2/3", GameObject.Find("HealCost").GetComponent<TMPro.TMP_Text>().text);
+		GameRun.Tap("HealButton");
+		GameRun.RunUntil(() => GameObject.Find("HealButton") == null, 100);
+		WrestlerItem flyer = PlayerInfoScript.Instance.SaveData.ResourcesData.GetWrestler("wrestler_flyer");
+		Assert.Equal(flyer.HP, flyer.CalculateCurrentHP());
 	}
 
 	[Fact]

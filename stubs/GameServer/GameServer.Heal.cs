@@ -86,10 +86,12 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Takes each listed wrestler's "hp_lost" from its health (0 injures it from now).
+		/// Takes each listed wrestler's "hp_lost" from its health (0 injures it from now); gives
+		/// back those wrestlers.
 		/// </summary>
-		static void RecordHPLost(Dictionary<string, object> player, Dictionary<string, object> args)
+		static List<object> RecordHPLost(Dictionary<string, object> player, Dictionary<string, object> args)
 		{
+			List<object> changed = new List<object>();
 			List<object> ids = args.ContainsKey("wrestler_ids") ? args["wrestler_ids"] as List<object> : null;
 			List<object> lost = args.ContainsKey("hp_lost") ? args["hp_lost"] as List<object> : null;
 			for (int i = 0; ids != null && lost != null && i < ids.Count && i < lost.Count; i++)
@@ -99,8 +101,10 @@ namespace GameServer
 				{
 					int max = MaxHP(wrestler);
 					SetHP(wrestler, Math.Max(0, CurrentHP(wrestler, max) - Convert.ToInt32(lost[i])));
+					changed.Add(wrestler);
 				}
 			}
+			return changed;
 		}
 
 		/// <summary>

@@ -21,17 +21,18 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Answers {"rewards": [{"item_id", "amount"}], "base_count", "xp", "guaranteed"} and the
-		/// new inventory (9001). The base tables are rolled always; on a win the loot tables of the
-		/// stars won too (one a star; the others stay locked until paid for), the quest's XPReward,
-		/// and its GuaranteedDrop the first time the quest is won. An event without a quest row
-		/// (pvp, ff) gives nothing; a lost PVP fight lists the rank points lost, not added.
+		/// Answers {"rewards": [{"item_id", "amount"}], "base_count", "xp", "guaranteed"}, the
+		/// new inventory (9001) and the wrestlers whose health it took (7002). The base tables are
+		/// rolled always; on a win the loot tables of the stars won too (one a star; the others stay
+		/// locked until paid for), the quest's XPReward, and its GuaranteedDrop the first time the
+		/// quest is won. An event without a quest row (pvp, ff) gives nothing; a lost PVP fight lists
+		/// the rank points lost, not added.
 		/// </summary>
 		static void EndMatch(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
 			int rankPoints = PvpRankPoints(player);
 			RecordMatch(player, args);
-			RecordHPLost(player, args);
+			List<object> hurt = RecordHPLost(player, args);
 			int difficulty = Number(args, "difficulty", 0);
 			string questId = Text(args, "quest_id", string.Empty);
 			bool win = Convert.ToBoolean(args["win"]);
@@ -108,6 +109,10 @@ namespace GameServer
 			result["xp"] = xp;
 			messages.Add(Message(END_MATCH, OK, result));
 			messages.Add(Message(9001, OK, inventory));
+			if (hurt.Count > 0)
+			{
+				messages.Add(Message(7002, OK, hurt));
+			}
 		}
 
 		/// <summary>
