@@ -139,6 +139,12 @@ public class BattleJobTests
 	public void TheQuestPreMatchShowsTheOpponentsHealthAsTheBattleStartsIt()
 	{
 		RouteTests.ToPreMatch();
+		FightAndCheckThePreMatchsOpponentHealth();
+	}
+
+	// From the pre-match: its first opponent's health is the battle's at the start.
+	internal static void FightAndCheckThePreMatchsOpponentHealth()
+	{
 		string shown = Singleton<UIManager>.Instance.TryGetScreen<PVEPrepScreenController>().opponentBlades[0].HealthText.text;
 		GameRun.Tap("FightButton");
 		BattleTests.ToPlayerTurn();

@@ -140,27 +140,26 @@ public class StoreUpsellTests
 	[Fact]
 	public void TheHardQuestsPreMatchShowsTheOpponentsHealthAsTheBattleStartsIt()
 	{
-		ToHardMode();
-		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
-		GameRun.Run(30);
-		FrontEndTests.TapUntil("Chapter1_Q1", "LimitedPlaysButton");
+		ToHardQuestInfo();
 		FrontEndTests.TapUntil("LimitedPlaysButton", "FightButton");
-		string shown = Singleton<UIManager>.Instance.TryGetScreen<PVEPrepScreenController>().opponentBlades[0].HealthText.text;
-		GameRun.Tap("FightButton");
-		BattleTests.ToPlayerTurn();
-		PlayerState opponent = WPGame.Instance.OpponentPlayers[0];
-		Assert.Equal(opponent.HP + " / " + opponent.MaxHP, shown);
+		BattleJobTests.FightAndCheckThePreMatchsOpponentHealth();
 	}
 
 	// Issue 40: the hard quest's info shows its plays with the count, the text's mark filled.
 	[Fact]
 	public void TheHardQuestsInfoShowsItsPlaysCount()
 	{
+		ToHardQuestInfo();
+		Assert.Equal("Plays: 1/1", Object.FindObjectOfType<PVEQuestInfoTileScript>().limitedPlayButtonArt.priceText.text);
+	}
+
+	// Switches the book to hard and opens hard Chapter1_Q1's info.
+	static void ToHardQuestInfo()
+	{
 		ToHardMode();
 		FrontEndTests.TapUntil("ChapterTile(Clone)", "Chapter1_Q1");
 		GameRun.Run(30);
 		FrontEndTests.TapUntil("Chapter1_Q1", "LimitedPlaysButton");
-		Assert.Equal("Plays: 1/1", Object.FindObjectOfType<PVEQuestInfoTileScript>().limitedPlayButtonArt.priceText.text);
 	}
 
 	// Wins the quest, back to its map and opens its info.

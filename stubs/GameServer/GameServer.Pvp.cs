@@ -58,14 +58,15 @@ namespace GameServer
 			// A revenge: the attacker that a defence's entry names, as the one opponent offered.
 			handlers[2009] = (p, args, messages) =>
 			{
+				string attackerId = Text(args, "revenge_id", string.Empty);
 				object attacker;
-				if (!Players.TryGetValue(Text(args, "revenge_id", string.Empty), out attacker) || !((Dictionary<string, object>)attacker).ContainsKey("pvp"))
+				if (!Players.TryGetValue(attackerId, out attacker) || !((Dictionary<string, object>)attacker).ContainsKey("pvp"))
 				{
 					messages.Add(Message(2009, UNKNOWN_ITEM));
 					return;
 				}
 				// Kept for the match's end, which names the one fought.
-				p["pvp_opponents"] = new List<object> { PlayerOpponent(Text(args, "revenge_id", string.Empty), (Dictionary<string, object>)attacker) };
+				p["pvp_opponents"] = new List<object> { PlayerOpponent(attackerId, (Dictionary<string, object>)attacker) };
 				Save();
 				Dictionary<string, object> answer = new Dictionary<string, object>();
 				answer["opponents"] = p["pvp_opponents"];
