@@ -49,4 +49,22 @@ public class AbilityUpgradeCostData : LoadableData
 		}
 		return true;
 	}
+
+	/// <summary>
+	/// The currency that the player holds too little of for this upgrade: the first of the cost
+	/// that is short, else the wrestler's shards when short; null when none is.
+	/// </summary>
+	public CurrencyData GetMissingCurrency(WrestlerItem wrestler)
+	{
+		WPResourceData resources = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData;
+		foreach (ItemDataStrings cost in Costs)
+		{
+			if (cost.IsValid() && resources.GetCurrencyAmount(cost.CurrencyID) < cost.CurrencyAmount)
+			{
+				return cost.GetCurrencyData();
+			}
+		}
+		CurrencyData shard = wrestler == null ? null : wrestler.Form.ShardType;
+		return shard != null && resources.GetCurrencyAmount(shard.ID) < ShardCost ? shard : null;
+	}
 }

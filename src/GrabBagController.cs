@@ -89,7 +89,7 @@ public class GrabBagController : UIScreen
 		if (currency != null && Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetCurrencyAmount(currency.ID) < data.Cost)
 		{
 			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!BUY"),
-				LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY").Replace("<currency>", currency.CurrencyName));
+				LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY").Replace("<currency>", currency.CurrencyName).Replace("<purpose>", LORNETIALocalization.Get("!!BUY")));
 			return;
 		}
 		mOpening = true;

@@ -132,7 +132,11 @@ public class RosterSuperstarMovesController : UITabScreen
 		}
 		if (!cost.hasEnoughCurrencyForUpgrade(mWrestler))
 		{
-			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!UPGRADE_MOVE"), LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY"), true);
+			CurrencyData missing = cost.GetMissingCurrency(mWrestler);
+			string body = LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY")
+				.Replace("<currency>", missing == null ? string.Empty : missing.CurrencyName)
+				.Replace("<purpose>", LORNETIALocalization.Get("!!UPGRADE_MOVE"));
+			Singleton<SimplePopupController>.Instance.ShowMessage(LORNETIALocalization.Get("!!UPGRADE_MOVE"), body, true);
 			return;
 		}
 		// The server pays the cost and sends the new counts and the wrestler with its new level.

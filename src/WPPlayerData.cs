@@ -107,7 +107,8 @@ public class WPPlayerData
 	}
 
 	/// <summary>
-	/// A rank up is sent to analytics with the time since the last one (0 for the first one seen).
+	/// A rank up is sent to analytics with the time since the last one (0 for the first one seen),
+	/// and leaves the new rank's notice for the victory screen's rank-up popup.
 	/// </summary>
 	public void SetPlayerRankXP(int rankXP, WPAnalyticsTransaction transaction)
 	{
@@ -120,6 +121,7 @@ public class WPPlayerData
 			double seconds = TryGetAnalyticsProperty(LAST_RANKUP_TIME, out last) ? (now - (DateTime)last).TotalSeconds : 0;
 			SetAnalyticsProperty(LAST_RANKUP_TIME, now);
 			WPAnalyticsManager.Instance.TrackPlayerLevelup(GetPlayerRank(), seconds);
+			RankupRewardNoticeNode.CreateRankupRewardNotice(GetPlayerRank());
 		}
 	}
 

@@ -60,7 +60,10 @@ public class WeaponUpgradeModalController : PopupContentScreen
 	{
 		if (cost > Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.SoftCurrency)
 		{
-			Singleton<SimplePopupController>.Instance.ShowNotEnoughSoftCurrency(LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY"), cost, true, LORNETIALocalization.Get("!!Err_Not_Enough_Coin"));
+			string body = LORNETIALocalization.Get("!!ERR_NOT_ENOUGH_CURRENCY")
+				.Replace("<currency>", DataManagerCore<CurrencyDataManager, CurrencyData>.Instance.GetData("SoftCurrency", true).CurrencyName)
+				.Replace("<purpose>", LORNETIALocalization.Get("!!WEAPON_IMPROVE"));
+			Singleton<SimplePopupController>.Instance.ShowNotEnoughSoftCurrency(body, cost, true, LORNETIALocalization.Get("!!Err_Not_Enough_Coin"));
 			return;
 		}
 		WeaponCacheTabController.UpgradeWeapon(weapon.UniqueID, consumedIds, delegate(bool success, Dictionary<string, object> dict)

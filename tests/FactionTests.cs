@@ -35,6 +35,8 @@ public class FactionTests
 
 		Assert.Equal("Faction 1", Text("Name"));
 		Assert.Equal("1 / 30", Text("Members"));
+		// Issue 44 item 3: the tile only, not its template.
+		Assert.Null(GameObject.Find("FactionTile"));
 		Assert.True(Singleton<AllianceManager>.Instance.PlayerAlliance.hasRealAllianceName());
 	}
 
@@ -45,6 +47,7 @@ public class FactionTests
 		GameRun.Tap("FactionTile(Clone)");
 		GameRun.RunUntil(() => GameObject.Find("MemberTile(Clone)") != null);
 
+		Assert.Null(GameObject.Find("MemberTile"));
 		Assert.Equal("Ana", Text("MemberName"));
 		Assert.Equal("196", Text("MemberPower"));
 		Assert.Equal("196", Text("FactionPower"));

@@ -163,6 +163,7 @@ public class FeudTests
 		// The victory screen counts the war score up.
 		GameRun.RunUntil(() => Texts("Total").SequenceEqual(new[] { PostMatchUtils.matchWarScore.ToString() }));
 		Assert.NotNull(UIManager.Instance.TryGetScreen<PostMatchVictoryController>());
+		PostMatchTests.ToExit();
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is FactionFeudController);
 	}

@@ -19,7 +19,7 @@ public class HealingTests
 	}
 
 	// Issue 40 item 1: a superstar knocked out in a lost PVP fight shows its health and heal cost on its
-	// hub in the same launch, and is healed there.
+	// hub in the same launch, and is healed there; issue 44 item 1: the hub then shows no old health or price.
 	[Fact]
 	public void ASuperstarKnockedOutInAFightIsHealedFromItsHubInTheSameLaunch()
 	{
@@ -32,7 +32,7 @@ public class HealingTests
 			player.HP = 1;
 		}
 		BattleTests.PlayUntilTheOpponentsTurn();
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		PostMatchTests.ToExit();
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is PVPHubScreenController);
 		GameRun.Tap("HomeButton");
@@ -41,8 +41,12 @@ public class HealingTests
 		FrontEndTests.TapUntil("Wrestler_wrestler_flyer", "HealButton");
 		Assert.Equal("0 / 90", GameObject.Find("FillText").GetComponent<TMPro.TMP_Text>().text);
 		Assert.Equal("2/3", GameObject.Find("HealCost").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("0 / 90", GameObject.Find("HealthLabel").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("2/3", GameObject.Find("ButtonPrice").GetComponent<TMPro.TMP_Text>().text);
 		GameRun.Tap("HealButton");
 		GameRun.RunUntil(() => GameObject.Find("HealButton") == null, 100);
+		Assert.Null(GameObject.Find("HealthLabel"));
+		Assert.Null(GameObject.Find("ButtonPrice"));
 		WrestlerItem flyer = PlayerInfoScript.Instance.SaveData.ResourcesData.GetWrestler("wrestler_flyer");
 		Assert.Equal(flyer.HP, flyer.CalculateCurrentHP());
 	}

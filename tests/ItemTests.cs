@@ -96,13 +96,36 @@ public class ItemTests
 		Assert.Equal("!!MOVE_FINISHER_DESC", GameObject.Find("Description").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text);
 		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
 		GameRun.Tap("UpgradeButton");
-		GameRun.RunUntil(() => GameObject.Find("Cost").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text == "200 !!SOFT_CURRENCY", 100);
+		GameRun.RunUntil(() => GameObject.Find("Cost").GetComponent<TMPro.LORNETIATextMeshProUGUI>().text == "200 coins", 100);
 		Assert.Equal(soft - 100, PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency"));
 
 		GameRun.Relaunch();
 		GameRun.RunUntil(() => GameRun.InFrontEnd);
 		WrestlerItem striker = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_striker");
 		Assert.Equal(2, System.Array.Find(striker.AbilitySet, a => a.Form.ID == "Move_Finisher").AbilityLevel);
+	}
+
+	// Issue 44 item 2: a move upgrade or a grab bag refused for want of currency names it and what it
+	// was for.
+	[Fact]
+	public void ARefusalForWantOfCurrencyNamesItAndWhatItWasFor()
+	{
+		RosterTests.OpenSuperstar("wrestler_striker");
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		resources.SetCurrencyToInventoryLocal("SoftCurrency", 0, null);
+		FrontEndTests.TapUntil("MovesTab", "Move_Finisher");
+		GameRun.Tap("Move_Finisher");
+		FrontEndTests.TapUntil("UpgradeButton", "SimplePopup_Body");
+		Assert.Equal("You do not have enough coins to Upgrade move.", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+		GameRun.Tap("SimplePopup_OK");
+
+		resources.SetCurrencyToInventoryLocal("HardCurrency", 0, null);
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		FrontEndTests.TapUntil("StoreButton", "OfferTile_bag_basic");
+		FrontEndTests.TapUntil("OfferTile_bag_basic", "GrabButton");
+		FrontEndTests.TapUntil("GrabButton", "SimplePopup_Body");
+		Assert.Equal("You do not have enough gems to Buy.", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
 	}
 
 	[Fact]

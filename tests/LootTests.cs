@@ -56,7 +56,7 @@ public class LootTests
 		// Ten draws cost 100 gems; a new player holds 50.
 		GameRun.Tap("OpenMultiButton");
 		GameRun.RunUntil(() => GameObject.Find("SimplePopup_Title") != null);
-		Assert.Equal("Not enough !!HARD_CURRENCY", GameObject.Find("SimplePopup_Title").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("Not enough gems", GameObject.Find("SimplePopup_Title").GetComponent<TMPro.TMP_Text>().text);
 		GameRun.Run(30);
 		Assert.Equal(gems, Resources.HardCurrency);
 		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<GachaResultController>());
@@ -70,7 +70,7 @@ public class LootTests
 		GameRun.Tap("DropRatesButton");
 		GameRun.RunUntil(() => Singleton<UIManager>.Instance.TryGetScreen<GachaProbabilityListController>() != null);
 		string[] rows = System.Array.ConvertAll(Object.FindObjectOfType<GachaProbabilityListController>().GetComponentsInChildren<GachaProbabilityListTileScript>(), t => t.DescriptionText.text + " " + t.DropRateText.text);
-		Assert.Equal(new[] { "!!SOFT_CURRENCY 70 %", "!!HARD_CURRENCY 25 %", "Steel chair 5 %" }, rows);
+		Assert.Equal(new[] { "coins 70 %", "gems 25 %", "Steel chair 5 %" }, rows);
 	}
 
 	[Fact]
@@ -84,7 +84,7 @@ public class LootTests
 		GrabBagController screen = Singleton<UIManager>.Instance.TryGetScreen<GrabBagController>();
 		string[] groups = System.Array.ConvertAll(screen.PoolGrid.GetComponentsInChildren<TMPro.LORNETIATextMeshProUGUI>(), t => t.text);
 		// Skins and posters show as the mystery bag of their kind.
-		Assert.Equal(new[] { "!!SOFT_CURRENCY", "!!HARD_CURRENCY", "!!XP_SMALL", "Steel chair", "Costume", "Superstar poster" }, groups);
+		Assert.Equal(new[] { "coins", "gems", "!!XP_SMALL", "Steel chair", "Costume", "Superstar poster" }, groups);
 		int gems = Resources.HardCurrency;
 
 		GameRun.Tap("GrabButton");

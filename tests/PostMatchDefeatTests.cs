@@ -46,7 +46,7 @@ public class PostMatchDefeatTests
 			new string[0], new int[0], 0, 0, 0, 0, 0, 0, new float[] { 0f, 30f }, new string[0], string.Empty, new Dictionary<string, int> { { "wrestler_striker", 250 } }, null);
 		ICMultiplayer.Instance.BlockTillMessage(8001, null, op);
 		op.Execute();
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		PostMatchTests.ToExit();
 
 		PostMatchWarScoreRewardsScript war = UIManager.Instance.TryGetScreen<PostMatchDefeatController>().GetComponentInChildren<PostMatchWarScoreRewardsScript>();
 		Assert.Equal(new[] { "20", "50", "10" }, war.GetComponentsInChildren<WarScoreMetricTileScript>().Where(t => t.name != "Metric").Select(t => t.val_scoringMetricScore.text).ToArray());

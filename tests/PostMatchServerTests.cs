@@ -28,11 +28,11 @@ public class PostMatchServerTests
 	{
 		EndQuestBattle("Chapter1_Q2", true);
 		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		PostMatchTests.ToExit();
 
 		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
 		string[] texts = screen.GetComponentsInChildren<LORNETIATextMeshProUGUI>().Select(t => t.text).ToArray();
-		Assert.Contains("!!SOFT_CURRENCY x150", texts);
+		Assert.Contains("coins x150", texts);
 		Assert.Contains("+75", texts);
 		Assert.Equal(75, PlayerInfoScript.Instance.SaveData.PlayerData.RankXP);
 		Assert.True(PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency") >= soft + 150);

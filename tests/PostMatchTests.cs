@@ -17,12 +17,23 @@ public class PostMatchTests
 		PostMatchUtils.resultReceived = true;
 	}
 
+	// Runs until the post-match's exit can be tapped, closing a rank-up popup on the way.
+	internal static void ToExit()
+	{
+		GameRun.RunUntil(() => GameObject.Find("RankupCloseButton") != null || (GameObject.Find("ExitButton") != null && !InputLock.IsLocked()));
+		if (GameObject.Find("RankupCloseButton") != null)
+		{
+			GameRun.Tap("RankupCloseButton");
+			GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		}
+	}
+
 	[Fact]
 	public void WinningShowsTheStarsAndRewardsAndGivesThem()
 	{
 		EndTutorialBattle(true);
 		int soft = PlayerInfoScript.Instance.SaveData.ResourcesData.GetCurrencyAmount("SoftCurrency");
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		ToExit();
 
 		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();
 		Assert.NotNull(screen);
@@ -31,7 +42,7 @@ public class PostMatchTests
 		// One loot box a star, though the quest has a loot table for each of the three.
 		Assert.Single(RewardManager.mQuestRewards.GetLootBoxRewardsOnly());
 		string[] texts = screen.GetComponentsInChildren<LORNETIATextMeshProUGUI>().Select(t => t.text).ToArray();
-		Assert.Contains("!!SOFT_CURRENCY x100", texts);
+		Assert.Contains("coins x100", texts);
 		Assert.Contains("+50", texts);
 		Assert.True(soft >= 100 + 1000 && PlayerInfoScript.Instance.SaveData.PlayerData.RankXP == 50);
 	}
@@ -40,10 +51,31 @@ public class PostMatchTests
 	public void LeavingThePostMatchScreenReturnsToTheFrontEnd()
 	{
 		EndTutorialBattle(true);
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		ToExit();
 
 		GameRun.Tap("ExitButton");
 
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
+	}
+
+	// Issue 45 item 1: the victory's and the defeat's exit show only once their show has ended, and
+	// after it the front end answers.
+	[Fact]
+	public void TheEndScreensExitShowsOnceItsShowHasEndedAndTheFrontEndAnswersAfterIt()
+	{
+		foreach (bool win in new[] { true, false })
+		{
+			EndTutorialBattle(win);
+			bool early = false;
+			GameRun.RunUntil(() =>
+			{
+				early |= GameObject.Find("ExitButton") != null && InputLock.IsLocked();
+				return GameObject.Find("ExitButton") != null && !InputLock.IsLocked();
+			});
+			Assert.False(early);
+			GameRun.Tap("ExitButton");
+			GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null && UIManager.Instance.TryGetScreen<PostMatchDefeatController>() == null);
+			FrontEndTests.TapUntil("RosterButton", "SuperstarsTab");
+		}
 	}
 }

@@ -131,6 +131,31 @@ public class PvpEntryTests
 		Assert.Equal(new[] { "wrestler_striker", "wrestler_grappler" }, System.Array.ConvertAll(WPGame.Instance.OpponentPlayers, p => p.Wrestler.Form.ID));
 	}
 
+	// Issue 45 item 2: a revenge that the server refuses (its attacker unknown) leaves the battle log,
+	// and the client waits on nothing after it: the store lists its bags.
+	[Fact]
+	public void ARefusedRevengeLeavesTheBattleLogAndNoWaitBehind()
+	{
+		GameRun.ToFrontEnd();
+		PvpHubTests.EnterHub();
+		RivalAttacks(true);
+		string file = System.IO.Path.Combine(Application.persistentDataPath, "GameServer.json");
+		System.IO.File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(System.IO.File.ReadAllText(file), "\"revenge_id\":\"\\w+\"", "\"revenge_id\":\"nobody\""));
+		GameServer.GameServer.Reload();
+		GameRun.Tap("BattleLogButton");
+		GameRun.RunUntil(() => GameObject.Find("LogTile(Clone)") != null, 300);
+		Assert.Equal("", GameRun.Exceptions(() =>
+		{
+			GameRun.Tap("Revenge");
+			GameRun.Run(30);
+		}));
+		Assert.NotNull(GameObject.Find("LogTile(Clone)"));
+		Assert.IsNotType<PreMatchController>(Singleton<UIManager>.Instance.TopScreen());
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+		FrontEndTests.TapUntil("StoreButton", "OfferTile_bag_basic");
+	}
+
 	[Fact]
 	public void AWonDefenceGainsTheFameBonusAndTheDivisionItReaches()
 	{

@@ -10,7 +10,7 @@ public class QuestProgressTests
 	// From the front end by taps: chapter 1's map, the quest (by its go button), its pre-match and
 	// fight, then the board's first swap on each of the player's turns (a tutorial dialog's continue
 	// first), the opponents left at 1 HP and the loot gems matched held at lootGems, until the
-	// post-match's exit can be tapped.
+	// post-match's exit can be tapped (a rank-up popup closed on the way).
 	public static void WinQuest(string questId, int lootGems = 0, string goButton = "GoButton")
 	{
 		ToChapter1Map();
@@ -46,8 +46,9 @@ public class QuestProgressTests
 		GameRun.RunUntil(() =>
 		{
 			HoldLoot(lootGems);
-			return GameObject.Find("ExitButton") != null && !InputLock.IsLocked();
+			return PostMatchUtils.resultReceived;
 		});
+		PostMatchTests.ToExit();
 	}
 
 	// Sets the loot gems that the battle's player has matched, where a battle runs; whether one does.
@@ -137,7 +138,7 @@ public class QuestProgressTests
 				GameRun.Run(30);
 			}
 		}
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		PostMatchTests.ToExit();
 		int loot = WPGame.Instance.Teams[0].lootGemCount;
 		Assert.Equal(loot >= MiscParams.ThreeLootDropReq ? "!!MAX" : loot + "/" + MiscParams.ThreeLootDropReq, GameObject.Find("LootGemCount").GetComponent<TMP_Text>().text);
 		PostMatchVictoryController screen = UIManager.Instance.TryGetScreen<PostMatchVictoryController>();

@@ -32,7 +32,7 @@ public class ServicesTests
 		foreach (PlayerState opponent in WPGame.Instance.OpponentPlayers)
 			opponent.HP = 0;
 		BattleServerController.OnMatchOver(true);
-		GameRun.RunUntil(() => GameObject.Find("ExitButton") != null && !InputLock.IsLocked());
+		PostMatchTests.ToExit();
 		GameRun.Tap("ExitButton");
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
 	}

@@ -94,6 +94,12 @@ public class WeaponTests : System.IDisposable
 
 		resources.SetCurrencyToInventoryLocal("SoftCurrency", 1000, null);
 		TapUntil("ProceedButton", "ConfirmUpgradeButton");
+		// Issue 44 item 2: the coins spent meanwhile, the confirm refuses, naming them and the improve.
+		resources.SetCurrencyToInventoryLocal("SoftCurrency", 0, null);
+		TapUntil("ConfirmUpgradeButton", "SimplePopup_Body");
+		Assert.Equal("You do not have enough coins to Improve.\n300", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
+		Tap("SimplePopup_OK");
+		resources.SetCurrencyToInventoryLocal("SoftCurrency", 1000, null);
 		Tap("ConfirmUpgradeButton");
 		GameRun.RunUntil(() => resources.Weapons[kendo].Level == 2, 100);
 		Assert.Equal(700, resources.SoftCurrency);
@@ -109,6 +115,7 @@ public class WeaponTests : System.IDisposable
 		Transform buttons = Object.FindObjectOfType<RosterSuperstarHubController>().transform.Find("Tabs/TabButtons");
 		Assert.Equal(new[] { "DetailsTab", "GearTab", "MovesTab", "WeaponTab" }, buttons.Cast<Transform>().Select(t => t.name).ToArray());
 		TapUntil("WeaponTab", "weapon_chair");
+		Assert.Null(GameObject.Find("WeaponTile"));
 		Tap("weapon_chair");
 		WrestlerItem grappler = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler("wrestler_grappler");
 		GameRun.RunUntil(() => grappler.GetEquippedWeapon(false) != null, 100);

@@ -42,8 +42,16 @@ namespace MisaFen
 		[CommMessageHandler(2009)]
 		protected void ProcessRevenge(int message, List<object>.Enumerator dataEnumerator)
 		{
-			ProcessOpponents(message, dataEnumerator);
-			Singleton<PVPHubController>.Instance.RevengeOpponent = Singleton<PVPHubController>.Instance.RequestedOpponents[0];
+			ICMessageResponse response = ICMultiplayer.Instance.GetMessageResponse(message);
+			if (response.errorCode >= 0)
+			{
+				ProcessOpponents(message, dataEnumerator);
+				Singleton<PVPHubController>.Instance.RevengeOpponent = Singleton<PVPHubController>.Instance.RequestedOpponents[0];
+			}
+			else
+			{
+				LogErrorToConsole(response, message);
+			}
 		}
 	}
 }
