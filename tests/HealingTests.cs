@@ -23,14 +23,7 @@ public class HealingTests
 	[Fact]
 	public void ASuperstarKnockedOutInAFightIsHealedFromItsHubInTheSameLaunch()
 	{
-		GameRun.ToFrontEnd();
-		PvpHubTests.EnterHub();
-		PvpHubTests.FindOpponents();
-		PvpHubTests.FightChosenOpponent();
-		foreach (PlayerState player in WPGame.Instance.UserPlayers)
-		{
-			player.HP = 1;
-		}
+		PvpHubTests.FightAnOpponentWithTheTeamAt(1);
 		BattleTests.PlayUntilTheOpponentsTurn();
 		PostMatchTests.ToExit();
 		GameRun.Tap("ExitButton");

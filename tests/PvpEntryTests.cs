@@ -180,13 +180,8 @@ public class PvpEntryTests
 	[Fact]
 	public void AKnockedOutTeamIsToldWhyItCannotFight()
 	{
-		GameRun.ToFrontEnd();
-		PvpHubTests.EnterHub();
-		PvpHubTests.FindOpponents();
-		PvpHubTests.FightChosenOpponent();
 		// The whole team is knocked out.
-		foreach (PlayerState player in WPGame.Instance.UserPlayers)
-			player.HP = 0;
+		PvpHubTests.FightAnOpponentWithTheTeamAt(0);
 		PvpHubTests.EndFightToHub(false);
 		GameRun.Relaunch();
 		GameRun.RunUntil(() => GameRun.InFrontEnd);

@@ -35,6 +35,19 @@ public class PvpHubTests
 		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn, 900);
 	}
 
+	// A new player's first PVP fight, from the front end, with each of its superstars at hp.
+	internal static void FightAnOpponentWithTheTeamAt(int hp)
+	{
+		GameRun.ToFrontEnd();
+		EnterHub();
+		FindOpponents();
+		FightChosenOpponent();
+		foreach (PlayerState player in WPGame.Instance.UserPlayers)
+		{
+			player.HP = hp;
+		}
+	}
+
 	// The PVP battle ends, won or lost, and its post-match's exit goes back to the hub.
 	internal static void EndFightToHub(bool win)
 	{
