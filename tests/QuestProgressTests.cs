@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using MisaFen;
 using TMPro;
@@ -98,6 +99,31 @@ public class QuestProgressTests
 		ToChapter1Map();
 		Assert.True(GameObject.Find("Chapter1_Q1").GetComponent<MapCylinderNodeScript>().CompletedObj.activeSelf);
 		Assert.False(Locked("Chapter1_Q2"));
+	}
+
+	// Issue 48: the server adds the rewards of each rank that a win's XP passes (db_PlayerRankRewards,
+	// rank 2 at 100 XP: 500 coins and a health pack), and the client gets them with the inventory
+	// that follows; a win that raises no rank adds none.
+	[Fact]
+	public void AWinThatRaisesTheRankAddsTheRanksRewardsAndOneThatRaisesNoneAddsNone()
+	{
+		GameRun.ToFrontEnd();
+		WPResourceData resources = PlayerInfoScript.Instance.SaveData.ResourcesData;
+		int packs = resources.GetCurrencyAmount("HealthPack");
+		WinQuest("Chapter1_Q1");
+		Assert.Equal(packs, resources.GetCurrencyAmount("HealthPack"));
+		int soft = resources.GetCurrencyAmount("SoftCurrency");
+		GameRun.Tap("ExitButton");
+		GameRun.RunUntil(() => GameRun.InFrontEnd && GameObject.Find("Chapter1_Q2") != null);
+		GameRun.Tap("HomeButton");
+		GameRun.RunUntil(() => MainMenuStackRoot.isTop, 300);
+
+		WinQuest("Chapter1_Q2");
+		List<RewardEntry> rolled = new List<RewardEntry>(RewardManager.mQuestRewards.ItemLooted) { RewardManager.mQuestRewards.GuaranteedRewardEntry };
+		Assert.Equal(2, PlayerInfoScript.Instance.SaveData.PlayerData.GetPlayerRank());
+		Assert.Equal(packs + 1, resources.GetCurrencyAmount("HealthPack"));
+		Assert.Equal(soft + 500 + rolled.Where(r => r != null && r.GetItemID() == "SoftCurrency").Sum(r => r.Amount), resources.GetCurrencyAmount("SoftCurrency"));
+		Assert.Contains("\"HealthPack\":" + (packs + 1), Server(9001, new Dictionary<string, object>()).Replace(" ", ""));
 	}
 
 	// Stars: one per loot-drop requirement (db_MiscParams' 3, 6, 9 loot gems) that the matched loot gems reach, at least one.

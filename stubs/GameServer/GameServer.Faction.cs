@@ -133,12 +133,7 @@ namespace GameServer
 		/// </summary>
 		static void MemberStats(Dictionary<string, object> player, Dictionary<string, object> member)
 		{
-			int xp = Number(PlayerData(player), "RankXP", 0);
-			int level = 1;
-			while (level < Blueprint("db_PlayerRankRewards.json").Count && xp >= 100 * level * (level + 1) / 2)
-			{
-				level++;
-			}
+			int level = RankLevel(Number(PlayerData(player), "RankXP", 0));
 			int power = 0;
 			foreach (Dictionary<string, object> wrestler in (List<object>)player["wrestlers"])
 			{

@@ -1,6 +1,7 @@
 // Stand-in for the game server's end of a match (8001): rolls the quest's rewards from its weight
-// tables, adds them to the player's inventory and rank XP, and answers what was given; and the
-// opening of a locked loot box of the last won quest (8005), paid at the LootOpenCost of its slot.
+// tables, adds them to the player's inventory and rank XP (with the rewards of each rank that the XP
+// passes), and answers what was given; and the opening of a locked loot box of the last won quest
+// (8005), paid at the LootOpenCost of its slot.
 // A lost PVP fight answers the rank points it cost as its base entries, the defeat screen's stat losses.
 using System;
 using System.Collections.Generic;
@@ -26,7 +27,8 @@ namespace GameServer
 		/// rolled always; on a win the loot tables of the stars won too (one a star; the others stay
 		/// locked until paid for), the quest's XPReward, and its GuaranteedDrop the first time the
 		/// quest is won. An event without a quest row (pvp, ff) gives nothing; a lost PVP fight lists
-		/// the rank points lost, not added.
+		/// the rank points lost, not added. The rewards of the ranks that the XP passes are added to
+		/// the inventory only (the victory's rank-up popup names them).
 		/// </summary>
 		static void EndMatch(Dictionary<string, object> player, Dictionary<string, object> args, List<object> messages)
 		{
@@ -82,7 +84,9 @@ namespace GameServer
 				}
 			}
 			Dictionary<string, object> inventory = (Dictionary<string, object>)player["inventory"];
-			foreach (Dictionary<string, object> reward in rewards)
+			List<object> given = new List<object>(rewards);
+			given.AddRange(RankRewards(Number(PlayerData(player), "RankXP", 0), xp));
+			foreach (Dictionary<string, object> reward in given)
 			{
 				string id = Convert.ToString(reward["item_id"]);
 				inventory[id] = (inventory.ContainsKey(id) ? Convert.ToInt32(inventory[id]) : 0) + Convert.ToInt32(reward["amount"]);
@@ -190,6 +194,46 @@ namespace GameServer
 			return rolled;
 		}
 
+
+		/// <summary>
+		/// The rank level of the rank XP, as WPPlayerData.RankXpLevelDataAt counts it: level L takes
+		/// 100 * (L - 1) * L / 2 (level 2 at 100, level 3 at 300), up to the last row of
+		/// db_PlayerRankRewards.json.
+		/// </summary>
+		static int RankLevel(int xp)
+		{
+			int level = 1;
+			while (level < Blueprint("db_PlayerRankRewards.json").Count && xp >= 100 * level * (level + 1) / 2)
+			{
+				level++;
+			}
+			return level;
+		}
+
+		/// <summary>
+		/// The rewards of each rank that xp more than rankXP passes: the Reward and Token columns
+		/// ("ID:Amount", else one) of its row of db_PlayerRankRewards.json.
+		/// </summary>
+		static List<object> RankRewards(int rankXP, int xp)
+		{
+			List<object> rewards = new List<object>();
+			for (int level = RankLevel(rankXP) + 1; level <= RankLevel(rankXP + xp); level++)
+			{
+				Dictionary<string, object> row = Row("db_PlayerRankRewards.json", "Level", level.ToString());
+				for (int r = 1; row != null && r < 5; r++)
+				{
+					foreach (string column in new[] { "Reward" + r, "Token" + r })
+					{
+						string[] parts = Text(row, column, string.Empty).Split(':');
+						if (parts[0] != string.Empty)
+						{
+							rewards.Add(Reward(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 1));
+						}
+					}
+				}
+			}
+			return rewards;
+		}
 
 		static int PvpRankPoints(Dictionary<string, object> player)
 		{
