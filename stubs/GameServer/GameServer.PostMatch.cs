@@ -72,8 +72,7 @@ namespace GameServer
 					string drop = Text(quest, "GuaranteedDrop", string.Empty);
 					if (!won.Contains(key) && drop != string.Empty)
 					{
-						string[] parts = drop.Split(':');
-						Dictionary<string, object> guaranteed = Reward(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 1);
+						Dictionary<string, object> guaranteed = Reward(drop);
 						result["guaranteed"] = guaranteed;
 						rewards.Add(guaranteed);
 					}
@@ -212,7 +211,7 @@ namespace GameServer
 
 		/// <summary>
 		/// The rewards of each rank that xp more than rankXP passes: the Reward and Token columns
-		/// ("ID:Amount", else one) of its row of db_PlayerRankRewards.json.
+		/// of its row of db_PlayerRankRewards.json.
 		/// </summary>
 		static List<object> RankRewards(int rankXP, int xp)
 		{
@@ -224,10 +223,10 @@ namespace GameServer
 				{
 					foreach (string column in new[] { "Reward" + r, "Token" + r })
 					{
-						string[] parts = Text(row, column, string.Empty).Split(':');
-						if (parts[0] != string.Empty)
+						string entry = Text(row, column, string.Empty);
+						if (entry != string.Empty)
 						{
-							rewards.Add(Reward(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 1));
+							rewards.Add(Reward(entry));
 						}
 					}
 				}
@@ -239,6 +238,13 @@ namespace GameServer
 		{
 			object record;
 			return player.TryGetValue("pvp_player", out record) ? Convert.ToInt32(((Dictionary<string, object>)record)["rank_point"]) : 0;
+		}
+
+		// A reward written "ID:Amount", else "ID" for one.
+		static Dictionary<string, object> Reward(string idAmount)
+		{
+			string[] parts = idAmount.Split(':');
+			return Reward(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 1);
 		}
 
 		static Dictionary<string, object> Reward(string itemId, int amount)
