@@ -53,7 +53,7 @@ public class AnimSpeedSmb : StateMachineBehaviour
 
 		// The speed is applied at most once per state entry because mAlterSpeed is cleared after
 		// the first attempt, even if no entry matched.
-		if (mAlterSpeed && animator.GetLayerWeight(TargetLayer) == 100)
+		if (mAlterSpeed && Mathf.Approximately(animator.GetLayerWeight(TargetLayer), 1f))
 		{
 			for (int i=0; i < ControlSpeedList.Length; i++)
 			{

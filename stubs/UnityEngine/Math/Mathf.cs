@@ -89,6 +89,11 @@ namespace UnityEngine
 			return Math.Abs(value);
 		}
 
+		public static bool Approximately(float a, float b)
+		{
+			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+		}
+
 		public static int Clamp(int value, int min, int max)
 		{
 			if (value < min)
