@@ -39,13 +39,14 @@ public class BannerController : MonoBehaviour {
 		{
 			// Paired with the Unlock in OnBannerHideComplete, so input stays locked until the hide
 			// tween finishes and the banner is destroyed.
-			InputLock.Lock ();
-
-			// A second timed ShowBanner restarts the timer, but each call still adds one more
-			// Lock.
+			// A second timed ShowBanner restarts the timer; only the first call takes the Lock.
 			if (bannerCo != null)
 			{
 				StopCoroutine(bannerCo);
+			}
+			else
+			{
+				InputLock.Lock ();
 			}
 
 			bannerCo = StartCoroutine (ShowAndCloseSequence(autoHideTime));
