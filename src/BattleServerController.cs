@@ -139,7 +139,7 @@ public class BattleServerController
       for (int i = 0; i < oppopHPs.Length; i++)
       {
         // Remaining opponent HP is sent as a fraction of full HP.
-        oppopHPs[i] = WPGame.Instance.OpponentPlayers[i].HP / (float)WPGame.Instance.OpponentPlayers[i].Wrestler.HP;
+        oppopHPs[i] = WPGame.Instance.OpponentPlayers[i].HP / (float)WPGame.Instance.OpponentPlayers[i].MaxHP;
         wrestlerIDs[i] = WPGame.Instance.OpponentPlayers[i].Wrestler.Form.ID;
       }
     }
@@ -238,8 +238,8 @@ public class BattleServerController
 				if (!wonLastQuest)
 				{
 					TFServerOp getPVEProgReq = Multiplayer.Multiplayer.GetPVEProgress(Singleton<SessionManager>.Instance.theSession, null);
-					// Waits on the original end-match request instead of the progress request.
-					Singleton<ICMultiplayer>.Instance.BlockTillMessage(3150, null, endMatchCReq);
+					// Waits on the progress request.
+					Singleton<ICMultiplayer>.Instance.BlockTillMessage(3150, null, getPVEProgReq);
 					getPVEProgReq.Execute();
 				}
 			}
