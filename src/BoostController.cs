@@ -262,10 +262,10 @@ public class BoostController : Singleton<BoostController>
             targetWrestlerIndex += targetCard.Slots[targetSlot].SlotCount;
         }
 
-        if (targetCard.Wrestlers.Length < targetWrestlerIndex)
+        if (targetCard.Wrestlers.Length <= targetWrestlerIndex)
             return false;
 
-        for (int targetSlot = 0; targetSlot < targetCard.Slots[index].SlotCount; targetSlot++)
+        for (int targetSlot = 0; targetSlot < targetCard.Slots[index].SlotCount && targetWrestlerIndex + targetSlot < targetCard.Wrestlers.Length; targetSlot++)
         {
             if (targetCard.Wrestlers[targetWrestlerIndex + targetSlot] == null)
             {
@@ -667,6 +667,8 @@ public class BoostController : Singleton<BoostController>
                     // key.
                     for (int idx2 = 0; idx2 < _p2.Length; idx2++)
                     {
+                        if (_p2[idx2] == null)
+                            break;
                         float rpsModifier = DataManagerCore<RPSDataManager, RPSData>.Instance.GetRPSModifier(_p1[idx1].Form, _p2[idx2].Form);
                         if (Mathf.Abs(rpsModifier) > Mathf.Epsilon)
                         {
