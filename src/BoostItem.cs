@@ -60,7 +60,7 @@ public class BoostItem
 
 		if (int.TryParse (input, out parse_int)) {
 			result = parse_int;
-		} else {
+		} else if (input != null) {
 			
 			if (Enum.IsDefined (typeof(GemType), input))
 				return (GemType)Enum.Parse (typeof(GemType), input);
@@ -119,6 +119,9 @@ public class BoostItem
 				description = data.Description;
 				duration = data.Duration;
 				groupID = data.WrestlerGroupID;
+				boostGroup = data.BoostType;
+				event_type = data.EventAffectType;
+				duration_type = data.DurationType;
 
 				break;
 			}
