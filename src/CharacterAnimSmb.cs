@@ -52,7 +52,10 @@ public class CharacterAnimSmb : StateMachineBehaviour
                 {
                     // The random delay of 0.1 to 2.5 seconds keeps several fighters from starting
                     // their idle cycle in lockstep.
-                    model.TimedAnimTrigger(UnityEngine.Random.Range(0.1f, 2.5f), "Idle");
+                    if (model != null)
+                    {
+                        model.TimedAnimTrigger(UnityEngine.Random.Range(0.1f, 2.5f), "Idle");
+                    }
                     firsttimeLoaded = false;
                 }
             }
