@@ -106,12 +106,12 @@ public class CharacterClipEventReceiver : MonoBehaviour
 
         // Counts only on the first shot of a sequence. For example, three GunFire events give
         // mTotalHits 3, and the third call completes the sequence.
-        if (mTotalHits == 0)
+        AnimationClip clip = animationEvent.animatorClipInfo.clip;
+        if (mTotalHits == 0 || IsFirstNamedClipEvent(clip, animationEvent))
         {
-            // Reads the first clip on base layer 0, so a firing clip on any other layer is not
-            // counted.
-            AnimationClip clip = this.gameObject.GetComponent<Animator>().GetCurrentAnimatorClipInfo(0)[0].clip;
+            // Reads the clip that fired this event, and starts a fresh count on its first shot.
             mTotalHits = isShortAttack ? CountNamedClipEvents(clip, "GunFireAttack") : CountNamedClipEvents(clip, "GunFire");
+            mDoneHits = 0;
         }
 
         PlayerState target = Singleton<WPGame>.Instance.GetCurrentTarget(model.Player);
@@ -219,6 +219,17 @@ public class CharacterClipEventReceiver : MonoBehaviour
         {
             StartCoroutine(model.CharacterAtkTintCo(0.2f));
         }
+    }
+
+    private bool IsFirstNamedClipEvent(AnimationClip clip, AnimationEvent animationEvent)
+    {
+        foreach (AnimationEvent ce in clip.events)
+        {
+            if (ce.functionName == animationEvent.functionName && ce.time < animationEvent.time)
+                return false;
+        }
+
+        return true;
     }
 
     public void ExitCam(AnimationEvent animationEvent)

@@ -11,6 +11,7 @@ namespace UnityEngine
 	public class AnimationEvent
 	{
 		public string functionName = "";
+		public float time;
 		public int intParameter;
 		public float floatParameter;
 		public AnimatorClipInfo animatorClipInfo;
