@@ -127,6 +127,8 @@ public class CharacterCustomSetting : MonoBehaviour
     IEnumerator delayedParentLHandtoRProp(float t)
     {
         yield return new WaitForSeconds(t);
+        if (!Dummy)
+            yield break;
         // Dummy is zeroed before SetParent, so it keeps its world pose rather than snapping onto
         // the prop origin.
         Dummy.transform.localPosition = Vector3.zero;
