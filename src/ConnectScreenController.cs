@@ -154,6 +154,7 @@ public class ConnectScreenController : MonoBehaviour
 		{
 			// initialize version stuff... which is dependeant on NGUI
 			SetupVersionInfo();
+			mInitializedVersionInfo = true;
 		}
 
 		//Loading screen timeout. 
@@ -278,15 +279,19 @@ public class ConnectScreenController : MonoBehaviour
 
 			mConnectionWaitTime = 0f;
 
+			if (tutorialRestartProcessed)
+				return;
+
 			if (TutorialController.Instance != null)
 			{
-				// Called on every ready frame. tutorialRestartProcessed and the ban check in
-				// LoadFrontEndScene are what keep it from doing the same work again.
+				// Called on the first ready frame only. tutorialRestartProcessed keeps later
+				// frames from doing the same work again.
 				LaunchTutorialV2();
 			}
 			
 			float analyticElapse = ( Time.realtimeSinceStartup - startTime );
 			WPAnalyticsManager.Instance.TrackLoadingEnds(analyticElapse, "ConnectScreen") ;
+			tutorialRestartProcessed = true;
 			return;
 		}
 	}
@@ -397,8 +402,8 @@ public class ConnectScreenController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The session counter grows on each call until a restart branch sets tutorialRestartProcessed.
-	/// The finished and skip branches never set it, so those can run again on later frames.
+	/// The session counter grows on each call until tutorialRestartProcessed is set, either by a
+	/// restart branch or by Update after the first call.
 	/// </summary>
 	void LaunchTutorialV2()
 	{
