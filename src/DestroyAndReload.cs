@@ -106,6 +106,7 @@ public class DestroyAndReload : MonoBehaviour
 	{
 		InputLock.ForceUnlock();
 		PlayerPrefs.SetString("SP.ExperimentService.UserId", null);
+		LORNETIAResourceManager.Instance.SetUsingAssetBundles(mIsRunningAssetBundle, true);
 		LORNETIASceneManager.Instance.LoadLevel("AssetLoaderScene");
 	}
 
@@ -115,6 +116,7 @@ public class DestroyAndReload : MonoBehaviour
 		{
 			ProceedReload = false;
 
+			LORNETIAResourceManager.Instance.SetUsingAssetBundles(mIsRunningAssetBundle, true);
 			LORNETIASceneManager.Instance.LoadLevel("AssetLoaderScene");
 		}
 	}
