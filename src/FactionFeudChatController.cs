@@ -218,6 +218,11 @@ public class FactionFeudChatController : MonoBehaviour
         AdjustPadding(chatScrollerController);
     }
 
+    private void RefreshChatScrollerDelayed()
+    {
+        RefreshChatScroller();
+    }
+
     /// <summary>
     /// Each tile's OnDestroy is called before the list is cleared.
     /// </summary>
@@ -391,7 +396,7 @@ public class FactionFeudChatController : MonoBehaviour
                     tile.PlayRemoveTween(delegate
                     {
                         RemoveFactionMessageTile(tile.data.chatInfo);
-                        Invoke("RefreshChatScroller", 0.1f);
+                        Invoke("RefreshChatScrollerDelayed", 0.1f);
                     });
                     return true;
                 }
@@ -721,7 +726,7 @@ public class FactionFeudChatController : MonoBehaviour
                     tile.PlayRemoveTween(delegate
                     {
                         RemoveFactionMessageTile(entry);
-                        Invoke("RefreshChatScroller", 0.1f);
+                        Invoke("RefreshChatScrollerDelayed", 0.1f);
                     });
                 }
                 return;
