@@ -212,7 +212,8 @@ public class FactionFeudData : LoadableData
 					break;
 				case "CostCurrencies":
 					// A plain comma split, so spaces around names stay part of each currency ID.
-					CostCurrenciesStrings = val.Split(',');
+					if (!string.IsNullOrEmpty(val))
+						CostCurrenciesStrings = val.Split(',');
 					break;
 				default:
 					break;
