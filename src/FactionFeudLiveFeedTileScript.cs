@@ -43,6 +43,20 @@ public class FactionFeudLiveFeedTileScript : MonoBehaviour
         ResetTween.Play();
     }
 
+    private void OnDisable()
+    {
+        // Unity stops coroutines on deactivation; OnEnable or the next add starts the cycle again.
+        liveFeedCo = null;
+    }
+
+    private void OnEnable()
+    {
+        if (liveFeedCo == null && LiveFeedDataList.Count > 0)
+        {
+            liveFeedCo = StartCoroutine(LiveFeedCo());
+        }
+    }
+
     public void AddToLiveFeed(string allyName, string oppName, string allyPortraitPath, string oppPortraitPath, bool isAllyWinner, int warScorePlus)
     {
         LiveFeedData lfd          = new LiveFeedData();
