@@ -719,9 +719,12 @@ public class FactionFeudModalsScript : PopupContentScreen
         TweenAutomatically = false;
         CloseScreen();
 
-        // This line calls GetScreen again, without the null check used above.
-        UIManager.Instance.GetScreen<FightClubController>().navAway = true;
-        UIManager.Instance.GetScreen<FightClubController>().OnClickLeave(false);
+        // This calls GetScreen again, with the same kind of null check used above.
+        if (UIManager.Instance.GetScreen<FightClubController>() != null)
+        {
+            UIManager.Instance.GetScreen<FightClubController>().navAway = true;
+            UIManager.Instance.GetScreen<FightClubController>().OnClickLeave(false);
+        }
     }
 
 
