@@ -256,6 +256,7 @@ public class FactionFeudPrizePopupController : PopupContentScreen
                 Singleton<FactionFeudManager>.Instance.curFactionFeud.ID != null && lbData[f].ID == Singleton<FactionFeudManager>.Instance.curFactionFeud.leaderboard.ID)
             {
                 tierIndex = f;
+                break;
             }
             else if (Singleton<FactionFeudManager>.Instance.prevFactionFeud != null &&
                 Singleton<FactionFeudManager>.Instance.prevFactionFeud.leaderboard != null && 
@@ -287,9 +288,7 @@ public class FactionFeudPrizePopupController : PopupContentScreen
                 }
                 else
                 {
-                    // The last tier matches exactly one rank, so a rank past that minimum gets no
-                    // prize index.
-                    tierMaxRank = tierMinRank + 1;
+                    tierMaxRank = int.MaxValue;
                 }
 
                 if (myRank >= tierMinRank && myRank < tierMaxRank)
