@@ -555,7 +555,7 @@ public class FactionFeudWarAnimsScript : UIScreen
                 }
                 else
                 {
-                    rankMax = rankMin + 1;
+                    rankMax = int.MaxValue;
                 }
                 if (myRank >= rankMin && myRank < rankMax)
                 {
