@@ -245,7 +245,7 @@ public class FactionHomeController : UIScreen
 	public void OpenFactionDetails()
 	{
 		ScreenInfo screenInfo = new ScreenInfo();
-		screenInfo.Add("faction", Singleton<AllianceManager>.Instance.PlayerAlliance);
+		screenInfo.Add("faction", currentFaction);
 		Singleton<UIManager>.Instance.QueuePush("frontEnd_allianceDetail", screenInfo);
 	}
 
