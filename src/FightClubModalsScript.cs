@@ -264,10 +264,10 @@ public class FightClubModalsScript : PopupContentScreen
             // Whole packs only: with 7 tickets missing and 5 tickets per pack, CeilToInt(7/5f)
             // gives 2 packs, so 10 tickets are bought and 3 are surplus. When no ticket is needed,
             // numTicketsNeeded is 0 and packAmt is 0.
-            int packAmt = Mathf.CeilToInt(((float)numTicketsNeeded) / currencyConvertData.CurrencyCountTo);
-            int buyAmt = currencyConvertData.CurrencyCountTo * packAmt;
-            // currencyConvertData is dereferenced here and on the line above before the null check
-            // below, so that check only chooses the price source once the store data exists.
+            int packAmt = currencyConvertData != null ? Mathf.CeilToInt(((float)numTicketsNeeded) / currencyConvertData.CurrencyCountTo) : numTicketsNeeded;
+            int buyAmt = currencyConvertData != null ? currencyConvertData.CurrencyCountTo * packAmt : packAmt;
+            // Without store data each missing ticket counts as one pack, and the null check below
+            // chooses the price source.
             string currencyName = LORNETIALocalization.Get(currentFightCard.Data.TicketCurrency.CurrencyName).ToUpper();
 
             titleString = LORNETIALocalization.Get("!!FC_NOT_ENOUGH_TICKETS").Replace("<currency>", currencyName);
@@ -885,9 +885,12 @@ public class FightClubModalsScript : PopupContentScreen
         TweenAutomatically = false;
         CloseScreen();
 
-        // This call is made even when the lookup above found no fight club screen.
-        UIManager.Instance.GetScreen<FightClubController>().navAway = true;
-        UIManager.Instance.GetScreen<FightClubController>().OnClickLeave(false);
+        // This call is made only when the lookup above found the fight club screen.
+        if (fightClubController != null)
+        {
+            UIManager.Instance.GetScreen<FightClubController>().navAway = true;
+            UIManager.Instance.GetScreen<FightClubController>().OnClickLeave(false);
+        }
     }
 
     void BuyTicketsAndJoin(int numBuyTickets)
