@@ -495,8 +495,12 @@ public class GachaMainController : UIScreen
             if (PlayerPrefs.HasKey(event_last_visit_key))
             {
                 // Parsed with the current culture, the same culture SaveGachaVisitNow formats
-                // with.
-                System.DateTime lastVisit= System.DateTime.Parse(PlayerPrefs.GetString(event_last_visit_key));
+                // with. A stored value that no longer parses counts as not visited.
+                System.DateTime lastVisit;
+                if (!System.DateTime.TryParse(PlayerPrefs.GetString(event_last_visit_key), out lastVisit))
+                {
+                    return true;
+                }
                 // New when the last visit came before the event's start time, for example a visit
                 // on the 1st and a restart on the 5th.
                 return (System.DateTime.Compare(lastVisit, status.Event.StartTime) < 0);
