@@ -117,7 +117,7 @@ public class GachaResultTileData
                 int evoMaxRarity = DataManagerCore<WrestlerDataManager, WrestlerData>.Instance.GetData(WrestlerItem.GetWrestlerIDWithSSGroupRarity(GroupId, wrestler.StartedRarity), true).EvoMaxRarity;
 
                 WrestlerData nextData = wrestler.Form;
-                if (nextData != null && nextData.Rarity <= evoMaxRarity)
+                if (nextData != null && nextData.Rarity < evoMaxRarity)
                 {
                     ShardCost = nextData.PromotionShardCost;
 
