@@ -225,9 +225,8 @@ public class GemModifierData : LoadableData
 
 			// Parse out the special trigger script parameters.
 			const string ScriptParamStartToken = "<GetTriggerScriptParam(", ScriptParamEndToken = ")>";
-			// The loop runs while a start token comes before an end token. Each pass strips every
-			// start and end token, so the loop ends after that. The search ignores case, but
-			// Replace below matches case exactly.
+			// The loop runs while a start token comes before an end token. Each pass replaces the
+			// first token with its value. The search ignores case.
 			for (int tokenStartIdx, tokenEndIdx;
 					(tokenStartIdx = desc.IndexOf(ScriptParamStartToken, System.StringComparison.OrdinalIgnoreCase)) >= 0 &&
 						(tokenEndIdx = desc.IndexOf(ScriptParamEndToken, System.StringComparison.OrdinalIgnoreCase)) >= 0 &&
@@ -306,11 +305,7 @@ public class GemModifierData : LoadableData
 				}
 
 				// Replace the token with the parameter value.
-				desc = desc.Replace(ScriptParamStartToken, string.Empty);
-				// This replaces every occurrence of the inner text anywhere in desc, not just the
-				// one inside this token.
-				desc = desc.Replace(scriptParams, scriptParamVal);
-				desc = desc.Replace(ScriptParamEndToken, string.Empty);
+				desc = desc.Substring(0, tokenStartIdx) + scriptParamVal + desc.Substring(tokenEndIdx + ScriptParamEndToken.Length);
 			}
 		}
 
