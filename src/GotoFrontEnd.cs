@@ -92,10 +92,13 @@ public class GotoFrontEnd : MonoBehaviour {
 		}
 		case MisaFen.SceneFlowManager.ReturnLocation.FightCardHub:
 		{
-			// Unlike FightMenu, this case reads latestQuest.League and latestQuest.ID without a
-			// null check on latestQuest.
+			// Like FightMenu, this case reads latestQuest.League and latestQuest.ID only when a
+			// quest is active.
 			QuestData latestQuest = MisaFen.Singleton<PlayerInfoScript>.Instance.StateData.CurrentActiveQuest;
-			MisaFen.Singleton<DeepLinkManager>.Instance.JumpToPvELeague( latestQuest.League == null? string.Empty : latestQuest.League.ID, latestQuest.ID, latestQuest.Difficulty, false );
+			if( latestQuest != null )
+			{
+				MisaFen.Singleton<DeepLinkManager>.Instance.JumpToPvELeague( latestQuest.League == null? string.Empty : latestQuest.League.ID, latestQuest.ID, latestQuest.Difficulty, false );
+			}
 			MisaFen.LORNETIASingleton<MisaFen.SceneFlowManager>.Instance.SetDeepLinkJumpLocation( MisaFen.SceneFlowManager.ReturnLocation.FightCardHub );
 			MisaFen.Singleton<DeepLinkManager>.Instance.StartDeepLinkJump(true);
 			break;
