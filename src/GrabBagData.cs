@@ -215,7 +215,7 @@ public class GrabBagData : LoadableData
 				case "ShowInStore":
 					ShowInStore = TFUtils.GetBoolValue(valueStr);
 					break;
-				// Only BagPool_1 to BagPool_7 are read here, while PopulateOld reads up to 8.
+				// BagPool_1 to BagPool_8 are read here, matching PopulateOld.
 				// Pools are added in dictionary order.
 				case "BagPool_1":
 				case "BagPool_2":
@@ -224,6 +224,7 @@ public class GrabBagData : LoadableData
 				case "BagPool_5":
 				case "BagPool_6":
 				case "BagPool_7":
+				case "BagPool_8":
 					if (!string.IsNullOrEmpty(valueStr))
 					{
 						BagPoolIDs.Add(valueStr);
