@@ -206,8 +206,9 @@ public class HSVColorUtility : MonoBehaviour
             newHSV = new Vector3(0, 0, 0);
             RGBToHSV(result, out newHSV.x, out newHSV.y, out newHSV.z);
 
-            // This second conversion drops the alpha set above, so alsoModSat returns alpha 1.
+            // This second conversion drops the alpha set above, so it is restored afterwards.
             result = HSVToRGB(newHSV.x, Mathf.Clamp01(newHSV.y - foundExcess), newHSV.z);
+            result.a = sourceColor.a;
         }
 
         return result;
@@ -253,8 +254,7 @@ public class HSVColorUtility : MonoBehaviour
     }
 
     /// <summary>
-    /// Wraps hue above 1 back into range; a negative offset is not wrapped and falls to the lowest
-    /// switch case in HSVToRGB.
+    /// Wraps hue above 1 or below 0 back into range.
     /// </summary>
     public static Color OffsetHue(Color sourceColor, float offsetPct)
     {
@@ -265,6 +265,7 @@ public class HSVColorUtility : MonoBehaviour
         float newHue = hsv.x;
         newHue += offsetPct;
         while (newHue > 1) { newHue = Mathf.Clamp01(newHue - 1); }
+        while (newHue < 0) { newHue += 1.0f; }
 
         Color result = new Color(0, 0, 0, 0);
         result = HSVToRGB(newHue, hsv.y, hsv.z);
