@@ -33,7 +33,7 @@ public class HUDConsumableFlyoutTileScript : MonoBehaviour
 		{
 			consumable.ConsumableCurrency.LoadTextureToImage(this.consumableImage);
 		}
-		if (this.nameText.text != null)
+		if (this.nameText.text != null && consumable.ConsumableCurrency != null)
 		{
 			this.nameText.text = consumable.ConsumableCurrency.CurrencyName;
 		}
@@ -44,9 +44,10 @@ public class HUDConsumableFlyoutTileScript : MonoBehaviour
 		}
 		if (this.amountText.text != null)
 		{
-			// Shows the count held by team 0. This relies on GetConsumableInfo returning a value
+			// Shows the count held by team 0, or zero when team 0 has no entry
 			// for this ID.
-			int num = (int)Singleton<WPGame>.Instance.Teams[0].GetConsumableInfo(this.consumableId).count;
+			WPGame.TeamInfo.ConsumableInfo consumableInfo = Singleton<WPGame>.Instance.Teams[0].GetConsumableInfo(this.consumableId);
+			int num = consumableInfo != null ? (int)consumableInfo.count : 0;
 			this.amountText.text = num.ToString();
 		}
 	}
