@@ -70,6 +70,12 @@ public class HealthInfoGroup : MonoBehaviour
 
     private const float HEAL_FILL_ANIMATION_DURATION = 2f;
 
+    private void OnDisable()
+    {
+        // Unity stops running coroutines when the object is disabled, so their lock is released here.
+        isAnimating = false;
+    }
+
     #region State/HealthInfoState
     
     /// <summary>
@@ -757,7 +763,7 @@ public class HealthInfoGroup : MonoBehaviour
             currFillScale = healthBarScript.FillBar.transform.localScale.x;
         }
         // Animate the actual fill
-        while (currFillScale != targetFill)
+        while (currFillScale != targetFill && totalTime <= duration)
         {
              totalTime += Time.deltaTime;
              // The curve maps elapsed time over duration to progress. Lerp clamps that progress to
