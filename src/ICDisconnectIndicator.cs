@@ -36,7 +36,7 @@ public class ICDisconnectIndicator : Singleton<ICDisconnectIndicator>
     {
 		// Only one disconnect or unauthorized prompt at a time; further calls are dropped, not
 		// queued.
-		if(isShowing)
+		if(IsShowing())
 		{
 			return;
 		}
@@ -75,7 +75,7 @@ public class ICDisconnectIndicator : Singleton<ICDisconnectIndicator>
 
 	public void ShowUnauthorized(bool multipleDevices)
 	{
-		if(isShowing)
+		if(IsShowing())
 		{
 			return;
 		}
