@@ -149,14 +149,14 @@ public class InventoryTileScript : MonoBehaviour {
 			gachaToken.LoadTextureToImage(ItemImage);
 		}
 		
-		// Keeps the tile ticking only for health packs, fight card tokens, or currencies with no
-		// regeneration timer; every other timed currency clears the reference and Update then does
+		// Keeps the tile ticking only for health packs, fight card tokens, or currencies with a
+		// regeneration timer; every other currency clears the reference and Update then does
 		// nothing.
 		regenCurrency = data as CurrencyData;
 		if (regenCurrency != null &&
             regenCurrency.CurrencyCategory != CurrencyCategoryEnum.HealthPack &&
 			regenCurrency.CurrencyCategory != CurrencyCategoryEnum.FightCardToken &&
-			regenCurrency.RegenerationType != RegenerationTimerType.None)
+			regenCurrency.RegenerationType == RegenerationTimerType.None)
 		{
 			regenCurrency = null;
 		}
