@@ -252,7 +252,7 @@ public class ItemTileScript : MonoBehaviour
 		SetNumberOrientation(itemNumberOrientation, (overridingItemCount ? true : showOneCount) );
 		// show the count gray below
 		if (showExtraAmt != -1)
-			ShowXtra(showExtraAmt + 1);
+			ShowXtra(showExtraAmt);
 
 
 
