@@ -75,10 +75,10 @@ public class JaegerGearDataDataManager : DataManager<JaegerGearDataDataManager, 
         var data = GetData( _w.Form.GroupID, true );
         if ( data != null )
         {
-            // GearLevel is 1-based, and this index is used without the bounds check that
+            // GearLevel is 1-based, and this index gets the same bounds check that
             // GetGearSlotState does.
             int tierIndex = _w.GearLevel - 1;
-            for( int i = 0; i < _w.GearSlotState.Length; ++i )
+            for( int i = 0; tierIndex >= 0 && tierIndex < data.TierCount && i < _w.GearSlotState.Length; ++i )
             {
                 if ( !data.Tiers[ tierIndex ].IsSlotUnlocked( _w, i ) )
                     continue;
