@@ -64,7 +64,11 @@ public class JaegerGroupGearData : MisaFen.LoadableData
                     for ( int i = 0; i < pTierData.Slots.Length; ++i )
                     {
                         // Slots may hold null entries for inactive slots, which this loop
-                        // dereferences without a check.
+                        // skips.
+                        if ( pTierData.Slots[ i ] == null )
+                        {
+                            continue;
+                        }
                         foreach ( BoostData boostData in pTierData.Slots[ i ].GearBoosts )
                         {
                             accumBoosts.Add( new BoostItem( boostData ) );
@@ -72,7 +76,7 @@ public class JaegerGroupGearData : MisaFen.LoadableData
                     }
 
                     // accumulate simple boost
-                    for ( int i = 0; i < pTierData.BaseBoosts.Length; ++i )
+                    for ( int i = 0; pTierData.BaseBoosts != null && i < pTierData.BaseBoosts.Length; ++i )
                     {
                         BoostData bd = BoostDataManager.Instance.GetData( pTierData.BaseBoosts[ i ], true );
                         if ( bd != null )
