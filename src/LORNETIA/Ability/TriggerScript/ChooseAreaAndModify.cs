@@ -91,9 +91,9 @@ namespace LORNETIA.Ability.TriggerScript
 
 			// Just few from the alive priorities.
 			sortList.Sort(CompareSortItems);
-			best = sortList[0].priority;
+			best = sortList.Count > 0 ? sortList[0].priority : 0;
 			int numBest = 1;
-			for (int i = 0; i < numBest; i++) {
+			for (int i = 1; i < numBest; i++) {
 				if (i >= sortList.Count)
 					break;
 				best += sortList[i].priority;
