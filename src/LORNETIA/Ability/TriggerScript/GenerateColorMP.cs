@@ -32,7 +32,7 @@ namespace LORNETIA.Ability.TriggerScript
 					// Filling another meter to its top adds a whole BASE_PRIORITY, the ability
 					// itself excluded. Example: val1 = 5, free 3 on another meter: 3 +
 					// BASE_PRIORITY.
-					if (change >= freeMp && curAbilityState != abilityState)
+					if (freeMp > 0 && change >= freeMp && curAbilityState != abilityState)
 						priority += BASE_PRIORITY;
 				}
 			}
