@@ -9,8 +9,8 @@ namespace LORNETIA.Ability.TriggerScript
 		{
 			AbilityState state = values["AbilityState"] as AbilityState;
 			PlayerState player = state.OwnerPlayer;
-			GemModifier fromGemModifier = (GemModifier)values["TriggerMinVal1"];
-			GemType toGemType = (GemType)values["TriggerMinVal2"];
+			GemModifier fromGemModifier = (GemModifier)values["TriggerMinVal2"];
+			GemType toGemType = (GemType)values["TriggerMaxVal2"];
 
 			return CalcPriorityForChangeGemColor(player, -1, toGemType, GemType.None, fromGemModifier);
 		}
@@ -31,8 +31,6 @@ namespace LORNETIA.Ability.TriggerScript
 				if (IsBoostableAbility(type))
 					count = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(state.OwnerPlayer, count, isSecond, gemType, GemModifier.None);
 			}
-			// The modifier passed here comes from TriggerMinVal2, not the TriggerMinVal1 that
-			// CalcPriority uses.
 			PZGameBoard.Instance.SwapModifiedGemColor(state, (GemModifier)values["TriggerMinVal2"], (GemType)values["TriggerMaxVal2"], count);
 		}
 	}
