@@ -265,6 +265,10 @@ public abstract class LevelDataManagerBase<T, U> : DataManager<T, U> where T : D
         int prvLvl = GetXPToReachLevel( currentLevel, pattern );
         int fullForLevel = GetXPToReachLevel( currentLevel + 1, pattern ) - prvLvl;
         int xpInLevel = _currentXp - prvLvl;
+        if ( fullForLevel <= 0 )
+        {
+            return 1f;
+        }
         return ( float ) xpInLevel / ( float ) fullForLevel;
     }
 
