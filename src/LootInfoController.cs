@@ -490,7 +490,9 @@ public class LootInfoController : PopupContentScreen {
             for (int i = quests.Count - 1; i >= 0; i--) {
                 QuestData quest = quests[i];
                 var reward = this.GetFightCardOneTimeReward(fightCard, quest);
-                this.CreateRewardTile(rewardGridGuaranteed.gameObject, new RewardRangeEntry(reward, reward.Amount), rewardTilePrefab);
+                if (reward != null) {
+                    this.CreateRewardTile(rewardGridGuaranteed.gameObject, new RewardRangeEntry(reward, reward.Amount), rewardTilePrefab);
+                }
             }
         }
     }
