@@ -23,7 +23,7 @@ public class MaterialTransparencyEffect : MonoBehaviour
 
     void Start()
     {
-        // Allocated before the null check, so a null ChildObj throws here and the else branch
+        // Allocated before the null check, so a null ChildObj throws here and the material setup
         // never runs.
         mRenderers = new Renderer[ChildObj.Length];
         
@@ -34,7 +34,7 @@ public class MaterialTransparencyEffect : MonoBehaviour
                 mRenderers[i] = ChildObj[i].GetComponent<Renderer>();
             }
         }
-        else
+        if (ChildObj != null)
         {
             for (int i = 0; i < mRenderers.Length; i++)
             {
