@@ -536,9 +536,10 @@ namespace MisaFen
                 tmpNotifyList.Sort((elem1, elem2) => { return (int)(elem1.ts - elem2.ts); });
 
                 // Drops earlier league-change notices already held, so only the newest one is ever
-                // kept. This runs only when the batch is non-empty. An empty reply leaves the
-                // existing notice in place.
-                _notifications.RemoveAll(elem => { return elem is WPNotificationLeagueChange; });
+                // kept. This runs only when the batch carries a league-change notice; any other
+                // reply leaves the existing notice in place.
+                if (lastLeagueChangeNotify != null)
+                    _notifications.RemoveAll(elem => { return elem is WPNotificationLeagueChange; });
                 _notifications.AddRange(tmpNotifyList);
 
                 // Auto-ack ids are sent only when the batch produced at least one notification. A
