@@ -213,7 +213,7 @@ public class KFFWWWManager : LORNETIASingleton<KFFWWWManager>
 			if(info.started && info.IsActive) {
 				do {
 					yield return null;
-				} while(info.IsActive || info.aborted);
+				} while(info.IsActive && !info.aborted);
 			}
 
 			yield return null;
@@ -385,6 +385,7 @@ public class KFFWWWManager : LORNETIASingleton<KFFWWWManager>
 						RegisterWWW(info);
 					} else {
 						info.error = "Timed out & exceeded retry limit";
+						info.Abort();
 					}
 				}
 			} else {
