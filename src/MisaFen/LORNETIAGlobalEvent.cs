@@ -93,14 +93,18 @@ namespace MisaFen
 
                         if (observers.ContainsKey(eventName))
                         {
-                                // An exception in any listener is swallowed, and listeners later
-                                // in the chain are skipped for that call.
-                                try
+                                // Each listener runs in its own try, so one that throws is
+                                // reported and the rest of the chain still runs.
+                                foreach (Delegate listener in observers[eventName].GetInvocationList())
                                 {
-                                        observers[eventName](info);
-                                }
-                                catch (Exception)
-                                {
+                                        try
+                                        {
+                                                ((Action<EventInfo>)listener)(info);
+                                        }
+                                        catch (Exception e)
+                                        {
+                                                UnityEngine.Debug.LogException(e);
+                                        }
                                 }
                         }
                 }
