@@ -300,7 +300,7 @@ namespace MisaFen
                 {
                         foreach (AudioSource source in AudioSources)
                         {
-                                if (source.clip == clip)
+                                if (source != null && source.clip == clip)
                                 {
                                         source.Stop();
                                 }
@@ -482,7 +482,7 @@ namespace MisaFen
                         {
                                 return;
                         }
-                        AudioClip _clip = AbilityClips[_ab.Owner][_ab.Index].Count <= _nth ? null : AbilityClips[_ab.Owner][_ab.Index][_nth];
+                        AudioClip _clip = AbilityClips[_ab.Owner][_ab.Index] == null || AbilityClips[_ab.Owner][_ab.Index].Count <= _nth ? null : AbilityClips[_ab.Owner][_ab.Index][_nth];
 
                         if (_clip != null)
                         {
