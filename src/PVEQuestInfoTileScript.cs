@@ -149,6 +149,8 @@ public class PVEQuestInfoTileScript : UIScreen
 
     private GameObject mGuaranteedObj;
 
+    private Coroutine mRefreshTimerCoroutine;
+
     private QuestData Quest { get; set; }
 
     public QuestData GetLastSelectedQuest()
@@ -518,8 +520,8 @@ public class PVEQuestInfoTileScript : UIScreen
             }
             RewardEntry rewardEntry = null;
             // Reached with a null array when the panel is a fight card but the fight card loot
-            // data or the card is null, so the loop then throws on array.Length.
-            for (int l = 0; l < array.Length; l++)
+            // data or the card is null, so the loop is skipped and the column stays empty.
+            for (int l = 0; array != null && l < array.Length; l++)
             {
                 if (array[l] == null)
                 {
@@ -625,6 +627,7 @@ public class PVEQuestInfoTileScript : UIScreen
         {
             ((Component)ButtonGo).gameObject.SetActive(false);
             ButtonGoLimitedPlays.SetActive(true);
+            ButtonUnlockNode.SetActive(false);
             LockedGroup.SetActive(false);
             TimerGroup.SetActive(false);
             if (questDictInStatusList != null)
@@ -668,10 +671,14 @@ public class PVEQuestInfoTileScript : UIScreen
                     DateTime refreshDate = DateTime.Parse(date);
                     string priceDisplay3 = UnityUtils.FormatPriceFraction(Quest.RefreshCost, Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.HardCurrency);
                     unlockButtonArt.UpdateButtonPriceText(priceDisplay3);
-                    // Each call starts a new countdown coroutine without stopping the earlier one.
-                    // OnFocus and the refresh callback both call this method, so several timers
-                    // can end up running at once.
-                    StartCoroutine(UpdateRefreshTimerCo(refreshDate));
+                    // Each call stops the earlier countdown coroutine before starting a new one.
+                    // OnFocus and the refresh callback both call this method, so only one timer
+                    // runs at a time.
+                    if (mRefreshTimerCoroutine != null)
+                    {
+                        StopCoroutine(mRefreshTimerCoroutine);
+                    }
+                    mRefreshTimerCoroutine = StartCoroutine(UpdateRefreshTimerCo(refreshDate));
                 }
                 else
                 {
