@@ -104,8 +104,8 @@ public class PVPBattleLogTileScript : MonoBehaviour {
 
             Singleton<PVPHubController>.Instance.SelectedOpponent = null;
 
-            // The opponent's rating is reset to the player's rating snapshot taken at battle time.
-            Entry.opponent.elo = Entry.elosnapshot;
+            // The opponent's rating is reset to the opponent's rank point recorded at battle time.
+            Entry.opponent.elo = Entry.opponentrankpoint;
 
             Singleton<UIManager>.Instance.QueuePop(false);
 
