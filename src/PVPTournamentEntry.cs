@@ -1,6 +1,7 @@
 using MisaFen;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -294,8 +295,8 @@ public class PVPTournamentEntry
     {
         // With a zone, the text is read as local time in that zone and converted to UTC; for
         // example, 10:00 in Pacific standard time becomes 18:00 UTC. Without a zone, the parsed
-        // value is only labeled UTC. Parsing uses the current culture.
-        return (zone != null) ? TimeZoneInfo.ConvertTime( DateTime.Parse( s ), zone, TimeZoneInfo.Utc ) : DateTime.SpecifyKind(DateTime.Parse(s), DateTimeKind.Utc);
+        // value is only labeled UTC. Parsing uses the invariant culture.
+        return (zone != null) ? TimeZoneInfo.ConvertTime( DateTime.Parse( s, CultureInfo.InvariantCulture ), zone, TimeZoneInfo.Utc ) : DateTime.SpecifyKind(DateTime.Parse(s, CultureInfo.InvariantCulture), DateTimeKind.Utc);
     }
 
     /// <summary>
