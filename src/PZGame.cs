@@ -160,6 +160,8 @@ public class PZGame : MonoBehaviour
 	
 	List<SpawnBlockQueueItem> spawnBlockQueue = new List<SpawnBlockQueueItem>();
 	
+	List<Coroutine> pendingDestroyCoroutines = new List<Coroutine>();
+	
 	public AudioClip matchSound;
 	public AudioClip gemFallSound;
     public AudioClip GemsDropSound;
@@ -626,7 +628,7 @@ public class PZGame : MonoBehaviour
 	
 	public void DestroyBlock(PZGameBlock block, GemMatch match, CalculatedDamageAndHealingGroups damageGroup, PZGameBlock.BlockDestroyedCallback callback = null, PZGameBlock.DestroyType destroyType = PZGameBlock.DestroyType.Ability, float delay1 = 0f, float delay2 = 0f, bool silent = false, int matchIndex = -1, bool canMatchMultipleColors = false)
 	{
-		StartCoroutine(DestroyBlockCoroutine(block, match, damageGroup, callback, destroyType, delay1, delay2, silent, matchIndex, canMatchMultipleColors));
+		pendingDestroyCoroutines.Add(StartCoroutine(DestroyBlockCoroutine(block, match, damageGroup, callback, destroyType, delay1, delay2, silent, matchIndex, canMatchMultipleColors)));
 	}
 	
 	IEnumerator DestroyBlockCoroutine(PZGameBlock block, GemMatch match, CalculatedDamageAndHealingGroups damageGroup, PZGameBlock.BlockDestroyedCallback callback, PZGameBlock.DestroyType destroyType, float delay1, float delay2, bool silent, int matchIndex, bool canMatchMultipleColors)
@@ -1700,17 +1702,9 @@ public class PZGame : MonoBehaviour
 	{
         Singleton<BattleMessagesController>.Instance.PlayReshuffle();
 
-		// Each counted coroutine gets one StopCoroutine call. The counters are then zeroed, so
+		// Every pending counted coroutine is stopped. The counters are then zeroed, so
 		// IsDoneDestroyingBlocks cannot keep a reshuffled board stuck in DestroyBlocks.
-		for (int i = 0; i < destroyBlockCount; ++i)
-		{
-			StopCoroutine("DestroyBlockCoroutine");
-		}
-		
-		for (int i = 0; i < directionalGemCount; ++i)
-		{
-			StopCoroutine("TriggerDirectionalGemCoroutine");
-		}
+		StopPendingDestroyCoroutines();
 		
 		destroyBlockCount = 0;
 		directionalGemCount = 0;
@@ -1732,17 +1726,21 @@ public class PZGame : MonoBehaviour
 		SetPuzzleState(PuzzleState.WaitForBlocksToDrop);
 	}
 	
+	private void StopPendingDestroyCoroutines()
+	{
+		foreach (Coroutine c in pendingDestroyCoroutines)
+		{
+			if (c != null)
+			{
+				StopCoroutine(c);
+			}
+		}
+		pendingDestroyCoroutines.Clear();
+	}
+	
 	public void Reshuffle()
 	{
-		for (int i = 0; i < destroyBlockCount; ++i)
-		{
-			StopCoroutine("DestroyBlockCoroutine");
-		}
-		
-		for (int i = 0; i < directionalGemCount; ++i)
-		{
-			StopCoroutine("TriggerDirectionalGemCoroutine");
-		}
+		StopPendingDestroyCoroutines();
 		
 		destroyBlockCount = 0;
 		directionalGemCount = 0;
@@ -2181,7 +2179,7 @@ public class PZGame : MonoBehaviour
 				case GemModifier.Directional_Cross:
 				case GemModifier.Directional_X:
 				case GemModifier.Blast:
-					StartCoroutine(TriggerDirectionalGemCoroutine(gem, silent, match, damageGroup));
+					pendingDestroyCoroutines.Add(StartCoroutine(TriggerDirectionalGemCoroutine(gem, silent, match, damageGroup)));
 					break;
 			}
 		}
