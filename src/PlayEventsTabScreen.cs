@@ -297,8 +297,8 @@ public class PlayEventsTabScreen : UITabScreen
 
 	/// <summary>
 	/// Yields until the first event tile is active in the hierarchy, then waits one more frame so
-	/// layout can settle before positions are read. It returns at once when there are no event
-	/// tiles.
+	/// layout can settle before positions are read. It stops waiting when there are no event
+	/// tiles or the first event tile is itself inactive.
 	/// </summary>
 	IEnumerator WaitForUI()
 	{
@@ -307,7 +307,7 @@ public class PlayEventsTabScreen : UITabScreen
 			yield break;
 		}
 
-		while (!eventTiles[0].gameObject.activeInHierarchy)
+		while (eventTiles[0].gameObject.activeSelf && !eventTiles[0].gameObject.activeInHierarchy)
 		{
 			yield return null;
 		}
