@@ -750,7 +750,7 @@ public class BattleHUDControllerATL : Singleton<BattleHUDControllerATL>
         }
 
         //if gem type given, only get charaters with gem type (ignore everything else)
-        var portraits = UnityExtensions.FindAll(arr, (m => m != null && m.mPlayer.AbilitySet.Exists(a => a.Item.Form.CType == _gemType)));
+        var portraits = UnityExtensions.FindAll(arr, (m => m != null && m.mPlayer.AbilitySet.Exists(a => a != null && a.Item.Form.CType == _gemType)));
         return portraits;
     }
 

@@ -1509,7 +1509,7 @@ public class PZGame : MonoBehaviour
 			{
 				foreach (AbilityState abilityState in Singleton<WPGame>.Instance.Teams[_teamIndex].players[i].AbilitySet)
 				{
-					if (!gemTypeList.Contains(abilityState.Item.Form.CType))
+					if (abilityState != null && !gemTypeList.Contains(abilityState.Item.Form.CType))
 					{
 						gemTypeList.Add(abilityState.Item.Form.CType);
 					}

@@ -613,9 +613,8 @@ public class PlayerState
 
     public AbilityState GetAbilityState(string abilityID)
     {
-        // The lambda reads m.Item without a null check, so a null placeholder slot in AbilitySet
-        // would throw here.
-        return AbilitySet.Find(m=>m.Item != null && m.Item.Form !=null && m.Item.Form.ID == abilityID);
+        // Null placeholder slots in AbilitySet are skipped.
+        return AbilitySet.Find(m=>m != null && m.Item != null && m.Item.Form !=null && m.Item.Form.ID == abilityID);
     }
     public bool CanUseAbility(AbilityState ability)
     {
@@ -1230,10 +1229,8 @@ public class PlayerState
     {
         if (Wrestler != null && Wrestler.AbilitySet != null)
         {
-            if (abilityIndex >= 0 && abilityIndex < Wrestler.AbilitySet.Length)
+            if (abilityIndex >= 0 && abilityIndex < Wrestler.AbilitySet.Length && Wrestler.AbilitySet[abilityIndex] != null)
             {
-                // This reads AbilitySet[abilityIndex].Form without a null check, so an empty slot
-                // would throw here.
                 this.IncreaseAbilityLevel(Wrestler.AbilitySet[abilityIndex].Form.CType, amount);
             }
         }
@@ -1289,9 +1286,10 @@ public class PlayerState
         }
 
 
-        // This reads aStates[i].Item without a null check, so a null placeholder or null Item
-        // would throw.
+        // Null placeholders are dropped before sorting. This reads aStates[i].Item without a null
+        // check, so a null Item would throw.
         List<AbilityState> aStates = new List<AbilityState>(AbilitySet);
+        aStates.RemoveAll(s => s == null);
         aStates.Sort(WPGame.CompareAbilitiesByPriority);
 
         int tieAbilityPriority = -1;
@@ -1314,10 +1312,13 @@ public class PlayerState
 
     public void Eliminate() {
         HP = 0;  
-        // A null slot in AbilitySet would throw here.
+        // Null slots in AbilitySet are skipped.
         foreach (var moves in AbilitySet)
         {
-            moves.CostFilled = 0;
+            if (moves != null)
+            {
+                moves.CostFilled = 0;
+            }
         }
     }
     /// <summary>

@@ -371,7 +371,7 @@ public partial class WPGame : Singleton<WPGame>
     {
         // Matches the ability type name to the gem name, ignoring case. Gives null when no ability
         // matches.
-        var ret = playerState.AbilitySet.Find(m => m.Item.Form.CType.ToString().ToLower() == gemType.ToString().ToLower());
+        var ret = playerState.AbilitySet.Find(m => m != null && m.Item.Form.CType.ToString().ToLower() == gemType.ToString().ToLower());
         return ret;
     }
 
