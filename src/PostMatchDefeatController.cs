@@ -252,7 +252,10 @@ public class PostMatchDefeatController : PostMatchUIScreen
 			ShowWarScoreRewardsTween.Play();
 			yield return new WaitForSeconds(0.25f);
 			// Buttons stay hidden until the war-score reveal has finished.
-			yield return warsScoreRewards.RevealSequence();
+			if(warsScoreRewards != null)
+			{
+				yield return warsScoreRewards.RevealSequence();
+			}
 		}
 
 
