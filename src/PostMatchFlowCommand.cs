@@ -41,7 +41,7 @@ public class PostMatchFlowCommand : GenericSerialCommand<PostMatchRevealCommand>
         {
             showSkipAllButton();
         }
-        else if (command == commands[commands.Count - 2] && showSummaryButtons != null)
+        if (commands.Count > 1 && command == commands[commands.Count - 2] && showSummaryButtons != null)
         {
             showSummaryButtons();
         }
