@@ -384,7 +384,10 @@ public class PostMatchVictoryController : PostMatchUIScreen
         {
             // Faction feud uses the war-score reveal instead of the grid reveal, XP animation and
             // rank-up popup.
-            yield return warsScoreRewards.RevealSequence();
+            if (warsScoreRewards != null)
+            {
+                yield return warsScoreRewards.RevealSequence();
+            }
         }
         else
         {
@@ -406,10 +409,9 @@ public class PostMatchVictoryController : PostMatchUIScreen
                 PostMatchRewardHolderScript rewardHolder = reward_Grid.transform.GetChild(i).GetComponent<PostMatchRewardHolderScript>();
                 if (rewardHolder != null)
                 {
-                    // Sibling index 0 is treated as the guaranteed slot. With no guaranteed
-                    // reward, the first base reward lands there too and is only revealed by the
-                    // check below.
-                    if (rewardHolder.transform.GetSiblingIndex() == 0)
+                    // Sibling index 0 is treated as the guaranteed slot only when a guaranteed
+                    // reward was won; otherwise the first base reward there is revealed with the rest.
+                    if (hasWonGuaranteedReward && rewardHolder.transform.GetSiblingIndex() == 0)
                     {
                         guaranteedRewardHolder = rewardHolder;
                     }
