@@ -139,7 +139,7 @@ public class PostMatchWarScoreRewardsScript : MonoBehaviour
 
 		// This local shadows the field; it is only copied to the field below when larger, so the
 		// field can only rise.
-		int scoreMultiplier = 0;
+		float scoreMultiplier = 0f;
         foreach (var scoreMetric in scoringMetrics)
         {
             // Read but not used; tile scores come from the breakdown.
@@ -153,7 +153,7 @@ public class PostMatchWarScoreRewardsScript : MonoBehaviour
                     if(warScoreBreakdown.ContainsKey("damage_score"))
 					{
 						int score_damage = TFUtils.LoadInt(warScoreBreakdown, "damage_score", 0);
-            			int multiplier = TFUtils.LoadInt(warScoreBreakdown, "score_multiplier", 0);
+            			float multiplier = TFUtils.LoadFloat(warScoreBreakdown, "score_multiplier", 0);
 						
 						if(score_damage > 0)
 							itemScore = score_damage;
@@ -169,7 +169,7 @@ public class PostMatchWarScoreRewardsScript : MonoBehaviour
                     if(warScoreBreakdown.ContainsKey("ss_defeat_score"))
 					{
 						int score_defeat = TFUtils.LoadInt(warScoreBreakdown, "ss_defeat_score", 0);
-            			int multiplier = TFUtils.LoadInt(warScoreBreakdown, "score_multiplier", 0);
+            			float multiplier = TFUtils.LoadFloat(warScoreBreakdown, "score_multiplier", 0);
 						
 						if(score_defeat > 0)
 							itemScore = score_defeat;
@@ -189,7 +189,7 @@ public class PostMatchWarScoreRewardsScript : MonoBehaviour
                             if(warScoreBreakdown.ContainsKey("match_4_score"))
 							{
 								int score_gem = TFUtils.LoadInt(warScoreBreakdown, "match_4_score", 0);
-								int multiplier = TFUtils.LoadInt(warScoreBreakdown, "score_multiplier", 0);
+								float multiplier = TFUtils.LoadFloat(warScoreBreakdown, "score_multiplier", 0);
 						
 								if(score_gem > 0)
 									itemScore = score_gem;
@@ -204,7 +204,7 @@ public class PostMatchWarScoreRewardsScript : MonoBehaviour
                             if(warScoreBreakdown.ContainsKey("match_5_score"))
 							{
 								int score_gem = TFUtils.LoadInt(warScoreBreakdown, "match_5_score", 0);
-								int multiplier = TFUtils.LoadInt(warScoreBreakdown, "score_multiplier", 0);
+								float multiplier = TFUtils.LoadFloat(warScoreBreakdown, "score_multiplier", 0);
 						
 								if(score_gem > 0)
 									itemScore = score_gem;
