@@ -76,6 +76,9 @@ public class PrototypePuzzleBoard : MisaFen.Singleton<PrototypePuzzleBoard> {
                 }
             }
 
+            if(candidatesWithGivenGemEnum.Count == 0) {
+                return GetFakeMatch();
+            }
             var rand3 = UnityEngine.Random.Range(0, candidatesWithGivenGemEnum.Count);
             
             return GetNeighborGems(candidatesWithGivenGemEnum[rand3].row, candidatesWithGivenGemEnum[rand3].col);
