@@ -97,9 +97,9 @@ public abstract class QuestDataManagerBase<T> : DataManager<T, QuestData>
         Dictionary<string, QuestData> dataWithDifficulty = null;
         // Keys are the plain decimal text, so difficulty 2 is looked up as "2".
         string difficulty = _difficulty.ToString();
-        if (QuestDataManagerBase<T>.DataDict.ContainsKey(difficulty))
+        if (QuestDataManagerBase<QuestDataManager>.DataDict.ContainsKey(difficulty))
         {
-            dataWithDifficulty = QuestDataManagerBase<T>.DataDict[difficulty];
+            dataWithDifficulty = QuestDataManagerBase<QuestDataManager>.DataDict[difficulty];
         }
         if (dataWithDifficulty == null)
         {
