@@ -4,8 +4,8 @@ using System.IO;
 using MisaFen;
 
 /// <summary>
-/// Base for the per-difficulty loadout tables. All of them share one static registry keyed by load
-/// order.
+/// Base for the per-difficulty loadout tables. All of them share one static registry keyed by
+/// difficulty type.
 /// </summary>
 public abstract class QuestLoadoutDataManagerBase<T> : DataManager<T, QuestLoadoutData>
     where T : DataManager<T, QuestLoadoutData>
@@ -35,7 +35,7 @@ public abstract class QuestLoadoutDataManagerBase<T> : DataManager<T, QuestLoado
     {
         Dictionary<string, QuestLoadoutData> questDictWithDifficulty = null;
         string difficulty = _difficulty.ToString();
-        if (!QuestLoadoutDataManagerBase<T>.DataDict.TryGetValue(difficulty, out questDictWithDifficulty) && !allowNull)
+        if (!QuestLoadoutDataManagerBase<QuestLoadoutDataManager>.DataDict.TryGetValue(difficulty, out questDictWithDifficulty) && !allowNull)
         {
             throw new ArgumentException();
         }
@@ -172,16 +172,15 @@ public abstract class QuestLoadoutDataManagerBase<T> : DataManager<T, QuestLoado
     // Post Load Event.
     protected override void PostLoad()
     {
-        // Keys come from how many tables were registered before this one, the same way as in the
-        // quest registry.
-        int difID = QuestLoadoutDataManagerBase<QuestLoadoutDataManager>.DataDict.Count;
-        QuestLoadoutDataManagerBase<QuestLoadoutDataManager>.DataDict.Add(difID.ToString(), this.Database);
+        // Keys come from this table's difficulty type.
+        int difID = this.DifficultyType;
+        QuestLoadoutDataManagerBase<QuestLoadoutDataManager>.DataDict[difID.ToString()] = this.Database;
     }
 
     public override void Unload()
     {
         base.Unload();
-        QuestLoadoutDataManagerBase<T>.DataDict.Clear();
+        QuestLoadoutDataManagerBase<QuestLoadoutDataManager>.DataDict.Remove(this.DifficultyType.ToString());
     }
 }
 public class QuestLoadoutDataManager : QuestLoadoutDataManagerBase<QuestLoadoutDataManager>
