@@ -335,13 +335,17 @@ public class RBEManager : Singleton<RBEManager>
 
 	/// <summary>
 	/// True if any FTUE achievement has something to claim or its score is still below its target
-	/// milestone. The user entry is assumed to exist; Find returning null would throw here.
+	/// milestone. Achievements with no user entry are skipped.
 	/// </summary>
 	public bool IsFTUE_AchievementAvailable()
 	{
 		foreach (RBEEventData lastFTUEAchievement in lastFTUE_Achievements)
 		{
 			RBEUser item = lastFTUE_AchievementUserData.Find((RBEUser m) => m.EventID == lastFTUEAchievement.ID);
+			if (item == null)
+			{
+				continue;
+			}
 			if (item.ClaimableMilestones != null && item.ClaimableMilestones.Count > 0)
 			{
 				return true;
@@ -615,7 +619,12 @@ public class RBEManager : Singleton<RBEManager>
 			RBEUser item = presentedRBEUserData[0];
 			if (item != null && item.UserName != Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.PlayerName)
 			{
-				SaveRBEProgressionToPlayerPref(string.Empty);
+				List<object> liveObjs = new List<object>();
+				foreach (RBEUser liveUser in lastRBEUserData)
+				{
+					liveObjs.Add(GetUserDict(liveUser));
+				}
+				PlayerPrefs.SetString("RBEPresented", MiniJSON.Json.Serialize(liveObjs));
 				str = PlayerPrefs.GetString("RBEPresented");
 				objs = (List<object>)MiniJSON.Json.Deserialize(str);
 				ParseRBEProgress(objs, true);
@@ -814,7 +823,7 @@ public class RBEManager : Singleton<RBEManager>
 	{
 		if (!PlayerPrefs.HasKey("RBEStack"))
 		{
-			SaveRBEStackToPlayerPref();
+			WriteRBEStackToPlayerPref(new List<RBEStack>());
 		}
 		string str = PlayerPrefs.GetString("RBEStack");
 		List<object> objs = (List<object>)MiniJSON.Json.Deserialize(str);
