@@ -115,7 +115,7 @@ public abstract class Redirect
 					break;
 				case 6:
 					// The whole remaining path becomes the tab name. A value that does not parse
-					// throws from Enum.Parse inside the constructor.
+					// opens the missions screen on its default tab.
 					redirect = new RedirectToMissions(localPath);
 					break;
 				case 7:
@@ -587,7 +587,14 @@ public class RedirectToMissions : Redirect
 		if (!string.IsNullOrEmpty(localPath))
 		{
 			// Case is ignored, so "daily" and "Daily" give the same tab.
-			tab = (MissionMainController.MissionTab)Enum.Parse(typeof(MissionMainController.MissionTab), localPath, ignoreCase: true);
+			try
+			{
+				tab = (MissionMainController.MissionTab)Enum.Parse(typeof(MissionMainController.MissionTab), localPath, ignoreCase: true);
+			}
+			catch (ArgumentException)
+			{
+				tab = MissionMainController.MissionTab.None;
+			}
 		}
 	}
 
@@ -1127,9 +1134,10 @@ public class RedirectToAlliance : Redirect
 		}
 
 		UIScreen.ScreenInfo info = new UIScreen.ScreenInfo();
-		// Success is never reported on this path, so a callback only ever hears about a failure.
+		// Success is reported once the screen has been queued.
 		string mainName = Singleton<AllianceManager>.Instance.PlayerAlliance.hasRealAllianceName() ? "frontEnd_allianceMain" : "frontEnd_allianceNoAlliance";
 		Singleton<UIManager>.Instance.QueuePush(mainName, info);
+		Invoke(callback, true);
 	}
 	#endregion //Member Functions
 }
