@@ -146,6 +146,7 @@ public class RosterCustomizeController : MisaFen.Singleton<RosterCustomizeContro
 			yield return new WaitForSeconds(0.05f);
 		}
 		
+		MisaFen.Singleton<PlayerInfoScript>.Instance.StateData.PlayerWrestlers[_slot] = mWrestlerToLoading;
 		StartCoroutine(MisaFen.Singleton<FrontEndWrestlerController>.Instance.SpawnWrestlerModel (mWrestlerToLoading, _slot, false, false, false));
 		// Both fields are cleared so a later LoadWrestlerModelAndStats does not stop a coroutine
 		// that has already finished.
