@@ -128,20 +128,21 @@ public class RosterSuperstarDetailStatTileController : MonoBehaviour {
 	private IEnumerator AnimateValue(int fromValue, int toValue, float animateDuration = 0f, System.Action isAnimateDone = null) {
 		if (fromValue != toValue && animateDuration > 0) {
 			// Speed is units per second, e.g. 30 over 1.5 s is 20 per second; the clamps below
-			// assume toValue exceeds fromValue.
+			// use direction so counting up and down both stop at the target.
 			float animateSpeed = (toValue - fromValue) / animateDuration;
 
 			float animOriginalValue = fromValue;
 			float animDeltaValue = toValue - fromValue;
+			float direction = Mathf.Sign(animDeltaValue);
 			do {
 				float animDelta = Time.deltaTime * animateSpeed;
 				animOriginalValue += animDelta;
-				if (animOriginalValue > toValue) {
+				if ((animOriginalValue - toValue) * direction > 0) {
 					animOriginalValue = toValue;
 				}
 
 				animDeltaValue -= animDelta;
-				if (animDeltaValue < 0) {
+				if (animDeltaValue * direction < 0) {
 					animDeltaValue = 0;
 				}
 
@@ -149,7 +150,7 @@ public class RosterSuperstarDetailStatTileController : MonoBehaviour {
 				// the target mid-count.
 				SetValue(Mathf.FloorToInt(animOriginalValue), Mathf.CeilToInt(animDeltaValue));
 				yield return null;
-			} while (animOriginalValue < toValue || animDeltaValue > 0);
+			} while ((toValue - animOriginalValue) * direction > 0 || animDeltaValue * direction > 0);
 			pulseGreenTween.Play();
 			while (pulseGreenTween.AnyTweenPlaying()) {
 				yield return null;

@@ -94,6 +94,11 @@ namespace UnityEngine
 			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
 		}
 
+		public static float Sign(float f)
+		{
+			return f >= 0f ? 1f : -1f;
+		}
+
 		public static int Clamp(int value, int min, int max)
 		{
 			if (value < min)
