@@ -291,6 +291,8 @@ public class RosterSuperstarDetailsController : UITabScreen
     public void OnDisable()
     {
         CloseToolTip();
+        animateStatsRoutine = null;
+        isAnimating = false;
     }
 
     void Populate(WrestlerItem wrestler)
@@ -318,6 +320,7 @@ public class RosterSuperstarDetailsController : UITabScreen
         }
         // Stops any animation still running before deciding.
         animateStatsRoutine = null;
+        isAnimating = false;
         if (animateStats)
         {
             animateStatsRoutine = StartCoroutine(AnimateStats());
