@@ -841,7 +841,8 @@ public class RosterSuperstarHubController : UIScreen, IUITabController {
 				newWrestler = wrestlers[idx];
 				newWrestler = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler(newWrestler.Form.ID);
 
-				if (triesLeft >= wrestlers.Count) {
+				if (triesLeft >= wrestlers.Count && (newWrestler == null || newWrestler.Form.ID == mCurrentWrestler.Form.ID)) {
+					isInSSTransition = false;
 					return; // no SS available to swap to
 				}
 			}
@@ -908,7 +909,8 @@ public class RosterSuperstarHubController : UIScreen, IUITabController {
 				newWrestler = wrestlers[idx];
 				newWrestler = Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.GetWrestler(newWrestler.Form.ID);
 
-				if (triesLeft >= wrestlers.Count) {
+				if (triesLeft >= wrestlers.Count && (newWrestler == null || newWrestler.Form.ID == mCurrentWrestler.Form.ID)) {
+					isInSSTransition = false;
 					return; // no SS available to swap to
 				}
 			}
