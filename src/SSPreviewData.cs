@@ -1,6 +1,7 @@
 using MisaFen;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -184,10 +185,10 @@ public class SSPreviewData : LoadableData
         // default(DateTime), which is DateTime.MinValue.
         if (dateString != string.Empty)
         {
-            // DateTime.Parse uses the current culture and throws on text it cannot read;
+            // DateTime.Parse uses the invariant culture and throws on text it cannot read;
             // SpecifyKind only relabels the parsed clock time as UTC and does not convert it from
             // local time.
-            this._StartTime = DateTime.SpecifyKind(DateTime.Parse(dateString), DateTimeKind.Utc);
+            this._StartTime = DateTime.SpecifyKind(DateTime.Parse(dateString, CultureInfo.InvariantCulture), DateTimeKind.Utc);
         }
 
         dateString = TFUtils.LoadString(dict, "EndTime", string.Empty);
@@ -196,7 +197,7 @@ public class SSPreviewData : LoadableData
         // treating the preview as open-ended.
         if (dateString != string.Empty)
         {
-            this._EndTime = DateTime.SpecifyKind(DateTime.Parse(dateString), DateTimeKind.Utc);
+            this._EndTime = DateTime.SpecifyKind(DateTime.Parse(dateString, CultureInfo.InvariantCulture), DateTimeKind.Utc);
         }
 
         this.ButtonText = TFUtils.LoadString(dict, "ButtonText", string.Empty);
