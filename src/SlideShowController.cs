@@ -35,6 +35,7 @@ public class SlideShowController : Singleton<SlideShowController>
 
 	Coroutine mPlayingRout = null;
 	Camera targetCam;
+	int targetLayer;
 
 	string[] texturePaths = new string[]
 	{
@@ -130,6 +131,7 @@ public class SlideShowController : Singleton<SlideShowController>
 		if (layerCam != null)
 		{
 			targetCam = layerCam;
+			targetLayer = layer;
 		}
 
 		if (targetCam == null)
@@ -139,6 +141,7 @@ public class SlideShowController : Singleton<SlideShowController>
 			if (layerCam != null)
 			{
 				targetCam = layerCam;
+				targetLayer = layer;
 			}
 		}
 
@@ -149,13 +152,14 @@ public class SlideShowController : Singleton<SlideShowController>
 			if (layerCam != null)
 			{
 				targetCam = layerCam;
+				targetLayer = layer;
 			}
 		}
 
 		cv.worldCamera = targetCam;
-		// The layer applied is the last one looked up, which can differ from the layer of the
-		// camera that was kept.
-		this.gameObject.ChangeLayer(layer);
+		// The layer applied is the one of the camera that was kept, or the last one looked up if
+		// no camera was found.
+		this.gameObject.ChangeLayer(targetCam != null ? targetLayer : layer);
 	}
 
 	public void Show()
@@ -188,6 +192,11 @@ public class SlideShowController : Singleton<SlideShowController>
 		if (mCurrentTipList.Count == 0)
 		{
 			yield break;
+		}
+
+		if (mCurrentTipIdx >= mCurrentTipList.Count)
+		{
+			mCurrentTipIdx = 0;
 		}
 
 		while (!mStop)

@@ -68,6 +68,10 @@ public class BannerTests
 
 		slides.StopSlideShow();
 		GameRun.RunUntil(() => !slides.IsNowShowing, 100);
+
+		// A later slide show of fewer tips starts from its first, wherever the last one stopped.
+		Assert.Equal("", GameRun.Exceptions(() => { slides.TriggerSlideShow(TipsType.BeforeFTUE); GameRun.Run(5); }));
+		Assert.Equal(LORNETIALocalization.Get("!!TIP_3_TITLE"), slides.title.text);
 	}
 	[Fact]
 	public void ANewBeginnerMissionShowsItsBannerOnTheMapAndItsIconFliesToTheTopMenu()
