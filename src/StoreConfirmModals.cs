@@ -77,6 +77,7 @@ public class StoreConfirmModals : UIScreen {
     public GameObject contentRootOffers;
 
     private bool offerFrameOn = false;
+    private bool offerExpiredClosed = false;
 
     [Header("Cash Modal")]
     public GameObject CashModalObject;
@@ -727,6 +728,7 @@ public class StoreConfirmModals : UIScreen {
             // both null, and the timer then falls back to the offer's own expiration time.
             offerStartDate = offerTile == null ? default(DateTime?) : offerTile.startDate;
             offerEndDate = offerTile == null ? default(DateTime?) : offerTile.endDate;
+            offerExpiredClosed = false;
 
             if (OfferLimitText != null) {
                 OfferLimitText.gameObject.SetActive(_offer_data.ShouldShowStock());
@@ -1164,7 +1166,10 @@ public class StoreConfirmModals : UIScreen {
                 int days, hours, mins, secs;
                 bool hasTimeLeft = GetTimeLeft(out days, out hours, out mins, out secs);
                 if (!hasTimeLeft) {
-                    OnClickOffersClose();
+                    if (!offerExpiredClosed) {
+                        offerExpiredClosed = true;
+                        OnClickOffersClose();
+                    }
                 } else {
                     TimeSpan timeSpan = new TimeSpan(days, hours, mins, secs);
                     int seconds = (int)timeSpan.TotalSeconds;
