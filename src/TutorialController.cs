@@ -184,13 +184,12 @@ public partial class TutorialController : Singleton<TutorialController>
         PassCurrentState();
 
         // Walks backward from the active state and clears each earlier state, stopping at the
-        // previous block's end state. There is no null check on the state fetched by index, so
-        // this relies on an end state being found before the start of the data.
+        // previous block's end state or at the start of the data.
         while (state != null)
         {
             state.ClearState();
             state = TutorialDataManager.Instance.GetData(state.Index - 1);
-            if (state.EndState == true)
+            if (state != null && state.EndState == true)
             {
                 state = null;
             }
@@ -698,13 +697,13 @@ public partial class TutorialController : Singleton<TutorialController>
             if (!string.IsNullOrEmpty(highlightValue))
             {
                 // Falls back to GetTargetObject when the command lookup finds nothing; that call
-                // can return null, and the loop below reads objs.Length without a null check.
+                // can return null, which the loop below treats as no objects.
                 GameObject[] objs = FindTargetObj(highlightValue);
                 if (objs.Length <= 0)
                 {
                     objs = GetTargetObject(state, true);
                 }
-                for (int k = 0; k < objs.Length; k++)
+                for (int k = 0; objs != null && k < objs.Length; k++)
                 {
                     if (objs[k] != null)
                     {
@@ -765,7 +764,7 @@ public partial class TutorialController : Singleton<TutorialController>
                 {
                     objs = GetTargetObject(state, true);
                 }
-                for (int k = 0; k < objs.Length; k++)
+                for (int k = 0; objs != null && k < objs.Length; k++)
                 {
                     if (objs[k] != null)
                     {
@@ -2283,8 +2282,8 @@ GemType.Green,GemType.Purple,GemType.Purple,GemType.Purple,GemType.Yellow,GemTyp
                                         {
                                             // The first tile with a wrestler is always taken and
                                             // then replaced only by a strictly larger count. If no
-                                            // tile qualifies, null is added and the name fallback
-                                            // below is skipped.
+                                            // tile qualifies, nothing is added and the name
+                                            // fallback below runs.
                                             if ((wrestler.GetEquippableGearCount() > equipCount) || (biggest == null))
                                             {
                                                 biggest = tile.gameObject;
@@ -2293,7 +2292,10 @@ GemType.Green,GemType.Purple,GemType.Purple,GemType.Purple,GemType.Yellow,GemTyp
                                         }
                                     }
                                 }
-                                results.Add(biggest);
+                                if (biggest != null)
+                                {
+                                    results.Add(biggest);
+                                }
                             }
                         }
                     }
