@@ -180,12 +180,10 @@ public class TutorialModuleController : Singleton <TutorialModuleController>
 			TutorialDataManager.Instance.ForceCompleteBlockAndState(_mod.State.Block);
 		}
 
-		// This removes the module only from the list keyed by the full Location string. For a
-		// multi-token Location, that key may not exist, so copies under the split keys stay until
-		// CleanupConditions or a dependency removal reaches them.
-		if (Dict.ContainsKey(_mod.Location))
+		// This removes the module from every location list it was added to.
+		foreach (List<TutorialModuleData> modList in Dict.Values)
 		{
-			Dict[_mod.Location].Remove(_mod);
+			modList.Remove(_mod);
 		}
 
 		CheckDependencyAndRemove(_mod);
