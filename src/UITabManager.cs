@@ -276,10 +276,11 @@ public class UITabManager : MonoBehaviour
 			component.Intro();
 		}
 		// OnTabChanged still fires when the tab already has a screen or when no tab is on.
-		if (OnTabChanged != null && !dontFireEventsOnLoad)
+		if (OnTabChanged != null && (!dontFireEventsOnLoad || shouldFireEvents))
 		{
 			OnTabChanged();
 		}
+		shouldFireEvents = true;
 	}
 
 	private void Update()
