@@ -240,7 +240,7 @@ using Object = UnityEngine.Object;
 				{
 					ret =
 						Instantiate(this.vfx_list[index], pos,
-							Quaternion.identity) as GameObject;
+							rotation) as GameObject;
 				}
 				else
 				{
@@ -264,7 +264,7 @@ using Object = UnityEngine.Object;
 
 			if (prefab != null)
 			{
-				ret = Instantiate(prefab, pos, Quaternion.identity) as GameObject;
+				ret = Instantiate(prefab, pos, rotation) as GameObject;
 			}
 			prefab = (GameObject) null;
 
