@@ -711,8 +711,8 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 		mBattleTrackInfo["team_1_health_end"] = mBattleTrackInfo["team_1_health_start"];
 		mBattleTrackInfo["team_2_health_end"] = mBattleTrackInfo["team_2_health_start"];
 		// keep reference
-		mBattleTrackInfo["team_1_health_start"] = backDict["team_1_health_start"];
-		mBattleTrackInfo["team_2_health_start"] = backDict["team_2_health_start"];
+		CopyParameter(backDict, mBattleTrackInfo, "team_1_health_start");
+		CopyParameter(backDict, mBattleTrackInfo, "team_2_health_start");
 
 		// original requirement#9273: Loot/Powerups Summary
 		// new requirement#28544: resources_change 
@@ -2648,7 +2648,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 			backDict[ParamTransItemName] = _db[i].StoreItemName;
 			backDict["quantity"] = _db[i].Stock;
 
-			TrackEvent(EventOfferContents, backDict);
+			TrackEvent(EventOfferContents, new Dictionary<string, object>(backDict));
 		}
 	}
 	#endregion
