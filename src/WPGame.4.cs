@@ -41,7 +41,11 @@ public partial class WPGame : Singleton<WPGame> {
     switch (minVal) {
       case GemModifier.Multiplier:
         List<List<GemMatch>> possibleMatchList = pzGameBoard.GetPossibleMatchList();
-        GemMatch bestMatch = possibleMatchList[0][0];
+        GemMatch bestMatch = possibleMatchList != null && possibleMatchList.Count > 0 && possibleMatchList[0] != null &&
+                             possibleMatchList[0].Count > 0
+          ? possibleMatchList[0][0]
+          : null;
+        if (bestMatch == null) break;
         // The multiplier goes on the first eligible gem of the board's top-ranked possible match,
         // so the AI's own best move clears it.
         foreach (PZGameGridCell match in bestMatch.matches) {
