@@ -235,10 +235,16 @@ public class WPIAPManager : LORNETIASingleton<WPIAPManager> {
     /// </summary>
     private IEnumerator GetProductInfoSequence(string _pid, Action<KFFIAPProduct> _callback) {
         KFFIAPProduct ret = null;
+        bool reloaded = false;
 
         while (ret == null) {
-            if (!isGettingProductData)
+            if (!isGettingProductData) {
                 ret = getProduct(_pid);
+                // The first request may have been refused while another load was running, so
+                // this product is requested again once that load has finished.
+                if (ret == null && !reloaded)
+                    reloaded = GetAllProductData(new List<string> { _pid });
+            }
             yield return new WaitForSeconds(0.1f);
         }
 
