@@ -768,6 +768,10 @@ public class WeaponCacheTabController : UITabScreen
         {
             this.mCharacterList = new List<WeaponCharacterSelectTileCell>();
         }
+        else
+        {
+            this.mCharacterList.Clear();
+        }
         int num = 0;
         foreach (WrestlerItem wrestler in Singleton<PlayerInfoScript>.Instance.SaveData.ResourcesData.Wrestlers)
         {
