@@ -119,7 +119,7 @@ public class WeaponLevelDataManager : LevelDataManagerBase<WeaponLevelDataManage
     /// <returns></returns>
     public int GetCurrentLevel( WeaponItem _weapon )
     {
-        if ( _weapon == null )
+        if ( _weapon == null || _weapon.Weapon == null )
         {
             return 1;
         }
