@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using MisaFen;
 
 public class BoostData : LoadableData
@@ -90,12 +91,12 @@ public class BoostData : LoadableData
 		string _time_string = TFUtils.LoadString(dict, "StartTime", string.Empty);
 		if (_time_string != string.Empty)
 		{
-			_StartTime = DateTime.SpecifyKind(DateTime.Parse(_time_string), DateTimeKind.Utc);
+			_StartTime = DateTime.SpecifyKind(DateTime.Parse(_time_string, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 		}
 		_time_string = TFUtils.LoadString(dict, "EndTime", string.Empty);
 		if (_time_string != string.Empty)
 		{
-			_EndTime = DateTime.SpecifyKind(DateTime.Parse(_time_string), DateTimeKind.Utc);
+			_EndTime = DateTime.SpecifyKind(DateTime.Parse(_time_string, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 		}
 
 		EventAffectType = Boost_Event_Type.Both;

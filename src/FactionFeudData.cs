@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -142,15 +143,15 @@ public class FactionFeudData : LoadableData
 					break;
 				case "StartTime":
 					if(!string.IsNullOrEmpty(val))
-						startTime = DateTime.Parse(val);
+						startTime = DateTime.Parse(val, CultureInfo.InvariantCulture);
 					break;
 				case "EndTime":
 					if (!string.IsNullOrEmpty(val))
-						endTime = DateTime.Parse(val);
+						endTime = DateTime.Parse(val, CultureInfo.InvariantCulture);
 					break;
 				case "PrepTime":
 					if (!string.IsNullOrEmpty(val))
-						priorTime = DateTime.Parse(val);
+						priorTime = DateTime.Parse(val, CultureInfo.InvariantCulture);
 					break;
 				case "WarTimer":
 					warTimer = val.GetIntValue();
@@ -315,7 +316,7 @@ public class FactionFeudData : LoadableData
 		if (!string.IsNullOrEmpty(s))
 		{
 			DateTime time;
-			if (DateTime.TryParse(s, out time))
+			if (DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
 			{
 				// Full data/time string passed
 				return DateTime.SpecifyKind(time, DateTimeKind.Utc);

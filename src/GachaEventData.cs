@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MisaFen;
 
 /// <summary>
@@ -48,9 +49,9 @@ public class GachaEventData : LoadableData
 		PanelPrefab = TFUtils.LoadString(dict, "PanelPrefab", "frontEnd_gacha_tile");
 		EventBackgroundTexture = TFUtils.LoadString(dict, "EventBackgroundTexture", string.Empty);
 		string time = TFUtils.LoadString(dict, "StartTime", string.Empty);
-		StartTime = string.IsNullOrEmpty(time) ? DateTime.MinValue : DateTime.SpecifyKind(DateTime.Parse(time), DateTimeKind.Utc);
+		StartTime = string.IsNullOrEmpty(time) ? DateTime.MinValue : DateTime.SpecifyKind(DateTime.Parse(time, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 		time = TFUtils.LoadString(dict, "EndTime", string.Empty);
-		EndTime = string.IsNullOrEmpty(time) ? DateTime.MaxValue : DateTime.SpecifyKind(DateTime.Parse(time), DateTimeKind.Utc);
+		EndTime = string.IsNullOrEmpty(time) ? DateTime.MaxValue : DateTime.SpecifyKind(DateTime.Parse(time, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 		mFeatured.Clear();
 		foreach (string id in TFUtils.LoadString(dict, "FeaturedItems", string.Empty).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 		{

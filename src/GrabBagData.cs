@@ -2,6 +2,7 @@ using UnityEngine;
 using MisaFen;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 
@@ -25,13 +26,13 @@ public class GrabBagData : LoadableData
 		string startStr = TFUtils.LoadString(paramsDict, "Start", string.Empty);
 		if (startStr != string.Empty)
 		{
-			_StartTime = DateTime.Parse(startStr);
+			_StartTime = DateTime.Parse(startStr, CultureInfo.InvariantCulture);
 		}
 
 		string endStr = TFUtils.LoadString(paramsDict, "End", string.Empty);
 		if (endStr != string.Empty)
 		{
-			_EndTime = DateTime.Parse(endStr);
+			_EndTime = DateTime.Parse(endStr, CultureInfo.InvariantCulture);
 		}
 
 		// bag cost: Tickets:4
@@ -144,13 +145,13 @@ public class GrabBagData : LoadableData
 				case "Start":
 					if (!string.IsNullOrEmpty(valueStr))
 					{
-						_StartTime = DateTime.Parse(valueStr);
+						_StartTime = DateTime.Parse(valueStr, CultureInfo.InvariantCulture);
 					}
 					break;
 				case "End":
 					if (!string.IsNullOrEmpty(valueStr))
 					{
-						_EndTime = DateTime.Parse(valueStr);
+						_EndTime = DateTime.Parse(valueStr, CultureInfo.InvariantCulture);
 					}
 					break;
 				case "BagCost":

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MisaFen;
 using UnityEngine;
 
@@ -87,8 +88,8 @@ public class LeagueData : LoadableData
 		QuestLineEnum line;
 		QuestLine = Enum.TryParse(TFUtils.LoadString(dict, "QuestLine", "Main"), out line) ? line : QuestLineEnum.Main;
 		DateTime time;
-		StartTime = DateTime.TryParse(TFUtils.LoadString(dict, "StartTime", string.Empty), out time) ? DateTime.SpecifyKind(time, DateTimeKind.Utc) : DateTime.MinValue;
-		EndTime = DateTime.TryParse(TFUtils.LoadString(dict, "EndTime", string.Empty), out time) ? DateTime.SpecifyKind(time, DateTimeKind.Utc) : DateTime.MinValue;
+		StartTime = DateTime.TryParse(TFUtils.LoadString(dict, "StartTime", string.Empty), CultureInfo.InvariantCulture, DateTimeStyles.None, out time) ? DateTime.SpecifyKind(time, DateTimeKind.Utc) : DateTime.MinValue;
+		EndTime = DateTime.TryParse(TFUtils.LoadString(dict, "EndTime", string.Empty), CultureInfo.InvariantCulture, DateTimeStyles.None, out time) ? DateTime.SpecifyKind(time, DateTimeKind.Utc) : DateTime.MinValue;
 		string requirements = TFUtils.LoadString(dict, "LeagueRequirements", string.Empty);
 		LeagueRequirements = string.IsNullOrEmpty(requirements) ? null : requirements.Split(',');
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using MisaFen;
 
@@ -79,7 +80,7 @@ public class OffersData : LoadableData
 		{
 			return null;
 		}
-		return DateTime.SpecifyKind(DateTime.Parse(time), DateTimeKind.Utc);
+		return DateTime.SpecifyKind(DateTime.Parse(time, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 	}
 
 	// Only offers sold a limited number of times show their stock.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using MisaFen;
 using Multiplayer;
@@ -452,8 +453,8 @@ public class PVPHubController : Singleton<PVPHubController>
 
 				// All rule values are read as strings and parsed, so a number stored unquoted in
 				// the JSON fails the cast and the parse.
-				DateTime startTime = DateTime.Parse(zoniDicy["DateStart"] as string);
-				DateTime endTime = DateTime.Parse(zoniDicy["DateEnd"] as string);
+				DateTime startTime = DateTime.Parse(zoniDicy["DateStart"] as string, CultureInfo.InvariantCulture);
+				DateTime endTime = DateTime.Parse(zoniDicy["DateEnd"] as string, CultureInfo.InvariantCulture);
 				TimeSpan daylightDelta = TimeSpan.Parse(zoniDicy["DaylightDelta"] as string);
 
 				TimeZoneInfo.TransitionTime startTransition = new TimeZoneInfo.TransitionTime();
@@ -488,7 +489,7 @@ public class PVPHubController : Singleton<PVPHubController>
 		// Week and DayOfWeek.
 		var fixedRule = int.Parse(dict["IsFixedDateRule"] as string) != 0;
 
-		var timeOfDay = DateTime.Parse(dict["TimeOfDay"] as string);
+		var timeOfDay = DateTime.Parse(dict["TimeOfDay"] as string, CultureInfo.InvariantCulture);
 		var month = int.Parse(dict["Month"] as string);
 
 		if (fixedRule)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MisaFen;
 
 /// <summary>
@@ -99,7 +100,7 @@ public class RBEEventData : LoadableData
         // gives DateTime.MinValue. Text that is not a valid date throws.
         if (timeStr != string.Empty)
         {
-            this._StartTime = DateTime.SpecifyKind(DateTime.Parse(timeStr), DateTimeKind.Utc);
+            this._StartTime = DateTime.SpecifyKind(DateTime.Parse(timeStr, CultureInfo.InvariantCulture), DateTimeKind.Utc);
         }
         else
         {
@@ -109,7 +110,7 @@ public class RBEEventData : LoadableData
         timeStr = TFUtils.LoadString(dict, "EndTime", string.Empty);
         if (timeStr != string.Empty)
         {
-            this._EndTime = DateTime.SpecifyKind(DateTime.Parse(timeStr), DateTimeKind.Utc);
+            this._EndTime = DateTime.SpecifyKind(DateTime.Parse(timeStr, CultureInfo.InvariantCulture), DateTimeKind.Utc);
         }
         else
         {
@@ -172,7 +173,7 @@ public class RBEEventData : LoadableData
                     // be parsed throws out of Populate.
                     if (value != string.Empty)
                     {
-                        this._StartTime = DateTime.SpecifyKind(DateTime.Parse(value), DateTimeKind.Utc);
+                        this._StartTime = DateTime.SpecifyKind(DateTime.Parse(value, CultureInfo.InvariantCulture), DateTimeKind.Utc);
                     }
                     else
                     {
@@ -182,7 +183,7 @@ public class RBEEventData : LoadableData
                 case "EndTime":
                     if (value != string.Empty)
                     {
-                        this._EndTime = DateTime.SpecifyKind(DateTime.Parse(value), DateTimeKind.Utc);
+                        this._EndTime = DateTime.SpecifyKind(DateTime.Parse(value, CultureInfo.InvariantCulture), DateTimeKind.Utc);
                     }
                     else
                     {

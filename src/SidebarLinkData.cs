@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MisaFen;
 using UnityEngine;
 
@@ -26,8 +27,8 @@ public class SidebarLinkData : LoadableData
 			{
 				return;
 			}
-			DateTime.TryParse(TFUtils.LoadString(dict, "start", string.Empty), out start);
-			DateTime.TryParse(TFUtils.LoadString(dict, "end", string.Empty), out end);
+			DateTime.TryParse(TFUtils.LoadString(dict, "start", string.Empty), CultureInfo.InvariantCulture, DateTimeStyles.None, out start);
+			DateTime.TryParse(TFUtils.LoadString(dict, "end", string.Empty), CultureInfo.InvariantCulture, DateTimeStyles.None, out end);
 			start = DateTime.SpecifyKind(start, DateTimeKind.Utc);
 			end = DateTime.SpecifyKind(end, DateTimeKind.Utc);
 			recurDays = TFUtils.LoadInt(dict, "recurDays", 0);

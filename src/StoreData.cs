@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using MisaFen;
 
@@ -63,12 +64,12 @@ public class StoreData : LoadableData
 		string time = TFUtils.LoadString(dict, "StartDate", string.Empty);
 		if (!string.IsNullOrEmpty(time))
 		{
-			StartDate = DateTime.SpecifyKind(DateTime.Parse(time), DateTimeKind.Utc);
+			StartDate = DateTime.SpecifyKind(DateTime.Parse(time, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 		}
 		time = TFUtils.LoadString(dict, "EndDate", string.Empty);
 		if (!string.IsNullOrEmpty(time))
 		{
-			EndDate = DateTime.SpecifyKind(DateTime.Parse(time), DateTimeKind.Utc);
+			EndDate = DateTime.SpecifyKind(DateTime.Parse(time, CultureInfo.InvariantCulture), DateTimeKind.Utc);
 		}
 	}
 
