@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: abilities, buffs and status effects, in a battle started as the pre-match screen's fight button does.
+// Abilities, buffs and status effects, in a battle started as the pre-match screen's fight button does.
 public class AbilityTests
 {
 	// The quest battle, with the player's first wrestler carrying the given move in its first slot.

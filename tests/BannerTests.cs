@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 9, jobs 3 and 5: banners and the slide show, tooltips, driven from the start.
+// Banners and the slide show, tooltips, driven from the start.
 public class BannerTests
 {
 	[Fact]

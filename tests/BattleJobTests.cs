@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 26: the battle as a player meets it, played from the start through the game's own code.
+// The battle as a player meets it, played from the start through the game's own code.
 public class BattleJobTests
 {
 	// The board's first swap that makes a line of the colour, else its first swap.
@@ -190,7 +190,7 @@ public class BattleJobTests
 		}));
 	}
 
-	// Issue 36, job 1: in a new player's first quest, reached by taps and fought as it comes, one line of the flyer's colours (its finisher's purple charges the same meter) charges its move (Move_Dive), and a tap on its portrait fires it: the opponent's portrait shows the health it took.
+	// In a new player's first quest, reached by taps and fought as it comes, one line of the flyer's colours (its finisher's purple charges the same meter) charges its move (Move_Dive), and a tap on its portrait fires it: the opponent's portrait shows the health it took.
 	[Fact]
 	public void ANewPlayersQuestBattleChargesAMoveThatATapFires()
 	{
@@ -207,7 +207,7 @@ public class BattleJobTests
 		GameRun.RunUntil(() => opponent.HP < hp && portrait.gameObject.activeInHierarchy && portrait.healthAmtText.text == opponent.HP.ToString(), 600);
 	}
 
-	// Issue 36, job 2: in a feud battle the grappler's Move_Salve, fired whenever a green line has charged it, stamps heal gems that bear their modifier's texture (named Gem_Green_Heal_Own) and show it in the gem info of a tap; a line of them heals the team.
+	// In a feud battle the grappler's Move_Salve, fired whenever a green line has charged it, stamps heal gems that bear their modifier's texture (named Gem_Green_Heal_Own) and show it in the gem info of a tap; a line of them heals the team.
 	[Fact]
 	public void HealGemsAreToldApartAndALineOfThemHeals()
 	{
@@ -245,7 +245,7 @@ public class BattleJobTests
 		GameRun.RunUntil(() => grappler.HP > hp, 3000);
 	}
 
-	// Issue 41 item 2: the HUD's pause button shows the pause menu, which stops the battle, and its
+	// The HUD's pause button shows the pause menu, which stops the battle, and its
 	// resume button goes on; the back key pauses it too.
 	[Fact]
 	public void ThePauseButtonAndTheBackKeyPauseTheBattle()

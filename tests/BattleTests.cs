@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the battle, from the pre-match screen's fight button on.
+// The battle, from the pre-match screen's fight button on.
 public class BattleTests
 {
 	// What the pre-match screen's fight button does for the quest: the team and the quest's wave in the state data, then the battle scene.
@@ -31,7 +31,7 @@ public class BattleTests
 		GameRun.RunUntil(() => WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play);
 	}
 
-	// Issue 5, job 1 (as far as the HUD lets it run): the quest's battle loads both teams, the turn
+	// As far as the HUD lets it run: the quest's battle loads both teams, the turn
 	// machine reaches the player's turn, and a matching swap damages the opponent and ends the turn.
 	[Fact]
 	public void QuestBattleReachesThePlayersTurnAndAMatchDamagesTheOpponent()

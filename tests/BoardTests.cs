@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the puzzle board, played by dragging the mouse from one cell to its neighbour.
+// The puzzle board, played by dragging the mouse from one cell to its neighbour.
 public class BoardTests
 {
 	static GameObject Cell(int col, int row)

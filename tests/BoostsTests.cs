@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 19: boosts.
+// Boosts.
 public class BoostsTests
 {
 	[Fact]
@@ -17,7 +17,7 @@ public class BoostsTests
 		Assert.DoesNotContain(expired, BoostDataManager.Instance.GetActiveBoosts(wrestler.Form, MatchMode.PVE));
 	}
 
-	// Issue 33 item 5: an opponent tile's info lists each of its superstars with the boosts that
+	// An opponent tile's info lists each of its superstars with the boosts that
 	// apply to it in the match, one superstar after the other.
 	[Fact]
 	public void AnOpponentsSuperstarInfoListsTheBoostsThatApplyToEachSuperstar()

@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 21: the debug menu of the FrontEnd scene. It hides itself at start; the More menu's debug
-// entry shows it (issue 28). Nothing in the game gives its dropdown options or opens its prompt.
+// The debug menu of the FrontEnd scene. It hides itself at start; the More menu's debug
+// entry shows it. Nothing in the game gives its dropdown options or opens its prompt.
 public class DebugTests
 {
 	static GameObject OpenDebugMenu()

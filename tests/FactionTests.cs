@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 16: factions and chat.
+// Factions and chat.
 public class FactionTests
 {
 	// From the front end: the faction button asks a new player's name, then opens the faction home.
@@ -35,7 +35,7 @@ public class FactionTests
 
 		Assert.Equal("Faction 1", Text("Name"));
 		Assert.Equal("1 / 30", Text("Members"));
-		// Issue 44 item 3: the tile only, not its template.
+		// The tile only, not its template.
 		Assert.Null(GameObject.Find("FactionTile"));
 		Assert.True(Singleton<AllianceManager>.Instance.PlayerAlliance.hasRealAllianceName());
 	}
@@ -189,7 +189,7 @@ public class FactionTests
 		Assert.Equal("Ana: hello world", Text("Messages"));
 	}
 
-	// Issue 41 item 5: the chat's faction tab joins the faction's channel itself, the faction home
+	// The chat's faction tab joins the faction's channel itself, the faction home
 	// not opened.
 	[Fact]
 	public void TheChatsFactionTabOpenedFirstShowsTheFactionsMessages()

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 17: the feud's leaderboards, live feed and history.
+// The feud's leaderboards, live feed and history.
 public class FeudBoardTests
 {
 	[Fact]

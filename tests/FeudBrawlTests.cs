@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 32: the feud's brawl: its time left, the rival squads, the token boosts.
+// The feud's brawl: its time left, the rival squads, the token boosts.
 public class FeudBrawlTests
 {
 	// From the feud hub: the rival's lineup tile of that index, its squad, the offensive screen and

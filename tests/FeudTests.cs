@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 17: the faction feud.
+// The faction feud.
 public class FeudTests
 {
 	// From the front end: the faction home (a new player's name asked first), then its feud button;
@@ -168,7 +168,7 @@ public class FeudTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TopScreen() is FactionFeudController);
 	}
 
-	// Issue 37 item 4: the feud's start message, shown at the first hub visit, is seen for good: the
+	// The feud's start message, shown at the first hub visit, is seen for good: the
 	// next launch's visit does not show it again.
 	[Fact]
 	public void TheFeudsStartMessageShowsOnceOverLaunches()

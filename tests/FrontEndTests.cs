@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the front end's bottom menu, tabs and play hub, driven from the start.
+// The front end's bottom menu, tabs and play hub, driven from the start.
 public class FrontEndTests
 {
 	// Taps a button and runs until the named object stands.
@@ -55,7 +55,7 @@ public class FrontEndTests
 		Assert.Null(Singleton<UIManager>.Instance.TryGetScreen<FindItemController>());
 	}
 
-	// Issue 40: a list shows its entries only, not its entry template, and opens without an exception.
+	// A list shows its entries only, not its entry template, and opens without an exception.
 	[Fact]
 	public void ListsShowTheirEntriesAndNoTemplateRow()
 	{

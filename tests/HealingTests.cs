@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 6 job 4: healing a hurt superstar with health packs outside battle.
+// Healing a hurt superstar with health packs outside battle.
 public class HealingTests
 {
 	// A lost match that takes hpLost from the superstar on the server, which answers it (7002), as a battle's end does.
@@ -18,8 +18,8 @@ public class HealingTests
 		GameRun.RunUntil(() => !InputLock.IsLocked() && wrestler.CalculateCurrentHP() < hp);
 	}
 
-	// Issue 40 item 1: a superstar knocked out in a lost PVP fight shows its health and heal cost on its
-	// hub in the same launch, and is healed there; issue 44 item 1: the hub then shows no old health or price.
+	// A superstar knocked out in a lost PVP fight shows its health and heal cost on its
+	// hub in the same launch, and is healed there; the hub then shows no old health or price.
 	[Fact]
 	public void ASuperstarKnockedOutInAFightIsHealedFromItsHubInTheSameLaunch()
 	{

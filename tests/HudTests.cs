@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the pre-match screen and the battle HUD.
+// The pre-match screen and the battle HUD.
 public class HudTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 29: item tiles, the find dialogue, missions, moves, gear, skins, inventory, healing, gacha detail.
+// Item tiles, the find dialogue, missions, moves, gear, skins, inventory, healing, gacha detail.
 public class ItemTests
 {
 	// From the front end, by the play hub's road, chapter 1's map and its first quest.
@@ -105,7 +105,7 @@ public class ItemTests
 		Assert.Equal(2, System.Array.Find(striker.AbilitySet, a => a.Form.ID == "Move_Finisher").AbilityLevel);
 	}
 
-	// Issue 44 item 2: a move upgrade or a grab bag refused for want of currency names it and what it
+	// A move upgrade or a grab bag refused for want of currency names it and what it
 	// was for.
 	[Fact]
 	public void ARefusalForWantOfCurrencyNamesItAndWhatItWasFor()
@@ -236,7 +236,7 @@ public class ItemTests
 		Assert.Equal(PlayerInfoScript.Instance.SaveData.ResourcesData.HardCurrency.ToString(), detail.HeldText.text);
 	}
 
-	// Issue 37 item 1: short of packs, the hub's heal button opens the heal modal with the packs
+	// Short of packs, the hub's heal button opens the heal modal with the packs
 	// needed and held; its heal button gets the missing packs first (here the find dialogue).
 	[Fact]
 	public void ShortOfPacksTheHealButtonOpensTheHealModalWithThePacksNeededAndHeld()

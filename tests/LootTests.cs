@@ -4,7 +4,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 13: loot, from the front end's loot button.
+// Loot, from the front end's loot button.
 public class LootTests
 {
 	static WPResourceData Resources

@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: missions, from the server's ranked event progress (3401).
+// Missions, from the server's ranked event progress (3401).
 public class MissionTests
 {
 	internal static MissionTileController[] OpenMissions()

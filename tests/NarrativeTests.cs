@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 20: narratives and survivor stories.
+// Narratives and survivor stories.
 public class NarrativeTests
 {
 	// The texts of the narrative screen's log, in order.

@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: losing a match, and a faction war match's war score.
+// Losing a match, and a faction war match's war score.
 public class PostMatchDefeatTests
 {
 	static string[] Texts(Component screen)

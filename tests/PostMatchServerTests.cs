@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: a match after the tutorial ends as BattleServerController.OnMatchOver ends it: the
+// A match after the tutorial ends as BattleServerController.OnMatchOver ends it: the
 // post-match screen opens and the server's answer to 8001 (rewards rolled and added) completes it.
 public class PostMatchServerTests
 {

@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: after the match. A new player's first battle is the tutorial one, which the client
+// After the match. A new player's first battle is the tutorial one, which the client
 // rewards itself; it ends here as BattleServerController.OnMatchOver ends it.
 public class PostMatchTests
 {
@@ -58,7 +58,7 @@ public class PostMatchTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
 	}
 
-	// Issue 45 item 1: the victory's and the defeat's exit show only once their show has ended, and
+	// The victory's and the defeat's exit show only once their show has ended, and
 	// after it the front end answers.
 	[Fact]
 	public void TheEndScreensExitShowsOnceItsShowHasEndedAndTheFrontEndAnswersAfterIt()

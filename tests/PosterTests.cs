@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 29 item 7: posters, from the loot button's superstar gacha.
+// Posters, from the loot button's superstar gacha.
 public class PosterTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: PVE mode select, map, quests, missions.
+// PVE mode select, map, quests, missions.
 public class PveTests
 {
 	// The texts that the active objects show, "name: text" a line, as the host's "show" prints them.
@@ -80,7 +80,7 @@ public class PveTests
 		Assert.False(progress.GetQuestStarCount(0, QuestDataManager.Instance.GetData("Chapter1_Q3", true), out stars));
 	}
 
-	// Issue 36 item 5: the map's sidebar shows its links (db_SidebarLinks' Map rows) and a link opens
+	// The map's sidebar shows its links (db_SidebarLinks' Map rows) and a link opens
 	// its address; going home from the map logs no exception (the chapter tile's height).
 	[Fact]
 	public void TheMapsSidebarShowsItsLinksAndGoingHomeThrowsNothing()
@@ -98,7 +98,7 @@ public class PveTests
 		}));
 	}
 
-	// Issue 41 item 1: backing out of the pre-match by the back key shows the quest's info again,
+	// Backing out of the pre-match by the back key shows the quest's info again,
 	// from which the quest is fought; no exception is logged.
 	[Fact]
 	public void BackingOutOfThePreMatchLeavesTheQuestToBeFoughtAgain()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// Issue 31: choosing a PVP opponent, the entry rules, the battle log, rank points, the rules popup
+// Choosing a PVP opponent, the entry rules, the battle log, rank points, the rules popup
 // and a knocked-out team.
 public class PvpEntryTests
 {
@@ -89,7 +89,7 @@ public class PvpEntryTests
 		Assert.Equal("Rival won rival's 2 superstars +10", Tile() + " " + GameObject.Find("LogTile(Clone)").GetComponent<PVPBattleLogTileScript>().FamePointDelta.text);
 	}
 
-	// Issue 37: a battle log tile shows the player's own rank points at the fight and the opponent's
+	// A battle log tile shows the player's own rank points at the fight and the opponent's
 	// division then.
 	[Fact]
 	public void TheBattleLogShowsThePlayersPointsAndTheOpponentsDivisionAtTheFight()
@@ -113,7 +113,7 @@ public class PvpEntryTests
 		Assert.Equal("Rival <color=#878888>" + LORNETIALocalization.Get("!!PVP_DIVISION_BRONZE") + "</color>", tile.PlayerName.text);
 	}
 
-	// Issue 41: a defence's entry offers a revenge against the attacker's team.
+	// A defence's entry offers a revenge against the attacker's team.
 	[Fact]
 	public void ADefenceEntrysRevengeFightsTheAttackersTeam()
 	{
@@ -131,7 +131,7 @@ public class PvpEntryTests
 		Assert.Equal(new[] { "wrestler_striker", "wrestler_grappler" }, System.Array.ConvertAll(WPGame.Instance.OpponentPlayers, p => p.Wrestler.Form.ID));
 	}
 
-	// Issue 45 item 2: a revenge that the server refuses (its attacker unknown) leaves the battle log,
+	// A revenge that the server refuses (its attacker unknown) leaves the battle log,
 	// and the client waits on nothing after it: the store lists its bags.
 	[Fact]
 	public void ARefusedRevengeLeavesTheBattleLogAndNoWaitBehind()

@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: the PVP hub (tournament, rules) and the opponent search that leads to a PVP battle.
+// The PVP hub (tournament, rules) and the opponent search that leads to a PVP battle.
 public class PvpHubTests
 {
 	static PVPHubController Hub

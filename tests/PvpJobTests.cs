@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: the battle log screen, opened from the hub, and the rock-paper-scissors popup.
+// The battle log screen, opened from the hub, and the rock-paper-scissors popup.
 public class PvpJobTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using TMPro;
 using Xunit;
 
-// Issue 14 job 4: the PVP leaderboard and its rank rewards, opened from the hub.
+// The PVP leaderboard and its rank rewards, opened from the hub.
 public class PvpRankingTests
 {
 	[Fact]

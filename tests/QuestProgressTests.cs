@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Issue 27: after a quest battle, back to the map; progress across launches, stars, wave quests.
+// After a quest battle, back to the map; progress across launches, stars, wave quests.
 public class QuestProgressTests
 {
 	// From the front end by taps: chapter 1's map, the quest (by its go button), its pre-match and
@@ -101,7 +101,7 @@ public class QuestProgressTests
 		Assert.False(Locked("Chapter1_Q2"));
 	}
 
-	// Issue 48: the server adds the rewards of each rank that a win's XP passes (db_PlayerRankRewards,
+	// The server adds the rewards of each rank that a win's XP passes (db_PlayerRankRewards,
 	// rank 2 at 100 XP: 500 coins and a health pack), and the client gets them with the inventory
 	// that follows; a win that raises no rank adds none.
 	[Fact]
@@ -141,7 +141,7 @@ public class QuestProgressTests
 		Assert.Equal(2, stars);
 	}
 
-	// Issue 36: loot gems come with the refills (their weight in db_Gem); the battle HUD's loot counter
+	// Loot gems come with the refills (their weight in db_Gem); the battle HUD's loot counter
 	// counts those matched against the next requirement, and a quest won by moves that take the loot
 	// lines (the player's superstars kept standing) earns two stars or three.
 	[Fact]

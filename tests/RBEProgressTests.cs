@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 18: event points from won fights, milestones claimed once; issue 33: shown on the event
+// Event points from won fights, milestones claimed once; shown on the event
 // details screen opened from the event list, claimed by its button, and the event's leaderboard.
 public class RBEProgressTests
 {
@@ -87,7 +87,7 @@ public class RBEProgressTests
 		Assert.Equal(new[] { "!!RANK 1", "!!RANK 2-10" }.Select(t => t.Replace("!!RANK", LORNETIALocalization.Get("!!RANK"))), Object.FindObjectsOfType<RBELeaderboardRewardsTileScript>().Select(r => r.rankTitleText.text));
 	}
 
-	// Issue 37: the faction event's leaderboard names the factions of the players with points, from
+	// The faction event's leaderboard names the factions of the players with points, from
 	// the server's faction records.
 	[Fact]
 	public void TheFactionEventsLeaderboardNamesTheFaction()

@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 18: ranked events; issue 33: the event list opened from the bottom menu.
+// Ranked events; the event list opened from the bottom menu.
 public class RBETests
 {
 	[Fact]

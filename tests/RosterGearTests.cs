@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 10, jobs 4 to 6: gear craft and equip, customising, the inventory, driven from the start.
+// Gear craft and equip, customising, the inventory, driven from the start.
 public class RosterGearTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: the roster, driven from the start.
+// The roster, driven from the start.
 public class RosterTests
 {
 	[Fact]

@@ -8,7 +8,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 22: the analytics services that the StartUp scene holds get the game's events.
+// The analytics services that the StartUp scene holds get the game's events.
 public class ServicesTests
 {
 	// The events that the AWS service has recorded (its app id is set in data/prefabs/services.txt).
@@ -37,7 +37,7 @@ public class ServicesTests
 		GameRun.RunUntil(() => GameRun.InFrontEnd && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null);
 	}
 
-	// Issue 28: the pre-match's fight starts the battle's tracking and its win completes it; the
+	// The pre-match's fight starts the battle's tracking and its win completes it; the
 	// rank that the second win's XP reaches is sent too.
 	[Fact]
 	public void WonBattlesAndTheRankUpTheyGiveAreSentWithTheQuestAndStars()
@@ -71,7 +71,7 @@ public class ServicesTests
 		Assert.Equal(new[] { "device_token" }, sent.Parameters.Keys);
 	}
 
-	// Issue 28: the tutorial's end reaches Adjust as its milestone, and only once.
+	// The tutorial's end reaches Adjust as its milestone, and only once.
 	[Fact]
 	public void TheTutorialsEndIsSentToAdjustOnce()
 	{

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3, jobs 2 to 7: data errors, terms, bans, language, power options, back key.
+// Data errors, terms, bans, language, power options, back key.
 public class StartUpJobTests
 {
 	// Starts the program again on the same save folder, as a second launch of the host does.
@@ -177,7 +177,7 @@ public class StartUpJobTests
 		}
 	}
 
-	// Issue 37 item 5: OK on the current language closes the screen, asking nothing.
+	// OK on the current language closes the screen, asking nothing.
 	[Fact]
 	public void OKOnTheCurrentLanguageClosesTheScreen()
 	{

@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: launch, log in, load the blueprints, reach the front end.
+// Launch, log in, load the blueprints, reach the front end.
 public class StartUpTests
 {
 	[Fact]

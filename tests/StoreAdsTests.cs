@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the store's ad tiles and the pack offer popup.
+// The store's ad tiles and the pack offer popup.
 public class StoreAdsTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the store and purchases, from the front end's store button.
+// The store and purchases, from the front end's store button.
 public class StoreTests
 {
 	static StoreMain OpenStore()

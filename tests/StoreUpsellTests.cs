@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 30: the buy-more prompt, the pack offer popup and the node unlock.
+// The buy-more prompt, the pack offer popup and the node unlock.
 public class StoreUpsellTests
 {
 	static WPResourceData Resources
@@ -91,7 +91,7 @@ public class StoreUpsellTests
 		GameRun.Tap("HardModeButton");
 	}
 
-	// Issue 36: with exactly the refresh cost in gems (30/30; set as the resurrection tests set theirs),
+	// With exactly the refresh cost in gems (30/30; set as the resurrection tests set theirs),
 	// the unlock of the hard quest's spent play asks to confirm and buys it back, not a pack.
 	[Fact]
 	public void ExactlyTheRefreshCostBuysBackTheSpentPlay()
@@ -105,7 +105,7 @@ public class StoreUpsellTests
 		GameRun.RunUntil(() => GameObject.Find("LimitedPlaysButton") != null);
 	}
 
-	// Issue 36: once bought back, the quest shows its play, not the unlock, and the server refuses to
+	// Once bought back, the quest shows its play, not the unlock, and the server refuses to
 	// sell the play that is held again (the gems stay).
 	[Fact]
 	public void ABoughtBackPlayIsNotSoldAgain()
@@ -125,7 +125,7 @@ public class StoreUpsellTests
 		Assert.Equal(gems, Resources.HardCurrency);
 	}
 
-	// Issue 36: the book switched to hard mode is kept by the server: a relaunch opens it on hard.
+	// The book switched to hard mode is kept by the server: a relaunch opens it on hard.
 	[Fact]
 	public void TheBookSwitchedToHardIsHardOnTheNextLaunch()
 	{
@@ -135,7 +135,7 @@ public class StoreUpsellTests
 		Assert.Equal(1, PlayerInfoScript.Instance.SaveData.PlayerData.GetBookDifficulty("Book1"));
 	}
 
-	// Issue 36: hard Chapter1_Q1's pre-match shows its opponent's health as the battle starts it,
+	// Hard Chapter1_Q1's pre-match shows its opponent's health as the battle starts it,
 	// with the boosts of its loadout's gear level.
 	[Fact]
 	public void TheHardQuestsPreMatchShowsTheOpponentsHealthAsTheBattleStartsIt()
@@ -145,7 +145,7 @@ public class StoreUpsellTests
 		BattleJobTests.FightAndCheckThePreMatchsOpponentHealth();
 	}
 
-	// Issue 40: the hard quest's info shows its plays with the count, the text's mark filled.
+	// The hard quest's info shows its plays with the count, the text's mark filled.
 	[Fact]
 	public void TheHardQuestsInfoShowsItsPlaysCount()
 	{

@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 20 job 4: survivor stories; issue 33: opened from the play hub's world tab.
+// Survivor stories; opened from the play hub's world tab.
 public class SurvivorStoriesTests
 {
 	static void OpenStories()
@@ -49,7 +49,7 @@ public class SurvivorStoriesTests
 		Assert.Equal("Story1_Q1", PlayerInfoScript.Instance.StateData.CurrentActiveQuest.ID);
 	}
 
-	// Issue 29 item 10: the tile's reward preview shows the story's weapon at level 1 and at its max level.
+	// The tile's reward preview shows the story's weapon at level 1 and at its max level.
 	[Fact]
 	public void AStorysWeaponRewardIsPreviewedFromItsTile()
 	{

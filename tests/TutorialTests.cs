@@ -2,7 +2,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 20: the tutorial.
+// The tutorial.
 public class TutorialTests
 {
 	static string Dialog()

@@ -3,7 +3,7 @@ using MisaFen;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the weapon cache, driven from the start.
+// The weapon cache, driven from the start.
 public class WeaponTests : System.IDisposable
 {
 	public void Dispose()
@@ -94,7 +94,7 @@ public class WeaponTests : System.IDisposable
 
 		resources.SetCurrencyToInventoryLocal("SoftCurrency", 1000, null);
 		TapUntil("ProceedButton", "ConfirmUpgradeButton");
-		// Issue 44 item 2: the coins spent meanwhile, the confirm refuses, naming them and the improve.
+		// The coins spent meanwhile, the confirm refuses, naming them and the improve.
 		resources.SetCurrencyToInventoryLocal("SoftCurrency", 0, null);
 		TapUntil("ConfirmUpgradeButton", "SimplePopup_Body");
 		Assert.Equal("You do not have enough coins to Improve.\n300", GameObject.Find("SimplePopup_Body").GetComponent<TMPro.TMP_Text>().text);
@@ -106,7 +106,7 @@ public class WeaponTests : System.IDisposable
 		Assert.Equal(2, resources.Weapons.Count);
 	}
 
-	// Issue 41 item 4: the superstar hub's tabs stand in the code's order, and its weapon tab
+	// The superstar hub's tabs stand in the code's order, and its weapon tab
 	// equips a weapon of the superstar's colour on it.
 	[Fact]
 	public void TheSuperstarHubsWeaponTabEquipsAWeaponOnItsSuperstar()
