@@ -282,13 +282,13 @@ public class WPAWSAnalyticsManager : KFFAWSAnalyticsManager
             {"team_2_health_end", parameters["team_2_health_end"]},
             {"team_2_loadout", parameters["team_2_loadout"]},
             {"num_turns", parameters["num_turns"]},
-            {"autofill", parameters["autofill"]},
             {"transaction_id", parameters["transaction_id"]},
             {"num_abilities_used", parameters["num_abilities_used"]},
         };
 
-        // Optional fields; elo, resource and frame-rate data are sent only when the caller
-        // supplied them.
+        // Optional fields; autofill, elo, resource and frame-rate data are sent only when the
+        // caller supplied them (the tutorial's battle has no autofill).
+        CopyParameter(parameters, battleCompleteEvent, "autofill");
         CopyParameter(parameters, battleCompleteEvent, "team_1_elo_start" );
         CopyParameter(parameters, battleCompleteEvent, "team_1_elo_end");
         CopyParameter(parameters, battleCompleteEvent, "resources_change" );

@@ -974,11 +974,11 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 
 	public string GetStoredBattleID()
 	{
-		if (mBattleTrackInfo != null)
+		object battleId;
+		if (mBattleTrackInfo != null && mBattleTrackInfo.TryGetValue(ParamBattleId, out battleId))
 		{
-			// Throws if the stored dictionary exists but no battle id was written, as after
-			// SetParametersForBattleDataTrack alone.
-			return Convert.ToString(mBattleTrackInfo[ParamBattleId]);
+			// No battle id is written after SetParametersForBattleDataTrack alone.
+			return Convert.ToString(battleId);
 		}
 
 		return string.Empty;

@@ -28,6 +28,42 @@ public class PostMatchTests
 		}
 	}
 
+	// The tutorial's fight, played to its end as its steps lead: the server's result reaches the
+	// post-match (the tutorial's battle tracking has no battle id, health or autofill of a quest's
+	// start), whose exit leads to the front end.
+	[Fact]
+	public void TheTutorialsFightPlayedToItsEndLeavesThroughThePostMatch()
+	{
+		GameRun.Start();
+		GameRun.RunUntil(() => GameObject.Find("CheckmarkButton") != null);
+		GameRun.Tap("CheckmarkButton");
+		GameRun.Tap("AcceptButton");
+		string exceptions = GameRun.Exceptions(() =>
+		{
+			for (int i = 0; i < 1000 && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null; i++)
+			{
+				if (GameObject.Find("ContinueButton") != null)
+				{
+					GameRun.Tap("ContinueButton");
+				}
+				else if (WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)
+				{
+					GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
+					BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
+					GameRun.Run(20);
+				}
+				else
+				{
+					GameRun.Run(5);
+				}
+			}
+			ToExit();
+			GameRun.Tap("ExitButton");
+			GameRun.RunUntil(() => GameRun.InFrontEnd);
+		});
+		Assert.Equal("", exceptions);
+	}
+
 	[Fact]
 	public void WinningShowsTheStarsAndRewardsAndGivesThem()
 	{
