@@ -61,8 +61,8 @@ public class BattleServerController
     int teamTPBefore = PlayerInfoScript.Instance.SaveData.ResourcesData.GetTotalTalentOfWrestlersOnTeam(true);
     int teamTPAfter = PlayerInfoScript.Instance.SaveData.ResourcesData.GetTotalTalentOfWrestlersOnTeam(false);
     int questDifficulty = Singleton<PlayerInfoScript>.Instance.StateData.GetCurrentQuestDifficulty();
-    bool isCamp = false;
-    float[] oppopHPs = new float[0];
+    bool isTutorialBattle = false;
+    float[] opponentHPs = new float[0];
     string[] wrestlerIDs = new string[0];
 
     List<string> wrestlerIDList = new List<string>();
@@ -134,12 +134,12 @@ public class BattleServerController
     else if (PlayerInfoScript.Instance.StateData.IsFactionFeud)
     {
       event_name = "ff";
-      oppopHPs = new float[WPGame.Instance.OpponentPlayers.Length];
+      opponentHPs = new float[WPGame.Instance.OpponentPlayers.Length];
       wrestlerIDs = new string[WPGame.Instance.OpponentPlayers.Length];
-      for (int i = 0; i < oppopHPs.Length; i++)
+      for (int i = 0; i < opponentHPs.Length; i++)
       {
         // Remaining opponent HP is sent as a fraction of full HP.
-        oppopHPs[i] = WPGame.Instance.OpponentPlayers[i].HP / (float)WPGame.Instance.OpponentPlayers[i].MaxHP;
+        opponentHPs[i] = WPGame.Instance.OpponentPlayers[i].HP / (float)WPGame.Instance.OpponentPlayers[i].MaxHP;
         wrestlerIDs[i] = WPGame.Instance.OpponentPlayers[i].Wrestler.Form.ID;
       }
     }
@@ -161,12 +161,12 @@ public class BattleServerController
     {
       // This branch is the tutorial battle, which is rewarded locally and never reported to the
       // server.
-      isCamp = true;
+      isTutorialBattle = true;
     }
 
     PostMatchUtils.StartPostMatch(win);
 
-    if (isCamp)
+    if (isTutorialBattle)
     {
       RewardManager.TutorialPVERewards(PlayerInfoScript.Instance.StateData.CurrentActiveQuest.ID);
       PostMatchUtils.resultReceived = true;
@@ -181,7 +181,7 @@ public class BattleServerController
 
     if (WPGame.Instance.fightCardMode)
     {
-      List<float> oppopHPList = new List<float>();
+      List<float> opponentHPList = new List<float>();
       List<string> wrestlerIDList2 = new List<string>();
 
       FightCard fightCardOfLeagueID = Singleton<FightCardManager>.Instance.GetFightCardOfLeagueID(league_id);
@@ -194,33 +194,33 @@ public class BattleServerController
         WaveData w = currentActiveQuest.Waves[wave];
         for (int slot = 0; slot < w.LoadoutCount; slot++)
         {
-          oppopHPList.Add(fightCardOfLeagueID.GetOpponentHealthPercentageRemaining(currentActiveQuest.ID, wave, slot));
+          opponentHPList.Add(fightCardOfLeagueID.GetOpponentHealthPercentageRemaining(currentActiveQuest.ID, wave, slot));
           wrestlerIDList2.Add(w.Loadouts[slot].WrestlerID);
         }
       }
-      oppopHPs = oppopHPList.ToArray();
+      opponentHPs = opponentHPList.ToArray();
       wrestlerIDs = wrestlerIDList2.ToArray();
 
       if (win)
       {
-        List<WrestlerItem> oppopWrestlers = new List<WrestlerItem>();
+        List<WrestlerItem> opponentWrestlers = new List<WrestlerItem>();
         for (int i = 0; i < WPGame.Instance.OpponentPlayers.Length; i++)
         {
           PlayerState opp = WPGame.Instance.OpponentPlayers[i];
           // Empty opponent slots are skipped.
           if (opp != null)
           {
-            oppopWrestlers.Add(opp.Wrestler);
+            opponentWrestlers.Add(opp.Wrestler);
           }
         }
-        Singleton<FightCardManager>.Instance.RecordPlayerVictory(league_id, quest_id, oppopWrestlers);
+        Singleton<FightCardManager>.Instance.RecordPlayerVictory(league_id, quest_id, opponentWrestlers);
       }
     }
 
     int playerFourTimeSolosUsed = (int)WPGame.Instance.Teams[0].fourMatchCount;
     int playerFiveTimeSolosUsed = (int)WPGame.Instance.Teams[0].fiveMatchCount;
     string storedBattleID = WPAnalyticsManager.Instance.GetStoredBattleID();
-    TFServerOp endMatchCReq = Multiplayer.Multiplayer.EndMatch(Singleton<SessionManager>.Instance.theSession, event_name, book_id, league_id, quest_id, win, lootDropReq, playerFourTimeSolosUsed, playerFiveTimeSolosUsed, wrestlerIDList.ToArray(), hpLostList.ToArray(), starCount, solosUsed, duosUsed, teamTPBefore, teamTPAfter, questDifficulty, oppopHPs, wrestlerIDs, storedBattleID, wrestlerDMGs, null);
+    TFServerOp endMatchCReq = Multiplayer.Multiplayer.EndMatch(Singleton<SessionManager>.Instance.theSession, event_name, book_id, league_id, quest_id, win, lootDropReq, playerFourTimeSolosUsed, playerFiveTimeSolosUsed, wrestlerIDList.ToArray(), hpLostList.ToArray(), starCount, solosUsed, duosUsed, teamTPBefore, teamTPAfter, questDifficulty, opponentHPs, wrestlerIDs, storedBattleID, wrestlerDMGs, null);
 	Singleton<ICMultiplayer>.Instance.BlockTillMessage(8001, (int messageType) => {
 			ICMessageResponse messageResponse = Singleton<ICMultiplayer>.Instance.GetMessageResponse(messageType);
 			if (messageResponse.errorCode < 0)

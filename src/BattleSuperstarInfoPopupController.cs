@@ -331,10 +331,10 @@ public class BattleSuperstarInfoPopupController : MonoBehaviour
 		int maxHp         = (int)(Singleton<BoostController>.Instance.GetWrestlerHealthBoost(Wrestler, true, isOpponent) * factor);
 		// Clamp01 keeps the bar between 0 and 1 when hp exceeds maxHp; a maxHp of 0 gives NaN or
 		// infinity before clamping.
-		float barFillAmoutn = Mathf.Clamp01((float) hp / (float) maxHp);
+		float barFillAmount = Mathf.Clamp01((float) hp / (float) maxHp);
 
 		HealthValue.text   = hp.ToString() + " / " + maxHp.ToString();
-		HealthBar.fillAmount = barFillAmoutn;
+		HealthBar.fillAmount = barFillAmount;
 	}
 
 	// Update all "in battle" buffs.

@@ -259,10 +259,10 @@ public class ConnectScreenController : MonoBehaviour
 
 			ICWaitIndicator.Instance.defaultBGColor = savedColor;
 
-			WPAssetBundleDownloaderBackground bgurl = FindObjectOfType(typeof(WPAssetBundleDownloaderBackground)) as WPAssetBundleDownloaderBackground;
-			if (bgurl != null)
+			WPAssetBundleDownloaderBackground downloaderBackground = FindObjectOfType(typeof(WPAssetBundleDownloaderBackground)) as WPAssetBundleDownloaderBackground;
+			if (downloaderBackground != null)
 			{
-				Destroy (bgurl.gameObject);
+				Destroy (downloaderBackground.gameObject);
 			}
 
 			if (assetBundleDownloaderUI != null)

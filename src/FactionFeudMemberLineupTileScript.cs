@@ -665,7 +665,7 @@ public class FactionFeudMemberLineupTileScript : MonoBehaviour
         }
     }
 
-    private void TinatAllImages(Color newColor) 
+    private void TintAllImages(Color newColor) 
     {
         for (int i = 0; i < TintImages.Length; i++)
         {

@@ -344,7 +344,7 @@ public class FactionFeudPrizePopupController : PopupContentScreen
 
                 if (f < 3)
                 {
-                    string scarText = LORNETIALocalization.Get("!!FF_TROPHY_GIVES_BOOST");
+                    string trophyBoostText = LORNETIALocalization.Get("!!FF_TROPHY_GIVES_BOOST");
                     // boost text for the first three tiers:
                     string boostArray = DataManagerCore<FactionFeudTrophyDataManager, FactionFeudTrophyData>.Instance.GetData(tiers[f].trophyReward, true).trophyBoost.ToString();
                     if (!String.IsNullOrEmpty(boostArray))
@@ -354,25 +354,25 @@ public class FactionFeudPrizePopupController : PopupContentScreen
                         {
                             if (f2 == 0)
                             {
-                                scarText += "\n";
+                                trophyBoostText += "\n";
                             }
                             else if (f2 == boostsArray.Length - 1)
                             {
-                                scarText += " & ";
+                                trophyBoostText += " & ";
                             }
                             else
                             {
-                                scarText += ", ";
+                                trophyBoostText += ", ";
                             }
-                            scarText += LORNETIALocalization.Get(Singleton<BoostController>.Instance.GetBoostNameByID(boostsArray[f2]));
+                            trophyBoostText += LORNETIALocalization.Get(Singleton<BoostController>.Instance.GetBoostNameByID(boostsArray[f2]));
 
                             if (f2 == boostsArray.Length - 1)
                             {
-                                scarText += "!";
+                                trophyBoostText += "!";
                             }
                         }
                     }
-                    info.Add("info", scarText);
+                    info.Add("info", trophyBoostText);
 
                     // The flag marks our group's slot only when its rank exactly equals the slot
                     // position, ranks 1 to 3. Flags that were set earlier are not cleared here.

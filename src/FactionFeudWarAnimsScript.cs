@@ -58,7 +58,7 @@ public class FactionFeudWarAnimsScript : UIScreen
     public LORNETIATextMeshProUGUI val_TotalWarScore;
 
     //trophy and rewards information
-    public Image TophyArt;
+    public Image TrophyArt;
     public LORNETIATextMeshProUGUI val_TrophyPlace;
     public LORNETIATextMeshProUGUI val_TrophyDesc;
     public GameObject RewardScrollTile;
@@ -651,17 +651,17 @@ public class FactionFeudWarAnimsScript : UIScreen
 
         // Trophy art loads only when the rank matches the art's place, so ranks 1 to 3 each need
         // their own tier to have been matched.
-        if (TophyArt != null && !string.IsNullOrEmpty(trophy1Art) && myRank == 1)
+        if (TrophyArt != null && !string.IsNullOrEmpty(trophy1Art) && myRank == 1)
         {
-            LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(trophy1Art, TophyArt);
+            LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(trophy1Art, TrophyArt);
         }
-        if (TophyArt != null && !string.IsNullOrEmpty(trophy2Art) && myRank == 2)
+        if (TrophyArt != null && !string.IsNullOrEmpty(trophy2Art) && myRank == 2)
         {
-            LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(trophy2Art, TophyArt);
+            LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(trophy2Art, TrophyArt);
         }
-        if (TophyArt != null && !string.IsNullOrEmpty(trophy3Art) && myRank == 3)
+        if (TrophyArt != null && !string.IsNullOrEmpty(trophy3Art) && myRank == 3)
         {
-            LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(trophy3Art, TophyArt);
+            LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(trophy3Art, TrophyArt);
         }
 
         //animation rewards view

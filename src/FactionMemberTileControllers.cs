@@ -60,7 +60,7 @@ public class FactionMemberTileController : MonoBehaviour
 	private LORNETIATextMeshProUGUI lastOnline;
 
 	[SerializeField]
-	private UIToolTipController.Config tooltipCovfefe;
+	private UIToolTipController.Config tooltipConfig;
 
 	[SerializeField]
 	private GameObject tooltipTarget;
@@ -113,6 +113,6 @@ public class FactionMemberTileController : MonoBehaviour
 		string text = LORNETIALocalization.Get("!!ROSTER_TOTAL_TALENT");
 		// Fills the talent placeholder with the power value using group separators.
 		text = text.Replace("<val>", powerVal.ToString("N0"));
-		Singleton<UIToolTipController>.Instance.Show(tooltipTarget, tooltipCovfefe, text);
+		Singleton<UIToolTipController>.Instance.Show(tooltipTarget, tooltipConfig, text);
 	}
 }

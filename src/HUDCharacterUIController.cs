@@ -638,24 +638,24 @@ public class HUDCharacterUIController : MonoBehaviour
 
 			// A "+X" tile is found by its null statusEffect, so it is reused across calls instead
 			// of being created again.
-			var foo = statusEffectScripts.Find(ses =>
+			var statusTile = statusEffectScripts.Find(ses =>
 				(!isPlusX && ses.statusEffect == status) ||
 				(isPlusX && ses.statusEffect == null)
 			);
 
-			if (foo == null)
+			if (statusTile == null)
 			{
 				var go = statusEffectGrid.InstantiateAsChild(statusEffectPrefab);
 
-				foo = go.GetComponent<StatusEffectTileScript>();
-				statusEffectScripts.Add(foo);
+				statusTile = go.GetComponent<StatusEffectTileScript>();
+				statusEffectScripts.Add(statusTile);
 			}
 			else
 			{
 				isNew = false;
 			}
 
-			displayed.Add(foo);
+			displayed.Add(statusTile);
 
 			index++;
 
@@ -663,12 +663,12 @@ public class HUDCharacterUIController : MonoBehaviour
 			// their own tile.
 			if (isPlusX)
 			{
-				foo.Populate(newStatusEffects.Count - MAX_STATUS_ICONS + 1, isNew);
-				foo.transform.SetAsLastSibling();
+				statusTile.Populate(newStatusEffects.Count - MAX_STATUS_ICONS + 1, isNew);
+				statusTile.transform.SetAsLastSibling();
 				break;
 			}
 
-			foo.Populate(status, isNew);
+			statusTile.Populate(status, isNew);
 		}
 
 		// This walks backwards so RemoveAt does not shift entries that are still to be visited.

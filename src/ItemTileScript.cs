@@ -103,18 +103,18 @@ public class ItemTileScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Populate the specified entry, itemNumOrient, itemCountOverride, spiteOverride, onClick, suppressInfo, showOneCount and showExtraAmt.
+	/// Populate the specified entry, itemNumOrient, itemCountOverride, spriteOverride, onClick, suppressInfo, showOneCount and showExtraAmt.
 	/// This is the new tile system that uses reward entries.
 	/// </summary>
 	/// <param name="entry">Entry.</param>
 	/// <param name="itemNumOrient">Item number orient.</param>
 	/// <param name="itemCountOverride">Item count override.</param>
-	/// <param name="spiteOverride">Spite override.</param>
+	/// <param name="spriteOverride">Spite override.</param>
 	/// <param name="onClick">On click.</param>
 	/// <param name="suppressInfo">If set to <c>true</c> suppress info.</param>
 	/// <param name="showOneCount">If set to <c>true</c> show one count.</param>
 	/// <param name="showExtraAmt">Show extra amt.</param>
-	public void Populate(RewardEntry entry, ItemNumberOrientation itemNumOrient = ItemNumberOrientation.Below, int itemCountOverride = -1, Sprite spiteOverride = null, Action<GameObject> onClick = null, bool suppressInfo = false, bool showOneCount = false, int showExtraAmt = -1 )
+	public void Populate(RewardEntry entry, ItemNumberOrientation itemNumOrient = ItemNumberOrientation.Below, int itemCountOverride = -1, Sprite spriteOverride = null, Action<GameObject> onClick = null, bool suppressInfo = false, bool showOneCount = false, int showExtraAmt = -1 )
 	{
 		rewardEntry = entry;
 
@@ -146,9 +146,9 @@ public class ItemTileScript : MonoBehaviour
 			// if the size chages, save the reset size here
 			Vector2 iconOrigSize = new Vector2(img_Item.rectTransform.rect.width, img_Item.rectTransform.rect.height);
 
-			if (spiteOverride != null)
+			if (spriteOverride != null)
 			{
-				img_Item.sprite = spiteOverride;
+				img_Item.sprite = spriteOverride;
 				FitPrizeImage(iconOrigSize);
 			}
 			else if (rewardEntry != null)

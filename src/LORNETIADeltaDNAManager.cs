@@ -117,7 +117,7 @@ public class LORNETIADeltaDNAManager : LORNETIAAnalyticsService<LORNETIADeltaDNA
         string special = TFUtils.LoadString(parameters, "special", string.Empty);
         string specialId = TFUtils.LoadString(parameters, "special_id", string.Empty);
 
-        string codex = TFUtils.LoadString(parameters, "game_sku", string.Empty);
+        string gameSku = TFUtils.LoadString(parameters, "game_sku", string.Empty);
         string sku = TFUtils.LoadString(parameters, "store_sku", string.Empty);
 
         string paymentId = TFUtils.LoadString(parameters, "payment_id", string.Empty);
@@ -132,7 +132,7 @@ public class LORNETIADeltaDNAManager : LORNETIAAnalyticsService<LORNETIADeltaDNA
         // The product id falls back in order: special_id, then game_sku, then store_sku. For
         // example, an empty special_id and game_sku "gem_pack" give "gem_pack".
         Transaction transaction = new Transaction(special, "PURCHASE", new Product(), new Product().SetRealCurrency(localCurrencyType, amountLocal))
-                                                 .SetProductId(string.IsNullOrEmpty(specialId) ? (string.IsNullOrEmpty(codex) ? sku : codex) : specialId);
+                                                 .SetProductId(string.IsNullOrEmpty(specialId) ? (string.IsNullOrEmpty(gameSku) ? sku : gameSku) : specialId);
 
         // This build targets the Android store
         bool? isIphone = false;

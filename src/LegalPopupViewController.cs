@@ -36,7 +36,7 @@ public class LegalPopupViewController : UIScreen
 	/// <summary>
 	/// Whether the popup is shown for updated terms, and whether the checkbox is ticked.
 	/// </summary>
-	bool updata;
+	bool isUpdate;
 	bool check;
 
 	/// <summary>
@@ -67,13 +67,13 @@ public class LegalPopupViewController : UIScreen
 		LORNETIAResourceManager.Instance.LoadOnDemandLooseTextureToImage("UI/Tips/LegalPopup_BG", ODL_BG);
 		
 		// TryGet is used for both values, so an absent flag or callback is read as the default.
-		updata = info.TryGet<bool>(infoUpgrade);
+		isUpdate = info.TryGet<bool>(infoUpgrade);
 		callback = info.TryGet<Action>(infoCallback);
 
 		Populate();
 		
 		// The prompt is tracked each time the screen is pushed.
-		WPAnalyticsManager.Instance.TrackTOSAction("prompt", updata, MiscParams.ToSVersion);
+		WPAnalyticsManager.Instance.TrackTOSAction("prompt", isUpdate, MiscParams.ToSVersion);
 
 		return base.PushRoutine(info);
 	}
@@ -99,7 +99,7 @@ public class LegalPopupViewController : UIScreen
 	// Called when a link in the text is opened
 	public void OnTaOpenLink()
 	{
-		WPAnalyticsManager.Instance.TrackTOSAction("open", updata, MiscParams.ToSVersion);
+		WPAnalyticsManager.Instance.TrackTOSAction("open", isUpdate, MiscParams.ToSVersion);
 	}
 
 	/// <summary>
@@ -113,7 +113,7 @@ public class LegalPopupViewController : UIScreen
 			callback();
 		}
 
-		WPAnalyticsManager.Instance.TrackTOSAction("accept", updata, MiscParams.ToSVersion);
+		WPAnalyticsManager.Instance.TrackTOSAction("accept", isUpdate, MiscParams.ToSVersion);
 
 		// Saves the accepted version so it can be compared with MiscParams.ToSVersion.
 		MisaFen.Singleton<PlayerInfoScript>.Instance.SaveData.PlayerData.SetExperience("ToS_Version", MiscParams.ToSVersion);
@@ -131,7 +131,7 @@ public class LegalPopupViewController : UIScreen
 
 		if(check)
 		{
-			WPAnalyticsManager.Instance.TrackTOSAction("check", updata, MiscParams.ToSVersion);
+			WPAnalyticsManager.Instance.TrackTOSAction("check", isUpdate, MiscParams.ToSVersion);
 		}
 	}
 

@@ -829,13 +829,13 @@ public class LootInfoController : PopupContentScreen {
 
             // A boss quest shows the fight card result screen on close only when no next quests
             // are queued.
-            bool isHardRare = Quest.IsBoss;
-            if (isHardRare) {
+            bool showFightCardResult = Quest.IsBoss;
+            if (showFightCardResult) {
                 if (Singleton<PlayerInfoScript>.Instance.StateData.NextQuests != null && Singleton<PlayerInfoScript>.Instance.StateData.NextQuests.Count > 0) {
-                    isHardRare = false;
+                    showFightCardResult = false;
                 }
             }
-            if (isHardRare) {
+            if (showFightCardResult) {
                 this.bTriggerFightCardResultScreen = true;
             }
 

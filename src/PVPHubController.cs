@@ -449,25 +449,25 @@ public class PVPHubController : Singleton<PVPHubController>
 			var t = dictAdjustRules[s];
 			if (t.GetType() == typeof(Dictionary<string, System.Object>))
 			{
-				Dictionary<string, System.Object> zoniDicy = t as Dictionary<string, System.Object>;
+				Dictionary<string, System.Object> ruleDict = t as Dictionary<string, System.Object>;
 
 				// All rule values are read as strings and parsed, so a number stored unquoted in
 				// the JSON fails the cast and the parse.
-				DateTime startTime = DateTime.Parse(zoniDicy["DateStart"] as string, CultureInfo.InvariantCulture);
-				DateTime endTime = DateTime.Parse(zoniDicy["DateEnd"] as string, CultureInfo.InvariantCulture);
-				TimeSpan daylightDelta = TimeSpan.Parse(zoniDicy["DaylightDelta"] as string);
+				DateTime startTime = DateTime.Parse(ruleDict["DateStart"] as string, CultureInfo.InvariantCulture);
+				DateTime endTime = DateTime.Parse(ruleDict["DateEnd"] as string, CultureInfo.InvariantCulture);
+				TimeSpan daylightDelta = TimeSpan.Parse(ruleDict["DaylightDelta"] as string);
 
 				TimeZoneInfo.TransitionTime startTransition = new TimeZoneInfo.TransitionTime();
 				TimeZoneInfo.TransitionTime endTransition = new TimeZoneInfo.TransitionTime();
 
 				// If a transition is not a dictionary, the default TransitionTime is kept for it.
-				t = zoniDicy["DaylightTransitionStart"];
+				t = ruleDict["DaylightTransitionStart"];
 				if (t.GetType() == typeof(Dictionary<string, System.Object>))
 				{
 					startTransition = ReadTransitionTime(t as Dictionary<string, System.Object>);
 				}
 
-				t = zoniDicy["DaylightTransitionEnd"];
+				t = ruleDict["DaylightTransitionEnd"];
 				if (t.GetType() == typeof(Dictionary<string, System.Object>))
 				{
 					endTransition = ReadTransitionTime(t as Dictionary<string, System.Object>);

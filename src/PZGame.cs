@@ -1385,9 +1385,9 @@ public class PZGame : MonoBehaviour
 		CancelDrag();
 	}
 	
-	public void QueueSpawnBlock(int col, int row, float x, float y, string animalID, GemType? blockColors = null)
+	public void QueueSpawnBlock(int col, int row, float x, float y, string gemID, GemType? blockColors = null)
 	{
-		spawnBlockQueue.Add(new SpawnBlockQueueItem(col, row, x, y, animalID, blockColors));
+		spawnBlockQueue.Add(new SpawnBlockQueueItem(col, row, x, y, gemID, blockColors));
 	}
 	
 	void BlockDestroyedCallback(PZGameBlock block)

@@ -498,9 +498,9 @@ public class RBEManager : Singleton<RBEManager>
 			while (enumerator.MoveNext())
 			{
 				RBEUser user = enumerator.Current;
-				bool str = eventID == string.Empty || user.EventID == eventID;
+				bool isRequestedEvent = eventID == string.Empty || user.EventID == eventID;
 				RBEUser rBEUser = user;
-				if (!str)
+				if (!isRequestedEvent)
 				{
 					RBEUser presentedUser = presentedRBEUserData.Find((RBEUser m) => m.EventID == user.EventID);
 					if (presentedUser != null)

@@ -1197,10 +1197,10 @@ public class RosterSuperstarHubController : UIScreen, IUITabController {
 		FrontEndWrestlerController frontEndInstance = MisaFen.Singleton<FrontEndWrestlerController>.Instance;
 		WrestlerItem wrestlerItem = wrestler;
 
-        int isIdle = 0;
+        int slot = 0;
 		bool forceReload = isForceReloadModel;
 
-		yield return StartCoroutine(frontEndInstance.SpawnWrestlerModel(wrestlerItem, isIdle, false, false, false, forceReload));
+		yield return StartCoroutine(frontEndInstance.SpawnWrestlerModel(wrestlerItem, slot, false, false, false, forceReload));
 		isForceReloadModel = false;
 				
 		GameObject spawnedModel = MisaFen.Singleton<FrontEndWrestlerController>.Instance.GetLoadedModel();

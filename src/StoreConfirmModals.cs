@@ -417,8 +417,8 @@ public class StoreConfirmModals : UIScreen {
 		}
         SetupPopupFrameGold(LORNETIALocalization.Get("!!SIM_MULTI_CONVERSION"));
 
-        bool isSalePersonalityTrait = UIManager.Instance.FindEngagementCurrencies;
-        if (isSalePersonalityTrait) {
+        bool findEngagementCurrencies = UIManager.Instance.FindEngagementCurrencies;
+        if (findEngagementCurrencies) {
             FindObject.SetActive(true);
         }
 
@@ -470,10 +470,10 @@ public class StoreConfirmModals : UIScreen {
             int itemIndex = currentStoreTile == null ? -1 : currentStoreTile.itemIndex;
             WPAnalyticsManager.Instance.TrackProposal_Gold(storeData, analyticsProposalContext, WPAnalyticsManager.ProposalActionType.open, itemIndex, storeData.UpsellText, storeData.Description);
 
-            bool isSalePersonalityTrait = UIManager.Instance.FindEngagementCurrencies;
+            bool findEngagementCurrencies = UIManager.Instance.FindEngagementCurrencies;
             // The FindObject hint is shown only for these three reward item ids, and only while
             // the engagement flag is on.
-            if (isSalePersonalityTrait) {
+            if (findEngagementCurrencies) {
                 string rewardItemTypeId = storeData.CurrencyConvertToReward.GetItemID();
                 if (rewardItemTypeId == "HealthPack" || rewardItemTypeId == "SimTicket" || rewardItemTypeId == "FightCardGenericTicket") {
                     FindObject.SetActive(true);

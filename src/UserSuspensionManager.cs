@@ -88,18 +88,18 @@ public class UserSuspensionManager : Singleton<UserSuspensionManager>
         }
         // NOTE: remove any potenetial previous trigger before assigning new one
         trigger.triggers.Clear();
-        var hackable = new EventTrigger.TriggerEvent();
+        var pointerUpEvent = new EventTrigger.TriggerEvent();
         // The link opens on pointer release anywhere over the popup body text.
-        hackable.AddListener((PointerEventData) => {
+        pointerUpEvent.AddListener((PointerEventData) => {
             ClickExternalUrl();
             });
 
-        var dele = new EventTrigger.Entry
+        var pointerUpEntry = new EventTrigger.Entry
         {
-            callback = hackable,
+            callback = pointerUpEvent,
             eventID = EventTriggerType.PointerUp,
         };
-        trigger.triggers.Add(dele);
+        trigger.triggers.Add(pointerUpEntry);
 
         // The URL is looked up each time a link is attached and is read when the click happens.
         ExternalUrl = LORNETIALocalization.Get("!!BAN_TOOL_CONTACT_FAQ_URL");

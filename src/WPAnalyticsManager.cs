@@ -2838,12 +2838,12 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 			int found = 0;
 			int power = 0;
 
-			foreach (WrestlerItem wrestlerWormData in wrestlerTeams[i])
+			foreach (WrestlerItem teamWrestler in wrestlerTeams[i])
 			{
-				if (wrestlerWormData != null)
+				if (teamWrestler != null)
 				{
 					found++;
-					power += wrestlerWormData.Talent;
+					power += teamWrestler.Talent;
 				}
 			}
 

@@ -597,7 +597,7 @@ public class WrestlerFightController : Singleton<WrestlerFightController> {
 	}
 
 	public void ApplyDamageAndPlayDamageVFX(PlayerState _attackingPlayer, AbilityState _abilityState, PlayerState _targetPlayer, int _totalHits = 1, int _hitCount = 1) {
-		bool hasElement = _targetPlayer.HasRecurringEffect(RecurringEffectInfo.Types.Dodge);
+		bool targetHasDodge = _targetPlayer.HasRecurringEffect(RecurringEffectInfo.Types.Dodge);
 		bool hasAutoDodge = false;
 
 		// only applies for zombie character 
@@ -612,9 +612,9 @@ public class WrestlerFightController : Singleton<WrestlerFightController> {
 			_totalHits = 1;
 
 		// apply damage
-		bool channelsDamage = _hitCount >= _totalHits;
+		bool isFinalHit = _hitCount >= _totalHits;
 		int amount = 0;
-		if(channelsDamage || (hasAutoDodge && !hasElement)) {
+		if(isFinalHit || (hasAutoDodge && !targetHasDodge)) {
 			// With auto-dodge, each hit deals an equal share. For example, 4 hits give 25 percent
 			// each, and with a boosted total of 90 each hit deals 90*25/100 = 22 after integer
 			// division, so 88 in all.
@@ -632,12 +632,12 @@ public class WrestlerFightController : Singleton<WrestlerFightController> {
 		BattleMessagesController.Instance.SpawnDamageLabel(_attackingPlayer, _targetPlayer, amount);
 
 		// Play VFX on final hit
-		if(channelsDamage) {
+		if(isFinalHit) {
 			BattleHUDControllerATL.Instance.TransferAttackValueOnPortrait(_attackingPlayer);
 		}
 
 		//Damage reaction
-		bool playReaction = hasElement == false || amount > 0;
+		bool playReaction = targetHasDodge == false || amount > 0;
 		if(playReaction) PlayDamageReactions(_attackingPlayer, _targetPlayer, _hitCount);
 	}
 

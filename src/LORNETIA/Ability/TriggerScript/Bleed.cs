@@ -43,10 +43,10 @@ namespace LORNETIA.Ability.TriggerScript
 			// is below 30, so 0 never fires and 100 or more always does.
 			if (LORNETIARandom.GetRandomIndex(100) < scriptTriggerProb)
 			{
-				bool scondly = (bool)values["Secondly"];
+				bool secondly = (bool)values["Secondly"];
 				if (IsBoostableAbility(triggerType))
 				{
-					scriptTriggerVal = MisaFen.Singleton<BoostController>.Instance.ApplyBleed(abilityState.OwnerPlayer, scriptTriggerVal, scondly);
+					scriptTriggerVal = MisaFen.Singleton<BoostController>.Instance.ApplyBleed(abilityState.OwnerPlayer, scriptTriggerVal, secondly);
 				}
 
 				PlayerState currentTarget = MisaFen.Singleton<WPGame>.Instance.GetCurrentTarget(abilityState);

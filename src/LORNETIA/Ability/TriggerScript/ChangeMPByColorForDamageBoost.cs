@@ -88,10 +88,10 @@ namespace LORNETIA.Ability.TriggerScript
                 int totalAbilities = targetPlayer.AbilitySet.Count;
                 for (int i = 0; i < totalAbilities; i++)
                 {
-                    AbilityState curCorabieAbilityState = targetPlayer.AbilitySet[i];
-                    if (curCorabieAbilityState != null && curCorabieAbilityState.Item.Form.CType == gemTypeFilter && curCorabieAbilityState.CostFilled < curCorabieAbilityState.GetMaxFillAmount())
+                    AbilityState targetAbilityState = targetPlayer.AbilitySet[i];
+                    if (targetAbilityState != null && targetAbilityState.Item.Form.CType == gemTypeFilter && targetAbilityState.CostFilled < targetAbilityState.GetMaxFillAmount())
                     {
-                        BattleHUDControllerATL.Instance.FillAbilityMeter(curCorabieAbilityState, valueToChange);
+                        BattleHUDControllerATL.Instance.FillAbilityMeter(targetAbilityState, valueToChange);
                         changed = true;
                     }
                 }

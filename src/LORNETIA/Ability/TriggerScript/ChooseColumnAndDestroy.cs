@@ -22,8 +22,8 @@ namespace LORNETIA.Ability.TriggerScript
 			// is ignored.
 			int maxSelectAmount = (values["TriggerMinVal1"].GetType() != typeof(int) || values["TriggerMaxVal1"].GetType() != typeof(int)) ? 1 : (int)values["val1"];
 
-			bool scondly = (bool)values["Secondly"];
-			maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(ownerPlayer, maxSelectAmount, scondly, abilityState.Item.Form.CType);
+			bool secondly = (bool)values["Secondly"];
+			maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(ownerPlayer, maxSelectAmount, secondly, abilityState.Item.Form.CType);
 
 			PZGameBoard gameBoard = PZGameBoard.Instance;
 
@@ -81,13 +81,13 @@ namespace LORNETIA.Ability.TriggerScript
 
 			ScriptTriggerType triggerType = (ScriptTriggerType)values["TriggerType"];
 
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			if (IsBoostableAbility(triggerType))
 			{
 				// Scoring boosts with ApplyDestroyGemCount while the trigger uses
 				// ApplyDestroyGemLineCount, so the score's count can differ from the count
 				// actually granted.
-				maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemLineCount(abilityState.OwnerPlayer, maxSelectAmount, scondly, abilityState.Item.Form.CType);
+				maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemLineCount(abilityState.OwnerPlayer, maxSelectAmount, secondly, abilityState.Item.Form.CType);
 			}
 
 			if (abilityState.Owner == MisaFen.PlayerType.User)

@@ -26,8 +26,8 @@ namespace LORNETIA.Ability.TriggerScript
 			object gemModifierParam2 = values["TriggerMaxVal3"];
 
 			// 보스토를 적용
-			bool scondly = (bool)values["Secondly"];
-			maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemLineCount(ownerPlayer, maxSelectAmount, scondly, abilityState.Item.Form.CType, gemModifier);
+			bool secondly = (bool)values["Secondly"];
+			maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemLineCount(ownerPlayer, maxSelectAmount, secondly, abilityState.Item.Form.CType, gemModifier);
 
 			int priority;
 			PZGameBoard gameBoard = PZGameBoard.Instance;
@@ -120,10 +120,10 @@ namespace LORNETIA.Ability.TriggerScript
 			ScriptTriggerType triggerType = (ScriptTriggerType)values["TriggerType"];
 
 			// 보스토를 적용
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			if (IsBoostableAbility(triggerType))
 			{
-				maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemLineCount(abilityState.OwnerPlayer, maxSelectAmount, scondly, abilityState.Item.Form.CType, gemModifier);
+				maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemLineCount(abilityState.OwnerPlayer, maxSelectAmount, secondly, abilityState.Item.Form.CType, gemModifier);
 			}
 
 			if (abilityState.Owner == MisaFen.PlayerType.User)

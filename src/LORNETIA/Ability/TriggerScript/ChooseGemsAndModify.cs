@@ -36,10 +36,10 @@ namespace LORNETIA.Ability.TriggerScript
 
 			ScriptTriggerType triggerType = (ScriptTriggerType)values["TriggerType"];
 
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			if (IsBoostableAbility(triggerType))
 			{
-				gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(abilityState.OwnerPlayer, gemCount, scondly, GemType.None, gemModifier);
+				gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(abilityState.OwnerPlayer, gemCount, secondly, GemType.None, gemModifier);
 			}
 
 			// A boosted count of zero or less skips selection and just drops blocks.

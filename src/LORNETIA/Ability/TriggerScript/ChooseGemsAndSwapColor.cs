@@ -19,10 +19,10 @@ namespace LORNETIA.Ability.TriggerScript
 			PlayerState ownerPlayer = abilityState.OwnerPlayer;
 			int gemCount = (int)values["val1"];
 
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			// Scoring boosts by the item's form type, while the trigger boosts by the target gem
 			// type.
-			gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(ownerPlayer, gemCount, scondly, abilityState.Item.Form.CType);
+			gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(ownerPlayer, gemCount, secondly, abilityState.Item.Form.CType);
 
 			return _CalcPriorityForChooseGemsAndSwapColor(ownerPlayer, gemCount, (GemType)values["TriggerMinVal2"], false, GemType.None);
 		}
@@ -39,10 +39,10 @@ namespace LORNETIA.Ability.TriggerScript
 
 			ScriptTriggerType triggerType = (ScriptTriggerType)values["TriggerType"];
 
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			if (IsBoostableAbility(triggerType))
 			{
-				gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(abilityState.OwnerPlayer, gemCount, scondly, gemType);
+				gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyModGemCount(abilityState.OwnerPlayer, gemCount, secondly, gemType);
 			}
 
 			// A count of zero or less skips selection and falls through to dropping blocks.

@@ -19,8 +19,8 @@ namespace LORNETIA.Ability.TriggerScript
 			PlayerState ownerPlayer = abilityState.OwnerPlayer;
 			int gemCount = (int)values["val1"];
 
-			bool scondly = (bool)values["Secondly"];
-			gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(ownerPlayer, gemCount, scondly, abilityState.Item.Form.CType);
+			bool secondly = (bool)values["Secondly"];
+			gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(ownerPlayer, gemCount, secondly, abilityState.Item.Form.CType);
 
 			// The true flag restricts the scoring to modified gems, unlike ChooseGemsAndDestroy.
 			return _CalcPriorityForChooseGemsAndDestroy(ownerPlayer, gemCount, true, GemModifier.None, false, GemType.None);
@@ -36,10 +36,10 @@ namespace LORNETIA.Ability.TriggerScript
 
 			ScriptTriggerType triggerType = (ScriptTriggerType)values["TriggerType"];
 
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			if (IsBoostableAbility(triggerType))
 			{
-				gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(abilityState.OwnerPlayer, gemCount, scondly, abilityState.Item.Form.CType);
+				gemCount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(abilityState.OwnerPlayer, gemCount, secondly, abilityState.Item.Form.CType);
 			}
 
 			// Selection starts only if the board holds at least one modified gem; otherwise a pick

@@ -21,8 +21,8 @@ namespace LORNETIA.Ability.TriggerScript
 			int maxSelectAmount = (values["TriggerMinVal1"].GetType() != typeof(int) || values["TriggerMaxVal1"].GetType() != typeof(int)) ? 1 : (int)values["val1"];
 
 			// 보스토를 적용
-			bool scondly = (bool)values["Secondly"];
-			maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(ownerPlayer, maxSelectAmount, scondly, abilityState.Item.Form.CType);
+			bool secondly = (bool)values["Secondly"];
+			maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemCount(ownerPlayer, maxSelectAmount, secondly, abilityState.Item.Form.CType);
 
 			PZGameBoard gameBoard = PZGameBoard.Instance;
 
@@ -82,12 +82,12 @@ namespace LORNETIA.Ability.TriggerScript
 			ScriptTriggerType triggerType = (ScriptTriggerType)values["TriggerType"];
 
 			// 보스토를 적용
-			bool scondly = (bool)values["Secondly"];
+			bool secondly = (bool)values["Secondly"];
 			if (IsBoostableAbility(triggerType))
 			{
 				// The trigger boosts by line count while CalcPriority boosts by gem count, so the
 				// two counts may differ.
-				maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemLineCount(abilityState.OwnerPlayer, maxSelectAmount, scondly, abilityState.Item.Form.CType);
+				maxSelectAmount = MisaFen.Singleton<BoostController>.Instance.ApplyDestroyGemLineCount(abilityState.OwnerPlayer, maxSelectAmount, secondly, abilityState.Item.Form.CType);
 			}
 
 			if (abilityState.Owner == MisaFen.PlayerType.User)

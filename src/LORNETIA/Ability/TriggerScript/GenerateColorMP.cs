@@ -51,12 +51,12 @@ namespace LORNETIA.Ability.TriggerScript
             int totalAbilities = state.OwnerPlayer.AbilitySet.Count;
             for (int i = 0; i < totalAbilities; i++)
             {
-                AbilityState curCorabieAbilityState = state.OwnerPlayer.AbilitySet[i];
-                if (curCorabieAbilityState != null && curCorabieAbilityState.Item.Form.CType == gemTypeFilter)
+                AbilityState ownerAbilityState = state.OwnerPlayer.AbilitySet[i];
+                if (ownerAbilityState != null && ownerAbilityState.Item.Form.CType == gemTypeFilter)
                 {
                     // Applied to every matching meter, full or not, unlike the priority, which
                     // counts only free space.
-                    BattleHUDControllerATL.Instance.FillAbilityMeter(curCorabieAbilityState, valueToChange);
+                    BattleHUDControllerATL.Instance.FillAbilityMeter(ownerAbilityState, valueToChange);
                 }
             }
 

@@ -60,8 +60,8 @@ namespace LORNETIA.Ability.TriggerScript
             bool hasMp = false;
             for (int i = 0; i < totalAbilities; i++)
             {
-                AbilityState curCorabieAbilityState = targetPlayer.AbilitySet[i];
-                if (curCorabieAbilityState != null && curCorabieAbilityState.Item.Form.CType == gemTypeFilter && (int)curCorabieAbilityState.CostFilled > 0)
+                AbilityState targetAbilityState = targetPlayer.AbilitySet[i];
+                if (targetAbilityState != null && targetAbilityState.Item.Form.CType == gemTypeFilter && (int)targetAbilityState.CostFilled > 0)
                 {
                     hasMp = true;
                     break;
@@ -95,10 +95,10 @@ namespace LORNETIA.Ability.TriggerScript
             int totalAbilities = targetPlayer.AbilitySet.Count;
             for (int i = 0; i < totalAbilities; i++)
             {
-                AbilityState curCorabieAbilityState = targetPlayer.AbilitySet[i];
-                if (curCorabieAbilityState != null && curCorabieAbilityState.Item.Form.CType == gemTypeFilter)
+                AbilityState targetAbilityState = targetPlayer.AbilitySet[i];
+                if (targetAbilityState != null && targetAbilityState.Item.Form.CType == gemTypeFilter)
                 {
-                    int amountFilled = -BattleHUDControllerATL.Instance.FillAbilityMeter(curCorabieAbilityState, -amountToRemove);
+                    int amountFilled = -BattleHUDControllerATL.Instance.FillAbilityMeter(targetAbilityState, -amountToRemove);
                     if (amountFilled > 0)
                     {
                         PlayerState ownerState = state.OwnerPlayer;
