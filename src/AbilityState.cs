@@ -210,7 +210,7 @@ public class AbilityState
 		}
 		if (Item != null && Item.Form != null && Item.Form.triggerScriptData != null)
 		{
-			// An auto-pin ability gets 30000000 extra if its damage would take the target to 0 HP
+			// An auto-pin ability gets PIN_PRIORITY extra if its damage would take the target to 0 HP
 			// or below. If not, and any other usable ability without auto-pin exists, it returns
 			// early with Priority left at 0.
 			if (Item.Form.AutomaticPin)
@@ -218,7 +218,7 @@ public class AbilityState
 				PlayerState currentTarget = WPGame.Instance.GetCurrentTarget(this);
 				if ((int)currentTarget.HP - Item.Damage <= 0)
 				{
-					Priority += 30000000;
+					Priority += AbilityTriggerScript.PIN_PRIORITY;
 				}
 				else
 				{

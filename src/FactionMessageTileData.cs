@@ -10,7 +10,7 @@ using UnityEngine;
 public class FactionMessageTileData : ChatEntryData
 {
 	/// <summary>
-	/// Matches the 3.0 second age used in the constructor for marking a message as new.
+	/// The age in seconds under which the constructor marks a message as new.
 	/// </summary>
 	private const int IS_NEW_THRESHOLD = 3;
 
@@ -80,7 +80,7 @@ public class FactionMessageTileData : ChatEntryData
 	{
 		base.DataPopulateCallback += PopulateCellView;
 		// Messages under 3 seconds old at creation play the show animation when first displayed.
-		isNew = (TFUtils.ServerTimeUtc - chatInfo.TimeOfSubmission).TotalSeconds < 3.0;
+		isNew = (TFUtils.ServerTimeUtc - chatInfo.TimeOfSubmission).TotalSeconds < IS_NEW_THRESHOLD;
 	}
 
 	/// <summary>

@@ -208,13 +208,13 @@ public class PVPHubController : Singleton<PVPHubController>
 		// A saved team of fewer than five is discarded and rebuilt from the first five owned
 		// wrestlers, or all of them if fewer are owned. Example: 3 saved and 7 owned gives the
 		// first 5 owned.
-		if (lastDefense.Count < 5)
+		if (lastDefense.Count < WPMultiplayerData.DEFENSIVE_TEAM_SIZE)
 		{
 			lastDefense = new List<WrestlerItem>();
 			foreach (var witem in initialDefensiveTeam)
 			{
 				lastDefense.Add(witem);
-				if (lastDefense.Count >= 5)
+				if (lastDefense.Count >= WPMultiplayerData.DEFENSIVE_TEAM_SIZE)
 				{
 					break;
 				}

@@ -1306,11 +1306,11 @@ public class WeaponCacheTabController : UITabScreen
     private IEnumerator XpPresentationCo(int _currentLevel, float _newRatio)
     {
         float tpassed = 0f;
-        while (tpassed < 0.4f)
+        while (tpassed < XpPresentationTime)
         {
             tpassed += Time.deltaTime;
-            float single = tpassed / 0.4f;
-            single = Mathf.Sin(1.57079637f * single);
+            float single = tpassed / XpPresentationTime;
+            single = Mathf.Sin(Mathf.PI / 2f * single);
             single = single * single;
             single = single * single;
             // Starts from xpFillValue, which UpdateImproveInfo rewrites every frame, so a
