@@ -39,7 +39,7 @@ public class HUDConsumableFlyoutScript : MonoBehaviour
 		{
 			bool flag = (i >= selectedConsumableIDs.Count || 
 				string.IsNullOrEmpty(selectedConsumableIDs[i]) ? false : true);
-			((Component)this.tileParents[i]).gameObject.SetActive(flag);
+			this.tileParents[i].gameObject.SetActive(flag);
 			if (flag)
 			{
 				HUDConsumableFlyoutTileScript hUDConsumableFlyoutTileScript = this.mConsumableTiles[i];

@@ -38,7 +38,7 @@ public class LootGemIcon : MonoBehaviour
 		this.lootIndex = idx;
 		if (this.check != null)
 		{
-			((Component)this.check).gameObject.SetActive(false);
+			this.check.gameObject.SetActive(false);
 		}
 		// Indices above 1 all use the third threshold.
 		this.requiredLootGemCount = (idx == 0 ? MiscParams.OneLootDropReq :

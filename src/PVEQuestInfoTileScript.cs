@@ -318,7 +318,7 @@ public class PVEQuestInfoTileScript : UIScreen
     {
         if (mRewardButtonLabel != null)
         {
-            Button component = ((Component)((TMP_Text)mRewardButtonLabel).transform.parent).GetComponent<Button>();
+            Button component = mRewardButtonLabel.transform.parent.GetComponent<Button>();
             if (component != null)
             {
                 component.interactable = _tf;
@@ -335,7 +335,7 @@ public class PVEQuestInfoTileScript : UIScreen
         }
         if (mRewardButtonLabel != null)
         {
-            ((TMP_Text)mRewardButtonLabel).text = LORNETIALocalization.Get("!!SIM_LOOT_AND_SIM");
+            mRewardButtonLabel.text = LORNETIALocalization.Get("!!SIM_LOOT_AND_SIM");
         }
         WPPVEProgressionData pVEProgressionData = Singleton<PlayerInfoScript>.Instance.SaveData.PVEProgressionData;
         // Fight card and limited-time leagues use the persistent star count for the auto-play
@@ -357,12 +357,12 @@ public class PVEQuestInfoTileScript : UIScreen
         mSimProgressGroup.SetActive(!SimAvailable);
         if (SimAvailable)
         {
-            ((TMP_Text)mSimAvailText).text = LORNETIALocalization.Get("!!SIM_AVAILABLE");
+            mSimAvailText.text = LORNETIALocalization.Get("!!SIM_AVAILABLE");
             mLootButtonImage.sprite = LootButtonSpriteAvail;
         }
         else
         {
-            ((TMP_Text)mSimAvailText).text = LORNETIALocalization.Get("!!SIM_NOT_AVAILABLE");
+            mSimAvailText.text = LORNETIALocalization.Get("!!SIM_NOT_AVAILABLE");
             mLootButtonImage.sprite = LootButtonSpriteNotAvail;
         }
         UpdateStarForSim(mNodeStars_Empty, mNodeStars_Filled, StarCount);
@@ -389,13 +389,13 @@ public class PVEQuestInfoTileScript : UIScreen
         {
             for (; i < _stars; i++)
             {
-                ((Component)_images_Empty[i]).gameObject.SetActive(false);
-                ((Component)_images_Filled[i]).gameObject.SetActive(true);
+                _images_Empty[i].gameObject.SetActive(false);
+                _images_Filled[i].gameObject.SetActive(true);
             }
             for (; i < _images_Empty.Length; i++)
             {
-                ((Component)_images_Empty[i]).gameObject.SetActive(true);
-                ((Component)_images_Filled[i]).gameObject.SetActive(false);
+                _images_Empty[i].gameObject.SetActive(true);
+                _images_Filled[i].gameObject.SetActive(false);
             }
         }
     }
@@ -438,7 +438,7 @@ public class PVEQuestInfoTileScript : UIScreen
         }
         Quest = quest;
         Singleton<PlayerInfoScript>.Instance.SaveData.PVEProgressionData.GetQuestStarCount(currentDifficulty, Quest, out StarCount);
-        ((TMP_Text)MatchName).text = (Singleton<TopMenuTitleBarController>.Instance.IsTitlebarEnabled() ? (Quest.LevelNo + "  -  " + LORNETIALocalization.Get(Quest.LevelName)) : LORNETIALocalization.Get(Quest.LevelName));
+        MatchName.text = (Singleton<TopMenuTitleBarController>.Instance.IsTitlebarEnabled() ? (Quest.LevelNo + "  -  " + LORNETIALocalization.Get(Quest.LevelName)) : LORNETIALocalization.Get(Quest.LevelName));
         UpdateReplayLimit();
         // Runs only when the current roster cannot enter this match. PopulatePrepPanel below
         // clears GuaranteedSpawnPoint and refills it, so whatever is added here is destroyed right
@@ -620,12 +620,12 @@ public class PVEQuestInfoTileScript : UIScreen
         // replay count and timer are not touched at all.
         if (QuestDataManagerBase<QuestDataManager>.SetItemRequiredText(Quest, currentDifficulty, requiredItemButtonArt))
         {
-            ((Component)ButtonGo).gameObject.SetActive(false);
+            ButtonGo.gameObject.SetActive(false);
             ButtonGoItemRequired.SetActive(true);
         }
         else if (flag)
         {
-            ((Component)ButtonGo).gameObject.SetActive(false);
+            ButtonGo.gameObject.SetActive(false);
             ButtonGoLimitedPlays.SetActive(true);
             ButtonUnlockNode.SetActive(false);
             LockedGroup.SetActive(false);
@@ -641,7 +641,7 @@ public class PVEQuestInfoTileScript : UIScreen
                     if (num2 > 0)
                     {
                         LockedGroup.gameObject.SetActive(false);
-                        ((Component)RefreshText).gameObject.SetActive(true);
+                        RefreshText.gameObject.SetActive(true);
                         limitedPlayButtonArt.UpdateButtonPriceIcon(null);
                         string priceDisplay = UnityUtils.FormatPriceFraction(1, num2);
                         limitedPlayButtonArt.UpdateButtonPriceText(LORNETIALocalization.Get("!!PVE_PLAYS_COUNT").Replace("<val1>", priceDisplay));
@@ -651,7 +651,7 @@ public class PVEQuestInfoTileScript : UIScreen
                         ButtonGoLimitedPlays.SetActive(false);
                         ButtonUnlockNode.SetActive(true);
                         LockedGroup.gameObject.SetActive(true);
-                        ((Component)RefreshText).gameObject.SetActive(false);
+                        RefreshText.gameObject.SetActive(false);
                     }
                 }
                 else if (!questDictInStatusList.ContainsKey("played") && questDictInStatusList.ContainsKey("refresh_time"))
@@ -711,16 +711,16 @@ public class PVEQuestInfoTileScript : UIScreen
             // remains, so it never stays on screen.
             if (totalSeconds > 0.0)
             {
-                ((TMP_Text)ExhaustedTimerText).text = LORNETIALocalization.Get("!!ENDS");
+                ExhaustedTimerText.text = LORNETIALocalization.Get("!!ENDS");
                 num = totalSeconds;
             }
             if (num > 0.0)
             {
-                ((TMP_Text)ExhaustedTimerText).text = PlayerInfoScript.BuildSeasonDaysString((int)num);
+                ExhaustedTimerText.text = PlayerInfoScript.BuildSeasonDaysString((int)num);
             }
             else
             {
-                ((TMP_Text)ExhaustedTimerText).text = PlayerInfoScript.BuildSeasonDaysString(0);
+                ExhaustedTimerText.text = PlayerInfoScript.BuildSeasonDaysString(0);
                 timeLeft = false;
             }
             yield return new WaitForSeconds(1f);
@@ -811,30 +811,30 @@ public class PVEQuestInfoTileScript : UIScreen
         // tile starts visible.
         while (canvas == null)
         {
-            canvas = ((Component)_list[1]).gameObject.GetComponentInChildren<CanvasGroup>();
+            canvas = _list[1].gameObject.GetComponentInChildren<CanvasGroup>();
             yield return null;
         }
         for (int i = 0; i < _list.Count; i++)
         {
-            canvas = ((Component)_list[i]).gameObject.GetComponentInChildren<CanvasGroup>();
+            canvas = _list[i].gameObject.GetComponentInChildren<CanvasGroup>();
             canvas.alpha = ((i != 0) ? 0f : 1f);
             if (i > 0)
             {
-                animGo = ((Component)canvas).gameObject.transform;
+                animGo = canvas.gameObject.transform;
                 animGo.localScale = new Vector3(0f, 0f, 1f);
             }
         }
         while (true)
         {
-            canvas = ((Component)_list[count]).gameObject.GetComponentInChildren<CanvasGroup>();
-            animGo = ((Component)canvas).gameObject.transform;
+            canvas = _list[count].gameObject.GetComponentInChildren<CanvasGroup>();
+            animGo = canvas.gameObject.transform;
             count++;
             if (count >= _list.Count)
             {
                 count = 0;
             }
-            canvas_next = ((Component)_list[count]).gameObject.GetComponentInChildren<CanvasGroup>();
-            animGo_next = ((Component)canvas_next).gameObject.transform;
+            canvas_next = _list[count].gameObject.GetComponentInChildren<CanvasGroup>();
+            animGo_next = canvas_next.gameObject.transform;
             // The first transition waits for the staggered start delay, and every later one waits
             // StayDuration (4 s).
             yield return new WaitForSeconds(_wait);

@@ -270,7 +270,7 @@ public class PinMeter : MonoBehaviour
 				// The first and last notches are the pinned ends and get the pinned colour.
 				bool flag = (i == 0 || i == count - 1);
 				GameObject gameObject = transforms.
-					InstantiateAsChild(((Component)this.pinMeterNotchPrefab).gameObject);
+					InstantiateAsChild(this.pinMeterNotchPrefab.gameObject);
 				if (gameObject != null)
 				{
 					PinMeterNotch component = 
@@ -643,7 +643,7 @@ public class PinMeter : MonoBehaviour
 	/// </summary>
 	public bool setBreakoutDamage(int pinnedGemCount)
 	{
-		if (this.breakoutDamageText == null || !((Component)this.breakoutDamageText).gameObject.activeSelf)
+		if (this.breakoutDamageText == null || !this.breakoutDamageText.gameObject.activeSelf)
 		{
 			return false;
 		}

@@ -244,19 +244,19 @@ using Object = UnityEngine.Object;
 				}
 				else
 				{
-					ret = (GameObject) null;
+					ret = null;
 				}
 			}
 			else
 			{
-				ret = (GameObject) null;
+				ret = null;
 			}
 			return ret;
 		}
 		
 		public GameObject PlayVFX(string vfx_name, Vector3 pos, Quaternion rotation)
 		{
-			GameObject ret = (GameObject) null;
+			GameObject ret = null;
 			var prefab =
 				LORNETIASingleton<LORNETIAResourceManager>
 					.Instance
@@ -266,7 +266,7 @@ using Object = UnityEngine.Object;
 			{
 				ret = Instantiate(prefab, pos, rotation) as GameObject;
 			}
-			prefab = (GameObject) null;
+			prefab = null;
 
 			return ret;
 		}

@@ -37,7 +37,7 @@ public class WarGamesTileScript : ModeSelectPVETile
     float lastUpdateTime = 0f;
     private void Update()
     {
-        if (this.factionFeudData == null || (UnityEngine.Object) this.timerText == (UnityEngine.Object) null || (UnityEngine.Object) this.TimeTilText == (UnityEngine.Object) null)
+        if (this.factionFeudData == null || this.timerText == null || this.TimeTilText == null)
             return;
         // Throttles the text refresh to roughly once per second instead of every frame.
         if ((double) Time.time - (double) this.lastUpdateTime > 1.0)
@@ -95,11 +95,11 @@ public class WarGamesTileScript : ModeSelectPVETile
     public void Populate(FactionFeudData factionFeudData, List<FactionFeudLeaderboardEntryData> leaderBoard)
     {
         this.factionFeudData = factionFeudData;
-        if ((UnityEngine.Object) this.BGImage != (UnityEngine.Object) null)
+        if (this.BGImage != null)
         {
             LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage("UI/Misc/FactionsFeuds_Tile_Background", this.BGImage, (System.Action<Object>) null, (System.Action<float>) null, false, true, (System.Action) null, 0.25f, true);
         }
-        if ((UnityEngine.Object) this.FFLogoImage != (UnityEngine.Object) null && !string.IsNullOrEmpty(factionFeudData.battleHubOTAArt))
+        if (this.FFLogoImage != null && !string.IsNullOrEmpty(factionFeudData.battleHubOTAArt))
         {
             LORNETIASingleton<LORNETIAResourceManager>.Instance.LoadOnDemandLooseTextureToImage(factionFeudData.battleHubOTAArt, this.FFLogoImage, (System.Action<Object>)null, (System.Action<float>)null, false, true, (System.Action)null, 0.25f, true);
         }
@@ -139,7 +139,7 @@ public class WarGamesTileScript : ModeSelectPVETile
             }            
         }
 
-        if ((Object) this.newObj != (Object) null)
+        if (this.newObj != null)
         {
             // Showing the tile for a new event records it as seen, and the badge also needs a
             // positive war game stack count to appear.
