@@ -118,31 +118,31 @@ public class CircuitTileInfo
 			this.talentMax[i] = int.MinValue;
 			if (list != null)
 			{
-				bool flag = false;
+				bool anyRange = false;
 				foreach (LeagueData league in list)
 				{
-					int num4;
-					int num5;
-					if (this.GetRecommendedTalent(league, i, out num4, out num5))
+					int minTalent;
+					int maxTalent;
+					if (this.GetRecommendedTalent(league, i, out minTalent, out maxTalent))
 					{
 						this.talentMin[i] = Mathf.Min(new int[]
 						{
 							this.talentMin[i],
-							num4,
-							num5
+							minTalent,
+							maxTalent
 						});
 						this.talentMax[i] = Mathf.Max(new int[]
 						{
 							this.talentMax[i],
-							num4,
-							num5
+							minTalent,
+							maxTalent
 						});
-						flag = true;
+						anyRange = true;
 					}
 				}
 				// No league in the book has quests at this difficulty, so the range falls back to
 				// 0–0 rather than MaxValue/MinValue.
-				if (!flag)
+				if (!anyRange)
 				{
 					this.talentMin[i] = (this.talentMax[i] = 0);
 				}

@@ -461,9 +461,9 @@ public class PVEQuestInfoTileScript : UIScreen
         }
         // Checks quest for null even though Quest.ID and quest.League were already used above, so
         // it only guards the requirement fields.
-        bool flag3 = quest != null && quest.QuestRequirements != null && quest.QuestRequirements.Length > 0;
-        RequirementGroup.SetActive(flag3);
-        if (flag3)
+        bool hasRequirements = quest != null && quest.QuestRequirements != null && quest.QuestRequirements.Length > 0;
+        RequirementGroup.SetActive(hasRequirements);
+        if (hasRequirements)
         {
             string text = string.Empty;
             for (int j = 0; j < quest.QuestRequirements.Length; j++)
@@ -486,8 +486,8 @@ public class PVEQuestInfoTileScript : UIScreen
         PopulatePrepPanel();
         FightCard card = null;
         FightCardLootData fightCardLootData = null;
-        bool flag4 = IsFC;
-        if (flag4 && quest.League != null && quest.League.IsFightCard)
+        bool isFightCard = IsFC;
+        if (isFightCard && quest.League != null && quest.League.IsFightCard)
         {
             fightCardLootData = Singleton<FightCardManager>.Instance.GetFightCardLootData(Quest, out card);
         }
@@ -499,7 +499,7 @@ public class PVEQuestInfoTileScript : UIScreen
             mLootRewardLists[k].Clear();
             mLootRoots[k].transform.DestroyAllChildren();
             RewardEntry[] array = null;
-            if (!flag4)
+            if (!isFightCard)
             {
                 // Break rather than continue: once k passes the table count, no later column can
                 // have a table either.
@@ -528,7 +528,7 @@ public class PVEQuestInfoTileScript : UIScreen
                     continue;
                 }
                 rewardEntry = array[l];
-                bool flag5 = false;
+                bool repeatsEarlierColumn = false;
                 // Picks the first non-null reward whose item ID differs from the first tile
                 // already placed in an earlier column, so the three columns avoid showing the same
                 // item. If every entry repeats, the last non-null one is kept anyway.
@@ -536,11 +536,11 @@ public class PVEQuestInfoTileScript : UIScreen
                 {
                     if (mLootRewardLists[m].Count > 0 && mLootRewardLists[m][0] != null && mLootRewardLists[m][0].rewardEntry.GetItemID() == rewardEntry.GetItemID())
                     {
-                        flag5 = true;
+                        repeatsEarlierColumn = true;
                         break;
                     }
                 }
-                if (!flag5)
+                if (!repeatsEarlierColumn)
                 {
                     break;
                 }

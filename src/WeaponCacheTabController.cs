@@ -1309,14 +1309,14 @@ public class WeaponCacheTabController : UITabScreen
         while (tpassed < XpPresentationTime)
         {
             tpassed += Time.deltaTime;
-            float single = tpassed / XpPresentationTime;
-            single = Mathf.Sin(Mathf.PI / 2f * single);
-            single = single * single;
-            single = single * single;
+            float ratio = tpassed / XpPresentationTime;
+            ratio = Mathf.Sin(Mathf.PI / 2f * ratio);
+            ratio = ratio * ratio;
+            ratio = ratio * ratio;
             // Starts from xpFillValue, which UpdateImproveInfo rewrites every frame, so a
             // restarted presentation continues from wherever the previous one stopped.
-            single = Mathf.Lerp(this.xpFillValue, _newRatio, single);
-            this.UpdateImproveInfo(_currentLevel, single);
+            ratio = Mathf.Lerp(this.xpFillValue, _newRatio, ratio);
+            this.UpdateImproveInfo(_currentLevel, ratio);
             yield return null;
         }
         this.UpdateImproveInfo(_currentLevel, _newRatio);
@@ -2187,48 +2187,47 @@ public class WeaponCacheTabController : UITabScreen
     public IEnumerator SpacingCo(GameObject block, bool isShow)
     {
         InputLock.Lock();
-        int num = UnityExtensions.IndexOf<GameObject>(this.FlexBlocks, block);
+        int blockIndex = UnityExtensions.IndexOf<GameObject>(this.FlexBlocks, block);
         // Target height comes from FlexBlockHeights at the same index as the block in FlexBlocks,
         // so the two arrays must stay parallel; a block not in FlexBlocks gives index -1 and
         // throws here.
-        float item = (!isShow ? 0f : this.FlexBlockHeights[num]);
+        float targetHeight = (!isShow ? 0f : this.FlexBlockHeights[blockIndex]);
         float height = block.GetComponent<RectTransform>().GetHeight();
-        LayoutElement component = block.GetComponent<LayoutElement>();
+        LayoutElement layout = block.GetComponent<LayoutElement>();
         CanvasGroup canvasGroup = block.GetComponent<CanvasGroup>();
         // The block is activated even when hiding so the collapse is visible; it is only
         // deactivated after the final frame.
         block.SetActive(true);
-        float single = 0f;
-        float single1 = 0.2f;
-        while (single < single1)
+        float elapsed = 0f;
+        float duration = 0.2f;
+        while (elapsed < duration)
         {
-            single += Time.deltaTime;
-            float single2 = Mathf.Clamp01(single / single1);
-            float single3 = single;
-            float single4 = single1;
+            elapsed += Time.deltaTime;
+            float progress = Mathf.Clamp01(elapsed / duration);
+            float t = elapsed;
             // Time is rescaled to 0..2 across the duration; below 1 is the ease-in half (0.5*t*t)
             // and above 1 the ease-out half, so at half time the progress is 0.5.
-            single3 /= single4 / 2f;
-            if ((double)single3 < 1)
+            t /= duration / 2f;
+            if ((double)t < 1)
             {
-                single2 = 0.5f * single3 * single3;
+                progress = 0.5f * t * t;
             }
             else
             {
-                single3--;
-                single2 = -0.5f * (single3 * (single3 - 2f) - 1f);
+                t--;
+                progress = -0.5f * (t * (t - 2f) - 1f);
             }
             // Y scale runs between 0 and -1 rather than 0 and 1; the final value below uses the
             // same -1 for a shown block, so the two must be changed together.
-            block.transform.localScale = new Vector3(1f, Mathf.Lerp((!isShow ? -1f : 0f), (!isShow ? 0f : -1f), single2), 1f);
+            block.transform.localScale = new Vector3(1f, Mathf.Lerp((!isShow ? -1f : 0f), (!isShow ? 0f : -1f), progress), 1f);
             if (canvasGroup != null)
             {
-                canvasGroup.alpha = Mathf.Lerp((!isShow ? 1f : 0f), (!isShow ? 0f : 1f), single2);
+                canvasGroup.alpha = Mathf.Lerp((!isShow ? 1f : 0f), (!isShow ? 0f : 1f), progress);
             }
-            if (component != null)
+            if (layout != null)
             {
-                component.minHeight = Mathf.Lerp(height, item, single2);
-                component.preferredHeight = Mathf.Lerp(height, item, single2);
+                layout.minHeight = Mathf.Lerp(height, targetHeight, progress);
+                layout.preferredHeight = Mathf.Lerp(height, targetHeight, progress);
             }
             yield return 0;
         }
@@ -2238,10 +2237,10 @@ public class WeaponCacheTabController : UITabScreen
         {
             canvasGroup.alpha = (!isShow ? 0f : 1f);
         }
-        if (component != null)
+        if (layout != null)
         {
-            component.minHeight = item;
-            component.preferredHeight = item;
+            layout.minHeight = targetHeight;
+            layout.preferredHeight = targetHeight;
         }
         block.SetActive(isShow);
         InputLock.Unlock();
