@@ -719,11 +719,10 @@ public class FactionFeudModalsScript : PopupContentScreen
         TweenAutomatically = false;
         CloseScreen();
 
-        // This calls GetScreen again, with the same kind of null check used above.
-        if (UIManager.Instance.GetScreen<FightClubController>() != null)
+        if (controller != null)
         {
-            UIManager.Instance.GetScreen<FightClubController>().navAway = true;
-            UIManager.Instance.GetScreen<FightClubController>().OnClickLeave(false);
+            controller.navAway = true;
+            controller.OnClickLeave(false);
         }
     }
 

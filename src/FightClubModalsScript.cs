@@ -885,11 +885,10 @@ public class FightClubModalsScript : PopupContentScreen
         TweenAutomatically = false;
         CloseScreen();
 
-        // This call is made only when the lookup above found the fight club screen.
         if (fightClubController != null)
         {
-            UIManager.Instance.GetScreen<FightClubController>().navAway = true;
-            UIManager.Instance.GetScreen<FightClubController>().OnClickLeave(false);
+            fightClubController.navAway = true;
+            fightClubController.OnClickLeave(false);
         }
     }
 

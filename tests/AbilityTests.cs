@@ -92,7 +92,7 @@ public class AbilityTests
 		Assert.Empty(opponent.GetStatusEffects());
 	}
 
-	static void PlayAMatch()
+	internal static void PlayAMatch()
 	{
 		GemMatch match = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
 		BattleTests.Drag(match.SwappedGridCells[0].gameObject, match.SwappedGridCells[1].gameObject);

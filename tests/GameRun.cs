@@ -80,10 +80,9 @@ public static class GameRun
 		}
 	}
 
-	// A new player's launch up to the front end: log in, load, accept the terms, play the
-	// tutorial's steps (it ends by loading the first fight), then launch again: the finished
-	// tutorial is not shown again and the front end opens.
-	public static void ToFrontEnd()
+	// A new player's launch: log in, load, accept the terms, play the tutorial's steps (it ends by
+	// loading the first fight).
+	public static void ThroughTheTutorial()
 	{
 		Start();
 		RunUntil(() => GameObject.Find("CheckmarkButton") != null);
@@ -94,6 +93,13 @@ public static class GameRun
 			RunUntil(() => GameObject.Find("ContinueButton") != null);
 			Tap("ContinueButton");
 		}
+	}
+
+	// A new player's launch up to the front end: the tutorial, then launch again: the finished
+	// tutorial is not shown again and the front end opens.
+	public static void ToFrontEnd()
+	{
+		ThroughTheTutorial();
 		Run(10);
 		Relaunch();
 		RunUntil(() => InFrontEnd);

@@ -34,27 +34,16 @@ public class PostMatchTests
 	[Fact]
 	public void TheTutorialsFightPlayedToItsEndLeavesThroughThePostMatch()
 	{
-		GameRun.Start();
-		GameRun.RunUntil(() => GameObject.Find("CheckmarkButton") != null);
-		GameRun.Tap("CheckmarkButton");
-		GameRun.Tap("AcceptButton");
+		GameRun.ThroughTheTutorial();
+		System.Func<bool> won = () => UIManager.Instance.TryGetScreen<PostMatchVictoryController>() != null;
 		string exceptions = GameRun.Exceptions(() =>
 		{
-			for (int i = 0; i < 1000 && UIManager.Instance.TryGetScreen<PostMatchVictoryController>() == null; i++)
+			for (int turn = 0; turn < 10 && !won(); turn++)
 			{
-				if (GameObject.Find("ContinueButton") != null)
+				GameRun.RunUntil(() => won() || (WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play));
+				if (!won())
 				{
-					GameRun.Tap("ContinueButton");
-				}
-				else if (WPGame.HasInstance && WPGame.Instance.GetCurrentGameState() == GameState.P1Turn && PZGame.Instance.GetPuzzleState() == PZGame.PuzzleState.Play)
-				{
-					GemMatch move = PZGameBoard.Instance.GetPossibleMatchList()[0][0];
-					BattleTests.Drag(move.SwappedGridCells[0].gameObject, move.SwappedGridCells[1].gameObject);
-					GameRun.Run(20);
-				}
-				else
-				{
-					GameRun.Run(5);
+					AbilityTests.PlayAMatch();
 				}
 			}
 			ToExit();
