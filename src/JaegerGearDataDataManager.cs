@@ -80,13 +80,13 @@ public class JaegerGearDataDataManager : DataManager<JaegerGearDataDataManager, 
             int tierIndex = _w.GearLevel - 1;
             for( int i = 0; tierIndex >= 0 && tierIndex < data.TierCount && i < _w.GearSlotState.Length; ++i )
             {
+                if ( data.Tiers[tierIndex].Slots[i] == null )
+                    continue;
+
                 if ( !data.Tiers[ tierIndex ].IsSlotUnlocked( _w, i ) )
                     continue;
 
                 if ( _w.GearSlotState[ i ] )
-                    continue;
-
-                if ( data.Tiers[tierIndex].Slots[i] == null )
                     continue;
 
                 string cid = data.Tiers[ tierIndex ].Slots[ i ].GearCurrency.CurrencyID;

@@ -31,10 +31,10 @@ public class JaegerLevelData : LoadableData
     }
 
     /// <summary>
-    /// Unlock is only set when column l is non-empty, so callers need a row that has it.
+    /// Unlock is only set when column l is non-empty; a row without it has no condition.
     /// </summary>
     public bool IsLevelUnlocked( WrestlerItem _ji )
     {
-        return Unlock.IsUnlocked( _ji, (WeaponItem)null );
+        return Unlock == null || Unlock.IsUnlocked( _ji, (WeaponItem)null );
     }
 }

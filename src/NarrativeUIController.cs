@@ -172,11 +172,11 @@ public class NarrativeUIController : UIScreen
 
             if (rightSide)
             {
-                textItem = Instantiate(DialogueLeftPrefab, Content.transform);
+                textItem = Instantiate(DialogueRightPrefab, Content.transform);
             }
             else
             {
-                textItem = Instantiate(DialogueRightPrefab, Content.transform);
+                textItem = Instantiate(DialogueLeftPrefab, Content.transform);
             }
         }
 

@@ -37,7 +37,7 @@ public static class NarrativeUtil
             currentLines.Add("* " + info.Name);
             // Each chunk will have a SPACE between
 
-            var reader = new StreamReader(info.FullName);
+            using var reader = new StreamReader(info.FullName);
 
             string line = string.Empty;
             while ((line = reader.ReadLine()) != null)

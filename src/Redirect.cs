@@ -272,9 +272,8 @@ public abstract class Redirect
 			}
 			if (FightCardDataManager.Instance.GetData(part) != null)
 			{
-				// The value kept is the part itself, not the league of the fight card, so the
-				// later league lookup uses the same string.
-				lid = part;
+				// A fight card id stands for the card's league.
+				lid = FightCardDataManager.Instance.GetData(part).LeagueID;
 				continue;
 			}
 			var leagueOfBook = LeagueDataManager.GetLeagueListByBookID(part);

@@ -321,7 +321,7 @@ public class SlideShowController : Singleton<SlideShowController>
 			LORNETIAResourceManager.Instance.LoadOnDemandLooseTextureToImage(
 				"UI/Tips/" + tip.TipImage,
 				TipsImage,
-				null, null, false, true, null, 0.25f, false);
+				null, LoadTipTextureCallback, false, true, null, 0.25f, false);
 		}
 
 		SetRandomSuperstarTextureFromODL(tip);

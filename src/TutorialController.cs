@@ -2753,10 +2753,8 @@ GemType.Green,GemType.Purple,GemType.Purple,GemType.Purple,GemType.Yellow,GemTyp
                     }
 
                     TutorialState tS = GetActiveState();
-                    // The active state is cleared before StopTutorial. StopTutorial then sees no
-                    // active tutorial and returns at once, and the saved state is sent to Done,
+                    // StopTutorial clears the active state, so the saved state is sent to Done,
                     // which advances from the cleared state.
-                    Singleton<PlayerInfoScript>.Instance.StateData.ActiveTutorialState = null;
                     Singleton<TutorialController>.Instance.StopTutorial();
                     SetState(tS, TutorialPhase.Done);
                 }

@@ -188,9 +188,9 @@ public class UIToolTipController : Singleton<UIToolTipController>
 	/// </summary>
 	public void Show(GameObject targetObject, Config config, string text, float maxWidth = -1, DateTime? _end = null)
 	{
-		endTime = _end;
-
 		Show(targetObject.transform.position, config, text, maxWidth);
+
+		endTime = _end;
 	}
 
 	/// <summary>
@@ -208,6 +208,7 @@ public class UIToolTipController : Singleton<UIToolTipController>
 		layout.padding.top = 12;
 		layout.padding.bottom = 12;
 
+		endTime = null;
 		SetTargetAndConfig(targetPosition, config);
 		textOrigin = text;
 		// Reparents the label in case a previous prefab tooltip moved it.
@@ -263,8 +264,13 @@ public class UIToolTipController : Singleton<UIToolTipController>
 		layout.padding.top = 0;
 		layout.padding.bottom = 0;
 
+		endTime = null;
 		SetTargetAndConfig(targetPosition, config);
-		// A previously shown screen is not destroyed here, only in Cleanup.
+		// A screen still shown from a previous prefab tooltip is replaced.
+		if (screen != null)
+		{
+			Destroy(screen);
+		}
 		screen = body.InstantiateAsChild(prefab);
 		UIToolTipScreen toolTipScreen = screen.GetComponent<UIToolTipScreen>();
 		if (toolTipScreen != null)
@@ -313,6 +319,7 @@ public class UIToolTipController : Singleton<UIToolTipController>
 	public void SetTargetAndConfig(Vector3 target, Config config)
 	{
 		root.position = target;
+		TailDirection requestedDirection = config.tailDirection;
 
 		if (config.tailDirection == TailDirection.AutoLeftRight)
 		{
@@ -360,6 +367,8 @@ public class UIToolTipController : Singleton<UIToolTipController>
 		}
 
 		ApplyConfig(config);
+		// The caller's config keeps its Auto direction for the next target.
+		config.tailDirection = requestedDirection;
 
 		if (buttonClose != null)
 		{

@@ -1650,8 +1650,7 @@ public class WPAnalyticsManager : LORNETIAAnalyticsManager
 				SetUserAttributeForLeanplum(LP_HC, _total_amount);
 				break;
 			case "PVPCurrency": // TWMPT-223: KS - PVP Currency requestion
-				// PVPCurrency is written into the alliance-members property key.
-				SetProperty(PPT_AllianceMembers, _total_amount);
+				SetProperty(PPT_PvpPoints, _total_amount);
 				break;
 			case "PremiumGachaToken": // TWMPT-223: KS - Premium Gacha Token requestion
 				SetProperty(PPT_GachaPremium, _total_amount);

@@ -722,12 +722,12 @@ public partial class WPGame : Singleton<WPGame>
 		}
 
 		WrestlerModel NewCharacter = LoadNarrativeWrestler(NarrativeTeams.players[count], teamIndex, count);
-		NewCharacter.Init(count, narrativeTeamSize, mLoadPlacement, mLoadCharType, slot);
-		NewCharacter.Type = NarrativeTeams.players[count].Type;
-
-		NewCharacter.gameObject.name += ("_narrative_" + count.ToString());
 		if (NewCharacter != null)
 		{
+			NewCharacter.Init(count, narrativeTeamSize, mLoadPlacement, mLoadCharType, slot);
+			NewCharacter.Type = NarrativeTeams.players[count].Type;
+
+			NewCharacter.gameObject.name += ("_narrative_" + count.ToString());
 			yield return StartCoroutine(ReloadRuntimeAnimationPackages(NarrativeTeams.players[count], NewCharacter, false));
 		}
 

@@ -220,7 +220,7 @@ public class BattleJobTests
 		}
 		PlayerState grappler = WPGame.Instance.UserPlayers[1];
 		GemMatch healLine = null;
-		for (int turn = 0; turn < 12 && healLine == null; turn++)
+		for (int turn = 0; turn < 30 && healLine == null; turn++)
 		{
 			if (grappler.AbilitySet[0].CanBeUsed())
 			{

@@ -21,6 +21,8 @@ public class NarrativeTests
 		Assert.Contains("The road north is blocked.", Log());
 		Assert.Contains("Walkers fill the street.", Log());
 		Assert.Contains("Find another way", Log());
+		// A speaker who is not one of the player's superstars speaks from the left.
+		Assert.StartsWith("LineLeft", GameObject.Find("Content").GetComponentsInChildren<TMPro.LORNETIATextMeshProUGUI>().First(t => t.text == "The road north is blocked.").transform.parent.name);
 
 		GameRun.Tap("Choice1");
 		GameRun.RunUntil(() => Log().Contains("Stay close."));

@@ -61,5 +61,9 @@ public class SurvivorStoriesTests
 		Assert.Equal("Ladder", preview.WeaponPage1.val_WeaponName.text);
 		Assert.Equal(LORNETIALocalization.Get("!!MAX_LV"), preview.WeaponPage2.val_WeaponLevel.text);
 		Assert.NotEqual(preview.WeaponPage1.val_EffectList.text, preview.WeaponPage2.val_EffectList.text);
+
+		// Tapped again while open, the preview replaces the one in the bubble.
+		GameRun.Tap("RewardPreview");
+		Assert.Single(Object.FindObjectsOfType<WeaponRewardPreviewTooltip>());
 	}
 }

@@ -255,7 +255,6 @@ namespace LORNETIA.Ability.TriggerScript
       }
 
       GemMatch gemMatch = new GemMatch();
-      list.AddRange(instance.GetGridCells());
       // Each draw removes the cell it took, so one pass can never pick the same list entry twice.
       for (int k = 0; list.Count > 0 && (gemCount < 0 || k < gemCount); k++)
       {
@@ -292,14 +291,12 @@ namespace LORNETIA.Ability.TriggerScript
         }
       }
 
-      list.AddRange(instance.GetGridCells());
       for (int k = 0; list.Count > 0 && (gemCount < 0 || k < gemCount); k++)
       {
         int randomIndex = LORNETIARandom.GetRandomIndex(list.Count);
         var gc = list[randomIndex];
         list.RemoveAt(randomIndex);
 
-        // Drawn cells can have no block, so they are skipped. They still count toward gemCount.
         if (gc.block != null)
         {
 			PZGameBoard.SavedBlockInfo savedBlock = gc.block.SaveBlock();
@@ -343,7 +340,6 @@ namespace LORNETIA.Ability.TriggerScript
         }
       }
 
-      list.AddRange(instance.GetGridCells());
       int num2 = 0;
       // num2 counts only the cells that were actually scored. Stopping at 5 bounds the cost of
       // trial modifications per call.

@@ -31,7 +31,7 @@ namespace LORNETIA.Ability.TriggerScript
 			PZGameBoard board = PZGameBoard.Instance;
 			
 			// Fill list of all column indices to pick from
-			for (int i = 0; i < board.gridHeight; ++i)
+			for (int i = 0; i < board.gridWidth; ++i)
 			{
 				indexList.Add (i);
 			}

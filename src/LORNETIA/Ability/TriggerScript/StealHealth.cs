@@ -27,10 +27,7 @@ namespace LORNETIA.Ability.TriggerScript
 			if (IsBoostableAbility(type))
 			{
 				bool isSecond = (bool)values["Secondly"];
-				val2 = Singleton<BoostController>.Instance.ApplyStealHealth(state.OwnerPlayer, val2, isSecond);
-				// When boosted, the boosted val2 replaces val1, so the damage dealt comes from the
-				// boost.
-				val1 = val2;
+				val1 = Singleton<BoostController>.Instance.ApplyStealHealth(state.OwnerPlayer, val1, isSecond);
 			}
 
 			PlayerState target = WPGame.Instance.GetCurrentTarget(state);
